@@ -1,0 +1,6 @@
+using Valtelor.Services.Responses.Common;
+
+
+namespace Valtelor.Services.Responses.Games {
+    public class GameObjectListResponse : GameDataListType<GameObjectResponse> { }
+}

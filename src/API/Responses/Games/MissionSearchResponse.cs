@@ -1,0 +1,6 @@
+namespace Valtelor.Services.Responses.Games {
+	public class MissionSearchResponse : ValtelorSearchResponse<MissionShortResponse> {
+
+	}
+
+}

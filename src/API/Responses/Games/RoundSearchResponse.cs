@@ -1,0 +1,6 @@
+namespace Valtelor.Services.Responses.Games {
+	public class RoundSearchResponse : ValtelorSearchResponse<TournamentResponse> {
+
+	}
+	
+}

@@ -1,0 +1,3 @@
+namespace Valtelor.Services.Responses.Games {
+    public class RuleListResponse : GameDataListType<RuleResponse> { }
+}

@@ -1,0 +1,31 @@
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Valtelor.Services.Responses.Games {
+    public class ScoreResponse : PostableType {
+        public string gameType;
+        public int points;
+
+        [DefaultValue( typeof( long ), "0" )]
+        public long scoreId;
+
+        [DefaultValue( typeof( string ), "" )]
+        public string status;
+
+        [DefaultValue( typeof( long ), "0" )]
+        public long ticketsEarned;
+
+        public int timeTaken;
+        public long accountId;
+
+        [DefaultValue( typeof( string ), "" )]
+        public string accountDisplay;
+
+
+        ///<summary>
+        ///   safe getters
+        /// </summary>
+        public string getGameType() { return returnEmptyStringIfNull( gameType ); }
+    }
+
+}

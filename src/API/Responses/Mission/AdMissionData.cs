@@ -1,0 +1,8 @@
+namespace Valtelor.Services.Responses.Mission {
+
+	public class AdMissionData : BaseMissionData {
+		public string action;
+		public string info;
+	}
+
+}

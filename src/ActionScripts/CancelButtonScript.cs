@@ -1,0 +1,6 @@
+public class CancelButtonScript : BaseButtonActionScript {
+
+	public void Cancel() {
+        CloseDialog();
+	}
+}

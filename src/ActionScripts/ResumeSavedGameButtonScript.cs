@@ -1,0 +1,6 @@
+public class ResumeSavedGameButtonScript : BaseButtonActionScript {
+
+    public override bool MeetsRestrictions() {
+        return BGUtilities.IsGameSaved();
+    }
+}

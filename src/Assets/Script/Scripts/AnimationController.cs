@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Animation))]
+public abstract class AnimationController : MonoBehaviour
+{
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace SvS
+{
+	public class SpawnScoutCommand : ACommand
+	{
+		private Vector3 position;
+		private bool spawnMale;
+		
+		public SpawnScoutCommand (GameObject receiver, Vector3 position, bool male) : base(receiver)
+		{
+			this.position = position;
+			spawnMale = male;
+		}
+		
+		public override void Execute ()
+		{
+			BaseUnitSpawner spawner = GetReceiverComponent<BaseUnitSpawner>();
+			if( spawner.IsNull() )
+			{
+				LogExecuteException("Required Component did not exist");
+				return;
+			}
+
+			spawner.SpawnScout( position, spawnMale );
+		}
+	}
+}

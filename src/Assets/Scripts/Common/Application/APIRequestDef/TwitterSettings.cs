@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TwitterSettings : ScriptableObject
+{
+	
+	public string apiKey;
+	public string apiKeySecret;
+    
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RallypointPlaceable : MonoBehaviour, ISetVisibility {
+    public const string SetVisibilityName = "SetVisibility";
+    public bool canPlaceNearby = true;
+	public bool isVisible = true;
+
+    public void SetVisibility(bool visible) {
+		isVisible = visible;
+    }
+}

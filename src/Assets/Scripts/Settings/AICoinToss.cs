@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AICoinToss :  CoinToss 
+{
+	public AICoinToss()
+	{
+	}
+}

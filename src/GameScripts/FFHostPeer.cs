@@ -1,0 +1,18 @@
+using UnityEngine;
+using Synerex;
+
+public class FFHostPeer : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start ()
+	{
+	
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+}

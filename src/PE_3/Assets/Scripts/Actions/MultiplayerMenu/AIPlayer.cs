@@ -1,0 +1,17 @@
+using System;
+
+public class AIPlayer
+{
+	public String name;
+	public int skill;
+	public float skillX;
+	public float skillY;
+
+	public AIPlayer (String name, int skill, float skillX, float skillY)
+	{
+		this.name= name;
+		this.skill = skill;
+		this.skillX = skillX;
+		this.skillY = skillY;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Valtelor.Services.Responses.Common
+{
+	public class AchievementListResponse : ValtelorListResponse<AchievementProgressResponse>
+	{
+
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class FFPeerInfo : MonoBehaviour {
+	
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}		
+	
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Valtelor
+{
+    [Serializable]
+    public abstract class BaseWrapper
+    {
+        protected BaseWrapper()
+        {
+        }
+    }
+}

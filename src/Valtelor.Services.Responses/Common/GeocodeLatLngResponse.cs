@@ -1,0 +1,7 @@
+namespace Valtelor.Services.Responses.Common
+{
+	public class GeocodeLatLngResponse {
+		public double lat;
+		public double lng;
+	}
+}

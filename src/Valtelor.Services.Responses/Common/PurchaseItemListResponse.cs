@@ -1,0 +1,6 @@
+namespace Valtelor.Services.Responses.Common
+{
+	public class PurchaseItemListResponse : ValtelorSearchResponse<PurchaseItemResponse>
+	{
+	}
+}

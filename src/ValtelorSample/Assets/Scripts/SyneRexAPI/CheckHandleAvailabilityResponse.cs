@@ -1,0 +1,10 @@
+using UnityEngine;
+public class CheckHandleAvailabilityResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

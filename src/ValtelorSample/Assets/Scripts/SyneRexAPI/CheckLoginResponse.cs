@@ -1,0 +1,10 @@
+using UnityEngine;
+public class CheckLoginResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

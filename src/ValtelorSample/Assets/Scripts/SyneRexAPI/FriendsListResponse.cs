@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FriendsListResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

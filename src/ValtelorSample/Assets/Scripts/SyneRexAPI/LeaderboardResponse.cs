@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LeaderboardResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

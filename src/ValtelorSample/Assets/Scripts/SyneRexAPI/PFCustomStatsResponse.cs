@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PFCustomStatsResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

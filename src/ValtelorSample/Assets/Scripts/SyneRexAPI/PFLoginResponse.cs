@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PFLoginResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

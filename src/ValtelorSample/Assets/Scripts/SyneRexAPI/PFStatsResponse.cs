@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PFStatsResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

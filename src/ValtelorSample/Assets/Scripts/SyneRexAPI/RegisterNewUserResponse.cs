@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RegisterNewUserResponse{
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RequestLoginResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+public class UserDetailsResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

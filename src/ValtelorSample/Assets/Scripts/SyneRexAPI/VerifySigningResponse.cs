@@ -1,0 +1,10 @@
+using UnityEngine;
+public class VerifySigningResponse {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

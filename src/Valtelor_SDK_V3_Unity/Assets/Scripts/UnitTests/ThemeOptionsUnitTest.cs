@@ -1,0 +1,7 @@
+using Valtelor;
+using Valtelor.Services.Responses.Common;
+using UnityEngine;
+
+public class ThemeOptionsUnitTest : UnityEngine.MonoBehaviour
+{
+}
