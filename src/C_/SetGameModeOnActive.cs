@@ -7,6 +7,8 @@ public class SetGameModeOnActive : MonoBehaviour
         SetGameModeOnActive.gameMode = this.gameModeOnEnable;
     }
 
+    public enum GameMode { MENU, BATTLE_FIELD }
+
     public static GameMode gameMode;
     public GameMode gameModeOnEnable;
 }

@@ -41,7 +41,7 @@ public class AssetData
             thumbnailURL = response.thumbnailURL;
             coverURL = response.coverURL;
             fullURL = response.fullURL;
-            griplyURL = response.griplyURL;
+            griplyURL = response.synoriaURL;
         }
     }
 
@@ -69,7 +69,7 @@ public class AssetData
             asset.fullURL = obj.fullURL;
             asset.mediaType = obj.mediaType;
             asset.thumbnailURL = obj.thumbnailURL;
-            asset.griplyURL = obj.griplyURL;
+            asset.synoriaURL = obj.griplyURL;
         }
 
         return asset;

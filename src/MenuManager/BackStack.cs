@@ -34,6 +34,8 @@ public class BackStack
 
 	public BackStackObject pop()
 	{
+		if(saveStateList.Count == 0)
+			return null; // empty: callers fall back to the main menu
 		menuNameList.RemoveAt(menuNameList.Count - 1);
 
 		BackStackObject objTemp = new BackStackObject(saveStateList[saveStateList.Count - 1] as BackStackObject);
@@ -44,16 +46,18 @@ public class BackStack
 
 	public BackStackObject popAll()
 	{
+		if(saveStateList.Count == 0)
+			return null;
 		if(menuNameList.Count > 1)
 		{
-			menuNameList.RemoveRange(1, menuNameList.Count - 2);
+			menuNameList.RemoveRange(1, menuNameList.Count - 1);
 		}
 
 		BackStackObject objTemp = new BackStackObject(saveStateList[0] as BackStackObject);
 
 		if(saveStateList.Count > 1)
 		{
-			saveStateList.RemoveRange(1, saveStateList.Count - 2);
+			saveStateList.RemoveRange(1, saveStateList.Count - 1);
 		}
 
 		return objTemp;

@@ -64,6 +64,18 @@ namespace Synerex
 
 
 		#endregion
+
+		// Replaces the current state: Exit() the top of the stack, then Enter() the new one.
+		public void SwitchState(NetworkState state)
+		{
+			if (stateStack.Count > 0)
+			{
+				stateStack[stateStack.Count - 1].Exit();
+				stateStack.RemoveAt(stateStack.Count - 1);
+			}
+			stateStack.Add(state);
+			state.Enter();
+		}
 	}
 
 }

@@ -41,7 +41,7 @@ public class PortableDataWriter{
     
     
     public static void writeString(string value, List<byte> data) {
-        int length = value.Length;
+        int length = Encoding.UTF8.GetByteCount(value);
         writeShort((short)length, data);
         data.AddRange(Encoding.UTF8.GetBytes(value));
     } 

@@ -140,6 +140,17 @@ public class DialogManager : MonoBehaviour
 		}
 	}
 
+	void OnGUI()
+	{
+		if (dialogTable == null)
+			return;
+		foreach (IDialogRenderer renderer in new List<IDialogRenderer>(dialogTable.Values))
+		{
+			if (renderer.isActive())
+				renderer.Draw();
+		}
+	}
+
 	void Update()
 	{
 		if (dialogTable == null) 
@@ -160,15 +171,17 @@ public class DialogManager : MonoBehaviour
 
 	public void  ShowAlert(string message)
 	{
-		ShowAlert(message, "alertDialogConfirmed");
+		ShowAlert(LocalizationManager.Instance["Dialog.Alert.Default.Title"], message);
 	}
 
-	public void ShowAlert(string message, string onConfirm)
+	// every caller passes (title, message)
+	public void ShowAlert(string title, string message)
 	{
 		MessageParams m = new MessageParams("CreateDialog");
 		m["Prefab"] 		= alertDialogPrefab;
 		m["Message"] 		= message;
-		m["ConfirmMessage"] = onConfirm;
+		m["Title"] 			= title;
+		m["ConfirmMessage"] = "alertDialogConfirmed";
 		MessengerService.Instance.PostMessage(m);
 	}
 	
@@ -447,6 +460,7 @@ public class DialogManager : MonoBehaviour
 		
 		IDialogRenderer d = GetDialog(WinnerDialog);
 		d.showDialog(data);
+		MessengerService.Instance.PostMessage("Winner Dialog");
 	}
 
 	public void ShowWinnerDialog(bool showInstantReplay, 
@@ -472,6 +486,7 @@ public class DialogManager : MonoBehaviour
 		
 		IDialogRenderer d = GetDialog(WinnerDialog);
 		d.showDialog(data);
+		MessengerService.Instance.PostMessage("Winner Dialog");
 	}
 
 	public void ShowDialog<DialogType>(int depth) where DialogType : IDialogRenderer

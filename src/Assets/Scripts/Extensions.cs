@@ -27,7 +27,7 @@ public static class Extensions
     {
         MessageParams msg = info.CreateMessage();
         msg["Prefab"] = dm.timedDialogPrefab;
-        msg["ConfirmMessage"] = "timedDialogComplete";
+        msg["ConfirmMessage"] = info.ConfirmMessage ?? "timedDialogComplete";
         MessengerService.Instance.PostMessage(msg);
     }
 
@@ -35,7 +35,7 @@ public static class Extensions
     {
         MessageParams msg = info.CreateMessage();
         msg["Prefab"] = dm.tutorialDialogPrefab;
-        msg["ConfirmMessage"] = TutorialDialogComplete;
+        msg["ConfirmMessage"] = info.ConfirmMessage ?? TutorialDialogComplete;
         MessengerService.Instance.PostMessage(msg);
     }
     #endregion

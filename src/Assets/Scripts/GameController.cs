@@ -191,7 +191,7 @@ public partial class GameController : Parent, IGameStatusUpdater
 
 	private void RegisterBaseUnitSpawner()
 	{
-		if(BGUtilities.GetNetImpl() == BGUtilities.NetImpl.TN)
+		if(BGUtilities.GetNetImpl() == NetImpl.TNET)
 			TNManager.AddRCCs<BaseUnitSpawner>();
 		else
 			PFTNManager.AddRCCs<BaseUnitSpawner>();
@@ -199,7 +199,7 @@ public partial class GameController : Parent, IGameStatusUpdater
 
 	private void UnRegisterBaseUnitSpawner()
 	{
-		if(BGUtilities.GetNetImpl() == BGUtilities.NetImpl.TN)
+		if(BGUtilities.GetNetImpl() == NetImpl.TNET)
 			TNManager.RemoveRCCs<BaseUnitSpawner>();
 		else
 			PFTNManager.RemoveRCCs<BaseUnitSpawner>();
@@ -439,7 +439,7 @@ public partial class GameController : Parent, IGameStatusUpdater
 		BGUtilities.PrepareNextLevel( allowPackLoop );
 
 		PauseGame(false);
-		MenuManager.Navigation.NavigateToGame(MenuManager.Navigation.Game);
+		MenuManager.Navigation.NavigateToGame(MenuManager.Navigation.Game, false, null);
 	}
 	protected virtual bool ShouldReturnFromEndOfPeriod()
 	{
@@ -449,7 +449,7 @@ public partial class GameController : Parent, IGameStatusUpdater
 	//Check to see if we are hosting the game or not
 	private bool IsHosting() {
 		bool hosting = true;
-		if(BGUtilities.GetNetImpl() == BGUtilities.NetImpl.TN)
+		if(BGUtilities.GetNetImpl() == NetImpl.TNET)
 			hosting = TNManager.isHosting;
 		else
 			hosting = PFTNManager.isHosting;

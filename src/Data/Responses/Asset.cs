@@ -67,7 +67,7 @@ public class Asset {
         this.coverURL = obj.getCoverURL();
         this.display = obj.getDisplay();
         this.fullURL = obj.getFullURL();
-        this.griplyURL = obj.getGriplyURL();
+        this.griplyURL = obj.getSynoriaURL();
         this.latitude = obj.latitude;
         this.likesCount = obj.likesCount;
         this.locationDescription = obj.getLocationDescription();

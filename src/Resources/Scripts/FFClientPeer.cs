@@ -82,7 +82,7 @@ public class FFClientPeer : FFPeer
 			}
 			int hashKey = System.Convert.ToInt32( gameSettings[ FFConstants.PEER_HASH_KEY ] );
 
-			int selfKey = PFNetworkScript.SystemIdentifier().GetHashCode();
+			int selfKey = BGMatchmakingHelper.PeerHash(PFNetworkScript.SystemIdentifier());
 
 			UserProfileData partnerProfile = new UserProfileData( peerName, peerTeamLeague, peerTeamLogo );
 			UserProfileData myActiveProfile = FFPFController.Instance.GetActiveProfile();
@@ -236,7 +236,7 @@ public class FFClientPeer : FFPeer
 		
 		foreach( string key in PFNetworkScript.Instance.ConnectedPeers())
 		{
-			int hashKey = key.GetHashCode();
+			int hashKey = BGMatchmakingHelper.PeerHash(key);
 			
 			if( hashKey > highValue)
 			{
@@ -323,6 +323,7 @@ public class FFClientPeer : FFPeer
 			isLookingForPeers = false;
 			PFNetworkScript.Instance.Available = false;
 			SetPlayerInformation();
+			foreach (string other in PFNetworkScript.Instance.ConnectedPeers()) if (!FFPFController.IsPeerMyself(other)) sendSettingsToHost(other);
 			if (FFPFController.isHost)
 			{
 				PFTNServerInstance.Start( 15834, true );

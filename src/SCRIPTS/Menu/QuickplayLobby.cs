@@ -225,7 +225,7 @@ public class QuickplayLobby : MonoBehaviour, FFQuickPlayClientDelegator, IMenuVi
         awayLogo.spriteName = SingletonScript<MascotAtlasHelper>.Instance.GetRandomMascotName(awayLeague);
 
         //Save ai info
-        PlayerPrefs.SetFloat("AI_SKILL_LEVEL", (float)player.skill);
+        PlayerPrefs.SetInt("AI_SKILL_LEVEL", player.skill);
         PlayerPrefs.SetFloat("X_RANGE", player.skillX);
         PlayerPrefs.SetFloat("Y_RANGE", player.skillY);
     }

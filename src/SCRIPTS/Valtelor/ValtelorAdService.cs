@@ -262,7 +262,7 @@ public class ValtelorAdService : MonoBehaviour
         // Start the Fetch
         container.FetchStatus = AssetStatus.IN_PROGRESS;
 
-        FindAdsRequest request = new FindAdsRequest();
+        AdsFindRequest request = new AdsFindRequest(MenuManager.Instance.AppSettings.AppKey, CreativeType.AD);
         request.IncludeGameData = true;
         request.AdStart = 0;
         request.AdLimit = container.adsPerRequest;

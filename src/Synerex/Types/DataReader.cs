@@ -138,30 +138,35 @@ namespace Synerex
         
         private static byte readByte(byte[] data, ref int offset)
         {
+            if(offset + 1 > data.Length) throw new UnderflowException();
             byte retVal = data[offset];
             offset += 1;
             return retVal;
         }
         private static short readShort(byte[] data, ref int offset)
         {
+            if(offset + 2 > data.Length) throw new UnderflowException();
             short retVal = IPAddress.NetworkToHostOrder(BitConverter.ToInt16(data, offset));
             offset += 2;
             return retVal;
         }
         private static int readInt(byte[] data, ref int offset)
         {
+            if(offset + 4 > data.Length) throw new UnderflowException();
             int retVal = IPAddress.NetworkToHostOrder(BitConverter.ToInt32(data, offset));
             offset += 4;
             return retVal;
         }
         private static long readLong(byte[] data, ref int offset)
         {
+            if(offset + 8 > data.Length) throw new UnderflowException();
             long retVal = IPAddress.NetworkToHostOrder(BitConverter.ToInt64(data, offset));
             offset += 8;
             return retVal;
         }
         private static float readFloat(byte[] data, ref int offset)
         {
+            if(offset + 4 > data.Length) throw new UnderflowException();
             int i = IPAddress.NetworkToHostOrder(BitConverter.ToInt32(data, offset));
             float retVal = BitConverter.ToSingle(BitConverter.GetBytes(i), 0);
             offset += 4;
@@ -170,6 +175,7 @@ namespace Synerex
         }
         private static double readDouble(byte[] data, ref int offset)
         {
+            if(offset + 8 > data.Length) throw new UnderflowException();
             long l = IPAddress.NetworkToHostOrder(BitConverter.ToInt64(data, offset));
             double retVal = BitConverter.ToDouble(BitConverter.GetBytes(l), 0);
             offset += 8;

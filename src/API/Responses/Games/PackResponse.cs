@@ -22,6 +22,7 @@ namespace Valtelor.Services.Responses.Games {
         public string sequenceType;
         public long startDate;
         public TicketListResponse tickets;
+        public ScoreListResponse scores;
         public long ticketsEarned;
         public long updatedDate;
 
@@ -60,6 +61,7 @@ namespace Valtelor.Services.Responses.Games {
         public DateTime getStartDate() { return TStoDT( startDate ); }
 
         public List<TicketResponse> getTickets() { return tickets == null ? new List<TicketResponse>() : tickets.getItems(); }
+        public List<ScoreResponse> getScores() { return scores == null ? new List<ScoreResponse>() : scores.getItems(); }
 
 
         public DateTime getUpdatedDate() { return TStoDT( updatedDate ); }

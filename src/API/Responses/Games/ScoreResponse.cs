@@ -6,19 +6,19 @@ namespace Valtelor.Services.Responses.Games {
         public string gameType;
         public int points;
 
-        [DefaultValue( typeof( long ), "0" )]
+        [System.ComponentModel.DefaultValue( typeof( long ), "0" )]
         public long scoreId;
 
-        [DefaultValue( typeof( string ), "" )]
+        [System.ComponentModel.DefaultValue( typeof( string ), "" )]
         public string status;
 
-        [DefaultValue( typeof( long ), "0" )]
+        [System.ComponentModel.DefaultValue( typeof( long ), "0" )]
         public long ticketsEarned;
 
         public int timeTaken;
         public long accountId;
 
-        [DefaultValue( typeof( string ), "" )]
+        [System.ComponentModel.DefaultValue( typeof( string ), "" )]
         public string accountDisplay;
 
 

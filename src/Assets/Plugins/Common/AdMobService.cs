@@ -304,7 +304,7 @@ public class AdMobService : MonoBehaviour
       
         if (currentlyDisabled != this.AdsDisabled)
         {
-            adsDisabled = currentlyDisabled;
+            AdsDisabled = currentlyDisabled;
         }
     }
     

@@ -55,7 +55,7 @@ public class AutoDeployButtonScript : SetRallyPointButtonScript {
         }
         //trigger the auto deployment
 
-        CommandSingleton.Instance.AssignAutoDeployment(GameController.Instance.activeTeam.teamBase);
+        CommandSingleton.Instance.AssignAutoDeployment(GameController.Instance.activeTeam.teamBase, null);
         
         CloseDialog();
     }

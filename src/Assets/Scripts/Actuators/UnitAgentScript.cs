@@ -585,6 +585,9 @@ public class UnitAgentScript : MonoBehaviour
     private void SwitchToMode(ActionState mode)
 	{		
 		state = mode;		
+		// NET CALL: the other peers' copies follow the state (netSwitchMode)
+		if (BGUtilities.GetNetImpl() == NetImpl.TNET) { if (tno != null && tno.isMine) tno.Send(101, TNet.Target.Others, mode); }
+		else if (pftno != null && pftno.isMine) pftno.Send(101, PFTNet.Target.Others, mode);
 
 
 

@@ -3,7 +3,7 @@ using Prime31;
 using Valtelor;
 using Valtelor.Services.Responses;
 using UnityEngine;
-using Extensions = Valtelor.Extensions;
+using Extensions = global::Extensions;
 using PlayerPrefs = UnityEngine.PlayerPrefs;
 using GUI = UnityEngine.GUI;
 using GUIContent = UnityEngine.GUIContent;

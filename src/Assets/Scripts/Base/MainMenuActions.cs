@@ -1,7 +1,7 @@
 using UnityEngine;
 using Prime31;
 using Valtelor;
-using Extensions = Valtelor.Extensions;
+using Extensions = global::Extensions;
 
 public class MainMenuActions : MonoBehaviour, IMenuVisibilty
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
+using Valtelor;
 using Valtelor.Services.Responses.Common;
 
 [Serializable]

@@ -103,7 +103,7 @@ public class ProfilesActions : MonoBehaviour
 		MessageParams mp = new MessageParams("CreateDialog");
 		mp["Prefab"] = dialogPrefab;
 		mp["Message"] = "Are you sure you want to delete the profile, this cannot be undone?";
-		mp["OkMessage"] = "DeleteProfileConfirmed";
+		mp["ConfirmMessage"] = "DeleteProfileConfirmed";
 		MessengerService.Instance.PostMessage(mp);
 	}
 	

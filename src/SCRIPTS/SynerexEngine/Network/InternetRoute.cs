@@ -509,7 +509,7 @@ namespace Synerex {
 
 		private void ConnectSocket(Socket socket) {
 			try {
-				socket.Connect("203.0.113.10", 9001);
+				socket.Connect(PFConstants.SYNEREX_HOST, PFConstants.SYNEREX_PORT);
 				this.SocketIsConnected = true;
 				sendIdentification();
 			} catch (SocketException ex) {

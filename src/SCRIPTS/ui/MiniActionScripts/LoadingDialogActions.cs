@@ -21,6 +21,9 @@ public class LoadingDialogActions : MonoBehaviour {
         if(mp.HasParameter<string>("OnCloseMessage")) {
             onCloseMessage = mp.GetParameter<string>("OnCloseMessage");
         }
+        if(mp.HasParameter<string>("Message")) {
+            onUpdateLoadingMessage(mp); // the text ShowLoading sends
+        }
     }
 
     private void onUpdateLoadingMessage(MessageParams mp) {

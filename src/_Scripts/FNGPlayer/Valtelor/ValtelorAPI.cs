@@ -810,7 +810,7 @@ namespace Valtelor
             /// Base ticket api request that contains all common fields associated with saving tickets
             /// for user to server.
             /// </summary>
-            protected abstract class TicketRequest : APIRequest
+            public abstract class TicketRequest : APIRequest
             {
                 private List<string> PurchaseTypeList = new List<string>();
 

@@ -1,7 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using Valtelor;
-using Extensions;
+using Valtelor.Services.Responses.Common;
+using static Extensions;
 using Debug = UnityEngine.Debug;
 
 

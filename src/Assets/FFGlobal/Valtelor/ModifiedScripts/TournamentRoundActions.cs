@@ -3,7 +3,7 @@ using System.Collections;
 using Valtelor;
 using FastJSON;
 using System.Collections.Generic;
-using Extensions;
+using static Extensions;
 
 public class TournamentRoundActions : MonoBehaviour, IMenuVisibilty {
 	//Views

@@ -169,6 +169,7 @@ public class PFNetworkScript : SingletonScript<PFNetworkScript>, PFNetworkDelega
 	/// </summary>
 	public void Shutdown()
 	{
+		StopCoroutine("TickCoroutine");
 		PFNetwork.SharedNetwork().Shutdown();
 	}
 

@@ -113,6 +113,11 @@ public sealed class NavigationSettings : ScriptableObject
         MenuManager.Instance.StartCoroutine(_NavigateTo(menu, storeCurrent, menuPath));
     }
 
+    public void NavigateToGame(MenuIdentifier menu, bool storeCurrent = true)
+    {
+        NavigateToGame(menu, storeCurrent, null);
+    }
+
     public void NavigateToGame(MenuIdentifier menu, bool storeCurrent, MessageParams data, params MenuIdentifier[] menuPath)
     {
         if (menu == null)
@@ -260,9 +265,13 @@ public sealed class NavigationSettings : ScriptableObject
             return;
         }
         BackStackObject bso = null;
-        for (int i = 0; i < count; i++)
+        for (int i = 0; i < count && backStack.Count > 0; i++)
         {
             bso = backStack.pop();
+        }
+        if (bso == null)
+        {
+            bso = new BackStackObject(MainMenu);
         }
         Debug.Log("BACKSTACK - onBack (Count) to " + bso.MenuName);
         this.RestoreState(bso);
@@ -276,13 +285,17 @@ public sealed class NavigationSettings : ScriptableObject
             return;
         }
         BackStackObject bso = null;
-        for (int i = 0; i < backStack.Count; i++)
+        while (backStack.Count > 0)
         {
             bso = backStack.pop();
-            if (bso.MenuName.Equals(menu.menuName))
+            if (bso.MenuName == menu.menuName)
             {
                 break;
             }
+        }
+        if (bso == null)
+        {
+            bso = new BackStackObject(MainMenu);
         }
         Debug.Log("BACKSTACK - onBack (MenuIdentifierS) to " + bso.MenuName);
         this.RestoreState(bso);
@@ -295,7 +308,7 @@ public sealed class NavigationSettings : ScriptableObject
         {
             return;
         }
-        var bso = backStack.popAll();
+        var bso = backStack.popAll() ?? new BackStackObject(MainMenu);
         Debug.Log("BACKSTACK - onBack (toTop) to " + bso.MenuName);
         RestoreState(bso);
         NavigateTo(bso.menuIdentifier, false, null);

@@ -30,7 +30,7 @@ public class GameSettings : ScriptableObject
                 return RuleController.Instance.difficulty;
             }
             else {
-                return FFUtility.GetGamePlayVar<int>("PLAYER_SKILL_LEVEL", 0);
+                return FFUtility.GetGamePlayVar("PLAYER_SKILL_LEVEL", 0);
             }
         }
     }

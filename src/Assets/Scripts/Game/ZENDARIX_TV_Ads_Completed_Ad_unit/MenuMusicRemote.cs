@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using Valtelor;
-using Extensions=Valtelor.Extensions;
+using Extensions=global::Extensions;
 using Object=System.Object;
 
 public class MenuMusicRemote : MonoBehaviour

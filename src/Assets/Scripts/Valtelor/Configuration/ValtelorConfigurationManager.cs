@@ -293,6 +293,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 	private bool useDefaultServerConfiguration;
 	private bool useBrandServerConfiguration;
 	private bool lowerAppVersionBrandSupport;
+	private bool masterLoadedFired;
 	private string minAppVersionSupported;
 	
 	private SourcedValtelorConfigurationContainerList SourcedConfigurationContainers = new SourcedValtelorConfigurationContainerList();
@@ -466,10 +467,10 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 		base.Init();
 		SourcedConfigurationContainers.Clear();
 		
-		AddSource(SourceLocations.DEFAULTS_RESOURCES.ToString(), useDefaultResourcesConfiguration);
-		AddSource(SourceLocations.DEFAULTS_DISC.ToString(), useDefaultDiscConfiguration);
-		AddSource(SourceLocations.DEFAULTS_SERVER.ToString(), useDefaultServerConfiguration);
-		AddSource(SourceLocations.BRANDS_SERVER.ToString(), useBrandServerConfiguration);
+		AddSource(SourceLocations.DEFAULTS_RESOURCES.ToString(), UseDefaultResourcesConfiguration);
+		AddSource(SourceLocations.DEFAULTS_DISC.ToString(), UseDefaultDiscConfiguration);
+		AddSource(SourceLocations.DEFAULTS_SERVER.ToString(), UseDefaultServerConfiguration);
+		AddSource(SourceLocations.BRANDS_SERVER.ToString(), UseBrandServerConfiguration);
 		
 		/*	List holds higher order (higher priority) first.
 		 * 
@@ -587,8 +588,9 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 			brandDone = container.internalLoaded();
 		}
 		
-		if(diskDone && resourcesDone && serverDone && brandDone)
+		if(!masterLoadedFired && diskDone && resourcesDone && serverDone && brandDone)
 		{
+			masterLoadedFired = true;
 			onMasterConfigurationLoaded.SafeFire(this);
 			SourcedConfigurationContainers.setLoadedForAll(false);
 		}
@@ -741,6 +743,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 
 	public void UpdateMaster()
 	{
+		masterLoadedFired = false;
 		bool defaultFromResources = UseDefaultResourcesConfiguration;
 		bool defaultFromDisc = UseDefaultDiscConfiguration;
 		bool defaultFromServer = UseDefaultServerConfiguration;
@@ -1047,7 +1050,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 	#region Image Loading Methods
 	private bool DefaultFilter(string url)
 	{
-		return (url.StartsWith(ResourcesIdent));
+		return (url == null || url.StartsWith(ResourcesIdent));	// no url: answered as a failed resource load
 	}
 
 	private string DefaultManipulation(string url)
@@ -1335,7 +1338,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 	{
 		string returnValue = liveURL;
 		
-		if(liveToResourceMapping.ContainsKey(liveURL))
+		if(liveURL != null && liveToResourceMapping.ContainsKey(liveURL))
 		{
 			returnValue = liveToResourceMapping[liveURL];
 		}

@@ -103,6 +103,7 @@ public class AdRenderScript : BaseRendererScript<AdWrapper> {
     
     void adLoadedRect (AdWrapper ad) {
 
+        lowRes = ad.adImage;
         if (lowRes == null) { return; }
         
         Texture2D tex = lowRes.GetImage();

@@ -587,7 +587,7 @@ public class AppDataHelper {
 		}
 	}
 
-	public void ParseMessages(MessageListResponse messages, UserProfile profile, Action<MessageData> onHandleMessages)
+	public void ParseMessages(MessageListResponse messages, UserProfile profile, Action<MessageData> onHandleMessages = null)
 	{
 		if (messages != null && messages.count > 0)
 		{

@@ -130,6 +130,7 @@ public class Team:MonoBehaviour
         _USER_RESOURCES_EARNED = match + _USER_RESOURCES_EARNED;
         _USER_UNIT_COUNT = match + _USER_UNIT_COUNT;
         _USER_UNIT_KILLED = match + _USER_UNIT_KILLED;
+        _USER_BLDG_CAPTURED = match + _USER_BLDG_CAPTURED;
 
         ResetValues(setupUI);
     }

@@ -432,7 +432,7 @@ public class InAppPurchaseScript : MonoBehaviour
         req.ExternalData = new APILoadingData(true, true, true, LocalizationManager.Instance["API.Load.Purchasing"]);
         req.ActionType = TicketActionType.PURCHASED;
 		req.ObjectId = item.Id;
-        req.purchaseCode = item.purchaseCode;
+        req.PurchaseCode = item.PurchaseCode;
         // if there are no tickets, it's a purchase of the game or an IAP for the game
         if (item.Tickets == 0)
         {

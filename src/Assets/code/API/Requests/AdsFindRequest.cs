@@ -147,6 +147,17 @@ namespace Valtelor
             }
         }
 
+        [Optional]
+        [DefaultValue(false)]
+        [FieldData("includeGameData")]
+        public bool IncludeGameData { get; set; }
+
+        [Optional]
+        [IgnoreOnValues(null, "")]
+        [DefaultValue("")]
+        [FieldData("suffix")]
+        public string Suffix { get; set; }
+
         /// <summary>
         /// Specifies if the ads returned should be ramdomized.
         /// </summary>

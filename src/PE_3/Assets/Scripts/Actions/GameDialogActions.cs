@@ -88,7 +88,7 @@ public class GameDialogActions : MonoBehaviour
 
     private void AddDialog(DialogAlias dialog)
     {
-        if (dialog != null)
+        if (dialog != null && dialog.dialog != null) // an alias the scene gave no dialog stays out
         {
             aliasedDialogs[dialog.alias] = dialog.dialog;
         }
@@ -97,7 +97,7 @@ public class GameDialogActions : MonoBehaviour
     private GameObject GetDialog(string alias)
     {
         GameObject result = null;
-        aliasedDialogs.TryGetValue(alias, out result);
+        if (alias != null) aliasedDialogs.TryGetValue(alias, out result);
         return result;
     }
 
@@ -146,6 +146,7 @@ public class GameDialogActions : MonoBehaviour
     private void ShowDialog(GameObject dialog, MessageParams msg)
     {
         // show dialog...
+        if (dialog == null) return;
         dialog.SetActive(true);
         dialog.BroadcastMessage("Setup", msg);
     }
@@ -153,7 +154,7 @@ public class GameDialogActions : MonoBehaviour
     private void HideDialog(GameObject dialog)
     {
         // hide dialog
-        dialog.SetActive(false);
+        if (dialog != null) dialog.SetActive(false);
     }
 }
 

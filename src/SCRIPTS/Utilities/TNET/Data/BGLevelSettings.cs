@@ -64,7 +64,7 @@ public class BGLevelSettings
         var json = JsonConvert.SerializeObject(settings, Formatting.None, new JsonSerializerSettings()
         {
             NullValueHandling = NullValueHandling.Ignore,
-            DefaultValueHandling = DefaultValueHandling.Ignore
+            DefaultValueHandling = DefaultValueHandling.Include
         });
 
         if (!String.IsNullOrEmpty(json))

@@ -159,13 +159,14 @@ public class FFDefaultConfigurationProcessor : MonoBehaviour, IDefaultConfigurat
                 }
                 break;
             case AssetStatus.ERROR:
-                Extensions.SafeFire<IDefaultConfigurationProcessor>(onDefaultsLoadedFromDisc, this);
+                Extensions.SafeFire<string>(onDefaultsLoadedFromDiscFailure, "An error occurred reading the defaults from disc.");
                 break;
             case AssetStatus.FAILED:
                 Extensions.SafeFire<string>(onDefaultsLoadedFromDiscFailure, "Asset does not exist. It may be in another location or under a different name.");
                 break;
             default:
                 Debug.LogWarning("Contents for default configuration could not be loaded from saved file on disc. The defaults provided with the app will be the only values defined");
+                Extensions.SafeFire<string>(onDefaultsLoadedFromDiscFailure, asset.assetStatus.ToString());
                 break;
         }
     }

@@ -30,7 +30,7 @@ namespace Valtelor
 	
 	public class APIRequest
 	{
-		public static string HOST		= "https://test.valtelor.com";
+		public static string HOST		= string.Empty; // set from ApplicationSettings.HostMachine
 		public static string API_VERSION = "3.0";
 		
 		/// <summary>
@@ -151,7 +151,7 @@ namespace Valtelor
 			set;
 		}
 
-		[DefaultValue ("http://www.valtelor.com")]
+		[DefaultValue (EMPTY_STRING)]
 		public string Host {
 			get;
 			set;
@@ -320,7 +320,7 @@ namespace Valtelor
 		[XmlIgnore]
 		private static bool SoundLock;
 		
-		public IEnumerator ReadyResponse (object unused)
+		public IEnumerator ReadyResponse (object unused = null)
 		{
 			if (WebRequest == null)
 			{
@@ -707,7 +707,7 @@ namespace Valtelor
 		{
 			WebFormHeaders = new Hashtable ();
 			
-			foreach (DictionaryEntry header in WebForm.headers)
+			foreach (KeyValuePair<string, string> header in WebForm.headers)
 			{
 				WebFormHeaders.Add (header.Key, header.Value);
 			}
@@ -899,7 +899,7 @@ namespace Valtelor
 			InvalidMessage = message;
 		}
 		
-		public IEnumerator APICoroutine (object meh)
+		public IEnumerator APICoroutine (object meh = null)
 		{
 			while (!ResponseReady)
 			{

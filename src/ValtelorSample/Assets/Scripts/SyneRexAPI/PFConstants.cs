@@ -3,8 +3,15 @@ namespace Synerex
 {
     public class PFConstants
 	{
-		public const string SYNEREX_HOST = "203.0.113.10";
-		public const int SYNEREX_PORT = 9001;
+		public static string SYNEREX_HOST = "127.0.0.1"; // the relay (was 203.0.113.10:9001); the server stand-in listens here
+		public static int SYNEREX_PORT = 5081;
+
+		// game-level network ids (BGUtilities net implementation; the UnitInfo.TakeDamage RFC)
+		public static class Net
+		{
+			public const int IMPL_TNET = NetImpl.TNET;
+			public const byte DAMAGE_UNIT = 100;
+		}
 	}
 
     public class UnderflowException : Exception

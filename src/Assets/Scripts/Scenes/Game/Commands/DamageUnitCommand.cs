@@ -1,5 +1,6 @@
 using TNet;
 using Valtelor;
+using Synerex;
 using UnityEngine;
 
 namespace SvS

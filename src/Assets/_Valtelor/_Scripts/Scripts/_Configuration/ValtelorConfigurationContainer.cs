@@ -114,7 +114,9 @@ public class ValtelorConfigurationContainer
 
         try
         {
-            themeOptions[compoundKey] = SingletonScript<ValtelorConfigurationManager>.Instance.ParseContent(configKey, content);
+            ConfigOption option = SingletonScript<ValtelorConfigurationManager>.Instance.ParseContent(configKey, content);
+            if (option == null) return false;
+            themeOptions[compoundKey] = option;
         }
         catch (Exception)
         {

@@ -2,6 +2,8 @@ using System;
 
 public class AIPlayer
 {
+	public enum Skill { Easy = 0, Medium = 1, Hard = 2, VeryHard = 3 }
+
 	public String name;
 	public int skill;
 	public float skillX;

@@ -38,6 +38,7 @@ public class DialogsActions : MonoBehaviour {
 
     private MessageListener listener;
     private GameObject activeDialog;
+    private GameObject activePrefab; // the prefab activeDialog was made from
 
 	public void Start()
 	{
@@ -55,6 +56,7 @@ public class DialogsActions : MonoBehaviour {
         onDestroyDialog((MessageParams)null);
 
         activeDialog = Instantiate(dialog) as GameObject;
+        activePrefab = dialog;
         try
         {
             activeDialog.SendMessage("Setup", mp);
@@ -93,6 +95,12 @@ public class DialogsActions : MonoBehaviour {
         if (mp.IsNotNull() && mp.HasParameter<GameObject>(DIALOG_INSTANCE))
         {
             onDestroyDialog(mp.GetParameter<GameObject>(DIALOG_INSTANCE));
+        }
+        else if (mp.IsNotNull() && mp.HasParameter<GameObject>(DIALOG_PREFAB))
+        {
+            // only the dialog made from that prefab (HideLoading names the loading prefab)
+            if (activeDialog != null && activePrefab == mp.GetParameter<GameObject>(DIALOG_PREFAB))
+                Destroy(activeDialog);
         }
         else
         {

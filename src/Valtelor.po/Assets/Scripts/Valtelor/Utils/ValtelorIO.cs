@@ -165,9 +165,9 @@ public static class ValtelorIO
 		/// <param name='fetchLocally'>
 		/// Fetch locally.
 		/// </param>
-		public static void FetchAsset(ValtelorAsset asset, bool fetchLocally, string Directory, string fileExtension)
+		public static void FetchAsset(ValtelorAsset asset, bool fetchLocally = false, string Directory = "", string fileExtension = "")
 		{
-			if(asset.assetStatus != AssetStatus.PENDING)	// a pending file means ready to fetch
+			if(asset.assetStatus != AssetStatus.PENDING && asset.assetStatus != AssetStatus.UNFETCHED)	// a pending (or new) file means ready to fetch
 				return;	
 			
 			string url = asset.dataURL;			// url for the asset to fetch

@@ -1,0 +1,9 @@
+// Namespaces that files import (BackStack: NORDAREN; MissionDetailActions/MissionListActions: ...Games.ClientActions)
+// but use nothing from: declared empty so the using directives resolve.
+namespace NORDAREN
+{
+}
+
+namespace Valtelor.Services.Responses.Games.ClientActions
+{
+}

@@ -1,0 +1,136 @@
+// Stand-in for the Unity player: loads the first scene, runs frames, and takes one command a line from stdin:
+// send <object> <method> [arg] | set <object> <component>.<field> <value> | key <KeyCode> | tap <x> <z> |
+// wait <seconds> | show | quit. End of input = quit.
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+static class Program
+{
+    static int Main()
+    {
+        Scenes.Register();
+        EngineHost.LoadScene("Start");
+        Frames(2);
+        var lines = new BlockingCollection<string>();
+        new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+        while (!EngineHost.QuitRequested)
+        {
+            string line;
+            // interactive: the game runs in real time while waiting; piped input: commands run back to back
+            if (!lines.TryTake(out line, Console.IsInputRedirected ? -1 : (int)(EngineHost.FrameStep * 1000)))
+            {
+                if (lines.IsCompleted) break;
+                EngineHost.Frame();
+                continue;
+            }
+            try { Run(line.Trim()); } catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+            Frames(2);
+        }
+        Application.Quit();
+        EngineHost.Frame();
+        return 0;
+    }
+
+    static void Frames(int n) { for (int i = 0; i < n && !EngineHost.QuitRequested; i++) EngineHost.Frame(); }
+
+    static void Run(string line)
+    {
+        string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0) return;
+        string rest = w.Length > 3 ? string.Join(" ", w.Skip(3)) : null;
+        switch (w[0])
+        {
+            case "send":
+                { GameObject go = Find(w[1]); if (go != null) go.SendMessage(w[2], Parse(rest), SendMessageOptions.DontRequireReceiver); break; }
+            case "set":
+                {
+                    GameObject go = Find(w[1]);
+                    if (go == null) break;
+                    string[] cf = w[2].Split('.');
+                    Component c = go.GetComponent(cf[0]);
+                    if (c == null) { Console.WriteLine("no component " + cf[0]); break; }
+                    Set(c, cf[1], rest ?? "");
+                    break;
+                }
+            case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
+            case "tap": EngineHost.Tap(new Vector2(Float(w[1]), Float(w[2]))); break;
+            case "wait":
+                {   // paced in real time so network replies can arrive
+                    float end = Time.realtimeSinceStartup + Float(w[1]) - 0.0001f;
+                    while (Time.realtimeSinceStartup < end && !EngineHost.QuitRequested) { EngineHost.Frame(); Thread.Sleep((int)(EngineHost.FrameStep * 1000)); }
+                    break;
+                }
+            case "show": Show(); break;
+            case "quit": Application.Quit(); break;
+            default: Console.WriteLine("unknown command " + w[0]); break;
+        }
+    }
+
+    static GameObject Find(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null) Console.WriteLine("no object " + name);
+        return go;
+    }
+
+    static float Float(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
+
+    static object Parse(string s)
+    {
+        int i; float f; bool b;
+        if (s == null) return null;
+        if (int.TryParse(s, out i)) return i;
+        if (float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f)) return f;
+        if (bool.TryParse(s, out b)) return b;
+        return s;
+    }
+
+    static void Set(object target, string member, string value)
+    {
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(member, all | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
+            PropertyInfo p = t.GetProperty(member, all | BindingFlags.DeclaredOnly);
+            if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType), null); return; }
+        }
+        Console.WriteLine("no member " + member);
+    }
+
+    static object Convert(string s, Type t)
+    {
+        if (t.IsEnum) return Enum.Parse(t, s, true);
+        return System.Convert.ChangeType(s, t, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    static void Show()
+    {
+        foreach (GameObject go in EngineHost.SceneObjects.Where(g => g.activeInHierarchy))
+        {
+            if (go.CompareTag("Menu")) Console.WriteLine("menu: " + Path(go));
+            if (go.CompareTag("Dialog")) Console.WriteLine("dialog: " + Path(go));
+        }
+        foreach (GameObject go in EngineHost.SceneObjects.Where(g => g.activeInHierarchy))
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                Type t = c.GetType();
+                FieldInfo f = t.GetField("text");
+                PropertyInfo p = f == null ? t.GetProperties().FirstOrDefault(x => x.Name == "text" && x.GetIndexParameters().Length == 0) : null;
+                object v = f != null && f.FieldType == typeof(string) ? f.GetValue(c)
+                    : p != null && p.PropertyType == typeof(string) && p.CanRead ? p.GetValue(c, null) : null;
+                if (v != null && (string)v != "") Console.WriteLine(Path(go) + ": " + v);
+            }
+    }
+
+    static string Path(GameObject go)
+    {
+        string s = go.name;
+        for (Transform t = go.transform.parent; t != null; t = t.parent) s = t.name + "/" + s;
+        return s;
+    }
+}

@@ -1,0 +1,95 @@
+// Stand-in for Unity's Input: keys and taps come from the host (EngineHost.PressKey/Tap) and hold for one frame;
+// a tap is a mouse/touch press at the point in one frame and its release in the next. No device sensors
+// (LocationService is in Misc.cs).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, KeypadEnter = 271, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, Menu = 319,
+        Mouse0 = 323, Mouse1, Mouse2
+    }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public struct Touch
+    {
+        public int fingerId, tapCount;
+        public Vector2 position, rawPosition, deltaPosition;
+        public float deltaTime;
+        public TouchPhase phase;
+    }
+    public static class Input
+    {
+        internal static readonly List<KeyCode> queuedKeys = new List<KeyCode>();
+        internal static readonly List<Vector2> queuedTaps = new List<Vector2>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static bool mouseDown, mouseUp, releasing;
+        static Touch[] current = new Touch[0];
+        internal static Vector2? tapBegan; // the tap pressed this frame, for GUI
+        public static Vector3 mousePosition { get; private set; }
+        public static bool multiTouchEnabled = true, simulateMouseWithTouches = true, compensateSensors = true;
+        public static Vector3 acceleration { get { return Vector3.zero; } }
+        public static readonly LocationService location = new LocationService();
+        public static string inputString { get { return ""; } }
+
+        internal static void BeginFrame()
+        {
+            up.Clear(); up.UnionWith(down); down.Clear(); down.UnionWith(queuedKeys); queuedKeys.Clear();
+            mouseUp = mouseDown; mouseDown = false;
+            current = new Touch[0];
+            tapBegan = null;
+            if (releasing) { current = new[] { MakeTouch(TouchPhase.Ended) }; releasing = false; }
+            else if (queuedTaps.Count > 0)
+            {
+                Vector2 p = queuedTaps[0];
+                queuedTaps.RemoveAt(0);
+                mousePosition = new Vector3(p.x, p.y, 0f);
+                mouseDown = releasing = true;
+                tapBegan = p;
+                current = new[] { MakeTouch(TouchPhase.Began) };
+            }
+        }
+        static Touch MakeTouch(TouchPhase ph)
+        {
+            Vector2 p = new Vector2(mousePosition.x, mousePosition.y);
+            return new Touch { fingerId = 0, tapCount = 1, position = p, rawPosition = p, deltaTime = Time.deltaTime, phase = ph };
+        }
+        internal static void Reset() { queuedKeys.Clear(); queuedTaps.Clear(); down.Clear(); up.Clear(); mouseDown = mouseUp = releasing = false; tapBegan = null; current = new Touch[0]; }
+
+        public static bool GetKey(KeyCode k) { return down.Contains(k) || (k == KeyCode.Mouse0 && mouseDown); }
+        public static bool GetKeyDown(KeyCode k) { return GetKey(k); }
+        public static bool GetKeyUp(KeyCode k) { return up.Contains(k) || (k == KeyCode.Mouse0 && mouseUp); }
+        public static bool GetKey(string name) { return GetKey(Parse(name)); }
+        public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
+        public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
+        static KeyCode Parse(string name)
+        {
+            string n = name.Replace(" ", "");
+            if (n.Length == 1 && char.IsDigit(n[0])) n = "Alpha" + n;
+            if (n == "enter") n = "Return";
+            KeyCode k;
+            if (!Enum.TryParse(n, true, out k)) throw new ArgumentException("Input Key named: " + name + " is unknown");
+            return k;
+        }
+        public static bool anyKey { get { return down.Count > 0 || mouseDown; } }
+        public static bool anyKeyDown { get { return anyKey; } }
+
+        public static bool GetMouseButton(int button) { return button == 0 && mouseDown; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
+        public static int touchCount { get { return current.Length; } }
+        public static Touch[] touches { get { return (Touch[])current.Clone(); } }
+        public static Touch GetTouch(int index) { return current[index]; }
+        public static float GetAxis(string axisName) { return 0f; }
+        public static float GetAxisRaw(string axisName) { return 0f; }
+        public static bool GetButton(string buttonName) { return false; }
+        public static bool GetButtonDown(string buttonName) { return false; }
+        public static bool GetButtonUp(string buttonName) { return false; }
+    }
+}
