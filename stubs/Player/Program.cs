@@ -8,12 +8,12 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
     static int Main()
     {
         Scenes.Register();
-        EngineHost.LoadScene("Start");
+        EngineHost.LoadScene(Scenes.First);
         Frames(2);
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();

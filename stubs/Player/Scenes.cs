@@ -1,12 +1,14 @@
-// The scenes the game loads by name, built in code (one method per scene); index = registration order.
+// The scenes the game loads by name, built in code as a Unity scene file would hold them; index = registration order.
 using UnityEngine;
 
-static class Scenes
+public static class Scenes
 {
+    public const string First = "EntryScene";
+
     public static void Register()
     {
-        EngineHost.RegisterScene("Start", Start);
+        EngineHost.RegisterScene("EntryScene", MenusScene.Build);
+        EngineHost.RegisterScene("GamePlay", GameplayScene.Build);
+        EngineHost.RegisterScene("ChallengeGamePlay", GameplayScene.BuildChallenge);
     }
-
-    static void Start() { }
 }

@@ -31,6 +31,7 @@ namespace StandIn.Server
             this.port = port;
             this.secret = secret;
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Prefixes.Add("http://localhost:" + port + "/");
         }
 
         public void Start()
@@ -168,7 +169,7 @@ namespace StandIn.Server
             {
                 JToken t = JToken.Parse(Encoding.UTF8.GetString(raw));
                 var added = new JArray();
-                foreach (JObject o in (t is JArray ? t.Children() : new[] { t }).OfType<JObject>()) added.Add(store.Put(name, o).DeepClone());
+                foreach (JObject o in (t is JArray ? t.Children().ToArray() : new[] { t }).OfType<JObject>()) added.Add(store.Put(name, o).DeepClone());
                 return added;
             }
             return new JArray(store.Get(name).Select(x => x.DeepClone()));
@@ -200,8 +201,8 @@ namespace StandIn.Server
         // ---------------------------------------------------------------- the API
         JToken Api(HttpListenerRequest req, string path, ref int status)
         {
-            string[] parts = path.Split(new[] { '/' }, 4, StringSplitOptions.RemoveEmptyEntries); // api, version, rest
-            string ep = parts.Length > 2 ? parts[2].TrimEnd('/') : "";
+            string rest = path.Substring(5);                                   // {version}/endpoint
+            string ep = rest.IndexOf('/') < 0 ? "" : rest.Substring(rest.IndexOf('/') + 1).TrimEnd('/');
             if (secret != null && req.HttpMethod == "POST" && !SignatureOk(req, path)) return Invalid("Invalid request signature");
             JObject me = Caller();
             switch (ep)

@@ -45,6 +45,7 @@ namespace UnityEngine
                 return prefs;
             }
         }
+        internal static void Reload() { lock (sync) prefs = null; }
         static void Set(string key, object value) { lock (sync) { Prefs[key] = value; Save(); } }
         static object Get(string key) { lock (sync) { object v; return Prefs.TryGetValue(key, out v) ? v : null; } }
 
