@@ -145,11 +145,12 @@ namespace StandIn.Server
         static JObject List(IEnumerable<JToken> items, JObject into = null)
         {
             var r = into ?? Ok();
-            var a = new JArray(items);
+            var a = Arr(items);
             r["items"] = a; r["count"] = a.Count; r["hasMoreResults"] = false;
             return r;
         }
-        static JObject Bare(IEnumerable<JToken> items) { var a = new JArray(items); return new JObject { ["items"] = a, ["count"] = a.Count }; }
+        static JArray Arr(IEnumerable<JToken> items) { var a = new JArray(); foreach (JToken t in items) a.Add(t); return a; }
+        static JObject Bare(IEnumerable<JToken> items) { var a = Arr(items); return new JObject { ["items"] = a, ["count"] = a.Count }; }
 
         JObject Record(string collection, string path)
         {
@@ -172,7 +173,7 @@ namespace StandIn.Server
                 foreach (JObject o in (t is JArray ? t.Children().ToArray() : new[] { t }).OfType<JObject>()) added.Add(store.Put(name, o).DeepClone());
                 return added;
             }
-            return new JArray(store.Get(name).Select(x => x.DeepClone()));
+            return Arr(store.Get(name).Select(x => x.DeepClone()));
         }
 
         byte[] Asset(string path, ref int status, ref string type)
@@ -581,7 +582,7 @@ namespace StandIn.Server
             if (B("randomize")) list = list.OrderBy(x => random.Next()).ToList();
             int limit = L("limit") > 0 ? (int)L("limit") : 10;
             foreach (JObject ad in list.Skip((int)L("start")).Take(limit)) ad["served"] = N(ad, "served") + 1;
-            return Wrap(new JArray(list.Skip((int)L("start")).Take(limit).Select(m => MissionOut(m, me, false))));
+            return Wrap(Arr(list.Skip((int)L("start")).Take(limit).Select(m => MissionOut(m, me, false))));
         }
 
         JObject AppData(JObject me)
@@ -625,7 +626,7 @@ namespace StandIn.Server
             string status = S("status").ToUpperInvariant();
             string[] known = { "AVAILABLE", "INVITED", "PENDING", "ACCEPTED", "ACTIVE", "UPDATED", "COMPLETED", "QUIT", "FAILED", "BUY_BACK" };
             if (!known.Contains(status)) return Invalid("Unknown status " + S("status"));
-            JObject inv = Invite(me, m) ?? store.Put("invites", new JObject { ["missionId"] = N(m, "missionId"), ["accountId"] = N(me, "accountId"), ["status"] = "INVITED", ["paid"] = false });
+            JObject inv = Invite(me, m) ?? new JObject { ["missionId"] = N(m, "missionId"), ["accountId"] = N(me, "accountId"), ["status"] = "INVITED", ["paid"] = false };
             bool paid = inv["paid"] != null && (bool)inv["paid"];
             if (status == "ACCEPTED" && !paid)
             {
@@ -643,6 +644,7 @@ namespace StandIn.Server
             else if ((status == "ACTIVE" || status == "UPDATED" || status == "COMPLETED") && !paid && N(m, "costToPlay") > 0)
                 return Invalid("Join the mission first");
             if (status == "QUIT" || status == "FAILED" || status == "BUY_BACK") inv["paid"] = false;   // joining again pays again
+            if (inv["id"] == null) store.Put("invites", inv);
             inv["status"] = status;
             inv["updated"] = Store.Now;
             if (L("gameId") > 0) inv["gameId"] = L("gameId");
@@ -730,6 +732,13 @@ namespace StandIn.Server
             if (t == null) return Invalid("Tournament " + L("tournamentId") + " not found");
             JArray scores;
             try { scores = JArray.Parse(S("scores")); } catch { return Invalid("scores must be a JSON array"); }
+            var match = Levels(t).FirstOrDefault(x => N(x.Item3, "gameLevelId") == L("matchId"));
+            if (match == null) return Invalid("Match " + L("matchId") + " not found");
+            var players = Players(match.Item3);
+            foreach (JObject s in scores.OfType<JObject>())
+                if (players.Count > 0 && !players.Contains(N(s, "accountId"))) return Invalid("Account " + N(s, "accountId") + " does not play this match");
+            foreach (JObject s in scores.OfType<JObject>())
+                store.Get("scores").RemoveAll(x => N(x, "missionId") == N(t, "missionId") && N(x, "gameLevelId") == L("matchId") && N(x, "accountId") == N(s, "accountId"));
             foreach (JObject s in scores.OfType<JObject>())
                 AddScore(N(s, "accountId"), N(t, "missionId"), L("gameId"), L("roundId"), L("matchId"), N(s, "points"), N(s, "timeTaken"));
             Advance(t, L("matchId"));
