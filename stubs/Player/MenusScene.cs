@@ -143,18 +143,24 @@ public static class MenusScene
     public static GameObject QuadButtonDialog() { return Dialog<QuadButtonDialogActions>("QuadButtonDialog"); }
     public static GameObject EndQuarterDialog() { return Dialog<EndQuarterDialogActions>("EndQuarterDialog"); }
 
-    // An IMGUI dialog (IDialogRenderer) under the DialogManager, tagged "Dialog"; its layout rects centred on screen.
+    // An IMGUI dialog (IDialogRenderer) under the DialogManager, tagged "Dialog". Its layout on the 800x480 grid:
+    // the overlay fills the screen, the dialog box sits in the middle, its parts one row each down the box.
     static T ImguiDialog<T>(GameObject parent) where T : MonoBehaviour
     {
         GameObject go = new GameObject(typeof(T).Name);
         go.tag = "Dialog";
         go.transform.parent = parent.transform;
         T d = go.AddComponent<T>();
-        float y = 0;
+        int row = 0;
         foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
-            if (f.FieldType == typeof(ARRect))
-                f.SetValue(d, new ARRect { rect = f.Name.StartsWith("overlay") ? new Rect(0, 0, 1024, 768) : f.Name.StartsWith("dialog")
-                    ? new Rect(0, 0, 600, 400) : new Rect(0, 60 * y++, 200, 50) });
+        {
+            if (f.FieldType != typeof(ARRect)) continue;
+            ARRect r = new ARRect();
+            if (f.Name.StartsWith("overlay")) r.rect = new Rect(0, 0, 800, 480);
+            else if (f.Name.StartsWith("dialog")) r.rect = new Rect(0, 0, 500, 320);
+            else { r.rect = new Rect(0, 0, 400, 40); r.screenPosition = new Vector2(0.5f, 0.1f + 0.1f * row++); }
+            f.SetValue(d, r);
+        }
         return d;
     }
 
