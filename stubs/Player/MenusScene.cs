@@ -116,6 +116,7 @@ public static class MenusScene
         go.tag = "Menu";
         go.transform.parent = root.transform;
         T script = go.AddComponent<T>();
+        Tabs(script);
         Link(script, own);
         return script;
     }
@@ -164,8 +165,8 @@ public static class MenusScene
         return d;
     }
 
-    // Every public NGUI widget field of the script gets a blank widget on a child named after the field;
-    // widget and object arrays start empty.
+    // Every public NGUI widget field of the script gets a blank widget on a child named after the field, a GameObject
+    // field (not a prefab) a blank child; widget and object arrays start empty.
     static void Link(MonoBehaviour script, params string[] own)
     {
         foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -176,6 +177,27 @@ public static class MenusScene
                 f.SetValue(script, Array.CreateInstance(t.GetElementType(), 0));
             else if (typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(UILabel).Assembly && t != typeof(UIAtlas))
                 f.SetValue(script, Child(script, f.Name).AddComponent(t));
+            else if (t == typeof(GameObject) && !f.Name.EndsWith("Prefab"))
+                f.SetValue(script, Child(script, f.Name));
+        }
+    }
+
+    // Each "...Tab" widget is a toggle of the menu's tab group running OnChange<Tab>; a "...Toggle" field of the same
+    // name links that toggle.
+    static void Tabs(MonoBehaviour script)
+    {
+        int group = 100 + script.GetType().Name.GetHashCode() % 1000;
+        foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (f.FieldType != typeof(UIWidget) || !f.Name.EndsWith("Tab")) continue;
+            UIWidget tab = Widget<UIWidget>(script, f.Name);
+            f.SetValue(script, tab);
+            UIToggle toggle = tab.gameObject.AddComponent<UIToggle>();
+            toggle.group = group;
+            string method = "OnChange" + char.ToUpper(f.Name[0]) + f.Name.Substring(1);
+            if (script.GetType().GetMethod(method) != null) On(toggle, script, method);
+            FieldInfo linked = script.GetType().GetField(f.Name.Substring(0, f.Name.Length - 3) + "Toggle");
+            if (linked != null && linked.FieldType == typeof(UIToggle)) linked.SetValue(script, toggle);
         }
     }
 

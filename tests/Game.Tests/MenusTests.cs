@@ -107,6 +107,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MultipleDeviceSetUpHostsThroughTheMultiplayerLobby()
+        {
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[19]);
+            Frames(3);
+            Assert.Equal(new[] { "MultipleDeviceMenu" }, ActiveMenus());
+            GameObject.Find("HostGame").GetComponent<UIToggle>().value = true;
+            Assert.Equal("HOST", PlayerPrefs.GetString("MultiplyerFindMode"));
+            Press("MultipleDeviceMenu", "OnClickOk");
+            Assert.Equal(new[] { "MultiplayerLobbyMenu" }, ActiveMenus());
+            Assert.Equal("MULTIPLAYER", PlayerPrefs.GetString(SceneLoader.GAME_TYPE_MODE));
+        }
+
+        [Fact]
         public void BackOnAnEmptyStackQuits()
         {
             Escape();
