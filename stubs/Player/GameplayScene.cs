@@ -323,6 +323,7 @@ public static class GameplayScene
     static GameObject Dialog(string name, GameObject parent, params Type[] buttons)
     {
         GameObject go = Make(name, parent);
+        go.tag = "Dialog";
         go.AddComponent<GameDialog>();
         Label("Text", go);
         foreach (Type script in buttons)
