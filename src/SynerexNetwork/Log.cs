@@ -109,6 +109,7 @@ namespace Synerex
 		} // t
 
 		private static Dictionary<string, byte> tags = new Dictionary<string, byte>();
+		public static bool TagEnabled(string tag) { return tag != null && tags.ContainsKey(tag); }
 		public static void SetTags(string[] tags)
 		{
 			Log.tags.Clear();

@@ -80,7 +80,7 @@ public static class Extensions
     #region logging
     public static void LogDebug(this MonoBehaviour mb, string message, params object[] args)
     {
-        if ((Valtelor.Logger.LoggingLevel & Valtelor.Logger.Level.DEBUG) != Valtelor.Logger.Level.DEBUG)
+        if ((Synerex.Log.LoggingLevel & Synerex.Log.Level.DEBUG) != Synerex.Log.Level.DEBUG)
             return;
 
         var text = string.Format(message, args);
@@ -90,7 +90,7 @@ public static class Extensions
 
     public static void LogInfo(this MonoBehaviour mb, string message, params object[] args)
     {
-        if ((Valtelor.Logger.LoggingLevel & Valtelor.Logger.Level.INFO) != Valtelor.Logger.Level.INFO)
+        if ((Synerex.Log.LoggingLevel & Synerex.Log.Level.INFO) != Synerex.Log.Level.INFO)
             return;
 
         var text = string.Format(message, args);
@@ -100,7 +100,7 @@ public static class Extensions
 
     public static void LogWarn(this MonoBehaviour mb, string message, params object[] args)
     {
-        if ((Valtelor.Logger.LoggingLevel & Valtelor.Logger.Level.WARN) != Valtelor.Logger.Level.WARN)
+        if ((Synerex.Log.LoggingLevel & Synerex.Log.Level.WARN) != Synerex.Log.Level.WARN)
             return;
 
         var text = string.Format(message, args);
@@ -110,7 +110,7 @@ public static class Extensions
 
     public static void LogError(this MonoBehaviour mb, string message, params object[] args)
     {
-        if ((Valtelor.Logger.LoggingLevel & Valtelor.Logger.Level.ERROR) != Valtelor.Logger.Level.ERROR)
+        if ((Synerex.Log.LoggingLevel & Synerex.Log.Level.ERROR) != Synerex.Log.Level.ERROR)
             return;
 
         var text = string.Format(message, args);
@@ -120,7 +120,7 @@ public static class Extensions
 
     public static void LogTag(this MonoBehaviour mb, string tag, string message, params object[] args)
     {
-        if ((Valtelor.Logger.LoggingLevel & Valtelor.Logger.Level.TAG) != Valtelor.Logger.Level.TAG || !Valtelor.Logger.TagEnabled(tag))
+        if ((Synerex.Log.LoggingLevel & Synerex.Log.Level.TAG) != Synerex.Log.Level.TAG || !Synerex.Log.TagEnabled(tag))
             return;
 
         var text = string.Format(message, args);
