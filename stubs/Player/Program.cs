@@ -110,7 +110,7 @@ public static class Program
 
     static void Show()
     {
-        Console.WriteLine("scene: " + Application.loadedLevelName);
+        Console.WriteLine("scene: " + Application.loadedLevelName + "  time: " + Time.time.ToString("0.00"));
         foreach (GameObject go in EngineHost.SceneObjects.Where(g => g.activeInHierarchy))
         {
             if (go.CompareTag("Menu")) Console.WriteLine("menu: " + Path(go));
