@@ -11,6 +11,14 @@ public class FFMasterConfigurationFactoryScript : MonoBehaviour, IFactoryScript
         ValtelorManagementFactory.RegisterCreateMethod<ValtelorConfigurationManager>(ModifyCreation);
     }
 
+    // At the scene's start: make the configuration manager (the factories' create methods run) and sync the
+    // materials, which loads the configuration (FFMaterialUpdater.SyncCoroutine calls Init).
+    private void Start()
+    {
+        FFMaterialUpdater updater = SingletonScript<ValtelorConfigurationManager>.Instance.GetComponent<FFMaterialUpdater>();
+        updater.StartCoroutine(updater.SyncCoroutine(null));
+    }
+
     public void ModifyCreation(GameObject go)
     {
         ValtelorConfigurationManager manager = go.GetComponent<ValtelorConfigurationManager>();

@@ -25,9 +25,12 @@ public static class ValtelorManagementFactory
 		if (!list.Contains(modify)) list.Add(modify);
 	}
 
-	// Calls Register() once on every IFactoryScript in the scene.
+	// Calls Register() once on every IFactoryScript in the scene; hooks of factory scripts since destroyed are dropped.
 	public static void RegisterFactoryScripts()
 	{
+		registered.RemoveAll(f => !(f as UnityEngine.Object));
+		foreach (List<Action<GameObject>> hooks in createMethods.Values)
+			hooks.RemoveAll(m => m.Target is UnityEngine.Object && !(UnityEngine.Object)m.Target);
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour)))
 		{
 			IFactoryScript f = o as IFactoryScript;
@@ -39,17 +42,7 @@ public static class ValtelorManagementFactory
 		}
 	}
 
-	// New persistent GameObject with T added (T's Awake runs), then T's create methods.
-	public static T Create<T>() where T : Component
-	{
-		GameObject go = new GameObject(typeof(T).Name);
-		UnityEngine.Object.DontDestroyOnLoad(go);
-		T component = go.AddComponent<T>();
-		RunCreateMethods(typeof(T), go);
-		return component;
-	}
-
-	// For SingletonScript<T>: call after the instance is assigned.
+	// Run by SingletonScript<T> when its instance is assigned, before Init.
 	public static void RunCreateMethods(Type type, GameObject go)
 	{
 		RegisterFactoryScripts();

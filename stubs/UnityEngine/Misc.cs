@@ -140,6 +140,7 @@ namespace UnityEngine
             try
             {
                 req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+                if (!req.RequestUri.IsAbsoluteUri) throw new UriFormatException("Malformed URL: " + url); // Unity: an error, not a throw
                 if (postData != null)
                 {
                     req.Content = new ByteArrayContent(postData);

@@ -2,7 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the game's service singletons: Instance finds the one in the scene or makes one
-/// (a new GameObject named after the type), keeps it across scene loads and calls InternalInit then Init once.
+/// (a new GameObject named after the type), keeps it across scene loads and, once, calls InternalInit then the create
+/// methods that the scene's factory scripts registered for T (ValtelorManagementFactory). Init is the owner's call
+/// (FFMaterialUpdater, SynerexManagerFactoryScript call it; MascotAtlasHelper's InternalInit calls its own).
 /// </summary>
 public class SingletonScript<T> : MonoBehaviour where T : SingletonScript<T>
 {
@@ -52,7 +54,7 @@ public class SingletonScript<T> : MonoBehaviour where T : SingletonScript<T>
         initialized = true;
         DontDestroyOnLoad(gameObject);
         InternalInit();
-        Init();
+        ValtelorManagementFactory.RunCreateMethods(typeof(T), gameObject);
     }
 
     protected virtual void InternalInit()

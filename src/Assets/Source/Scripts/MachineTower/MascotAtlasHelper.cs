@@ -152,6 +152,18 @@ public sealed class MascotAtlasHelper : SingletonScript<MascotAtlasHelper>
         mascotCountsPerLeague = new LeagueMascotCounts();
         mascotNames = new LeagueMascotNames ();
 
+        // per active league: "league_mascot_count" mascots (at most maxMascotCount) named mascot01, mascot02, ...
+        foreach (var leagueIndex in activeLeagueIndicies)
+        {
+            var countOption = SingletonScript<ValtelorConfigurationManager>.Instance.GetConfigOptionForKeyIndex("league_mascot_count", leagueIndex) as LongConfigOption;
+            int count = countOption == null ? defaultMascotCount : (int)System.Math.Min(countOption.Value, maxMascotCount);
+            mascotCountsPerLeague[leagueIndex] = count;
+            BetterList<string> names = new BetterList<string>();
+            for (int i = 1; i <= count; i++)
+                names.Add("mascot" + i.ToString().PadLeft(2, '0'));
+            mascotNames[leagueIndex] = names;
+        }
+
     }
 
 
@@ -205,12 +217,15 @@ public sealed class MascotAtlasHelper : SingletonScript<MascotAtlasHelper>
 	protected override void InternalInit ()
 	{
         Init();
+        SingletonScript<ValtelorConfigurationManager>.Instance.onMasterConfigurationLoaded += processor => Init();
 	}
 	public override void Init ()
 	{
 		base.Init ();
 
+        SyncLeagueActiveCount();
         SyncMascotCountsAndNames();
+        SyncMaterialsWithLeagues();
 	}	
 #endregion
 
