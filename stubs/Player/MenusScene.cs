@@ -75,7 +75,7 @@ public static class MenusScene
         SettingsAccountActions account = Menu<SettingsAccountActions>(root, "SettingsAccountMenu");
         Toggles(account, 4, "notificationEnabled:toggleNotificationEnabled", "notificationDisabled:toggleNotificationDisabled");
         Toggles(account, 5, "locationEnabled:toggleLocationEnabled", "locationDisabled:toggleLocationDisabled");
-        Menu<EditProfileActions>(root, "ProfileMenu");
+        ConfigObjects.ProfileEditor(Menu<EditProfileActions>(root, "ProfileMenu"));
         ProfilesActions profiles = Menu<ProfilesActions>(root, "ProfilesMenu", "profiles");
         profiles.dialogPrefab = dialogs.confirmDialogPrefab;
         profiles.profiles = Toggles(profiles, 6, "Profile1:OnClickProfile1", "Profile2:OnClickProfile2",
@@ -100,6 +100,8 @@ public static class MenusScene
         Menu<TournamentRoundActions>(root, "TournamentRoundMenu");
         Menu<QuickplayLobby>(root, "QuickplayLobbyMenu");
         Menu<UserLevelObjectsMenu>(root, "UserLevelObjectsMenu");
+
+        ConfigObjects.Add();
 
         // the scene's objects come up together: the menus are there when MenuManager.Awake looks for them
         root.SetActive(true);

@@ -141,6 +141,8 @@ namespace UnityEngine
             {
                 req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
                 if (!req.RequestUri.IsAbsoluteUri) throw new UriFormatException("Malformed URL: " + url); // Unity: an error, not a throw
+                if (req.RequestUri.IsFile)   // file:///<path>: the local file (Valtelor's disc cache reads through WWW)
+                { body = System.IO.File.ReadAllBytes("/" + url.Substring(7).TrimStart('/')); done = true; return; }
                 if (postData != null)
                 {
                     req.Content = new ByteArrayContent(postData);

@@ -51,6 +51,8 @@ public class EditProfileActions : MonoBehaviour, IMenuVisibilty
 		GameController.SetActiveRecursively(formWidget.gameObject, false);
 		GameController.SetActiveRecursively(buttonWidget.gameObject, false);
 
+		league = PlayerPrefs.GetString("leagueIndex", defaultLeagueIndex);
+		mascot = PlayerPrefs.GetString("teamLogo", defaultMascotName);
 		UpdateLeagueList();
 	}
 
@@ -380,6 +382,19 @@ public class EditProfileActions : MonoBehaviour, IMenuVisibilty
 
 	void UpdateLeagueList()
 	{
+		while (grid.transform.childCount > 0)
+		{
+			NGUITools.Destroy(grid.transform.GetChild(0).gameObject);
+		}
+
+		foreach (string leagueIndex in SingletonScript<MascotAtlasHelper>.Instance.activeLeagueIndicies)
+		{
+			AddLeagueToList(leagueIndex);
+		}
+
+		grid.onReposition = OnRepositionLeague;
+
+		grid.Reposition();
 	}
 
 	void OnRepositionLeague()
