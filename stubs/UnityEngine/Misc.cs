@@ -223,7 +223,8 @@ namespace UnityEngine
     public static class SystemInfo
     {
         static string uid;
-        // a hash of the machine id (or host and user name): the same on every run on this machine
+        // a hash of the machine id (or host and user name) and the data folder: the same on every run of one install;
+        // two Players with their own UNITY_DATA_PATH are two devices
         public static string deviceUniqueIdentifier
         {
             get
@@ -231,6 +232,7 @@ namespace UnityEngine
                 if (uid == null)
                 {
                     string seed = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName + "/" + Environment.UserName;
+                    seed += "/" + EngineHost.DataPath;
                     byte[] hash = System.Security.Cryptography.SHA1.HashData(Encoding.UTF8.GetBytes(seed));
                     uid = BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
                 }

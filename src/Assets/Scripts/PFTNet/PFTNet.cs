@@ -71,7 +71,9 @@ namespace PFTNet
 /// <summary>The PFTNet manager: creation, destruction and the RCC registry. Local while no transport is connected.</summary>
 public static class PFTNManager
 {
-    public static PFTNet.IPFTNTransport transport;
+    public static PFTNet.IPFTNTransport transport = new PFTNet.TcpTransport();
+    public static string serverAddress = "127.0.0.1"; // where the host's game server listens (one machine: loopback)
+    public static int serverPort = 15834;             // the port FFClientPeer starts it on
 
     private static Dictionary<int, MethodInfo> rccs = new Dictionary<int, MethodInfo>();
     private static uint lastObjectID = 0;
@@ -114,7 +116,7 @@ public static class PFTNManager
     /// <summary>Creates an object through the RCC with that id on every peer (here at once).</summary>
     public static void CreateEx(int rccId, bool persistent, GameObject prefab, params object[] args)
     {
-        uint id = ++lastObjectID;
+        uint id = ((uint)playerID << 24) | ++lastObjectID;
         OnCreate(rccId, prefab, id, playerID, args);
         if (isConnected) transport.SendCreate(rccId, prefab, id, persistent, args);
     }
@@ -144,6 +146,20 @@ public static class PFTNManager
         return go;
     }
 
+    /// <summary>A prefab a peer names: a Resources prefab, else one a live component links by that name.</summary>
+    public static GameObject FindPrefab(string name)
+    {
+        GameObject prefab = name.Length > 0 ? Resources.Load<GameObject>(name) : null;
+        if (prefab != null) return prefab;
+        foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            foreach (FieldInfo fi in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                GameObject go = fi.FieldType == typeof(GameObject) ? fi.GetValue(mb) as GameObject : null;
+                if (go != null && go.name == name) return go;
+            }
+        return null;
+    }
+
     public static void Destroy(GameObject go)
     {
         PFTNObject tno = go.GetComponent<PFTNObject>();
@@ -152,23 +168,30 @@ public static class PFTNManager
     }
 }
 
-/// <summary>The PFTNet game server a host peer runs. Served by a transport; none is plugged in on the local path.</summary>
+/// <summary>The PFTNet game server a host peer runs (PFTNet.TcpServer on PFTNManager.serverAddress:serverPort).</summary>
 public static class PFTNServerInstance
 {
-    public static bool isActive { get { return PFTNManager.transport != null && PFTNManager.transport.isHosting; } }
+    public static PFTNet.TcpServer server;
+
+    public static bool isActive { get { return server != null; } }
 
     public static bool Start(int port, bool openPort)
     {
-        if (PFTNManager.transport == null)
+        Stop();
+        try { server = new PFTNet.TcpServer(PFTNManager.serverAddress, PFTNManager.serverPort); }
+        catch (System.Net.Sockets.SocketException ex)
         {
-            Debug.Log("PFTNServerInstance: no transport, no server on port " + port);
+            Debug.LogWarning("PFTNServerInstance: cannot listen on port " + PFTNManager.serverPort + ": " + ex.Message);
             return false;
         }
+        PFTNet.TcpPump.Ensure();
         return true;
     }
 
     public static void Stop()
     {
-        if (isActive) PFTNManager.transport.Disconnect();
+        if (server == null) return;
+        server.Stop();
+        server = null;
     }
 }
