@@ -222,13 +222,13 @@ namespace Game.Tests
             World b = Match();
             Peer.Spawn(3);
             b.Run("Spawn", 5f);
-            Both(1);
+            Both(5, () => Peer.Units().Split(',').Length == 2 && ((string)b.Run("Units")).Split(',').Length == 2);
             string owners = PFTNManager.playerID == 1 ? "owner1,owner2" : "owner2,owner1";
             string expected = "unit-PLAYER_2@3 " + owners.Split(',')[0] + " hits0,unit-PLAYER_2@5 " + owners.Split(',')[1] + " hits0";
             Assert.Equal(expected, Peer.Units());
             Assert.Equal(expected, (string)b.Run("Units"));
             b.Run("HitAll", 2);
-            Both(1);
+            Both(5, () => Peer.Units().Contains("hits2"));
             Assert.Equal(expected.Replace("hits0", "hits2"), Peer.Units());
             Assert.Equal(expected, (string)b.Run("Units"));
         }
@@ -239,7 +239,7 @@ namespace Game.Tests
             World b = Match();
             Peer.Say("0/pause");
             Peer.Say("0/quit/ü");
-            Both(4);
+            Both(5);
             Assert.Equal("0/pause,0/quit/ü", (string)b.Run("Heard"));
         }
 
