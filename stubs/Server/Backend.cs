@@ -515,7 +515,7 @@ namespace StandIn.Server
             return store.Get("invites").FirstOrDefault(i => N(i, "missionId") == N(m, "missionId") && N(i, "accountId") == N(me, "accountId"));
         }
 
-        static readonly string[] Joined = { "ACCEPTED", "ACTIVE", "UPDATED", "COMPLETED" };
+        static readonly string[] Joined = { "ACCEPTED", "BUY_BACK", "ACTIVE", "UPDATED", "COMPLETED" };
         int Accepted(JObject m) { return store.Get("invites").Count(i => N(i, "missionId") == N(m, "missionId") && Joined.Contains(T(i, "status"))); }
 
         List<JObject> LevelScores(JObject m, JObject l)
@@ -628,7 +628,7 @@ namespace StandIn.Server
             if (!known.Contains(status)) return Invalid("Unknown status " + S("status"));
             JObject inv = Invite(me, m) ?? new JObject { ["missionId"] = N(m, "missionId"), ["accountId"] = N(me, "accountId"), ["status"] = "INVITED", ["paid"] = false };
             bool paid = inv["paid"] != null && (bool)inv["paid"];
-            if (status == "ACCEPTED" && !paid)
+            if ((status == "ACCEPTED" || status == "BUY_BACK") && !paid)   // the game pays on joining and on buying back in
             {
                 if (N(m, "availableLimit") > 0 && Accepted(m) >= N(m, "availableLimit")) return Invalid("This mission is full");
                 long cost = N(m, "costToPlay");
@@ -643,7 +643,7 @@ namespace StandIn.Server
             }
             else if ((status == "ACTIVE" || status == "UPDATED" || status == "COMPLETED") && !paid && N(m, "costToPlay") > 0)
                 return Invalid("Join the mission first");
-            if (status == "QUIT" || status == "FAILED" || status == "BUY_BACK") inv["paid"] = false;   // joining again pays again
+            if (status == "QUIT" || status == "FAILED") inv["paid"] = false;   // joining again pays again
             if (inv["id"] == null) store.Put("invites", inv);
             inv["status"] = status;
             inv["updated"] = Store.Now;

@@ -219,7 +219,7 @@ public class MissionDetailActions : MonoBehaviour, IMenuVisibilty
 
 	public void OkSpendTickets(MessageParams mp)
 	{
-		if (missionInvite.IsNull())
+		if (missionInvite.IsNull() || !(missionInvite.status == MissionInviteStatus.ACCEPTED || missionInvite.status == MissionInviteStatus.ACTIVE || missionInvite.status == MissionInviteStatus.UPDATED))
 			StartCoroutine(CreateMissionInvite());
 		else
 			StartMission((int)missionId);
@@ -313,6 +313,7 @@ public class MissionDetailActions : MonoBehaviour, IMenuVisibilty
 		DialogManager.Instance.HideLoading();
 		this.mission = response;
 		this.missionInvite = response.missionInvite;
+		if (missionInvite == null || missionInvite.status != MissionInviteStatus.ACCEPTED) { UpdateMissionDetail(); return; } // only joining pays and starts
 
 		// If mission has a cost, update tickets charged
 		if (MenuManager.Instance.profiles.currentProfile != null

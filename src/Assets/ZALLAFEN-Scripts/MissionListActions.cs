@@ -152,6 +152,7 @@ public class MissionListActions : MonoBehaviour, IMenuVisibilty
 
 		ValtelorAPI.SearchMissionInvite(MenuManager.Instance.LoginAccountId, new MissionInviteStatus[]{
 			MissionInviteStatus.PENDING,
+			MissionInviteStatus.ACTIVE,
 			MissionInviteStatus.ACCEPTED,
 			MissionInviteStatus.UPDATED});
 

@@ -72,11 +72,20 @@ namespace Valtelor
             return myLevelObjects.Find(o => o.gameObjectId == levelObjectId);
         }
 
-        /// <summary>Makes the mission the active one and continues with onDone.</summary>
+        /// <summary>Makes the mission (and its first level) the active one, goes to its challenge game and continues with onDone.</summary>
         public void ResumeMission(int missionId, Action onDone)
         {
             MenuManager.Instance.MissionId = missionId;
+            DefaultMission mission = getMissionByID(missionId);
+            if (mission != null && mission.games.Count > 0 && mission.games[0].packs.Count > 0 && mission.games[0].packs[0].Levels.Count > 0)
+            {
+                MenuManager.Instance.GameId = mission.games[0].gameId;
+                MenuManager.Instance.PackId = mission.games[0].packs[0].packId;
+                MenuManager.Instance.LevelId = mission.games[0].packs[0].Levels[0].gameLevelId;
+            }
             ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Mission_Resumed, (long)missionId);
+            SingletonScript<ValtelorChallengeSingleton>.Instance.SetChallengeValues();
+            SingletonScript<ValtelorChallengeSingleton>.Instance.GoToChallenge();
             if (onDone != null)
                 onDone();
         }

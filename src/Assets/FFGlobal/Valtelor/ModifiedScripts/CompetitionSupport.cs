@@ -67,16 +67,18 @@ public class ValtelorChallengeSingleton : SingletonScript<ValtelorChallengeSingl
 {
     public bool ChallengeIsCompleted { get; private set; }
 
-    /// <summary>Starts a new challenge attempt.</summary>
+    /// <summary>Starts a new challenge attempt: the next game is the challenge game.</summary>
     public void SetChallengeValues()
     {
         ChallengeIsCompleted = false;
+        SceneLoader.SetGamePlayToChallenge();
     }
 
+    /// <summary>Goes to the loading screen, which starts the challenge game.</summary>
     public void GoToChallenge()
     {
         ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Mission_Played, (long)MenuManager.Instance.MissionId);
-        DialogManager.Instance.ShowLoadLevel(string.Empty, MenuManager.Instance.AppSettings.GameScene);
+        MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[11], false);
     }
 
     public void ChallengeCompleted()

@@ -360,7 +360,7 @@ public class TournamentDetailActions : MonoBehaviour, IMenuVisibilty
 		DialogManager.Instance.HideLoading();
 		mission = response;
 		missionInvite = response.missionInvite;
-		if(MenuManager.Instance.profiles.currentProfile != null)
+		if(MenuManager.Instance.profiles.currentProfile != null && missionInvite != null && (missionInvite.status == MissionInviteStatus.ACCEPTED || missionInvite.status == MissionInviteStatus.BUY_BACK))
 		{
 			MenuManager.Instance.profiles.currentProfile.appInfo.ticketsAvailable -= mission.costToPlay;
 			MenuManager.Instance.profiles.currentProfile.appInfo.ticketsUsed += mission.costToPlay;
