@@ -100,6 +100,7 @@ public static class MenusScene
         Menu<TournamentRoundActions>(root, "TournamentRoundMenu");
         Menu<QuickplayLobby>(root, "QuickplayLobbyMenu");
         Menu<UserLevelObjectsMenu>(root, "UserLevelObjectsMenu");
+        CompetitionScene.Build(root);
 
         // the scene's objects come up together: the menus are there when MenuManager.Awake looks for them
         root.SetActive(true);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity player: loads the first scene, runs frames, and takes one command a line from stdin:
-// send <object> <method> [arg] | set <object> <component>.<field> <value> | key <KeyCode> | tap <x> <z> |
+// send <object> <method> [arg|@object] | set <object> <component>.<field> <value> | key <KeyCode> | tap <x> <z> |
 // wait <seconds> | show | quit. End of input = quit.
 using System;
 using System.Collections.Concurrent;
@@ -83,6 +83,7 @@ public static class Program
     {
         int i; float f; bool b;
         if (s == null) return null;
+        if (s.StartsWith("@")) return Find(s.Substring(1));   // a button press that passes the button object (NGUI sends itself)
         if (int.TryParse(s, out i)) return i;
         if (float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f)) return f;
         if (bool.TryParse(s, out b)) return b;

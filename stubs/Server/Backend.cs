@@ -528,6 +528,7 @@ namespace StandIn.Server
         {
             var o = new JObject { ["gameLevelId"] = l["gameLevelId"] };   // first: the client's gameData setter reads gameLevelId
             foreach (var p in l.Properties()) if (p.Name != "players" && p.Name != "gameLevelId") o[p.Name] = p.Name == "gameData" ? (JToken)T(l, "gameData") : p.Value.DeepClone();
+            if (o["owner"] == null) o["owner"] = m != null && m["owner"] is JObject ? m["owner"].DeepClone() : new JObject { ["accountId"] = 0, ["display"] = "" };   // every level has an owner (the game reads it)
             if (l["players"] is JArray)
                 o["userPermissionsList"] = Bare(l["players"].Select(id => store.Find("accounts", "accountId", (long)id))
                     .Where(a => a != null).Select(a => new JObject { ["connection"] = Connection(a, null) }));

@@ -1,0 +1,220 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using StandIn.Server;
+using UnityEngine;
+using Valtelor;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The competition screens (leaderboard, challenges, tournaments, tickets) in the menus scene, against the
+    // backend stand-in started in-process.
+    public class CompetitionTests : TestHost
+    {
+        readonly Store store = new Store();
+        readonly Backend backend;
+
+        public CompetitionTests()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            backend = new Backend(store, port, null);
+            backend.Start();
+            EngineHost.LoadScene(Scenes.First);
+            Frames(3);
+            APIHandler.Instance.AppSettings.HostMachine = "http://127.0.0.1:" + port;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            backend.Stop();
+        }
+
+        // Runs frames (in real time, so replies arrive) until the condition holds.
+        static void Until(Func<bool> done, string what)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!done() && DateTime.Now < end) { EngineHost.Frame(); Thread.Sleep(5); }
+            Assert.True(done(), what);
+        }
+
+        static void Wait(float seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end) { EngineHost.Frame(); Thread.Sleep(5); }
+        }
+
+        long Account(string name, long tickets)
+        {
+            lock (store.Lock)
+                return (long)store.Put("accounts", new JObject { ["name"] = name, ["email"] = name + "@example.com", ["password"] = "pw",
+                    ["accountType"] = "USER", ["ticketsAvailable"] = tickets })["accountId"];
+        }
+
+        JObject Put(string collection, string json)
+        {
+            lock (store.Lock) return store.Put(collection, JObject.Parse(json));
+        }
+
+        JObject Server(string collection, Func<JObject, bool> which)
+        {
+            lock (store.Lock) return store.Get(collection).FirstOrDefault(which);
+        }
+
+        long ServerTickets(long account) { return (long)Server("accounts", a => (long)a["accountId"] == account)["ticketsAvailable"]; }
+
+        static void LogIn(string name, long account)
+        {
+            LogInHandler login = UnityEngine.Object.FindObjectOfType<LogInHandler>() ?? new GameObject("LogIn").AddComponent<LogInHandler>();
+            login.onLogInClicked(name + "@example.com", "pw");
+            Until(() => MenuManager.Instance.LoginAccountId == account && MenuManager.Instance.profiles.currentProfile.accountId == account, "logged in as " + name);
+        }
+
+        static T Screen<T>(string menu) where T : Component { return EngineHost.SceneObjects.First(g => g.name == menu).GetComponent<T>(); }
+
+        static string Label(Component screen, string field)
+        {
+            return ((UILabel)screen.GetType().GetField(field).GetValue(screen)).text;
+        }
+
+        static double Tickets() { return MenuManager.Instance.profiles.currentProfile.appInfo.ticketsAvailable; }
+
+        static GameObject Row(UIGrid grid, string name)
+        {
+            return grid.GetChildList().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+        }
+
+        static bool Dialog(string name) { return EngineHost.SceneObjects.Any(g => g.activeInHierarchy && g.name.StartsWith(name)); }
+
+        // Presses OK on the open confirm dialog; returns the message it answered with.
+        static string PressOk()
+        {
+            BasicDialogActions dialog = EngineHost.SceneObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<BasicDialogActions>()).First(d => d != null);
+            string message = (string)typeof(BasicDialogActions).GetField("confirmMessage", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+            dialog.OnClickOk();
+            Frames(2);
+            return message;
+        }
+
+        // ---------------------------------------------------------------- leaderboard
+
+        [Fact]
+        public void LeaderboardListsTheScoresTheMatchSentInRankOrder()
+        {
+            long ann = Account("ann", 0), bob = Account("bob", 0);
+            LogIn("ann", ann);
+            ValtelorAPI.CreateScore(APIHandler.Instance.AppSettings.AppKey, MenuManager.Instance.LoginAccountId, 0, 0, 0, -1, 120, 300);
+            Until(() => Server("scores", s => (long)s["accountId"] == ann) != null, "ann's score kept");
+            LogIn("bob", bob);
+            ValtelorAPI.CreateScore(APIHandler.Instance.AppSettings.AppKey, MenuManager.Instance.LoginAccountId, 0, 0, 0, -1, 450, 200);
+            Until(() => Server("scores", s => (long)s["accountId"] == bob) != null, "bob's score kept");
+
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.LeaderboardMenu);
+            LeaderboardActions board = Screen<LeaderboardActions>("LeaderboardMenu");
+            Until(() => board.grid.transform.childCount == 2, "two ranks listed");
+            var rows = board.grid.GetChildList().Select(t => t.GetComponent<SetupRankItem>()).ToList();
+            Assert.Equal(new[] { "1 bob 450", "2 ann 120" }, rows.Select(r => r.rankLabel.text + " " + r.nameLabel.text + " " + r.pointsLabel.text));
+            Assert.Equal("1", board.rank.text);
+            Assert.Equal("450", board.points.text);
+
+            // the total time tab ranks by the time the matches took
+            Child(board, "totalTimeTab").GetComponent<UIToggle>().value = true;
+            Until(() => board.grid.transform.childCount == 2 && board.grid.GetChildList()[0].GetComponent<SetupRankItem>().pointsLabel.text == "300", "ranked by total time");
+            Assert.Equal("ann", board.grid.GetChildList()[0].GetComponent<SetupRankItem>().nameLabel.text);
+        }
+
+        static GameObject Child(Component c, string name) { return c.transform.Find(name).gameObject; }
+
+        // ---------------------------------------------------------------- challenges
+
+        const string Challenge = "{ 'title': 'Cup', 'costToPlay': 3, 'suffix': 'fs_challenge1', 'games': [ { 'packs': [ { 'levels': [ { 'name': 'L1' } ] } ] } ] }";
+
+        MissionDetailActions OpenMission(long missionId, bool active = false)
+        {
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MissionMenu);
+            MissionListActions list = Screen<MissionListActions>("MissionMenu");
+            Frames(2);
+            if (active) list.activeToggle.value = true;
+            Until(() => Row(list.missionGrid, missionId.ToString()) != null, active ? "the challenge is listed as active" : "the challenge is listed as available");
+            MissionDetailActions detail = Screen<MissionDetailActions>("MissionPreviewMenu");
+            detail.OnSelectMission(Row(list.missionGrid, missionId.ToString()));
+            Until(() => detail.title.text == "Cup" && detail.joinButton.gameObject.activeSelf, "the challenge detail shows Join");
+            return detail;
+        }
+
+        [Fact]
+        public void JoiningAChallengeSpendsItsCostOnceAndStartsTheChallengeGame()
+        {
+            long missionId = (long)Put("missions", Challenge)["missionId"];
+            long ann = Account("ann", 10);
+            LogIn("ann", ann);
+            MissionDetailActions detail = OpenMission(missionId);
+            Assert.Equal("3 Tickets", detail.cost.text);
+
+            detail.OnClickJoin();
+            Frames(2);
+            Assert.Equal("OkSpendTickets", PressOk());
+            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACTIVE", "the invite goes to ACTIVE");
+            Wait(0.5f);
+            Assert.Equal(7, ServerTickets(ann));
+            Assert.Equal(7, Tickets());
+            Assert.Equal((int)missionId, MenuManager.Instance.MissionId);
+            Assert.Equal("ChallengeGamePlay", FFUtility.GetGamePlayVar(SceneLoader.LEVEL_TO_LOAD, ""));
+        }
+
+        [Fact]
+        public void WithoutEnoughTicketsTheStoreIsOfferedAndNothingIsPaid()
+        {
+            long missionId = (long)Put("missions", Challenge)["missionId"];
+            long ann = Account("ann", 1);
+            LogIn("ann", ann);
+            MissionDetailActions detail = OpenMission(missionId);
+
+            detail.OnClickJoin();
+            Frames(2);
+            Assert.Equal("OkBuyTickets", PressOk());
+            Wait(4f);   // the store stand-in fetches its products, then answers unpaid
+            Assert.Equal(1, ServerTickets(ann));
+            Assert.Equal(1, Tickets());
+            Assert.Null(Server("invites", i => (long)i["accountId"] == ann && (string)i["status"] != "INVITED"));
+        }
+
+        [Fact]
+        public void QuittingAChallengeChargesNothingAndJoiningAgainPaysAgain()
+        {
+            long missionId = (long)Put("missions", Challenge)["missionId"];
+            long ann = Account("ann", 10);
+            LogIn("ann", ann);
+            MissionDetailActions detail = OpenMission(missionId);
+            detail.OnClickJoin();
+            Frames(2);
+            Assert.Equal("OkSpendTickets", PressOk());
+            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACTIVE", "joined");
+            Wait(0.5f);
+
+            detail = OpenMission(missionId, true);
+            Until(() => detail.quitButton.gameObject.activeSelf, "Quit shown for a joined challenge");
+            detail.OnClickQuit();
+            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)["status"] == "QUIT", "quit");
+            Wait(0.5f);
+            Assert.Equal(7, ServerTickets(ann));
+            Assert.Equal(7, Tickets());
+            Assert.Equal("QUIT", (string)Server("invites", i => (long)i["accountId"] == ann)["status"]);   // a quit does not start the game
+
+            detail.OnClickJoin();
+            Frames(2);
+            Assert.Equal("OkSpendTickets", PressOk());
+            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)["status"] == "ACTIVE", "joined again");
+            Wait(0.5f);
+            Assert.Equal(4, ServerTickets(ann));
+            Assert.Equal(4, Tickets());
+        }
+    }
+}
