@@ -75,7 +75,7 @@ public static class MenusScene
         SettingsAccountActions account = Menu<SettingsAccountActions>(root, "SettingsAccountMenu");
         Toggles(account, 4, "notificationEnabled:toggleNotificationEnabled", "notificationDisabled:toggleNotificationDisabled");
         Toggles(account, 5, "locationEnabled:toggleLocationEnabled", "locationDisabled:toggleLocationDisabled");
-        Menu<EditProfileActions>(root, "ProfileMenu");
+        ConfigObjects.ProfileEditor(Menu<EditProfileActions>(root, "ProfileMenu"));
         ProfilesActions profiles = Menu<ProfilesActions>(root, "ProfilesMenu", "profiles");
         profiles.dialogPrefab = dialogs.confirmDialogPrefab;
         profiles.profiles = Toggles(profiles, 6, "Profile1:OnClickProfile1", "Profile2:OnClickProfile2",
@@ -102,6 +102,8 @@ public static class MenusScene
         Menu<UserLevelObjectsMenu>(root, "UserLevelObjectsMenu");
         CompetitionScene.Build(root);
 
+        ConfigObjects.Add();
+
         // the scene's objects come up together: the menus are there when MenuManager.Awake looks for them
         root.SetActive(true);
         api.SetActive(true);
@@ -117,6 +119,7 @@ public static class MenusScene
         go.tag = "Menu";
         go.transform.parent = root.transform;
         T script = go.AddComponent<T>();
+        Tabs(script);
         Link(script, own);
         return script;
     }
@@ -165,8 +168,8 @@ public static class MenusScene
         return d;
     }
 
-    // Every public NGUI widget field of the script gets a blank widget on a child named after the field;
-    // widget and object arrays start empty.
+    // Every public NGUI widget field of the script gets a blank widget on a child named after the field, a GameObject
+    // field (not a prefab) a blank child; widget and object arrays start empty.
     static void Link(MonoBehaviour script, params string[] own)
     {
         foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -177,6 +180,27 @@ public static class MenusScene
                 f.SetValue(script, Array.CreateInstance(t.GetElementType(), 0));
             else if (typeof(Component).IsAssignableFrom(t) && t.Assembly == typeof(UILabel).Assembly && t != typeof(UIAtlas))
                 f.SetValue(script, Child(script, f.Name).AddComponent(t));
+            else if (t == typeof(GameObject) && !f.Name.EndsWith("Prefab"))
+                f.SetValue(script, Child(script, f.Name));
+        }
+    }
+
+    // Each "...Tab" widget is a toggle of the menu's tab group running OnChange<Tab>; a "...Toggle" field of the same
+    // name links that toggle.
+    static void Tabs(MonoBehaviour script)
+    {
+        int group = 100 + script.GetType().Name.GetHashCode() % 1000;
+        foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (f.FieldType != typeof(UIWidget) || !f.Name.EndsWith("Tab")) continue;
+            UIWidget tab = Widget<UIWidget>(script, f.Name);
+            f.SetValue(script, tab);
+            UIToggle toggle = tab.gameObject.AddComponent<UIToggle>();
+            toggle.group = group;
+            string method = "OnChange" + char.ToUpper(f.Name[0]) + f.Name.Substring(1);
+            if (script.GetType().GetMethod(method) != null) On(toggle, script, method);
+            FieldInfo linked = script.GetType().GetField(f.Name.Substring(0, f.Name.Length - 3) + "Toggle");
+            if (linked != null && linked.FieldType == typeof(UIToggle)) linked.SetValue(script, toggle);
         }
     }
 
