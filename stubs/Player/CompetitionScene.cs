@@ -1,6 +1,6 @@
 // The competition part of the menus scene ("EntryScene"): what the scene file holds for the leaderboard, challenge
-// and tournament screens beyond their linked widgets: tab toggles wired to the screens' handlers, the list-row prefabs
-// they instantiate, the ticket labels, the store object and the lobby's timing values.
+// and tournament screens beyond their linked widgets and tabs: the leaderboard's high-round and total-time tabs, the
+// list-row prefabs the screens instantiate, the ticket labels, the store object and the lobby's timing values.
 using UnityEngine;
 
 public static class CompetitionScene
@@ -12,43 +12,29 @@ public static class CompetitionScene
         iap.AddComponent<IAPSingleton>();
 
         LeaderboardActions board = Menu<LeaderboardActions>(root, "LeaderboardMenu");
-        Tab(board.pointTab, board, 11, "OnChangePointTab");
-        Tab(Child(board, "highRoundTab").AddComponent<UIWidget>(), board, 11, "OnChangeHighRoundTab");
-        Tab(Child(board, "totalTimeTab").AddComponent<UIWidget>(), board, 11, "OnChangeTotalTimeTab");
-        Tab(board.challengeTab, board, 11, "OnChangeChallengeTab");
-        Tab(board.tournamentTab, board, 11, "OnChangeTournamentTab");
+        int tabs = board.pointTab.GetComponent<UIToggle>().group;   // the two tabs without a field join the screen's tab group
+        Tab(Child(board, "highRoundTab").AddComponent<UIWidget>(), board, tabs, "OnChangeHighRoundTab");
+        Tab(Child(board, "totalTimeTab").AddComponent<UIWidget>(), board, tabs, "OnChangeTotalTimeTab");
         board.listItemPrefab = Row<SetupRankItem>("RankItem", "rankLabel", "nameLabel", "pointsLabel");
 
         MissionListActions missions = Menu<MissionListActions>(root, "MissionMenu");
-        Tab(missions.activeToggle, missions, 12, "OnChangeActiveTab");
-        Tab(missions.availableToggle, missions, 12, "OnChangeAvailableTab");
-        Tab(missions.completedToggle, missions, 12, "OnChangeCompletedTab");
         missions.missionListPrefab = Row<SetupTournamentItem>("MissionItem", "titleLabel", "dateLabel", "descriptionLabel");
         Tickets(missions);
 
         MissionDetailActions mission = Menu<MissionDetailActions>(root, "MissionPreviewMenu");
-        Tab(mission.detailsTab, mission, 13, "OnChangeDetailsTab");
-        Tab(mission.prizeTab, mission, 13, "OnChangePrizeTab");
         mission.gameObject.AddComponent<HintExtension>();
         Tickets(mission);
 
         TournamentListActions list = Menu<TournamentListActions>(root, "TournamentListMenu");
-        Tab(list.upcomingToggle, list, 14, "OnChangeUpcomingTab");
-        Tab(list.roundTab, list, 14, "OnChangeRoundTab");
-        Tab(list.pastToggle, list, 14, "OnChangePastTab");
         list.tournamentListPrefab = Row<SetupTournamentItem>("TournamentItem", "titleLabel", "dateLabel", "descriptionLabel");
         list.roundListPrefab = LevelRow();
 
         TournamentDetailActions detail = Menu<TournamentDetailActions>(root, "TournamentDetailMenu");
-        Tab(detail.detailsTab, detail, 15, "OnChangeDetailsTab");
-        Tab(detail.roundsTab, detail, 15, "OnChangeRoundsTab");
-        Tab(detail.prizeTab, detail, 15, "OnChangePrizeTab");
         detail.roundListPrefab = LevelRow();
         detail.gameObject.AddComponent<HintExtension>();
         Tickets(detail);
 
         TournamentRoundActions rounds = Menu<TournamentRoundActions>(root, "TournamentRoundMenu");
-        Tab(rounds.roundsTab, rounds, 16, "OnChangeRoundsTab");
         rounds.winnerListPrefab = Row<SetupWinnerItem>("WinnerItem", "player1Label", "player2Label", "scoreLabel");
 
         TournamentLobbyActions lobby = Menu<TournamentLobbyActions>(root, "TournamentLobbyMenu");

@@ -216,5 +216,48 @@ namespace Game.Tests
             Assert.Equal(4, ServerTickets(ann));
             Assert.Equal(4, Tickets());
         }
+    
+
+        // ---------------------------------------------------------------- tournaments
+
+        [Fact]
+        public void ATournamentOnTheServerIsListedRegisteredForAndItsLobbyCountsDown()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            long id = (long)Put("tournaments", "{ 'title': 'Open', 'costToPlay': 2, 'availableLimit': 8, 'minimumToPlay': 1, 'startDate': " + (now + 3600000)
+                + ", 'endDate': " + (now + 86400000) + ", 'games': [ { 'packs': [ { 'name': 'Round 1', 'startDate': " + (now + 3600000)
+                + ", 'levels': [ { 'name': 'Match 1', 'difficulty': 'EASY', 'startDate': " + (now + 3600000 * 26 + 125000) + " } ] } ] } ] }")["missionId"];
+            long ann = Account("ann", 5);
+            LogIn("ann", ann);
+
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[14]);
+            TournamentListActions list = Screen<TournamentListActions>("TournamentListMenu");
+            Until(() => Row(list.upcomingGrid, id.ToString()) != null, "the tournament is listed");
+            TournamentDetailActions detail = Screen<TournamentDetailActions>("TournamentDetailMenu");
+            detail.OnSelectTournament(Row(list.upcomingGrid, id.ToString()));
+            Until(() => detail.title.text == "Open" && detail.joinButton.gameObject.activeSelf, "the detail offers to register");
+
+            detail.OnClickJoin();
+            Frames(2);
+            Assert.Equal("OkSpendTickets", PressOk());
+            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACCEPTED", "registered");
+            Wait(0.5f);
+            Assert.Equal(3, ServerTickets(ann));
+            Assert.Equal(3, Tickets());
+
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[14]);
+            Frames(2);
+            list.roundTab.GetComponent<UIToggle>().value = true;
+            Until(() => list.roundGrid.transform.childCount == 1, "the round is listed");
+            SetupGameLevelItem match = list.roundGrid.GetChildList()[0].GetComponent<SetupGameLevelItem>();
+            Assert.Equal("Open Round 1 Match 1", match.title.text);
+            match.OnPlayRound();
+            TournamentLobbyActions lobby = Screen<TournamentLobbyActions>("TournamentLobbyMenu");
+            Until(() => lobby.startTimeLabel.text.StartsWith("Match starts in "), "the lobby counts down");
+            string first = lobby.startTimeLabel.text;
+            Assert.StartsWith("Match starts in 01:02:0", first);   // days:hours:minutes:seconds
+            Wait(1.2f);
+            Assert.NotEqual(first, lobby.startTimeLabel.text);
+        }
     }
 }
