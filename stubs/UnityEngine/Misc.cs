@@ -85,11 +85,11 @@ namespace UnityEngine
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         { files.Add(Tuple.Create(fieldName, contents ?? new byte[0], fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream")); }
 
-        public Hashtable headers
+        public Dictionary<string, string> headers
         {
             get
             {
-                Hashtable h = new Hashtable();
+                Dictionary<string, string> h = new Dictionary<string, string>();
                 h["Content-Type"] = files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=\"" + boundary + "\"";
                 return h;
             }

@@ -205,8 +205,8 @@ private void OnDisable()
     private void LogoutInvalid(MessageParams msg)
     {
         DialogManager.Instance.HideLoading();
-        DialogManager.Instance.ShowAlert(msg.GetParameter<string>("Response"), SetLogoutComplete);
-        Synerex.Log.e(msg.GetParameter<string>("Response"));
+        DialogManager.Instance.ShowAlert(msg.GetParameter<Valtelor.Services.Responses.ValtelorResponse>("Response").getMessage(), SetLogoutComplete);
+        Synerex.Log.e(msg.GetParameter<Valtelor.Services.Responses.ValtelorResponse>("Response").getMessage());
     }
 
     private void LogoutError(MessageParams msg)

@@ -69,6 +69,7 @@ public class LogoutHandler : MonoBehaviour
 		if (MenuManager.Instance.LoginAccountId != 0) 
 		{
 			LogoutRequest logout = new LogoutRequest ();
+			logout.OnRequestBegin += OnLogoutBegin;
 			logout.OnRequestEnd += OnLogoutEnd;
 			logout.OnRequestError += OnLogoutError;
 			logout.OnRequestFailed += OnLogoutFailed;
@@ -79,6 +80,8 @@ public class LogoutHandler : MonoBehaviour
 		else 
 		{
 			logout();
+			MessengerService.Instance.PostMessage (LogoutHandler.LOGOUT_SUCCESS);
+			SendDoneMessage ();
 		}
 	}
 #endregion

@@ -58,6 +58,8 @@ public class EtceteraContainer : MonoBehaviour {
 		EtceteraAndroidManager.photoChooserCancelledEvent += onGetPhotoCancelled;
 		EtceteraAndroidManager.albumChooserSucceededEvent += onGetPhotoSuccessAndroid;
 		EtceteraAndroidManager.photoChooserSucceededEvent += onGetPhotoSuccessAndroid;
+		GoogleCloudMessagingManager.registrationSucceededEvent += onEnabledPushNotifications;
+		GoogleCloudMessagingManager.registrationFailedEvent += onDisablePushNotifications;
 	}
 	
 	#endregion
