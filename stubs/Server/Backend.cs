@@ -515,7 +515,7 @@ namespace StandIn.Server
             return store.Get("invites").FirstOrDefault(i => N(i, "missionId") == N(m, "missionId") && N(i, "accountId") == N(me, "accountId"));
         }
 
-        static readonly string[] Joined = { "ACCEPTED", "ACTIVE", "UPDATED", "COMPLETED" };
+        static readonly string[] Joined = { "ACCEPTED", "BUY_BACK", "ACTIVE", "UPDATED", "COMPLETED" };
         int Accepted(JObject m) { return store.Get("invites").Count(i => N(i, "missionId") == N(m, "missionId") && Joined.Contains(T(i, "status"))); }
 
         List<JObject> LevelScores(JObject m, JObject l)
@@ -528,6 +528,7 @@ namespace StandIn.Server
         {
             var o = new JObject { ["gameLevelId"] = l["gameLevelId"] };   // first: the client's gameData setter reads gameLevelId
             foreach (var p in l.Properties()) if (p.Name != "players" && p.Name != "gameLevelId") o[p.Name] = p.Name == "gameData" ? (JToken)T(l, "gameData") : p.Value.DeepClone();
+            if (o["owner"] == null) o["owner"] = m != null && m["owner"] is JObject ? m["owner"].DeepClone() : new JObject { ["accountId"] = 0, ["display"] = "" };   // every level has an owner (the game reads it)
             if (l["players"] is JArray)
                 o["userPermissionsList"] = Bare(l["players"].Select(id => store.Find("accounts", "accountId", (long)id))
                     .Where(a => a != null).Select(a => new JObject { ["connection"] = Connection(a, null) }));
@@ -628,7 +629,7 @@ namespace StandIn.Server
             if (!known.Contains(status)) return Invalid("Unknown status " + S("status"));
             JObject inv = Invite(me, m) ?? new JObject { ["missionId"] = N(m, "missionId"), ["accountId"] = N(me, "accountId"), ["status"] = "INVITED", ["paid"] = false };
             bool paid = inv["paid"] != null && (bool)inv["paid"];
-            if (status == "ACCEPTED" && !paid)
+            if ((status == "ACCEPTED" || status == "BUY_BACK") && !paid)   // the game pays on joining and on buying back in
             {
                 if (N(m, "availableLimit") > 0 && Accepted(m) >= N(m, "availableLimit")) return Invalid("This mission is full");
                 long cost = N(m, "costToPlay");
@@ -643,7 +644,7 @@ namespace StandIn.Server
             }
             else if ((status == "ACTIVE" || status == "UPDATED" || status == "COMPLETED") && !paid && N(m, "costToPlay") > 0)
                 return Invalid("Join the mission first");
-            if (status == "QUIT" || status == "FAILED" || status == "BUY_BACK") inv["paid"] = false;   // joining again pays again
+            if (status == "QUIT" || status == "FAILED") inv["paid"] = false;   // joining again pays again
             if (inv["id"] == null) store.Put("invites", inv);
             inv["status"] = status;
             inv["updated"] = Store.Now;
