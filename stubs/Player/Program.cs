@@ -45,7 +45,19 @@ public static class Program
         switch (w[0])
         {
             case "send":
-                { GameObject go = Find(w[1]); if (go != null) go.SendMessage(w[2], Parse(rest), SendMessageOptions.DontRequireReceiver); break; }
+                {
+                    GameObject go = Find(w[1]);
+                    if (go == null) break;
+                    if (go.activeInHierarchy) { go.SendMessage(w[2], Parse(rest), SendMessageOptions.DontRequireReceiver); break; }
+                    // a button wired to a script on an inactive object calls it directly, as NGUI's EventDelegate does
+                    object arg = Parse(rest);
+                    foreach (Component c in go.GetComponents<Component>())
+                    {
+                        MethodInfo m = c.GetType().GetMethod(w[2], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                        if (m != null) m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg });
+                    }
+                    break;
+                }
             case "set":
                 {
                     GameObject go = Find(w[1]);
@@ -72,7 +84,8 @@ public static class Program
 
     static GameObject Find(string name)
     {
-        GameObject go = GameObject.Find(name);
+        GameObject go = GameObject.Find(name)
+            ?? EngineHost.SceneObjects.FirstOrDefault(g => g.name == name || Path(g) == name || Path(g).EndsWith("/" + name));
         if (go == null) Console.WriteLine("no object " + name);
         return go;
     }
