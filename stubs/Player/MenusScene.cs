@@ -39,6 +39,7 @@ public static class MenusScene
         ImguiDialog<ChoiceDialog>(dm).dividerTexture = new Texture2D(1, 1);
         MultibuttonDialog multi = ImguiDialog<MultibuttonDialog>(dm);
         multi.viewer = new ScrollViewer();
+        multi.viewer.scrollARRect = new ARRect { rect = new Rect(0, 0, 460, 220) }; multi.viewer.scrollViewARRect = new ARRect { rect = new Rect(0, 0, 440, 400) };
         multi.buttonNames = new System.Collections.Generic.List<string>();
 
         GameObject api = new GameObject("APIHandler");
@@ -102,6 +103,7 @@ public static class MenusScene
         Menu<UserLevelObjectsMenu>(root, "UserLevelObjectsMenu");
 
         ConfigObjects.Add();
+        AdObjects.Add(ads, menus, dm, root.transform.Find("MainMenu").gameObject);
 
         // the scene's objects come up together: the menus are there when MenuManager.Awake looks for them
         root.SetActive(true);

@@ -528,6 +528,7 @@ namespace StandIn.Server
         {
             var o = new JObject { ["gameLevelId"] = l["gameLevelId"] };   // first: the client's gameData setter reads gameLevelId
             foreach (var p in l.Properties()) if (p.Name != "players" && p.Name != "gameLevelId") o[p.Name] = p.Name == "gameData" ? (JToken)T(l, "gameData") : p.Value.DeepClone();
+            if (o["owner"] == null) o["owner"] = m != null && m["owner"] != null ? m["owner"].DeepClone() : new JObject { ["accountId"] = 0, ["display"] = "" };   // the client reads every level's owner
             if (l["players"] is JArray)
                 o["userPermissionsList"] = Bare(l["players"].Select(id => store.Find("accounts", "accountId", (long)id))
                     .Where(a => a != null).Select(a => new JObject { ["connection"] = Connection(a, null) }));
@@ -539,6 +540,7 @@ namespace StandIn.Server
         {
             var o = new JObject();
             foreach (var p in m.Properties()) if (p.Name != "games") o[p.Name] = p.Value.DeepClone();
+            if (o["creatives"] == null) o["creatives"] = new JArray();   // the client reads creatives of every mission found (brand config)
             if (o["creatives"] is JArray)
                 foreach (JObject c in o["creatives"].OfType<JObject>()) if (c["action"] is JObject || c["action"] is JArray) c["action"] = T(c, "action");
             o["acceptedCount"] = Accepted(m);

@@ -678,7 +678,7 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 			if(IsServiceSetToAnAdLayoutType(AdServices.ADMOB))
 			{
 				shouldStartAdMob = true;
-				shouldStartValtelor = false;
+				// a layout may list both (NextAdService rotates them and falls back): Valtelor keeps running beside AdMob
 			}		
 		}
 		if(shouldStartValtelor)

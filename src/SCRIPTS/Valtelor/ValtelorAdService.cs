@@ -521,7 +521,7 @@ public class ValtelorAdService : MonoBehaviour
         }
 
         // Extra data is just loaded while the app is running
-        ad.loadImage = new ImageAsset(url);
+        ad.loadImage = MenuManager.Instance.caches.GetAsset(GetImageCache(url != ad.image.fullURL, ad.adType), url);   // the layout's cache (FlushImageCache clears it)
         ValtelorIO.FetchAsset(ad.loadImage, false);
     }
 

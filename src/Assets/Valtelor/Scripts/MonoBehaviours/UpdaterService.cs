@@ -45,6 +45,7 @@ public class UpdaterService : SingletonScript<UpdaterService>
     public void QueueGameLevelData(long gameLevelId, string gameData)
     {
         GameLevelData[gameLevelId] = gameData;
+        ValtelorIO.SaveGameLevelData(gameLevelId, gameData);   // read back from disc (ValtelorIO.LoadGameLevelData, ValtelorAdService.IsDataReady)
     }
 
     public void QueueGameObjectData(long gameObjectId, List<NameStringValueResponse> items)

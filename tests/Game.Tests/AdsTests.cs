@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using StandIn.Server;
+using UnityEngine;
+using Valtelor;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Ads and the asset cache through the menus scene: the ad plan (global configs), the two ad services, the main
+    // menu's banner cycler, the click, the interstitial, the image caches and ValtelorIO, against the server stand-in.
+    public class AdsTests : TestHost
+    {
+        static readonly byte[] Png = Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAIAAAB7QOjdAAAAEElEQVR4nGP4z8DAwMDAAAAHAgEAFpZ5sgAAAABJRU5ErkJggg==");
+        readonly Store store = new Store();
+        readonly Backend backend;
+        readonly string Host;
+
+        public AdsTests()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+            backend = new Backend(store, port, null);
+            backend.Start();
+            Host = "http://127.0.0.1:" + port;
+        }
+
+        public override void Dispose() { base.Dispose(); backend.Stop(); }
+
+        void Plan(string banner, string full = "VALTELOR")
+        {
+            store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.AdMobBanner, setting = "ca-app-pub-test/1" }));
+            store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.Keywords, setting = "game,strategy" }));
+            store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.Banner, setting = banner }));
+            store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.Interstitial, setting = full }));
+        }
+
+        void Ad(int n, string layout = "click_banner", string info = "")
+        {
+            store.Put("assets", JObject.FromObject(new { path = "ads/ad" + n + ".png", base64 = Convert.ToBase64String(Png) }));
+            store.Put("ads", JObject.Parse("{title:'Ad " + n + "', games:[{packs:[{levels:[{gameDataSuffix:'" + layout + "', image:{fullURL:'"
+                + Host + "/assets/ads/ad" + n + ".png'}, icon:{fullURL:''}, gameData:" + Newtonsoft.Json.JsonConvert.ToString(
+                Newtonsoft.Json.JsonConvert.SerializeObject(new { type = "CLICK", action = Host + "/click/ad" + n, info = info, points = 5 })) + "}]}]}]}"));
+        }
+
+        long Hits(int n) { lock (store.Lock) return (long?)store.Find("assets", "path", "ads/ad" + n + ".png")["hits"] ?? 0; }
+
+        void StartScene()
+        {
+            Resources.Load<ApplicationSettings>("Settings/ApplicationSettings").HostMachine = Host;
+            EngineHost.LoadScene(Scenes.First);
+            Frames(2);
+        }
+
+        static void Until(Func<bool> done, int max = 2000)
+        {
+            for (int i = 0; i < max && !done(); i++) { EngineHost.Frame(); Thread.Sleep(2); }
+            Assert.True(done(), "timed out");
+        }
+
+        static AdCycler Slot { get { return GameObject.Find("AdSlot").GetComponent<AdCycler>(); } }
+
+        [Fact]
+        public void MainMenuLoadsTheAdPlanAndStartsBothServices()
+        {
+            Plan("ADMOB,VALTELOR");
+            StartScene();
+            Until(() => ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
+            ValtelorAdManager m = ValtelorAdManager.Instance;
+            Assert.Equal(new[] { AdServices.ADMOB, AdServices.VALTELOR }, m.CurrentAdServices(AdLayoutType.click_banner));
+            Assert.Equal(new[] { AdServices.VALTELOR }, m.CurrentAdServices(AdLayoutType.click_full));
+            Assert.Equal("ca-app-pub-test/1", AdMobService.Instance.androidBannerAdUnitId);
+            Assert.Equal(new[] { "game", "strategy" }, AdMobService.Instance.defaultKeywords);
+        }
+
+        [Fact]
+        public void BannerFallsBackFromAdMobAndCyclesTheTwoAdsEachImageDownloadedOnce()
+        {
+            Plan("ADMOB,VALTELOR");
+            Ad(1); Ad(2);
+            StartScene();
+            var shown = new List<string>();
+            var output = new StringWriter(); TextWriter old = Console.Out; Console.SetOut(output);
+            try {
+            for (int i = 0; i < 1200 && shown.Count(s => s != "ADMOB") < 4; i++)
+            {
+                EngineHost.Frame(); Thread.Sleep(2);
+                AdWrapper ad = Slot.currentAd;
+                string now = ad == null ? null : ad.adService == AdServices.ADMOB ? "ADMOB" : "ad" + ad.levelId;
+                if (now != null && (shown.Count == 0 || shown.Last() != now)) shown.Add(now);
+            }
+            } finally { Console.SetOut(old); }
+            // AdMob (no fill) gives way to a Valtelor ad each turn; both Valtelor ads come up, each image fetched once
+            Assert.Contains("AdMobService: HandleFailedToReceiveAd event received with message: No fill", output.ToString());
+            Assert.Contains("AdCycler: ADMOB ad failed to load, trying the next service", output.ToString());
+            Assert.Equal(new[] { "ad1", "ad2" }, shown.Where(s => s != "ADMOB").Distinct().OrderBy(s => s));
+            Assert.True(Slot.currentAd.adImage.actualImage != null);
+            Assert.Equal(1, Hits(1));
+            Assert.Equal(1, Hits(2));
+        }
+
+        [Fact]
+        public void NextServiceRotatesAndSkipsANetworkWithNothingReady()
+        {
+            StartScene();
+            ValtelorAdManager m = ValtelorAdManager.Instance;
+            AdMobService.Instance.androidBannerAdUnitId = "unit";
+            AdMobService.Instance.StartService();
+            m.bannerAdServices = new List<AdServices> { AdServices.ADMOB, AdServices.VALTELOR };
+            // Valtelor has no ads: AdMob every time
+            Assert.Equal(AdServices.ADMOB, m.NextAdService(AdLayoutType.click_banner));
+            Assert.Equal(AdServices.ADMOB, m.NextAdService(AdLayoutType.click_banner));
+            // no services listed: the previous one stands
+            m.bannerAdServices = new List<AdServices>();
+            Assert.Equal(AdServices.ADMOB, m.NextAdService(AdLayoutType.click_banner));
+            // nothing ready anywhere: the previous one stands
+            AdMobService.Instance.StopService();
+            m.bannerAdServices = new List<AdServices> { AdServices.VALTELOR, AdServices.ADMOB };
+            Assert.False(m.AdsAvailableFor(AdLayoutType.click_banner));
+            Assert.Equal(AdServices.ADMOB, m.NextAdService(AdLayoutType.click_banner));
+        }
+
+        [Fact]
+        public void AdClickOpensTheTrackingUrlAndScoresTheAdOnTheServer()
+        {
+            Plan("VALTELOR");
+            Ad(1);
+            StartScene();
+            Until(() => Slot.currentAd != null && Slot.currentAd.adData != null);
+            AdWrapper ad = Slot.currentAd;
+            var output = new StringWriter(); TextWriter old = Console.Out; Console.SetOut(output);
+            try { ValtelorAdManager.Instance.PreviewAd(ad); Frames(1); } finally { Console.SetOut(old); }
+            Assert.Contains("OpenURL: " + Host + "/click/ad1?deviceId=", output.ToString());
+            Until(() => { lock (store.Lock) return store.Get("scores").Count == 1; });
+            lock (store.Lock) { JObject s = store.Get("scores")[0]; Assert.Equal(ad.levelId, (int)s["gameLevelId"]); Assert.Equal(5, (int)s["points"]); }
+        }
+
+        [Fact]
+        public void AdWithInfoScoresOnlyWhenLearnMoreIsPressed()
+        {
+            Plan("VALTELOR");
+            Ad(1, "click_banner", Host + "/info/ad1");
+            StartScene();
+            Until(() => Slot.currentAd != null && Slot.currentAd.adData != null);
+            ValtelorAdManager.Instance.PreviewAd(Slot.currentAd);
+            Frames(5);
+            MultibuttonDialog dialog = GameObject.Find("MultibuttonDialog").GetComponent<MultibuttonDialog>();
+            Assert.True(dialog.isActive());
+            lock (store.Lock) Assert.Empty(store.Get("scores"));
+        }
+
+        [Fact]
+        public void RemoveAdsFlagStopsBothServicesAndAnUnpaidPurchaseLeavesThemRunning()
+        {
+            Plan("ADMOB,VALTELOR");
+            StartScene();
+            Until(() => ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
+            IAPSingleton.Instance.purchaseScript.PurchaseProduct(new PurchaseItemData { PurchaseCode = "disable_ads" });
+            Frames(5);
+            Assert.Equal(0, PlayerPrefs.GetInt("AdsDisabled", 0));
+            Assert.True(ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
+
+            PlayerPrefs.SetInt("AdsDisabled", 1);   // what the services' purchase handler stores for a paid "disable_ads"
+            Frames(2);
+            Assert.False(ValtelorAdService.Instance.isEnabled || AdMobService.Instance.isEnabled);
+            ValtelorAdManager.Instance.StartServices();
+            Assert.False(ValtelorAdService.Instance.isEnabled || AdMobService.Instance.isEnabled);
+        }
+
+        [Fact]
+        public void WinnerDialogOpensTheInterstitialWhichClosesWhenItsAdIsClicked()
+        {
+            Plan("VALTELOR", "VALTELOR");
+            Ad(3, "click_full");
+            StartScene();
+            Until(() => ValtelorAdManager.Instance.AdsAvailableFor(AdLayoutType.click_full));
+            MessengerService.Instance.PostMessage("Winner Dialog");   // as DialogManager.ShowWinnerDialog posts it
+            Frames(2);
+            InterstitialAdDialog dialog = GameObject.Find("InterstitialAdDialog").GetComponent<InterstitialAdDialog>();
+            Assert.True(dialog.isActive());
+            Until(() => dialog.adCycler.CurrentAd != null);
+            Assert.Equal(AdLayoutType.click_full, dialog.adCycler.CurrentAd.adType);
+            ValtelorAdManager.Instance.PreviewAd(dialog.adCycler.CurrentAd);
+            Frames(2);
+            Assert.False(dialog.isActive());
+        }
+
+        [Fact]
+        public void ImageCacheEvictsOldestFirstAndReadsItsDiscCopy()
+        {
+            for (int n = 1; n <= 3; n++) store.Put("assets", JObject.FromObject(new { path = "ads/ad" + n + ".png", base64 = Convert.ToBase64String(Png) }));
+            StartScene();
+            ImageCache cache = MenuManager.Instance.caches.getCache("ProfileImages");
+            cache.maxCacheCount = 2;
+            var a = new List<ImageAsset>();
+            for (int n = 1; n <= 3; n++)
+            {
+                a.Add(MenuManager.Instance.caches.GetAsset("ProfileImages", Host + "/assets/ads/ad" + n + ".png"));
+                Until(() => a.Last().assetStatus == AssetStatus.COMPLETE);
+            }
+            // the first one in went out; the other two stay
+            Assert.Equal(new[] { AssetStatus.UNFETCHED, AssetStatus.COMPLETE, AssetStatus.COMPLETE }, a.Select(x => x.assetStatus));
+            Assert.Null(a[0].actualImage);
+            Assert.True(File.Exists(Path.Combine(MenuManager.Instance.PersistentDataPath, "ProfileImages", "ad2.png")));
+
+            // asked again, the evicted image comes from its disc copy: the server saw one request each
+            ImageAsset again = MenuManager.Instance.caches.GetAsset("ProfileImages", Host + "/assets/ads/ad1.png");
+            Until(() => again.assetStatus == AssetStatus.COMPLETE);
+            Assert.Equal(1, Hits(1));
+            Assert.NotNull(again.GetImage());
+        }
+
+        [Fact]
+        public void ValtelorIOFetchesSavesAndLoadsAssetsAndLevelData()
+        {
+            store.Put("assets", JObject.FromObject(new { path = "text/hello.txt", text = "hello" }));
+            StartScene();
+            var text = new StringAsset(Host + "/assets/text/hello.txt");
+            ValtelorIO.FetchAsset(text, false, "Texts", "txt");
+            Until(() => text.assetStatus == AssetStatus.COMPLETE);
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(MenuManager.Instance.PersistentDataPath, "Texts", "hello.txt")));
+            ValtelorIO.SaveGameLevelData(77, "{\"type\":\"CLICK\"}");
+            Assert.Equal("{\"type\":\"CLICK\"}", ValtelorIO.LoadGameLevelData(77));
+            Assert.Equal("", ValtelorIO.LoadGameLevelData(78));
+        }
+    }
+}
