@@ -540,6 +540,7 @@ namespace StandIn.Server
         {
             var o = new JObject();
             foreach (var p in m.Properties()) if (p.Name != "games") o[p.Name] = p.Value.DeepClone();
+            if (o["creatives"] == null) o["creatives"] = new JArray();   // the client reads creatives of every mission found (brand config)
             if (o["creatives"] is JArray)
                 foreach (JObject c in o["creatives"].OfType<JObject>()) if (c["action"] is JObject || c["action"] is JArray) c["action"] = T(c, "action");
             o["acceptedCount"] = Accepted(m);
