@@ -56,6 +56,7 @@ public static class MenusScene
         ads.AddComponent<ValtelorAdManager>();
 
         new GameObject("LocationContainer").AddComponent<LocationContainer>();
+        new GameObject("EtceteraContainer").AddComponent<EtceteraContainer>();
 
         GameObject root = new GameObject("UI Root");
         root.SetActive(false);

@@ -16,11 +16,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The Valtelor jobs through APIHandler / ValtelorAPI / LogInHandler against the backend stand-in, started here
-    // on a free port with a signing secret (so every request's signature is checked).
+    // The Valtelor jobs through the Player's menus scene (APIHandler, MenuManager, the menu scripts, LogInHandler) against
+    // the backend stand-in, started here on a free port. It checks every signature, with the key the scene holds (blank).
     public class BackendTests : TestHost
     {
-        const string Secret = "quarter1quarter2quarter3quarter4";
         readonly Store store = new Store();
         readonly Backend backend;
         readonly ApplicationSettings settings;
@@ -32,7 +31,7 @@ namespace Game.Tests
             l.Start();
             int port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
-            backend = new Backend(store, port, Secret);
+            backend = new Backend(store, port, "");
             backend.Start();
             settings = Resources.Load<ApplicationSettings>("Settings/ApplicationSettings");
             settings.HostMachine = "http://127.0.0.1:" + port;
@@ -44,34 +43,17 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        // The objects the menus scene holds for the API: MenuManager, LocationContainer, APIHandler (with the four
-        // quarters of the signing key), DialogManager, LogInHandler.
-        GameObject Managers()
+        void Start()
         {
-            var go = new GameObject("Managers");
-            go.SetActive(false);
-            MenuManager menu = go.AddComponent<MenuManager>();
-            menu.AppSettings = settings;
-            menu.profiles = ScriptableObject.CreateInstance<ProfileContainer>();
-            menu.navigation = Resources.Load<NavigationSettings>("Settings/NavigationSettings");
-            go.AddComponent<LocationContainer>();
-            APIHandler api = go.AddComponent<APIHandler>();
-            api.AppSettings = settings;
-            api.Valtelor1 = ScriptableObject.CreateInstance<ValtelorYek1>(); api.Valtelor1.Valtelor1 = Secret.Substring(0, 8);
-            api.Valtelor2 = ScriptableObject.CreateInstance<ValtelorYek2>(); api.Valtelor2.Valtelor2 = Secret.Substring(8, 8);
-            api.Valtelor3 = ScriptableObject.CreateInstance<ValtelorYek3>(); api.Valtelor3.Valtelor3 = Secret.Substring(16, 8);
-            api.Valtelor4 = ScriptableObject.CreateInstance<ValtelorYek4>(); api.Valtelor4.Valtelor4 = Secret.Substring(24, 8);
-            go.AddComponent<DialogManager>();
-            go.AddComponent<LogInHandler>();
-            go.SetActive(true);
-            return go;
+            EngineHost.LoadScene(Scenes.First);
+            Frames(4);
         }
 
         // Records the messages of these names posted on the bus (alerts arrive as "CreateDialog").
         void Record(params string[] names)
         {
             MessageListener listener = new GameObject("recorder").AddComponent<MessageListener>();
-            UnityEngine.Object.DontDestroyOnLoad(listener.gameObject);   // logging in navigates to the main menu
+            UnityEngine.Object.DontDestroyOnLoad(listener.gameObject);
             foreach (string n in names) listener.AddMessageAction(n, m => posted.Add(m));
         }
 
@@ -87,7 +69,31 @@ namespace Game.Tests
             }
         }
 
-        LogInHandler LogIn { get { return GameObject.Find("Managers").GetComponent<LogInHandler>(); } }
+        static void Press(string obj, string method)
+        {
+            GameObject.Find(obj).SendMessage(method);
+            Frames(2);
+        }
+
+        static void Type(string field, string text) { GameObject.Find(field).GetComponent<UIInput>().value = text; }
+
+        static string[] ActiveMenus() { return EngineHost.SceneObjects.Where(g => g.activeInHierarchy && g.CompareTag("Menu")).Select(g => g.name).ToArray(); }
+
+        static string Tickets { get { return GameObject.Find("ticketValue").GetComponent<UILabel>().text; } }
+
+        // From the main menu: Profile, Login (or Create with a name), e-mail, password, Save.
+        static void LogInFromTheProfileMenu(string email, string password, string name = null)
+        {
+            Press("MainMenu", "OnClickProfile");
+            Press("ProfileMenu", name == null ? "OnClickLogin" : "OnClickCreate");
+            if (name != null) Type("nameField", name);
+            Type("emailField", email);
+            Type("passwordField", password);
+            Press("ProfileMenu", "OnClickSave");
+        }
+
+        // The account screen's log-out button (its target is SettingsAccountActions; a SendMessage would reach LogoutHandler too).
+        static void LogOut() { GameObject.Find("SettingsAccountMenu").GetComponent<SettingsAccountActions>().Logout(); }
 
         JObject Account(string email, string password, int tickets)
         {
@@ -105,160 +111,166 @@ namespace Game.Tests
         [Fact]
         public void SignUpCreatesTheAccountAndLogsItIn()
         {
-            Managers();
-            LogIn.OnCreateAccountClicked("Ann", "ann+1@example.com", "p&ss word");
+            Start();
+            LogInFromTheProfileMenu("ann+1@example.com", "p&ss word", "Ann");
             Until(() => MenuManager.Instance.LoginStatus);
             JObject account = Server("accounts").Single();
+            Assert.Equal("Ann", (string)account["name"]);
             Assert.Equal("ann+1@example.com", (string)account["email"]);
             Assert.Equal("p&ss word", (string)account["password"]);
             Assert.Equal((int)account["accountId"], MenuManager.Instance.LoginAccountId);
-            Assert.Equal("Ann", MenuManager.Instance.profiles.currentProfile.profileInfo.getDisplay());
+            Until(() => ActiveMenus().SequenceEqual(new[] { "MainMenu" }));
         }
 
         [Fact]
-        public void LogInTakesTheAccountsTickets()
+        public void LogInShowsTheAccountsTicketsOnTheMainMenu()
         {
-            Managers();
+            Start();
             JObject account = Account("bea@example.com", "pw", 7);
-            LogIn.onLogInClicked("bea@example.com", "pw");
-            Until(() => MenuManager.Instance.LoginStatus);
+            Assert.Equal("0", Tickets);
+            LogInFromTheProfileMenu("bea@example.com", "pw");
+            Until(() => ActiveMenus().SequenceEqual(new[] { "MainMenu" }) && Tickets == "7");
             Assert.Equal((int)account["accountId"], MenuManager.Instance.LoginAccountId);
-            Assert.Equal(7, MenuManager.Instance.profiles.currentProfile.appInfo.ticketsAvailable);
         }
 
         [Fact]
         public void WrongPasswordShowsTheServersMessageAndEmptyEmailIsRefusedBeforeSending()
         {
-            Managers();
+            Start();
             Record("CreateDialog", LogInHandler.LOGIN_INVALID);
             Account("bea@example.com", "pw", 7);
-            LogIn.onLogInClicked("bea@example.com", "wrong");
+            LogInFromTheProfileMenu("bea@example.com", "wrong");
             Until(() => Alerts.Count == 1);
             Assert.Equal("Wrong e-mail or password", Alerts[0]);
             Assert.Contains(posted, m => m.message == LogInHandler.LOGIN_INVALID);
 
-            LogIn.onLogInClicked("", "pw");
+            Type("emailField", "");
+            Type("passwordField", "pw");
+            Press("ProfileMenu", "OnClickSave");
             Until(() => Alerts.Count == 2);
             Assert.Contains("FIELD_VALIDATION_VALUE", Alerts[1]);
             Assert.Contains("Email", Alerts[1]);
             Assert.False(MenuManager.Instance.LoginStatus);
-            Assert.Equal(0, MenuManager.Instance.LoginAccountId);
+            Assert.Equal(new[] { "ProfileMenu" }, ActiveMenus());
         }
 
         [Fact]
         public void SkipAsGuestLeavesTheAccountAndTellsTheServer()
         {
-            Managers();
-            MenuManager.Instance.LoginStatus = true;
-            MenuManager.Instance.LoginAccountId = 3;
-            LogIn.OnSkipClicked();
+            PlayerPrefs.SetString("LoggedIn", "True");
+            PlayerPrefs.SetInt("LoggedInAccountId", 3);
+            Start();
+            Press("MainMenu", "OnClickProfile");
+            Press("ProfileMenu", "OnClickSkip");
             Assert.False(MenuManager.Instance.LoginStatus);
             Assert.Equal(0, MenuManager.Instance.LoginAccountId);
+            Assert.Equal(new[] { "MainMenu" }, ActiveMenus());
             Until(() => Server("analytics").Any(a => (string)a["tag"] == "Login_Skipped"));
         }
 
         [Fact]
         public void LogOutEndsTheServerSessionAndWithoutAnAccountStillFinishes()
         {
-            GameObject managers = Managers();
+            Start();
             Record(LogoutHandler.LOGOUT_BEGIN, LogoutHandler.LOGOUT_SUCCESS, LogoutHandler.LOGOUT_DONE);
             Account("bea@example.com", "pw", 7);
-            LogIn.onLogInClicked("bea@example.com", "pw");
-            Until(() => MenuManager.Instance.LoginStatus);
-            LogoutHandler logout = managers.AddComponent<LogoutHandler>();
-            logout.Logout();
-            Until(() => posted.Any(m => m.message == LogoutHandler.LOGOUT_DONE));
+            LogInFromTheProfileMenu("bea@example.com", "pw");
+            Until(() => ActiveMenus().SequenceEqual(new[] { "MainMenu" }));
+            Press("MainMenu", "OnClickSettings");
+            Press("SettingsMenu", "OnClickAccount");
+            LogOut();
+            Until(() => ActiveMenus().SequenceEqual(new[] { "ProfileMenu" }));
             Assert.Equal(new[] { LogoutHandler.LOGOUT_BEGIN, LogoutHandler.LOGOUT_SUCCESS, LogoutHandler.LOGOUT_DONE }, posted.Select(m => m.message));
             Assert.False((bool)Server("accounts").Single()["loggedIn"]);
             Assert.Equal(0, MenuManager.Instance.LoginAccountId);
 
-            posted.Clear();
-            logout.Logout();
-            Until(() => posted.Any(m => m.message == LogoutHandler.LOGOUT_DONE));
+            Press("ProfileMenu", "OnClickSkip");
+            Press("MainMenu", "OnClickSettings");
+            Press("SettingsMenu", "OnClickAccount");
+            LogOut();
+            Until(() => ActiveMenus().SequenceEqual(new[] { "ProfileMenu" }));
         }
 
         [Fact]
         public void ProfileEditRenamesTheAccount()
         {
-            Managers();
-            JObject account = Account("bea@example.com", "pw", 7);
-            MenuManager.Instance.LoginAccountId = (int)account["accountId"];
-            bool done = false;
-            var request = new ProfileEditRequest();
-            request.AccountID = MenuManager.Instance.LoginAccountId;
-            request.Name = "Beatrix";
-            request.OnRequestCompletion += r => done = r.GetResponse<ValtelorResponse>().valid;
-            ValtelorAPI.ProfileEdit(request);
-            Until(() => done);
-            Assert.Equal("Beatrix", (string)Server("accounts").Single()["name"]);
+            Start();
+            Account("bea@example.com", "pw", 7);
+            LogInFromTheProfileMenu("bea@example.com", "pw");
+            Until(() => ActiveMenus().SequenceEqual(new[] { "MainMenu" }));
+            Press("MainMenu", "OnClickProfile");
+            Type("nameField", "Beatrix");
+            Press("ProfileMenu", "OnClickSave");
+            Until(() => (string)Server("accounts").Single()["name"] == "Beatrix");
+            Until(() => ActiveMenus().SequenceEqual(new[] { "MainMenu" }));
         }
 
         [Fact]
         public void PushToggleOnFailsWithoutGcmAndOffDeactivatesTheToken()
         {
-            GameObject managers = Managers();
-            managers.AddComponent<EtceteraContainer>();
+            Start();
             Record(NotificationHandler.NOTIFICATION_UPDATE_COMPLETE);
-            NotificationHandler push = new GameObject("push").AddComponent<NotificationHandler>();
-            Frames(1);
-            push.toggleNotifications(true);
+            Press("MainMenu", "OnClickSettings");
+            Press("SettingsMenu", "OnClickAccount");
+            GameObject.Find("notificationEnabled").GetComponent<UIToggle>().value = true;
             Until(() => posted.Count == 1);
             Assert.False(posted[0].GetParameter<bool>("success"));
             Assert.False(NotificationHandler.PushNotificationsEnabled);
+            Assert.True(GameObject.Find("notificationDisabled").GetComponent<UIToggle>().value);
 
-            push.toggleNotifications(false);
+            NotificationHandler.PushNotificationsEnabled = true;   // a device that had push on
+            GameObject.Find("notificationEnabled").GetComponent<UIToggle>().value = true;
+            GameObject.Find("notificationDisabled").GetComponent<UIToggle>().value = true;
             Until(() => posted.Count == 2);
             Assert.True(posted[1].GetParameter<bool>("success"));
+            Assert.False(NotificationHandler.PushNotificationsEnabled);
             JObject token = Server("pushTokens").Single();
             Assert.False((bool)token["isActive"]);
             Assert.Equal("GCM", (string)token["pushType"]);
         }
 
         [Fact]
-        public void AnalyticsReachTheServerAndOfflineOnesAreSavedToDisc()
+        public void ScreensSendAnalyticsAndOfflineOnesAreSavedToDisc()
         {
-            Managers();
-            ValtelorAPI.SendAnalytic("Main_Menu_Viewed");
-            Until(() => Server("analytics").Count == 1);
-            JObject a = Server("analytics")[0];
-            Assert.Equal("Main_Menu_Viewed", (string)a["tag"]);
+            Start();
+            Until(() => Server("analytics").Any(x => (string)x["tag"] == "Main_Menu_Viewed"));
+            JObject a = Server("analytics").First(x => (string)x["tag"] == "Main_Menu_Viewed");
             Assert.Equal(MenuManager.Instance.UniqueDeviceID, (string)a["deviceId"]);
             Assert.Equal(settings.AppName, (string)a["appName"]);
 
             APIHandler.Instance.DebugOffline = true;
-            ValtelorAPI.SendAnalytic(AnalyticDefinedTags.App_Quit);
-            Frames(3);
-            string saved = System.IO.Directory.GetFiles(EngineHost.DataPath, "*App_Quit*", System.IO.SearchOption.AllDirectories).Single();
-            Assert.Contains("<Tag>App_Quit</Tag>", System.IO.File.ReadAllText(saved));
-            Assert.Single(Server("analytics"));
+            int before = Server("analytics").Count;
+            Press("MainMenu", "OnClickSettings");
+            string saved = System.IO.Directory.GetFiles(EngineHost.DataPath, "*Settings_Viewed*", System.IO.SearchOption.AllDirectories).Single();
+            Assert.Contains("<Tag>Settings_Viewed</Tag>", System.IO.File.ReadAllText(saved));
+            Assert.Equal(before, Server("analytics").Count);
         }
 
         [Fact]
-        public void SyncParsesTheAppDataIntoTheProfile()
+        public void SyncAtMainMenuShowParsesTheAppDataIntoTheProfile()
         {
-            Managers();
-            Record(UpdaterService.SYNC_COMPLETE, "Valtelor Profile Updated");
-            JObject account = Account("bea@example.com", "pw", 2);
-            LogIn.onLogInClicked("bea@example.com", "pw");
-            Until(() => MenuManager.Instance.LoginStatus);
-            posted.Clear();
+            Start();
+            JObject account = Account("bea@example.com", "pw", 9);
+            LogInFromTheProfileMenu("bea@example.com", "pw");
+            Until(() => ActiveMenus().SequenceEqual(new[] { "MainMenu" }) && Tickets == "9");
+            Until(() => !UpdaterService.Instance.Syncing);
             lock (store.Lock)
             {
-                store.Put("accounts", new JObject { ["accountId"] = account["accountId"], ["ticketsAvailable"] = 9 });
+                store.Put("accounts", new JObject { ["accountId"] = account["accountId"], ["ticketsAvailable"] = 11 });
                 store.Put("missions", JObject.Parse("{title:'Weekly',games:[{sequenceType:'LINEAR',packs:[{levels:[{title:'L1',owner:{accountId:1,display:'Bea'}}]}]}]}"));
             }
-            UpdaterService.Instance.StartSync(true);
+            Record(UpdaterService.SYNC_COMPLETE);
+            Press("MainMenu", "OnClickSettings");
+            EngineHost.PressKey(KeyCode.Escape);
             Until(() => posted.Any(m => m.message == UpdaterService.SYNC_COMPLETE));
-            Assert.Contains(posted, m => m.message == "Valtelor Profile Updated");
-            UserProfile profile = MenuManager.Instance.profiles.currentProfile;
-            Assert.Equal(9, profile.appInfo.ticketsAvailable);
-            Assert.Equal("Weekly", profile.missions.Single().title);
+            Until(() => ActiveMenus().SequenceEqual(new[] { "MainMenu" }) && Tickets == "11");
+            Assert.Equal("Weekly", MenuManager.Instance.profiles.currentProfile.missions.Single().title);
         }
 
         [Fact]
         public void RepliesAreSortedIntoValidInvalidHtmlAndUnknown()
         {
-            Managers();
+            Start();
             lock (store.Lock)
             {
                 store.Put("missions", JObject.Parse("{missionId:5,title:'Weekly'}"));
@@ -295,7 +307,7 @@ namespace Game.Tests
         [Fact]
         public void ARequestMissingARequiredFieldIsNotSent()
         {
-            Managers();
+            Start();
             var request = new LoginRequest();
             request.Email = "bea@example.com";
             APIRequest refused = null;
