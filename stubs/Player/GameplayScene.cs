@@ -32,7 +32,10 @@ public static class GameplayScene
 
         // the controller is made before the teams so its Start (which places the bases) runs before theirs
         GameObject gc = Make("GameController", null);
-        GameController game = challenge ? (GameController)gc.AddComponent<ChallengeGameController>() : gc.AddComponent<AIGameController>();
+        // a quick-play match (the menus set the game type to MULTIPLAYER) runs the multiplayer controller
+        bool multi = !challenge && SceneLoader.IsGamePlayMultiplayer();
+        GameController game = challenge ? (GameController)gc.AddComponent<ChallengeGameController>()
+            : multi ? (GameController)gc.AddComponent<MPGameController>() : gc.AddComponent<AIGameController>();
         gc.AddComponent<MessageListener>();
         gc.AddComponent<ScoreHandler>().settings = ScriptableObject.CreateInstance<ScoreSettings>();
         gc.AddComponent<HintExtension>();
@@ -64,6 +67,7 @@ public static class GameplayScene
         p2.GetComponent<AIPlayerAgentScript>().opponent = p1;
         game.leftSide_Team = game.activeTeam = p1;
         game.rightSide_Team = p2;
+        if (multi) Multiplayer((MPGameController)game, p1, p2);
 
         GameObject hud = Make("HUD", null);
         game.messageLabel = Label("Message", hud);
@@ -110,6 +114,30 @@ public static class GameplayScene
         actions.customDialogs = new DialogAlias[] { "Quit", "Save&Quit", "Disconnect" };
         foreach (DialogAlias alias in actions.customDialogs)
             alias.dialog = Dialog(alias.alias, dialogs, typeof(ConfirmPositiveButtonScript), typeof(ConfirmNegativeButtonScript));
+    }
+
+    // the multiplayer parts: the in-game message handler (pause/quit sync with the other peer through FFMessageHandler),
+    // the team and touch controllers, and the pause dialog that GameplayMenuActions shows and hides
+    static void Multiplayer(MPGameController game, Team left, Team right)
+    {
+        GameObject net = Make("MessageHandler", null);
+        game.messageSender = net.AddComponent<MessageHandler>();
+        game.messageSender.messageListners = new Parent[] { game };
+        game.teamController = net.AddComponent<MPTeamController>();
+        game.teamController.leftSideTeam = left;
+        game.teamController.rightSideTeam = right;
+        game.touchListner = net.AddComponent<iPhoneTouchListner>();
+        game.touchListner.listners = new Parent[0];
+        GameObject menu = Make("GameplayMenu", null);
+        GameObject dialog = Make("PauseDialog", menu);
+        dialog.tag = "Dialog";
+        PauseDialogActions pause = dialog.AddComponent<PauseDialogActions>();
+        pause.messageLabel = Label("Text", dialog);
+        pause.choiceOneButton = Button("ChoiceOne", dialog);
+        pause.choiceOne = pause.choiceOneButton.GetComponentInChildren<UILabel>();
+        pause.choiceTwoButton = Button("ChoiceTwo", dialog);
+        pause.choiceTwo = pause.choiceTwoButton.GetComponentInChildren<UILabel>();
+        menu.AddComponent<GameplayMenuActions>().pauseDialog = pause;
     }
 
     static GameSettings Settings()

@@ -96,6 +96,29 @@ namespace Game.Tests
 
             public static string Id() { return PFNetworkScript.SystemIdentifier(); }
 
+            // as the Player does it: the menus scene, then quick play through its buttons
+            public static void MenusQuickPlay()
+            {
+                EngineHost.LoadScene(Scenes.First);
+                Press("MainMenu", "OnClickPlay");
+                Press("GameModeMenu", "OnClickQuickPlay");
+            }
+
+            public static void Press(string obj, string method)
+            {
+                for (int i = 0; i < 4; i++) EngineHost.Frame();
+                GameObject.Find(obj).SendMessage(method);
+            }
+
+            public static void Escape() { EngineHost.PressKey(KeyCode.Escape); }
+
+            // the active menus and dialogs, and the game controller's kind
+            public static string Shown()
+            {
+                return string.Join(",", EngineHost.SceneObjects.Where(g => g.activeInHierarchy && (g.CompareTag("Menu") || g.CompareTag("Dialog")))
+                    .Select(g => g.name)) + (GameController.Instance != null ? " " + GameController.Instance.GetType().Name : "");
+            }
+
             public static void Spawn(float x) { PFTNManager.CreateEx(90, true, null, new Vector3(x, 0, 1), Sides.PLAYER_2); }
 
             public static string Units()
@@ -201,6 +224,98 @@ namespace Game.Tests
             Peer.StartGame();
             b.Run("StartGame");
             return b;
+        }
+
+        [Fact]
+        public void InAMultiplayerMatchPausingOnOnePausesTheOtherAndLeavingShowsTheDisconnectDialog()
+        {
+            World b = Other();
+            Peer.MenusQuickPlay();
+            b.Run("MenusQuickPlay");
+            Both(30, () => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"));
+            Peer.Press("LoadingMenu", "OnClickStartGame");
+            b.Run("Press", "LoadingMenu", "OnClickStartGame");
+            Both(5, () => Peer.Shown().EndsWith("MPGameController") && ((string)b.Run("Shown")).EndsWith("MPGameController"));
+            Both(3);
+            Assert.DoesNotContain("PauseDialog", (string)b.Run("Shown"));
+            Peer.Escape();
+            Both(5, () => ((string)b.Run("Shown")).Contains("PauseDialog"));
+            Assert.Contains("PauseDialog", Peer.Shown());
+            Assert.Contains("PauseDialog", (string)b.Run("Shown"));
+            Assert.DoesNotContain("Disconnect", (string)b.Run("Shown"));
+            Peer.Leave();
+            Both(15, () => ((string)b.Run("Shown")).Contains("Disconnect"));
+            Assert.Contains("Disconnect", (string)b.Run("Shown"));
+        }
+
+        [Fact]
+        public void AlonePlayerFallsBackToTheAIAfterThirtySeconds()
+        {
+            Peer.MenusQuickPlay();
+            Both(29);
+            Assert.Contains("QuickplayLobbyMenu", Peer.Shown());
+            Both(10, () => Peer.Shown().Contains("LoadingMenu"));
+            Assert.Contains("LoadingMenu", Peer.Shown());
+            Assert.True(SceneLoader.IsGamePlaySinglePlayer());
+            Assert.Equal("network off, pftn off", Peer.Links());
+            Assert.NotEqual("Random Opponent", PlayerPrefs.GetString("2_USER_NAME"));
+        }
+
+        // Every kind of item, non-ASCII text (in values and map keys) and the smallest tag that holds each int.
+        [Fact]
+        public void PortableDataRoundTripsEveryItemKindWithNonAsciiText()
+        {
+            var map = new Dictionary<string, object> { { "clé", "Zoë 東京" }, { "n", -40000 } };
+            PFPortableData data = PFPortableData.PortableDataWithArray(new object[] { 200, -5, 60000, 70000, 1.5f, 2.25, "ü€", new byte[] { 1, 2 }, new object[] { "ß", 3 }, map });
+            byte[] bytes = data.GetBytes();
+            PFPortableData back = PFPortableData.PortableDataWithData(bytes);
+            Assert.Equal(new object[] { (byte)200, (sbyte)-5, (ushort)60000, (uint)70000, 1.5f, 2.25, "ü€", new byte[] { 1, 2 }, new object[] { "ß", (byte)3 } }, back.Items.Cast<object>().Take(9).ToArray());
+            Assert.Equal(new Dictionary<string, object> { { "clé", "Zoë 東京" }, { "n", -40000 } }, (Dictionary<string, object>)back.ItemAtIndex(9));
+            Assert.Equal(200, back.NextInt());
+            Assert.Equal(-5, back.NextInt());
+        }
+
+        // A relay frame split over two reads is held until its rest arrives; the display name is UTF-8 counted in bytes.
+        [Fact]
+        public void TheRouteWaitsForTheRestOfASplitFrame()
+        {
+            var fake = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            fake.Start();
+            PFConstants.SYNEREX_PORT = ((System.Net.IPEndPoint)fake.LocalEndpoint).Port;
+            PFNetworkScript.Instance.StartNetwork();
+            using (var peer = fake.AcceptSocket())
+            {
+                var frame = new List<byte> { 1, 0, 0, 1 };
+                foreach (string text in new[] { "zoë_1", "Zoë 東京" }) { byte[] b = System.Text.Encoding.UTF8.GetBytes(text); frame.Add((byte)b.Length); frame.AddRange(b); }
+                frame.Add(1);
+                peer.Send(frame.Take(9).ToArray());
+                Both(0.5f);
+                Assert.DoesNotContain("zoë_1", PFNetworkScript.Instance.AvailablePeers());
+                peer.Send(frame.Skip(9).ToArray());
+                Both(2, () => PFNetworkScript.Instance.AvailablePeers().Contains("zoë_1"));
+                Assert.Contains("zoë_1", PFNetworkScript.Instance.AvailablePeers());
+                Assert.Equal("Zoë 東京", PFNetworkScript.Instance.PeerForID("zoë_1").DisplayName);
+            }
+            fake.Stop();
+        }
+
+        public class Heard { public List<string> got = new List<string>(); void said(PFPortableData d, string peer) { got.Add(peer + ":" + d.StringAtIndex(0)); } }
+
+        // The queue hands messages on in their sender's count order: an early one waits for the gap, a repeat is dropped.
+        [Fact]
+        public void TheQueueDeliversInOrderAndDropsRepeats()
+        {
+            var heard = new Heard();
+            FFPFController.Instance.addMessageListener(heard);
+            PFMessengerScript.Instance.Enabled = true;
+            foreach (int n in new[] { 2, 1, 1, 3 })
+            {
+                PFPortableData msg = PFPortableData.PortableDataWithArray(new object[] { 0, new Dictionary<string, object> { { "RECEIVED_MESSAGE", 0 }, { "SENT_MESSAGE", n } }, "said", "m" + n });
+                PFPortableData wire = PFPortableData.PortableDataWithArray(new object[] { "RECEIVED_MESSAGE", msg.GetBytes() });
+                PFNetwork.SharedNetwork().routeReceivedData(null, "x", wire.GetBytes());
+                if (n == 2) Assert.Empty(heard.got);
+            }
+            Assert.Equal(new[] { "x:m1", "x:m2", "x:m3" }, heard.got);
         }
 
         [Fact]
