@@ -91,6 +91,7 @@ public static class GameplayScene
             b.AddComponent<UnitButtonActionScript>().unitType = spawnTypes[i];
             b.AddComponent<UnitSpawnActions>();
         }
+        StoreObjects.Gameplay(game, hud);
         if (challenge)
         {
             ChallengeGameController cgc = (ChallengeGameController)game;

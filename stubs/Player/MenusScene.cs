@@ -102,6 +102,7 @@ public static class MenusScene
         Menu<UserLevelObjectsMenu>(root, "UserLevelObjectsMenu");
 
         ConfigObjects.Add();
+        StoreObjects.Add(root);
 
         // the scene's objects come up together: the menus are there when MenuManager.Awake looks for them
         root.SetActive(true);

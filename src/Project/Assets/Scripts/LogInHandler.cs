@@ -42,16 +42,31 @@ public class LogInHandler : MonoBehaviour
         MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MainMenu);
     }
 
+    // Facebook session first, then the backend log-in with its access token.
     public void onLogInWFacebookClicked()
     {
-        ValtelorAPI.SendAnalytic("Login_Facebook_Failed");
-        DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.LoginFailed.FB.Title"], (System.Action)null);
+        FacebookContainer.Instance.performFacebookLogIn(() =>
+        {
+            LoginWFacebookRequest request = new LoginWFacebookRequest();
+            request.FBToken = FacebookContainer.Instance.AccessToken;
+            Send(request, string.Empty, string.Empty, "Login_Facebook");
+            ValtelorAPI.LoginWFacebook(request);
+        }, (error) =>
+        {
+            ValtelorAPI.SendAnalytic("Login_Facebook_Failed");
+            DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.LoginFailed.FB.Title"], error.message);
+        });
     }
 
+    // The backend has no Twitter log-in (no request for it): only a failed Twitter session is answered.
     public void onLogInWTwitterClicked()
     {
-        ValtelorAPI.SendAnalytic("Login_Twitter_Failed");
-        DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.LoginFailed.FB.Title"], (System.Action)null);
+        TwitterContainer.Instance.LogInFailure = (error) =>
+        {
+            ValtelorAPI.SendAnalytic("Login_Twitter_Failed");
+            DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.LoginFailed.Twitter.Title"], error);
+        };
+        TwitterContainer.Instance.Login();
     }
 
     private void Send(APIRequest request, string email, string password, string kind)
