@@ -1,16 +1,12 @@
 // The competition part of the menus scene ("EntryScene"): what the scene file holds for the leaderboard, challenge
 // and tournament screens beyond their linked widgets and tabs: the leaderboard's high-round and total-time tabs, the
-// list-row prefabs the screens instantiate, the ticket labels, the store object and the lobby's timing values.
+// list-row prefabs the screens instantiate, the ticket labels and the lobby's timing values (the store object is AdObjects').
 using UnityEngine;
 
 public static class CompetitionScene
 {
     public static void Build(GameObject root)
     {
-        GameObject iap = new GameObject("IAPSingleton");
-        iap.AddComponent<InAppPurchaseScript>();
-        iap.AddComponent<IAPSingleton>();
-
         LeaderboardActions board = Menu<LeaderboardActions>(root, "LeaderboardMenu");
         int tabs = board.pointTab.GetComponent<UIToggle>().group;   // the two tabs without a field join the screen's tab group
         Tab(Child(board, "highRoundTab").AddComponent<UIWidget>(), board, tabs, "OnChangeHighRoundTab");

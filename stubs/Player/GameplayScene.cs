@@ -95,6 +95,7 @@ public static class GameplayScene
             b.AddComponent<UnitButtonActionScript>().unitType = spawnTypes[i];
             b.AddComponent<UnitSpawnActions>();
         }
+        StoreObjects.Gameplay(game, hud);
         if (challenge)
         {
             ChallengeGameController cgc = (ChallengeGameController)game;

@@ -106,6 +106,7 @@ public static class MenusScene
 
         ConfigObjects.Add();
         AdObjects.Add(ads, menus, dm, root.transform.Find("MainMenu").gameObject);
+        StoreObjects.Add(root);
 
         // the scene's objects come up together: the menus are there when MenuManager.Awake looks for them
         root.SetActive(true);
