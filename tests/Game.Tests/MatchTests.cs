@@ -12,7 +12,6 @@ namespace Game.Tests
         {
             EngineHost.LoadScene("EntryScene");
             Frames(1);
-            BGUtilities.levelSettings = null;   // as a fresh start of the program has it
             if (MenuManager.Instance != null) return;
             GameObject go = new GameObject("MenuManager");
             go.SetActive(false);

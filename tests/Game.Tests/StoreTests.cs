@@ -40,7 +40,6 @@ namespace Game.Tests
                 store.Put("purchaseItems", new JObject { ["id"] = 3, ["name"] = "1000 Coins", ["purchaseCode"] = "1000coins_fingersoccer_amazon", ["purchaseType"] = "AMAZON", ["tickets"] = 1000, ["price"] = "0.99" });
             }
             Console.SetOut(console);
-            MenuManager.SharedVariables.Clear();   // statics outlive the engine reset (the current menu of the last test)
             EngineHost.LoadScene(Scenes.First);
             Frames(4);
             MessageListener listener = new GameObject("recorder").AddComponent<MessageListener>();

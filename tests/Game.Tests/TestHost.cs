@@ -15,6 +15,9 @@ namespace Game.Tests
             EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(EngineHost.DataPath);
             EngineHost.Reset();
+            // the game's statics outlive the engine reset: give each test a fresh program start
+            MenuManager.SharedVariables.Clear();
+            BGUtilities.levelSettings = null;
             Scenes.Register();
         }
 
