@@ -124,6 +124,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FetchesAConfiguredImageAndSoundFromTheWebAndReportsAMissingOne()
+        {
+            byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAIAAAB7QOjdAAAAEElEQVR4nGP4z8DAwMDAAAAHAgEAFpZ5sgAAAABJRU5ErkJggg==");
+            store.Put("assets", JObject.FromObject(new { path = "cfg/logo.png", base64 = Convert.ToBase64String(png) }));
+            store.Put("assets", JObject.FromObject(new { path = "cfg/menu.mp3", text = "RIFF" }));
+            ServerConfig("{league_logo:[{idx:'1',val:'" + Host + "/assets/cfg/logo.png'}],sound_bg_menu:[{idx:'0',val:'"
+                + Host + "/assets/cfg/menu.mp3'}],atlas_mascot:[{idx:'1',val:'" + Host + "/assets/cfg/gone.png'}]}");
+            var cm = Start();
+            TextureFetchResponse? image = null, missing = null;
+            AudioFetchResponse? sound = null;
+            cm.FetchImageForOption(cm.GetConfigOptionForKeyIndex("league_logo", "1") as ImageConfigOption, "logo", r => image = r);
+            cm.FetchImageForOption(cm.GetConfigOptionForKeyIndex("atlas_mascot", "1") as ImageConfigOption, "gone", r => missing = r);
+            cm.FetchAudioForKey("sound_bg_menu", r => sound = r);
+            Until(() => image != null && sound != null && missing != null);
+            Assert.Null(image.Value.Exception);
+            Assert.Equal(2, image.Value.Resource.width);
+            Assert.True(File.Exists(Path.Combine(MenuManager.Instance.PersistentDataPath, ValtelorConfigurationManager.CONFIG_IMAGE_LOCATION, "logo.png")));
+            Assert.Null(sound.Value.Exception);
+            Assert.NotNull(sound.Value.Resource);
+            Assert.Null(missing.Value.Resource);
+            Assert.Contains("gone.png", missing.Value.Exception.Message);
+        }
+
+        [Fact]
         public void ProfileEditorListsTheConfiguredLeaguesAndMascots()
         {
             ServerConfig("{league_active:[{idx:'1',val:'false'}],league_mascot_count:[{idx:'0',val:'6'}]}");
