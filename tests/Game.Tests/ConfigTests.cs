@@ -18,6 +18,7 @@ namespace Game.Tests
         Store store = new Store();
         Backend backend;
         string lastInvalid, lastFailure;
+        Exception lastException;
 
         public ConfigTests()
         {
@@ -45,6 +46,7 @@ namespace Game.Tests
             cm.onMasterConfigurationLoaded += p => loaded = true;
             cm.onMasterConfigurationLoadedInvalid += m => lastInvalid = m;
             cm.onMasterConfigurationLoadedFailure += m => lastFailure = m;
+            cm.onMasterConfigurationLoadedException += e => lastException = e;
             Until(() => loaded);
             Frames(3);
             return cm;
@@ -192,6 +194,18 @@ namespace Game.Tests
             Assert.Equal("No configuration for version 1.0", lastInvalid);
             Assert.Equal("Classic League", cm["league_name"].ToString());
             Assert.Equal("Malformed Data", lastFailure);
+        }
+
+        [Fact]
+        public void ADiscCopyThatIsNotJsonIsReportedAndTheLoadGoesOnToTheServer()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(DiscFile));
+            File.WriteAllText(DiscFile, "{keys:{league_name:[");
+            ServerConfig("{league_name:[{idx:'0',val:'Server League'}]}");
+            var cm = Start();
+            Assert.IsAssignableFrom<Newtonsoft.Json.JsonException>(lastException);
+            Assert.Equal("Server League", cm["league_name"].ToString());
+            Assert.Contains("Server League", File.ReadAllText(DiscFile));   // the bad copy is replaced
         }
 
         [Fact]

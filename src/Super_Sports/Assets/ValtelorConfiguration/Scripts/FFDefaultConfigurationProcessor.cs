@@ -291,7 +291,9 @@ public class FFDefaultConfigurationProcessor : MonoBehaviour, IDefaultConfigurat
         bool success = false;
         string invalidReason = "Because we said so.";
 
+        try {
         response = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(defaultsOnDisc);
+        } catch (Exception e) { response = null; Extensions.SafeFire<Exception>(onDefaultsLoadedFromDiscException, e); return "Malformed Data"; }
 
         success = true && response != null;
         if (!success)
