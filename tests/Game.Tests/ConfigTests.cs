@@ -228,5 +228,34 @@ namespace Game.Tests
             Assert.Contains("Because we said so.", log.ToString());   // TestLoading heard the test processor's resources load
             Assert.Contains("Malformed Data", log.ToString());
         }
-    }
+            [Fact]
+        public void MasterUnitTestFactoryLeavesTheTestProcessorIdleUntilAskedForDiscAndServer()
+        {
+            EngineHost.RegisterScene("ConfigMasterUnitTests", () =>
+            {
+                MenusScene.Build();
+                GameObject tests = new GameObject("ConfigUnitTests");
+                tests.AddComponent<UnitTestMasterConfigurationFactoryScript>().defaultsFileResourcesLocation = "Configurations/Defaults";
+                tests.AddComponent<TestLoading>();
+                tests.AddComponent<ThemeOptionsUnitTest>();
+            });
+            string disc = Path.Combine(EngineHost.DataPath, "Valtelor/Configuration/Test/Defaults.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(disc));
+            File.WriteAllText(disc, "{keys:{}}");
+            var log = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                var test = Start("ConfigMasterUnitTests").GetComponent<TestDefaultConfigurationProcessor>();
+                Frames(5);
+                Assert.DoesNotContain("Because we said so.", log.ToString());     // no load at startup
+                test.ReadDefaultsFromDisc();
+                test.GetDefaultsFromServer();
+                // TestLoading hears the disc copy (the stubbed parse calls it invalid) and the server's invalid answer
+                Until(() => log.ToString().Contains("{keys:{}}") && log.ToString().Contains("Hey! Something was invalid... : No configuration for version 1.0"));
+            }
+            finally { Console.SetOut(console); }
+        }
+}
 }
