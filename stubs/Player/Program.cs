@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: loads the first scene, runs frames, and takes one command a line from stdin:
 // send <object> <method> [arg|@object] | set <object> <component>.<field> <value> | key <KeyCode> | tap <x> <z> |
-// wait <seconds> | show | quit. End of input = quit.
+// wait <seconds> | show (menus, dialogs, label texts, pictures) | quit. End of input = quit.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -139,6 +139,9 @@ public static class Program
                 object v = f != null && f.FieldType == typeof(string) ? f.GetValue(c)
                     : p != null && p.PropertyType == typeof(string) && p.CanRead ? p.GetValue(c, null) : null;
                 if (v != null && (string)v != "") Console.WriteLine(Path(go) + ": " + v);
+                // the pictures a widget shows (the profile editor's league logos and mascots)
+                if (c is UISprite && !string.IsNullOrEmpty(((UISprite)c).spriteName)) Console.WriteLine(Path(go) + ": [sprite " + ((UISprite)c).spriteName + "]");
+                if (c is UITexture && ((UITexture)c).mainTexture != null) Console.WriteLine(Path(go) + ": [texture " + ((UITexture)c).mainTexture.name + "]");
             }
     }
 
