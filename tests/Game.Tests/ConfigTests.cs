@@ -18,6 +18,7 @@ namespace Game.Tests
         Store store = new Store();
         Backend backend;
         string lastInvalid, lastFailure;
+        Exception lastException;
 
         public ConfigTests()
         {
@@ -45,6 +46,7 @@ namespace Game.Tests
             cm.onMasterConfigurationLoaded += p => loaded = true;
             cm.onMasterConfigurationLoadedInvalid += m => lastInvalid = m;
             cm.onMasterConfigurationLoadedFailure += m => lastFailure = m;
+            cm.onMasterConfigurationLoadedException += e => lastException = e;
             Until(() => loaded);
             Frames(3);
             return cm;
@@ -124,6 +126,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FetchesAConfiguredImageAndSoundFromTheWebAndReportsAMissingOne()
+        {
+            byte[] png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAIAAAB7QOjdAAAAEElEQVR4nGP4z8DAwMDAAAAHAgEAFpZ5sgAAAABJRU5ErkJggg==");
+            store.Put("assets", JObject.FromObject(new { path = "cfg/logo.png", base64 = Convert.ToBase64String(png) }));
+            store.Put("assets", JObject.FromObject(new { path = "cfg/menu.mp3", text = "RIFF" }));
+            ServerConfig("{league_logo:[{idx:'1',val:'" + Host + "/assets/cfg/logo.png'}],sound_bg_menu:[{idx:'0',val:'"
+                + Host + "/assets/cfg/menu.mp3'}],atlas_mascot:[{idx:'1',val:'" + Host + "/assets/cfg/gone.png'}]}");
+            var cm = Start();
+            TextureFetchResponse? image = null, missing = null;
+            AudioFetchResponse? sound = null;
+            cm.FetchImageForOption(cm.GetConfigOptionForKeyIndex("league_logo", "1") as ImageConfigOption, "logo", r => image = r);
+            cm.FetchImageForOption(cm.GetConfigOptionForKeyIndex("atlas_mascot", "1") as ImageConfigOption, "gone", r => missing = r);
+            cm.FetchAudioForKey("sound_bg_menu", r => sound = r);
+            Until(() => image != null && sound != null && missing != null);
+            Assert.Null(image.Value.Exception);
+            Assert.Equal(2, image.Value.Resource.width);
+            Assert.True(File.Exists(Path.Combine(MenuManager.Instance.PersistentDataPath, ValtelorConfigurationManager.CONFIG_IMAGE_LOCATION, "logo.png")));
+            Assert.Null(sound.Value.Exception);
+            Assert.NotNull(sound.Value.Resource);
+            Assert.Null(missing.Value.Resource);
+            Assert.Contains("gone.png", missing.Value.Exception.Message);
+        }
+
+        [Fact]
         public void ProfileEditorListsTheConfiguredLeaguesAndMascots()
         {
             ServerConfig("{league_active:[{idx:'1',val:'false'}],league_mascot_count:[{idx:'0',val:'6'}]}");
@@ -171,6 +197,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADiscCopyThatIsNotJsonIsReportedAndTheLoadGoesOnToTheServer()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(DiscFile));
+            File.WriteAllText(DiscFile, "{keys:{league_name:[");
+            ServerConfig("{league_name:[{idx:'0',val:'Server League'}]}");
+            var cm = Start();
+            Assert.IsAssignableFrom<Newtonsoft.Json.JsonException>(lastException);
+            Assert.Equal("Server League", cm["league_name"].ToString());
+            Assert.Contains("Server League", File.ReadAllText(DiscFile));   // the bad copy is replaced
+        }
+
+        [Fact]
         public void ConfigurationUnitTestScriptsRunAgainstTheManager()
         {
             EngineHost.RegisterScene("ConfigUnitTests", () =>
@@ -190,5 +228,34 @@ namespace Game.Tests
             Assert.Contains("Because we said so.", log.ToString());   // TestLoading heard the test processor's resources load
             Assert.Contains("Malformed Data", log.ToString());
         }
-    }
+            [Fact]
+        public void MasterUnitTestFactoryLeavesTheTestProcessorIdleUntilAskedForDiscAndServer()
+        {
+            EngineHost.RegisterScene("ConfigMasterUnitTests", () =>
+            {
+                MenusScene.Build();
+                GameObject tests = new GameObject("ConfigUnitTests");
+                tests.AddComponent<UnitTestMasterConfigurationFactoryScript>().defaultsFileResourcesLocation = "Configurations/Defaults";
+                tests.AddComponent<TestLoading>();
+                tests.AddComponent<ThemeOptionsUnitTest>();
+            });
+            string disc = Path.Combine(EngineHost.DataPath, "Valtelor/Configuration/Test/Defaults.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(disc));
+            File.WriteAllText(disc, "{keys:{}}");
+            var log = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                var test = Start("ConfigMasterUnitTests").GetComponent<TestDefaultConfigurationProcessor>();
+                Frames(5);
+                Assert.DoesNotContain("Because we said so.", log.ToString());     // no load at startup
+                test.ReadDefaultsFromDisc();
+                test.GetDefaultsFromServer();
+                // TestLoading hears the disc copy (the stubbed parse calls it invalid) and the server's invalid answer
+                Until(() => log.ToString().Contains("{keys:{}}") && log.ToString().Contains("Hey! Something was invalid... : No configuration for version 1.0"));
+            }
+            finally { Console.SetOut(console); }
+        }
+}
 }
