@@ -95,7 +95,9 @@ public static class GameplayScene
         {
             ChallengeGameController cgc = (ChallengeGameController)game;
             cgc.challengeTimer = Make("ChallengeTimer", hud).AddComponent<UITimer>();
+            cgc.challengeTimer.timerLabel = cgc.challengeTimer.gameObject.AddComponent<UILabel>();
             cgc.goalCollider = Make("Goal", null).AddComponent<BoxCollider>();
+            Make("UI Root", null).AddComponent<DialogsActions>();   // shows the dialogs the controller posts (the start alert, retry)
         }
 
         GameObject dialogs = Make("GameDialogs", null);

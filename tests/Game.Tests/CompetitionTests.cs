@@ -218,6 +218,31 @@ namespace Game.Tests
         }
     
 
+        [Fact]
+        public void TheChallengeGameRunsItsTimeAndSendsItsScore()
+        {
+            long missionId = (long)Put("missions", Challenge.Replace("'name': 'L1'", "'name': 'L1', 'difficulty': 'EASY', 'gameData': '1,1,0,1,0'"))["missionId"];
+            long ann = Account("ann", 10);
+            LogIn("ann", ann);
+            MissionDetailActions detail = OpenMission(missionId);
+            detail.OnClickJoin();
+            Frames(2);
+            PressOk();
+            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACTIVE", "joined");
+            Until(() => Screen<LoadingActions>("LoadingMenu").gameObject.activeInHierarchy, "the loading screen shows");
+            Screen<LoadingActions>("LoadingMenu").OnClickStartGame();
+            Until(() => Application.loadedLevelName == "ChallengeGamePlay" && GameController.Instance is ChallengeGameController, "the challenge game loads");
+            Frames(3);
+            ChallengeGameController game = (ChallengeGameController)GameController.Instance;
+            Assert.Equal(1, game.timeAlotted);   // the level's data: "seconds,canMiss,shots,tokensAllowed,timeBonus"
+
+            PressOk();   // the start alert starts the timer
+            Until(() => Server("scores", s => (long)s["accountId"] == ann) != null, "the challenge score is sent");
+            JObject score = Server("scores", s => (long)s["accountId"] == ann);
+            Assert.Equal(missionId, (long)score["missionId"]);
+            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)["status"] == "COMPLETED", "the challenge is completed");
+        }
+
         // ---------------------------------------------------------------- tournaments
 
         [Fact]
@@ -258,6 +283,64 @@ namespace Game.Tests
             Assert.StartsWith("Match starts in 01:02:0", first);   // days:hours:minutes:seconds
             Wait(1.2f);
             Assert.NotEqual(first, lobby.startTimeLabel.text);
+        }
+
+        // A tournament starting now with one match, which ann has registered for (paid), listed in her rounds.
+        long RegisteredTournament(long account)
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            long id = (long)Put("tournaments", "{ 'title': 'Open', 'costToPlay': 2, 'minimumToPlay': 1, 'startDate': " + now + ", 'endDate': " + (now + 86400000)
+                + ", 'games': [ { 'packs': [ { 'name': 'Round 1', 'startDate': " + now + ", 'levels': [ { 'name': 'Match 1', 'difficulty': 'EASY', 'startDate': " + (now + 3000) + " } ] } ] } ] }")["missionId"];
+            Put("invites", "{ 'missionId': " + id + ", 'accountId': " + account + ", 'status': 'ACCEPTED', 'paid': true, 'updated': " + now + " }");
+            return id;
+        }
+
+        [Fact]
+        public void AnOpponentWhoDoesNotShowIsReplacedByTheAISubstituteAndTheMatchSendsTheTournamentScore()
+        {
+            long ann = Account("ann", 5);
+            LogIn("ann", ann);
+            long id = RegisteredTournament(ann);
+            Screen<GameModeActions>("GameModeMenu").OnClickTournament();
+            TournamentListActions list = Screen<TournamentListActions>("TournamentListMenu");
+            Frames(2);
+            list.roundTab.GetComponent<UIToggle>().value = true;
+            Until(() => list.roundGrid.transform.childCount == 1, "the round is listed");
+            TournamentLobbyActions lobby = Screen<TournamentLobbyActions>("TournamentLobbyMenu");
+            lobby.gracePeriodInSeconds = 1;
+            list.roundGrid.GetChildList()[0].GetComponent<SetupGameLevelItem>().OnPlayRound();
+
+            Until(() => lobby.startTimeLabel.text == lobby.opponentNoShowMessage, "the opponent is reported missing");
+            Until(() => lobby.awayLabel.text.StartsWith("AI Player"), "the substitute is the opponent");
+            Until(() => Screen<LoadingActions>("LoadingMenu").gameObject.activeInHierarchy, "the game is started");
+            Screen<LoadingActions>("LoadingMenu").OnClickStartGame();
+            Until(() => Application.loadedLevelName == "GamePlay" && GameController.Instance != null, "the match loads");
+            Frames(3);
+            Assert.True(GameController.Instance.GameTypeIsTournament());
+            GameController.Instance.leftSide_Team.autoWin = true;
+            Until(() => Server("scores", s => (long)s["missionId"] == id && (long)s["accountId"] == ann) != null, "the tournament score is sent");
+            long ai = (long)Server("accounts", a => (string)a["accountType"] == "AI")["accountId"];
+            Assert.NotNull(Server("scores", s => (long)s["missionId"] == id && (long)s["accountId"] == ai));
+        }
+
+        [Fact]
+        public void TheWinnersScreenListsEachPlayedMatchWithItsWinnerAndScore()
+        {
+            long ann = Account("ann", 5), bob = Account("bob", 5);
+            long id = RegisteredTournament(ann);
+            JObject match = Server("tournaments", t => (long)t["missionId"] == id)["games"][0]["packs"][0] as JObject;
+            long packId = (long)match["packId"], levelId = (long)match["levels"][0]["gameLevelId"];
+            foreach (var s in new[] { new { a = ann, n = "ann", p = 3 }, new { a = bob, n = "bob", p = 1 } })
+                Put("scores", "{ 'accountId': " + s.a + ", 'accountDisplay': '" + s.n + "', 'missionId': " + id + ", 'gameLevelId': " + levelId + ", 'points': " + s.p + ", 'timeTaken': 60 }");
+            LogIn("ann", ann);
+
+            TournamentRoundActions rounds = Screen<TournamentRoundActions>("TournamentRoundMenu");
+            rounds.OnSelectTournament(new GameObject(id + "_" + packId));   // the round row's winners button
+            Until(() => rounds.roundGrid.transform.childCount == 1, "the played match is listed");
+            SetupWinnerItem row = rounds.roundGrid.GetChildList()[0].GetComponent<SetupWinnerItem>();
+            Assert.Equal(new[] { "* ann", "bob", "3 - 1" }, new[] { row.player1Label.text, row.player2Label.text, row.scoreLabel.text });
+            Assert.Equal("Open - Round 1", rounds.title.text);
+            Assert.Equal("ann", rounds.champion.text);
         }
     }
 }

@@ -47,6 +47,14 @@ public class UpdaterService : SingletonScript<UpdaterService>
         GameLevelData[gameLevelId] = gameData;
     }
 
+    // the queued level payloads are written where the game reads them (ValtelorIO.LoadGameLevelData)
+    void Update()
+    {
+        foreach (KeyValuePair<long, string> data in GameLevelData)
+            ValtelorIO.SaveGameLevelData(data.Key, data.Value);
+        GameLevelData.Clear();
+    }
+
     public void QueueGameObjectData(long gameObjectId, List<NameStringValueResponse> items)
     {
         GameObjectData[gameObjectId] = items;
