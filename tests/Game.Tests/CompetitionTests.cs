@@ -241,6 +241,7 @@ namespace Game.Tests
             JObject score = Server("scores", s => (long)s["accountId"] == ann);
             Assert.Equal(missionId, (long)score["missionId"]);
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)["status"] == "COMPLETED", "the challenge is completed");
+            Assert.Equal("You scored 0 goals!", EngineHost.SceneObjects.First(g => g.name == "RetryDialog(Clone)").GetComponent<ChoiceDialogActions>().messageLabel.text);
         }
 
         // ---------------------------------------------------------------- tournaments
