@@ -316,6 +316,7 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
+        public static int seed { set { rng = new System.Random(value); } }
         // int: max exclusive (max <= min returns min); float: both ends inclusive
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }

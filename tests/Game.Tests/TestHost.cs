@@ -18,6 +18,7 @@ namespace Game.Tests
             // the game's statics outlive the engine reset: give each test a fresh program start
             MenuManager.SharedVariables.Clear();
             BGUtilities.levelSettings = null;
+            UnityEngine.Random.seed = 1;   // the AI's choices repeat from run to run
             Scenes.Register();
         }
 
