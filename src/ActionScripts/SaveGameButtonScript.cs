@@ -16,6 +16,8 @@ public class SaveGameButtonScript : BaseButtonActionScript {
     }
 
     public void SaveAndQuit() {
+        GameController.Instance.SaveCurrentPlay();   // "save": the HUD's pause opens this menu without saving
+        GameController.Instance.PauseGame(false);    // the Pause dialog stopped time; the menus run on it
         CloseDialog();
         MenuManager.Navigation.ClearBackStack();
         MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MainMenu);

@@ -25,6 +25,7 @@ public static class GameplayScene
         CreateTerrain creator = terrainGo.AddComponent<CreateTerrain>();
         creator.terrain = terrainGo.AddComponent<Terrain>();
         terrainGo.AddComponent<TerrainCollider>();
+        terrainGo.AddComponent<TerrainShowUI>();
 
         PregeneratedLevelIds levels = Make("PregeneratedLevelIds", null).AddComponent<PregeneratedLevelIds>();
         levels.prodIds = new System.Collections.Generic.List<int> { 201, 202, 203, 204, 205, 206, 207, 208, 209, 210 };
@@ -98,13 +99,31 @@ public static class GameplayScene
             cgc.goalCollider = Make("Goal", null).AddComponent<BoxCollider>();
         }
 
+        // touch input: a tap on the map opens the dialog of what lies under it
+        GameObject input = Make("Input", null);
+        input.AddComponent<EasyTouch>();
+        TapController tap = input.AddComponent<TapController>();
+        tap.raycastCam = cam.GetComponent<Camera>();
+        tap.sphereCastRadius = 1f;
+        tap.terrainMask = 1 << 8;
+        tap.sphereCastMask = (1 << 8) | (1 << 9) | (1 << 10);
+        tap.rallypointSpawnMask = 1 << 9;
+        tap.raycastSelectorMask = 1 << 10;
+
         GameObject dialogs = Make("GameDialogs", null);
         GameDialogActions actions = dialogs.AddComponent<GameDialogActions>();
         dialogs.AddComponent<MessageListener>();
-        actions.terrain.dialog = Dialog("Terrain", dialogs, typeof(CancelButtonScript));
-        actions.Base.dialog = Dialog("Base", dialogs, typeof(CancelButtonScript));
-        actions.rallyPoint.dialog = Dialog("Rally Point", dialogs, typeof(CancelButtonScript));
-        actions.tower.dialog = Dialog("Tower", dialogs, typeof(CancelButtonScript));
+        actions.terrain.dialog = Dialog("Terrain", dialogs, typeof(SetRallyPointButtonScript), typeof(AutoDeployButtonScript),
+            typeof(BuildTowerButtonScript), typeof(MoveUnitsHereButtonScript), typeof(CancelButtonScript));
+        actions.Base.dialog = Dialog("Base", dialogs, typeof(AutoDeployButtonScript), typeof(SelectUnitsButtonScript),
+            typeof(MoveUnitsHereButtonScript), typeof(UnitsStationedHere), typeof(CancelButtonScript));
+        actions.rallyPoint.dialog = Dialog("Rally Point", dialogs, typeof(AutoDeployButtonScript), typeof(SelectUnitsButtonScript),
+            typeof(ConvertRallyPointButtonScript), typeof(MoveUnitsHereButtonScript), typeof(UnitsStationedHere), typeof(CancelButtonScript));
+        actions.tower.dialog = Dialog("Tower", dialogs, typeof(AutoDeployButtonScript), typeof(SelectUnitsButtonScript),
+            typeof(MoveUnitsHereButtonScript), typeof(TowerStatsUI), typeof(UnitsStationedHere), typeof(CancelButtonScript));
+        MoveUnitsHereButtonScript reinforce = Button("Reinforce", actions.tower.dialog).gameObject.AddComponent<MoveUnitsHereButtonScript>();
+        Wire(reinforce);
+        reinforce.specialActionOnDeploy = true;
         actions.stats.dialog = Dialog("Stats", dialogs, typeof(QuitGameButtonScript));
         actions.pause.dialog = Dialog("Pause", dialogs, typeof(ResumeGameButtonScript), typeof(QuitGameButtonScript), typeof(SaveGameButtonScript));
         actions.customDialogs = new DialogAlias[] { "Quit", "Save&Quit", "Disconnect" };
@@ -282,7 +301,8 @@ public static class GameplayScene
         model.player2Model = Make("Player2 Model", go);
         go.AddComponent<BaseUnitStats>();
         go.AddComponent<RallypointPlaceable>();
-        Placeable(Make("Colliders", go), 30f);
+        go.AddComponent<BaseShowUI>();
+        Placeable(Make("Colliders", go), 55f).size = new Vector3(6f, 6f, 6f);   // AI: placeable radius - 5 >= rallypointOtherOffset (50)
         return go;
     }
 
@@ -293,8 +313,10 @@ public static class GameplayScene
         ChangeTower change = go.AddComponent<ChangeTower>();
         GameObject rally = EngineHost.MakeAsset(new GameObject("RallyPointModel"));
         rally.tag = "Rally Point";
+        rally.AddComponent<RallypointShowUI>();
         GameObject outpost = EngineHost.MakeAsset(new GameObject("OutpostModel"));
         outpost.tag = "Outpost";
+        outpost.AddComponent<TowerShowUI>();
         change.typesOfTowers = new[] {
             new ChangeTower.TypePrefab { type = UnitTypesEnum.RallyPoint, prefab = rally },
             new ChangeTower.TypePrefab { type = UnitTypesEnum.Outpost, prefab = outpost } };
@@ -302,13 +324,14 @@ public static class GameplayScene
         go.AddComponent<ConsumeUnitScript>();
         go.AddComponent<StandardTowerStats>();
         go.AddComponent<RallypointPlaceable>();
+        go.GetComponent<UnitAgentScript>().death = go.AddComponent<TowerDeath>();   // a tower killed is captured
         go.AddComponent<SphereCollider>().radius = 2f;
-        Placeable(go, 15f);
+        Placeable(go, 15f).size = new Vector3(4f, 4f, 4f);
         return go;
     }
 
     // the area around a building where rally points may be placed (layer 9) and its tap selector (layer 10)
-    static void Placeable(GameObject parent, float radius)
+    static BoxCollider Placeable(GameObject parent, float radius)
     {
         GameObject placeable = Make("Placeable", parent);
         placeable.layer = 9;
@@ -316,7 +339,7 @@ public static class GameplayScene
         placeable.AddComponent<RallypointPlaceable>();
         GameObject selector = Make("Selector", parent);
         selector.layer = 10;
-        selector.AddComponent<BoxCollider>();
+        return selector.AddComponent<BoxCollider>();
     }
 
     // a dialog: inactive, with its buttons (each a UIButton with a label and its action script) and a text label
@@ -329,10 +352,27 @@ public static class GameplayScene
         foreach (Type script in buttons)
         {
             UIButton b = Button(script.Name.Replace("ButtonScript", ""), go);
-            b.gameObject.AddComponent(script);
+            Wire(b.gameObject.AddComponent(script));
         }
         go.SetActive(false);
         return go;
+    }
+
+    // the inspector links of a dialog's scripts: their labels, texts and the unit type they stand for
+    static void Wire(Component c)
+    {
+        UILabel label = c.transform.Find("Label").GetComponent<UILabel>();
+        if (c is MoveUnitsHereButtonScript)
+        {
+            MoveUnitsHereButtonScript m = (MoveUnitsHereButtonScript)c;
+            m.buttonText = label;
+            m.neutralText = m.friendlyText = "Move Here";
+            m.enemyText = "Attack";
+        }
+        if (c is UnitButtonActionScript)
+            ((UnitButtonActionScript)c).unitType = c is BuildTowerButtonScript || c is ConvertRallyPointButtonScript ? UnitTypesEnum.Outpost : UnitTypesEnum.RallyPoint;
+        if (c is UnitsStationedHere) ((UnitsStationedHere)c).stationedLabel = label;
+        if (c is TowerStatsUI) ((TowerStatsUI)c).statsLabel = label;
     }
 
     static UIButton Button(string name, GameObject parent)

@@ -205,7 +205,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public const float Height = 1000f; // the camera looks straight down from this height
+        float Height { get { return transform.position.y; } } // the camera looks straight down from its own height
         public float fieldOfView = 60f, orthographicSize = 5f, depth, nearClipPlane = 0.3f, farClipPlane = 1000f, aspect = 16f / 9f;
         public bool orthographic;
         public int cullingMask = -1;
