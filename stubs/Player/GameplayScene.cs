@@ -103,7 +103,6 @@ public static class GameplayScene
             cgc.challengeTimer = Make("ChallengeTimer", hud).AddComponent<UITimer>();
             cgc.challengeTimer.timerLabel = cgc.challengeTimer.gameObject.AddComponent<UILabel>();
             cgc.goalCollider = Make("Goal", null).AddComponent<BoxCollider>();
-            Make("UI Root", null).AddComponent<DialogsActions>();   // shows the dialogs the controller posts (the start alert, retry)
             ChoiceDialogActions retry = EngineHost.MakeAsset(new GameObject("RetryDialog")).AddComponent<ChoiceDialogActions>();
             retry.messageLabel = Label("Text", retry.gameObject);
             retry.choiceOne = Label("ChoiceOne", (retry.choiceOneButton = Button("ChoiceOneButton", retry.gameObject)).gameObject);
