@@ -30,6 +30,8 @@ namespace StandIn.Server
         readonly TcpListener listener;
         readonly List<Peer> peers = new List<Peer>();
         public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+        /// <summary>A lossy link (for tests): a data payload it answers true for is not forwarded.</summary>
+        public Func<byte[], bool> Loses;
 
         public Relay(int port) { listener = new TcpListener(IPAddress.Loopback, port); }
 
@@ -167,6 +169,7 @@ namespace StandIn.Server
 
         void Forward(Peer from, List<string> to, byte[] payload)
         {
+            if (Loses != null && Loses(payload)) return;
             var o = new List<byte> { Data };
             PutStr(o, from.Id);
             PutStr(o, from.Name);
@@ -190,6 +193,12 @@ namespace StandIn.Server
             lock (peers) others = peers.Where(x => x.Session == p.Session).ToList();
             foreach (Peer x in others) Send(x, o);
             Announce(p.Session);
+        }
+
+        /// <summary>A broken link (for tests): closes the relay's socket to that peer, as a dropped connection.</summary>
+        public void Cut(string id)
+        {
+            lock (peers) foreach (Peer p in peers.Where(x => x.Id == id)) p.Tcp.Client.Shutdown(SocketShutdown.Both);
         }
 
         static void Send(Peer to, List<byte> frame)

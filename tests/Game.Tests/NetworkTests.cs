@@ -86,6 +86,8 @@ namespace Game.Tests
                 PFTNManager.AddRCCs<NetUnit>();
             }
 
+            public static void BecomeAvailable() { PFNetworkScript.Instance.Available = true; }
+
             public static void Leave() { FFPFController.Instance.DisableSynerex(); }
 
             public static string Links()
@@ -95,6 +97,18 @@ namespace Game.Tests
             }
 
             public static string Id() { return PFNetworkScript.SystemIdentifier(); }
+
+            // as TournamentLobbyActions.ConnectToSynerex does, for the signed-in account in the backend's match
+            public static void Tournament(long me, long opponent, string name)
+            {
+                EngineHost.LoadScene(Scenes.First);
+                for (int i = 0; i < 4; i++) EngineHost.Frame();
+                MenuManager.Instance.profiles.currentProfile = new Valtelor.UserProfile { accountId = me, profileInfo = new Valtelor.Services.Responses.Common.ProfileInfoResponse { display = name } };
+                TournamentSingleton.Instance.CurrentSettings = new FFTournamentSettings { TournamentId = 7, MatchId = 9, OpponentId = opponent };
+                FFPFController.Instance.client = new FFTournamentClient(TournamentSingleton.Instance.CurrentSettings);
+                ((FFTournamentClient)FFPFController.Instance.client).init();
+                ((FFTournamentClient)FFPFController.Instance.client).delegator = new Lobby();
+            }
 
             // as the Player does it: the menus scene, then quick play through its buttons
             public static void MenusQuickPlay()
@@ -371,6 +385,84 @@ namespace Game.Tests
             Assert.Equal("network off, pftn off", (string)b.Run("Links"));
             Both(15, () => seen.Count > 0);
             Assert.Equal(new[] { bId }, seen);
+        }
+
+        // A message the link lost leaves a gap in the sender's counts: the receiver asks for the lost ones and the
+        // sender queues them again, so all arrive in order (well before the 15 s resync would ask).
+        [Fact]
+        public void AMessageLostOnTheWayIsAskedForAgainAndArrivesInOrder()
+        {
+            World b = Match();
+            byte[] two = System.Text.Encoding.UTF8.GetBytes("0/two");
+            int lost = 0;
+            relay.Loses = payload => Enumerable.Range(0, payload.Length - two.Length + 1).Any(i => payload.Skip(i).Take(two.Length).SequenceEqual(two)) && Interlocked.Increment(ref lost) == 1;
+            foreach (string m in new[] { "0/one", "0/two", "0/three" }) Peer.Say(m);
+            Both(4);
+            Assert.Equal(2, lost);
+            Assert.Equal("0/one,0/two,0/three", (string)b.Run("Heard"));
+        }
+
+        // The relay drops one peer's link: its route connects again by itself (unavailable, as it was in the match);
+        // the other peer, asked to reconnect as the retry dialog does, waits for it to show up available (nothing in
+        // the code makes it so: done by hand here), connects to it again within the window, and messages flow again.
+        [Fact]
+        public void APeerWhoseLinkDropsComesBackAndTheMatchResumes()
+        {
+            World b = Match();
+            string bId = (string)b.Run("Id");
+            relay.Cut(bId);
+            Both(3, () => PFNetworkScript.Instance.PeerForID(bId).State == PFPeerState.kPFPeerStateDisconnected);
+            Assert.Equal(PFPeerState.kPFPeerStateDisconnected, PFNetworkScript.Instance.PeerForID(bId).State);
+            MessengerService.Instance.PostMessage(FFReConnectionMgr.BEGIN_RECONNECTION);
+            Both(1);
+            Assert.True(FFReConnectionMgr.Instance.isPeerDisconnected);
+            b.Run("BecomeAvailable");
+            Both(8, () => PFNetworkScript.Instance.PeerForID(bId).State == PFPeerState.kPFPeerStateConnected);
+            Assert.Equal(PFPeerState.kPFPeerStateConnected, PFNetworkScript.Instance.PeerForID(bId).State);
+            Assert.False(FFReConnectionMgr.Instance.isPeerDisconnected);
+            Peer.Say("0/again");
+            Both(3);
+            Assert.Equal("0/again", (string)b.Run("Heard"));
+        }
+
+        // Two accounts of one tournament match find each other in the match's own relay session; the one with the
+        // higher account id hosts and each side names the other as its opponent.
+        [Fact]
+        public void TournamentPeersOfOneMatchFindEachOther()
+        {
+            World b = Other();
+            Peer.Tournament(501, 502, "Ann");
+            b.Run("Tournament", 502L, 501L, "Bob");
+            Both(20, () => Peer.events.Contains("startGame") && ((string)b.Run("State")).Contains("startGame"));
+            Assert.StartsWith("opponent Bob,startGame", Peer.State());
+            Assert.StartsWith("opponent Ann,startGame", (string)b.Run("State"));
+            Assert.EndsWith("_kFFTournamentPlayer", Peer.Id());
+            Assert.Equal("com.synerex.fingerfootball.7.9", PFNetwork.SharedNetwork().SessionID);
+            Assert.Equal("Bob", PlayerPrefs.GetString("1_USER_NAME"));
+            Assert.Equal("502", PlayerPrefs.GetString("1_USER_ID"));
+            Assert.Equal("501", PlayerPrefs.GetString("2_USER_ID"));
+        }
+
+        // A client of a session drops the connected peers that are not its host (here its own link); when the host
+        // goes, it takes it out of the session and moves to the host-transition state (the state stack is private:
+        // read by reflection, nothing else shows it).
+        [Fact]
+        public void TheClientStateKeepsOnlyTheHostAndMovesOnWhenTheHostGoes()
+        {
+            World b = Match();
+            string host = (string)b.Run("Id");
+            PFSessionManager sm = PFSessionManager.Shared();
+            sm.Session = new PFSession("game") { HostID = host };
+            sm.Session.AddPlayer(PFNetworkScript.Instance.PeerForID(host));
+            Assert.Equal(2, PFNetworkScript.Instance.ConnectedPeersCount);
+            sm.SwitchState(NetworkState.State<ClientState>());
+            Assert.Equal(PFSessionRole.RoleClient, sm.Role);
+            Assert.Equal(new[] { host }, PFNetwork.SharedNetwork().ConnectedPeers());
+            b.Run("Leave");
+            Both(5, () => !sm.Session.HasPlayer(host));
+            Assert.False(sm.Session.HasPlayer(host));
+            var stack = (System.Collections.IList)typeof(PFSessionManager).GetField("stateStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sm);
+            Assert.IsType<HostTransitionState>(stack[stack.Count - 1]);
         }
     }
 }

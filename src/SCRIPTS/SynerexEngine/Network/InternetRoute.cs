@@ -450,8 +450,9 @@ namespace Synerex {
 		public override void Tick() {
 			if(this.enabled) {
 				try {
+					bool readable = socket.Connected && socket.Poll(0, SelectMode.SelectRead); // data, or the relay closed the link
 					int avail = socket.Available;
-					if(avail > 0) {
+					if(avail > 0 || readable) {
 					    byte[] buf = new byte[avail];
 						int amt = socket.Receive(buf);
 						if(amt == 0) {
