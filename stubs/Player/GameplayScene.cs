@@ -32,8 +32,11 @@ public static class GameplayScene
 
         // the controller is made before the teams so its Start (which places the bases) runs before theirs
         GameObject gc = Make("GameController", null);
-        // a quick-play match (the menus set the game type to MULTIPLAYER) runs the multiplayer controller
-        bool multi = !challenge && SceneLoader.IsGamePlayMultiplayer();
+        // a quick-play match (the menus set the game type to MULTIPLAYER) runs the multiplayer controller; so does a
+        // tournament match against a person: both kinds of tournament set TOURNAMENT, but the lobby's AI path shuts the
+        // network and the game link down (DisableSynerex) before it starts, the human one keeps its PFTNet link
+        bool multi = !challenge && (SceneLoader.IsGamePlayMultiplayer() || (PFTNManager.isConnected
+            && FFUtility.GetGamePlayVar(SceneLoader.GAME_TYPE_MODE, "") == ScoreHandler.GameType.TOURNAMENT.ToString()));
         GameController game = challenge ? (GameController)gc.AddComponent<ChallengeGameController>()
             : multi ? (GameController)gc.AddComponent<MPGameController>() : gc.AddComponent<AIGameController>();
         gc.AddComponent<MessageListener>();

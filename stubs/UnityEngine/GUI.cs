@@ -1,6 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, GUIContent, Event). Nothing is drawn;
 // GUI.Button returns true once when the host's tap of this frame lands inside its rect (groups, windows and areas
-// offset the rect as in Unity). GUILayout has no layout pass, so its buttons never fire.
+// offset the rect as in Unity). GUILayout has no layout pass: a plain one stacks its controls as rows (see below).
 using System;
 using System.Collections.Generic;
 
@@ -89,7 +89,7 @@ namespace UnityEngine
         internal static void Push(Rect r) { offsets.Push(Offset + r.position); }
         internal static void Pop() { if (offsets.Count > 0) offsets.Pop(); }
         // the tap in GUI space (y down, through GUI.matrix's scale/offset) inside r: used up by this control
-        static bool Hit(Rect r)
+        internal static bool Hit(Rect r)
         {
             if (!enabled || TapThisFrame == null) return false;
             Vector2 p = new Vector2(TapThisFrame.Value.x, Screen.height - TapThisFrame.Value.y);
@@ -126,18 +126,30 @@ namespace UnityEngine
         public static GUILayoutOption ExpandWidth(bool e) { return new GUILayoutOption("ExpandWidth", e); }
         public static GUILayoutOption ExpandHeight(bool e) { return new GUILayoutOption("ExpandHeight", e); }
 
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static void Space(float pixels) { }
+        // a plain layout, no layout pass: controls stack as full-width rows of their Height (20 by default) down from
+        // the area's origin; each OnGUI call starts again at the top (horizontal groups and scroll views don't move it)
+        internal static float row;
+        static readonly Stack<float> rows = new Stack<float>();
+        static Rect Next(GUILayoutOption[] options)
+        {
+            float h = 20f;
+            foreach (GUILayoutOption o in options) if (o.kind == "Height") h = (float)o.value;
+            row += h;
+            return new Rect(0f, row - h, Screen.width, h);
+        }
+
+        public static void Label(string text, params GUILayoutOption[] options) { Next(options); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Next(options); }
+        public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { Next(options); }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Hit(Next(options)); }
+        public static void Space(float pixels) { row += pixels; }
         public static void FlexibleSpace() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
         public static void EndHorizontal() { }
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void EndVertical() { }
-        public static void BeginArea(Rect screenRect) { GUI.Push(screenRect); }
-        public static void EndArea() { GUI.Pop(); }
+        public static void BeginArea(Rect screenRect) { GUI.Push(screenRect); rows.Push(row); row = 0f; }
+        public static void EndArea() { GUI.Pop(); if (rows.Count > 0) row = rows.Pop(); }
         public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { return scrollPosition; }
         public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, GUIStyle horizontalScrollbar, GUIStyle verticalScrollbar, params GUILayoutOption[] options) { return scrollPosition; }
         public static void EndScrollView() { }

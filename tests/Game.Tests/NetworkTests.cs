@@ -86,6 +86,46 @@ namespace Game.Tests
                 PFTNManager.AddRCCs<NetUnit>();
             }
 
+            // the P2P test bench, driven by taps on its rows of buttons (100 px high, from the top of the screen)
+            // the bench's scene: the Synerex manager object with its scripts, and the bench
+            public static void Bench()
+            {
+                GameObject synerex = new GameObject("SynerexManager");
+                synerex.AddComponent<SynerexManager>();
+                synerex.AddComponent<PFMessengerScript>();
+                synerex.AddComponent<InternetRouteScript>();
+                synerex.AddComponent<PFNetworkScript>();
+                new GameObject("bench").AddComponent<FullTestUIScript>();
+                EngineHost.Frame();
+            }
+
+            public static void TapRow(int row)
+            {
+                EngineHost.Tap(new Vector2(10, Screen.height - (row * 100 + 50)));
+                for (int i = 0; i < 3; i++) EngineHost.Frame();
+            }
+
+            public static string Switches()
+            {
+                return (PFNetworkScript.Instance.Initialized ? "network" : "-") + "," + (PFMessengerScript.Instance.Enabled ? "messenger" : "-") + ","
+                    + (InternetRouteScript.Instance.Enabled ? "route" : "-") + "," + (PFNetworkScript.Instance.Available ? "available" : "-");
+            }
+
+            // the bench's list rows: the available peers, then the connected ones, in the order it draws them
+            public static int ListRow(string peer, int fixedRows)
+            {
+                var available = new List<string>(PFNetworkScript.Instance.AvailablePeers());
+                var connected = new List<string>(PFNetworkScript.Instance.ConnectedPeers());
+                return fixedRows + (connected.Contains(peer) ? available.Count + connected.IndexOf(peer) : available.IndexOf(peer));
+            }
+
+            // the bench keeps what it heard in a private list that it only draws: read by reflection
+            public static string BenchHeard()
+            {
+                var bench = GameObject.Find("bench").GetComponent<FullTestUIScript>();
+                return string.Join(",", (List<string>)typeof(FullTestUIScript).GetField("messages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bench));
+            }
+
             public static void BecomeAvailable() { PFNetworkScript.Instance.Available = true; }
 
             public static void Leave() { FFPFController.Instance.DisableSynerex(); }
@@ -103,6 +143,7 @@ namespace Game.Tests
             {
                 EngineHost.LoadScene(Scenes.First);
                 for (int i = 0; i < 4; i++) EngineHost.Frame();
+                SceneLoader.SetGamePlayToTournament();
                 MenuManager.Instance.profiles.currentProfile = new Valtelor.UserProfile { accountId = me, profileInfo = new Valtelor.Services.Responses.Common.ProfileInfoResponse { display = name } };
                 TournamentSingleton.Instance.CurrentSettings = new FFTournamentSettings { TournamentId = 7, MatchId = 9, OpponentId = opponent };
                 FFPFController.Instance.client = new FFTournamentClient(TournamentSingleton.Instance.CurrentSettings);
@@ -123,6 +164,8 @@ namespace Game.Tests
                 for (int i = 0; i < 4; i++) EngineHost.Frame();
                 GameObject.Find(obj).SendMessage(method);
             }
+
+            public static void LoadGame() { EngineHost.LoadScene(SceneLoader.MULTIPLAYER_GAMESCENE); for (int i = 0; i < 4; i++) EngineHost.Frame(); }
 
             public static void Escape() { EngineHost.PressKey(KeyCode.Escape); }
 
@@ -441,6 +484,18 @@ namespace Game.Tests
             Assert.Equal("Bob", PlayerPrefs.GetString("1_USER_NAME"));
             Assert.Equal("502", PlayerPrefs.GetString("1_USER_ID"));
             Assert.Equal("501", PlayerPrefs.GetString("2_USER_ID"));
+            Both(5, () => PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"));
+            Peer.LoadGame();
+            Assert.EndsWith("MPGameController", Peer.Shown());
+        }
+
+        // An AI tournament match (the lobby shut the network first) gets the AI controller.
+        [Fact]
+        public void ATournamentMatchWithoutAGameLinkIsPlayedAgainstTheAI()
+        {
+            SceneLoader.SetGamePlayToHumanVsAITournament();
+            Peer.LoadGame();
+            Assert.EndsWith("AIGameController", Peer.Shown());
         }
 
         // A client of a session drops the connected peers that are not its host (here its own link); when the host
@@ -463,6 +518,28 @@ namespace Game.Tests
             Assert.False(sm.Session.HasPlayer(host));
             var stack = (System.Collections.IList)typeof(PFSessionManager).GetField("stateStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sm);
             Assert.IsType<HostTransitionState>(stack[stack.Count - 1]);
+        }
+
+        // The P2P test bench, tapped on both peers: start the network, switch the messenger and the route off and on,
+        // become available, connect to the other peer (its row in the available list), pick it in the connected list
+        // and tap it again to send it "Hello,World!".
+        [Fact]
+        public void TheTestBenchConnectsTwoPeersAndSaysHello()
+        {
+            World b = Other();
+            Peer.Bench();
+            b.Run("Bench");
+            foreach (int row in new[] { 0, 1, 1, 2, 2, 3 }) { Peer.TapRow(row); b.Run("TapRow", row); }
+            Assert.Equal("network,messenger,route,available", Peer.Switches());
+            Assert.Equal("network,messenger,route,available", (string)b.Run("Switches"));
+            string bId = (string)b.Run("Id");
+            Both(2, () => PFNetworkScript.Instance.AvailablePeers().Contains(bId));
+            Peer.TapRow(Peer.ListRow(bId, 4));
+            Both(3, () => PFNetworkScript.Instance.ConnectedPeers().Contains(bId));
+            Peer.TapRow(Peer.ListRow(bId, 5));
+            Peer.TapRow(Peer.ListRow(bId, 6));
+            Both(3, () => ((string)b.Run("BenchHeard")).Length > 0);
+            Assert.Equal(Peer.Id() + " says: Hello,World!", (string)b.Run("BenchHeard"));
         }
     }
 }
