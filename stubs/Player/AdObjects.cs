@@ -1,7 +1,8 @@
 // The menus scene's ad objects (part of "EntryScene", called from MenusScene.Build): the ad manager's global-config
 // ids (the ad plan the server keeps under them), the two ad services with the layouts the game carries, the store
 // object they listen to for the remove-ads purchase, the named image caches, the banner cycler in the main menu's ad
-// slot (and the cycler prefab AdBuilder copies), and the interstitial dialog with its notifier under the DialogManager.
+// slot with its ad and challenge renderers (and the cycler prefab AdBuilder copies), and the interstitial dialog with
+// its notifier under the DialogManager.
 using System.Collections.Generic;
 using UnityEngine;
 using Valtelor;
@@ -50,13 +51,17 @@ public static class AdObjects
             menus.caches.caches.Add(new ImageCache { cacheName = name, defaultImage = new Texture2D(1, 1),
                 SaveAssetsToDisc = name == "ProfileImages" || name.StartsWith("Valtelor/") });
 
-        // the main menu's ad slot: a banner at the bottom, any network the ad plan names, a new ad every 5 s
+        // the main menu's ad slot: a banner at the bottom, any network the ad plan names, a new ad every 5 s; the
+        // player's open challenges take every other turn (missionToAdRatio: the share of ads, in %)
         GameObject slot = new GameObject("AdSlot");
         slot.transform.parent = mainMenu.transform;
         slot.AddComponent<AdRenderScript>();
+        slot.AddComponent<DoodleMissionRendererScript>();
         AdCycler cycler = slot.AddComponent<AdCycler>();
         cycler.cycleAtStartup = true;
         cycler.adCycleRefresh = 5f;
+        cycler.allowMissions = true;
+        cycler.missionToAdRatio = 50f;
 
         // the interstitial dialog (IMGUI, tag "Dialog") with its full-screen cycler, and the notifier that opens it
         GameObject dialog = new GameObject("InterstitialAdDialog");

@@ -127,6 +127,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBannerSlotTakesTurnsWithAChallengeWhoseBannerOpensTheMissionPreview()
+        {
+            Plan("VALTELOR");
+            Ad(1);
+            long mission;
+            lock (store.Lock)
+            {
+                long bea = (long)store.Put("accounts", JObject.Parse("{name:'bea', email:'bea@example.com', password:'pw'}"))["accountId"];
+                mission = (long)store.Put("missions", JObject.Parse("{title:'Cup', games:[{packs:[{levels:[{name:'L1'}]}]}]}"))["missionId"];
+                store.Put("invites", JObject.FromObject(new { missionId = mission, accountId = bea, status = "INVITED", updated = Store.Now }));
+            }
+            StartScene();
+            new GameObject("LogIn").AddComponent<LogInHandler>().onLogInClicked("bea@example.com", "pw");
+            Until(() => MissionService.Instance.MissionsAvailable);
+            Until(() => Slot.currentMission != null && Slot.currentAd == null);
+            Assert.Equal(mission, Slot.currentMission.Mission.missionId);
+            Until(() => Slot.currentAd != null && Slot.currentMission == null);   // then an ad, in turn
+            Until(() => Slot.currentMission != null);
+            EngineHost.Tap(new Vector2(640, 40));   // on the banner at the bottom of the screen
+            Frames(3);
+            Assert.Equal((int)mission, MenuManager.Instance.MissionId);
+            Assert.True(GameObject.Find("MissionPreviewMenu") != null);
+        }
+
+        [Fact]
         public void AdClickOpensTheTrackingUrlAndScoresTheAdOnTheServer()
         {
             Plan("VALTELOR");

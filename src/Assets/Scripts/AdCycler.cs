@@ -8,6 +8,8 @@ namespace Valtelor
     /// Every adCycleRefresh seconds it asks the ad manager for the next ad, prepares it and, once its image is
     /// ready, makes it the current ad. With renderSelf it draws itself through its AdRenderScript,
     /// otherwise its owner calls Render(rect) (InterstitialAdDialog).
+    /// With allowMissions, a turn the ad manager says not to fetch an ad for (ShouldFetchAd) shows the profile's next open
+    /// mission instead, as a challenge banner drawn by its DoodleMissionRendererScript.
     /// </summary>
     public class AdCycler : MonoBehaviour
     {
@@ -25,6 +27,8 @@ namespace Valtelor
         public GoogleMobileAds.Api.AdPosition adMobAdPosition = GoogleMobileAds.Api.AdPosition.Bottom;
         public float missionToAdRatio = 0;
         public AdRenderScript adRenderer;
+        public DoodleMissionRendererScript missionRenderer;
+        public MissionWrapper currentMission;
 
         public AdWrapper currentAd;
         public AdWrapper nextAd;
@@ -35,10 +39,10 @@ namespace Valtelor
 
         public AdWrapper CurrentAd { get { return currentAd; } }
 
-        /// <summary>Share of missions among the items shown so far (0..1).</summary>
+        /// <summary>Share of ads among the items shown so far (0..1): ShouldFetchAd fetches an ad while it is at most missionToAdRatio %.</summary>
         public float CurrentRatio
         {
-            get { return (adsShown + missionsShown) == 0 ? 0f : (float)missionsShown / (adsShown + missionsShown); }
+            get { return (adsShown + missionsShown) == 0 ? 0f : (float)adsShown / (adsShown + missionsShown); }
         }
 
         public bool EnableCycling
@@ -64,6 +68,7 @@ namespace Valtelor
         void Start()
         {
             if (adRenderer == null) adRenderer = GetComponent<AdRenderScript>();
+            if (missionRenderer == null) missionRenderer = GetComponent<DoodleMissionRendererScript>();
             if (cycleAtStartup) enable();
         }
 
@@ -79,6 +84,7 @@ namespace Valtelor
             if (ValtelorAdManager.Instance != null) ValtelorAdManager.Instance.HideAd(this);
             currentAd = null;
             nextAd = null;
+            currentMission = null;
         }
 
         private IEnumerator StartRequestingAds()
@@ -110,6 +116,10 @@ namespace Valtelor
                     return;
                 }
             }
+            else if (nextAd == null && MissionService.Instance.MissionsAvailable)
+            {
+                ShowMission();
+            }
             Invoke("requestAndPlaceAds", adCycleRefresh);
         }
 
@@ -118,6 +128,7 @@ namespace Valtelor
             if (nextAd == null || !CheckAdReady(nextAd)) return;
 
             AdWrapper previous = currentAd;
+            currentMission = null;
             currentAd = nextAd;
             nextAd = null;
             if (previous != null && previous != currentAd) ValtelorAdManager.Instance.HideAd(previous);
@@ -142,6 +153,18 @@ namespace Valtelor
                 CancelInvoke("requestAndPlaceAds");
                 Invoke("requestAndPlaceAds", 0.1f);
             }
+        }
+
+        // The profile's open missions (as MissionService.MissionsAvailable counts them) take turns in the slot.
+        private void ShowMission()
+        {
+            System.Collections.Generic.List<DefaultMission> open = MenuManager.Instance.profiles.currentProfile.missions
+                .FindAll(m => m.missionId != 0 && !m.completed && !m.ReadyForDeletion);
+            if (currentAd != null) ValtelorAdManager.Instance.HideAd(currentAd);
+            currentAd = null;
+            currentMission = new MissionWrapper(open[missionsShown % open.Count]);
+            missionsShown++;
+            Debug.Log(string.Format("AdCycler: showing mission {0} ({1})", currentMission.Mission.missionId, adType));
         }
 
         private bool CheckAdReady(AdWrapper ad)
@@ -179,6 +202,17 @@ namespace Valtelor
 
         void OnGUI()
         {
+            if (renderSelf && currentMission != null && missionRenderer != null)
+            {
+                MessageParams mission = new MessageParams("RenderMission");
+                mission["ObjectToRender"] = currentMission;
+                mission["LayoutType"] = adType;
+                mission["ScreenPosition"] = screenPosition;
+                mission["Alignment"] = alignment;
+                mission["Scale"] = scale;
+                missionRenderer.RenderWrapper(mission);
+                return;
+            }
             if (!renderSelf || currentAd == null || currentAd.adService != AdServices.VALTELOR || adRenderer == null) return;
 
             MessageParams message = new MessageParams("RenderAd");
