@@ -31,7 +31,7 @@ namespace Game.Tests
             Host = "http://127.0.0.1:" + port;
         }
 
-        public override void Dispose() { base.Dispose(); backend.Stop(); }
+        public override void Dispose() { GoogleIAB.TestPurchaseHandler = null; base.Dispose(); backend.Stop(); }
 
         void Plan(string banner, string full = "VALTELOR")
         {
@@ -181,17 +181,33 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RemoveAdsFlagStopsBothServicesAndAnUnpaidPurchaseLeavesThemRunning()
+        public void RemoveAdsUnpaidLeavesBothServicesRunningAndPaidWithAReceiptStopsThem()
         {
             Plan("ADMOB,VALTELOR");
+            lock (store.Lock)
+            {
+                store.Put("accounts", JObject.Parse("{name:'bea', email:'bea@example.com', password:'pw'}"));
+                store.Put("purchaseItems", JObject.Parse("{name:'No ads', purchaseCode:'disable_ads_android', purchaseType:'GOOGLE', price:'1.99'}"));
+            }
             StartScene();
-            Until(() => ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
-            IAPSingleton.Instance.purchaseScript.PurchaseProduct(new PurchaseItemData { PurchaseCode = "disable_ads" });
+            new GameObject("LogIn").AddComponent<LogInHandler>().onLogInClicked("bea@example.com", "pw");
+            Until(() => MenuManager.Instance.LoginStatus && ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
+            InAppPurchaseScript shop = IAPSingleton.Instance.purchaseScript;
+            shop.Init(false, false);
+            Until(() => !shop.FetchingProducts);
+            PurchaseItemData noAds = Assert.Single(shop.products);
+            shop.PurchaseProduct(noAds);   // the store answers unpaid
             Frames(5);
             Assert.Equal(0, PlayerPrefs.GetInt("AdsDisabled", 0));
             Assert.True(ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
 
-            PlayerPrefs.SetInt("AdsDisabled", 1);   // what the services' purchase handler stores for a paid "disable_ads"
+            // the store pays, and its side registers the receipt with the server
+            GoogleIAB.TestPurchaseHandler = sku => new GooglePurchase { productId = sku, purchaseToken = "token-1", originalJson = "{}" };
+            using (var http = new System.Net.Http.HttpClient())
+                http.PostAsync(Host + "/_state/receipts", new System.Net.Http.StringContent(
+                    "{receiptToken:'token-1', purchaseCode:'disable_ads_android', purchaseProvider:'GOOGLE'}")).Result.EnsureSuccessStatusCode();
+            shop.PurchaseProduct(noAds);
+            Until(() => PlayerPrefs.GetInt("AdsDisabled", 0) == 1);
             Frames(2);
             Assert.False(ValtelorAdService.Instance.isEnabled || AdMobService.Instance.isEnabled);
             ValtelorAdManager.Instance.StartServices();
