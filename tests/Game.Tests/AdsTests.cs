@@ -139,8 +139,12 @@ namespace Game.Tests
                 store.Put("invites", JObject.FromObject(new { missionId = mission, accountId = bea, status = "INVITED", updated = Store.Now }));
             }
             StartScene();
-            new GameObject("LogIn").AddComponent<LogInHandler>().onLogInClicked("bea@example.com", "pw");
-            Until(() => MissionService.Instance.MissionsAvailable);
+            // logged in from the profile screen (the main menu and its slot go away and come back)
+            foreach (string press in new[] { "MainMenu.OnClickProfile", "ProfileMenu.OnClickLogin" }) { GameObject.Find(press.Split('.')[0]).SendMessage(press.Split('.')[1]); Frames(3); }
+            GameObject.Find("emailField").GetComponent<UIInput>().value = "bea@example.com";
+            GameObject.Find("passwordField").GetComponent<UIInput>().value = "pw";
+            GameObject.Find("ProfileMenu").SendMessage("OnClickSave");
+            Until(() => MissionService.Instance.MissionsAvailable && GameObject.Find("MainMenu") != null);
             Until(() => Slot.currentMission != null && Slot.currentAd == null);
             Assert.Equal(mission, Slot.currentMission.Mission.missionId);
             Until(() => Slot.currentAd != null && Slot.currentMission == null);   // then an ad, in turn
@@ -148,7 +152,8 @@ namespace Game.Tests
             EngineHost.Tap(new Vector2(640, 40));   // on the banner at the bottom of the screen
             Frames(3);
             Assert.Equal((int)mission, MenuManager.Instance.MissionId);
-            Assert.True(GameObject.Find("MissionPreviewMenu") != null);
+            MissionDetailActions preview = GameObject.Find("MissionPreviewMenu").GetComponent<MissionDetailActions>();
+            Until(() => preview.title.text == "Cup");
         }
 
         [Fact]

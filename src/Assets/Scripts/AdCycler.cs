@@ -34,6 +34,7 @@ namespace Valtelor
         public AdWrapper nextAd;
 
         private bool cyclingEnabled;
+        private bool started;
         private int adsShown;
         private int missionsShown;
 
@@ -69,7 +70,14 @@ namespace Valtelor
         {
             if (adRenderer == null) adRenderer = GetComponent<AdRenderScript>();
             if (missionRenderer == null) missionRenderer = GetComponent<DoodleMissionRendererScript>();
+            started = true;
             if (cycleAtStartup) enable();
+        }
+
+        // A slot that cycles from startup cycles again whenever its screen comes back (OnDisable stops it).
+        void OnEnable()
+        {
+            if (started && cycleAtStartup) EnableCycling = true;
         }
 
         public void enable()

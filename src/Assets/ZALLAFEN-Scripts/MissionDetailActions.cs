@@ -56,6 +56,7 @@ public class MissionDetailActions : MonoBehaviour, IMenuVisibilty
 
 	public void OnShow()
 	{
+		if (missionId == 0) missionId = MenuManager.Instance.MissionId;   // opened by a challenge banner, not a list row
 		ZERO_DATE = new DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime();
 		ValtelorAPI.onGetMissionException += OnException;
 		ValtelorAPI.onGetMissionFailure += OnFailure;
@@ -90,6 +91,7 @@ public class MissionDetailActions : MonoBehaviour, IMenuVisibilty
 	public void OnHide()
 	{
 		CleanupEvents();
+		missionId = 0;
 	}
 
 	public void OnDisable()
