@@ -1,8 +1,8 @@
 // The menus scene's ad objects (part of "EntryScene", called from MenusScene.Build): the ad manager's global-config
-// ids (the ad plan the server keeps under them), the two ad services with the layouts the game carries (they listen to
-// the scene's store object, IAPSingleton, for the remove-ads purchase), the named image caches, the banner cycler in
-// the main menu's ad slot with its ad and challenge renderers (and the cycler prefab AdBuilder copies), and the
-// interstitial dialog with its notifier under the DialogManager.
+// ids (the ad plan the server keeps under them), the two ad services with the layouts the game carries, the store
+// object they listen to for the remove-ads purchase, the named image caches, the banner cycler in the main menu's ad
+// slot with its ad and challenge renderers (and the cycler prefab AdBuilder copies), and the interstitial dialog with
+// its notifier under the DialogManager.
 using System.Collections.Generic;
 using UnityEngine;
 using Valtelor;
@@ -35,6 +35,10 @@ public static class AdObjects
         GameObject prefab = EngineHost.MakeAsset(new GameObject("AdCycler"));
         prefab.AddComponent<AdRenderScript>();
         manager.adCyclerGameObject = prefab.AddComponent<AdCycler>();
+
+        GameObject store = new GameObject("IAPSingleton");
+        store.SetActive(false);
+        store.AddComponent<IAPSingleton>().purchaseScript = store.AddComponent<InAppPurchaseScript>();
 
         GameObject services = new GameObject("AdServices");
         services.SetActive(false);
@@ -76,6 +80,7 @@ public static class AdObjects
         interstitial.adCycler.renderSelf = false;
         dialogManager.AddComponent<InterstitialNotifier>();
 
+        store.SetActive(true);
         services.SetActive(true);
     }
 }
