@@ -31,7 +31,7 @@ namespace Game.Tests
             Host = "http://127.0.0.1:" + port;
         }
 
-        public override void Dispose() { base.Dispose(); backend.Stop(); }
+        public override void Dispose() { GoogleIAB.TestPurchaseHandler = null; base.Dispose(); backend.Stop(); }
 
         void Plan(string banner, string full = "VALTELOR")
         {
@@ -127,6 +127,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBannerSlotTakesTurnsWithAChallengeWhoseBannerOpensTheMissionPreview()
+        {
+            Plan("VALTELOR");
+            Ad(1);
+            long mission;
+            lock (store.Lock)
+            {
+                long bea = (long)store.Put("accounts", JObject.Parse("{name:'bea', email:'bea@example.com', password:'pw'}"))["accountId"];
+                mission = (long)store.Put("missions", JObject.Parse("{title:'Cup', games:[{packs:[{levels:[{name:'L1'}]}]}]}"))["missionId"];
+                store.Put("invites", JObject.FromObject(new { missionId = mission, accountId = bea, status = "INVITED", updated = Store.Now }));
+            }
+            StartScene();
+            // logged in from the profile screen (the main menu and its slot go away and come back)
+            foreach (string press in new[] { "MainMenu.OnClickProfile", "ProfileMenu.OnClickLogin" }) { GameObject.Find(press.Split('.')[0]).SendMessage(press.Split('.')[1]); Frames(3); }
+            GameObject.Find("emailField").GetComponent<UIInput>().value = "bea@example.com";
+            GameObject.Find("passwordField").GetComponent<UIInput>().value = "pw";
+            GameObject.Find("ProfileMenu").SendMessage("OnClickSave");
+            Until(() => MissionService.Instance.MissionsAvailable && GameObject.Find("MainMenu") != null);
+            Until(() => Slot.currentMission != null && Slot.currentAd == null);
+            Assert.Equal(mission, Slot.currentMission.Mission.missionId);
+            Until(() => Slot.currentAd != null && Slot.currentMission == null);   // then an ad, in turn
+            Until(() => Slot.currentMission != null);
+            EngineHost.Tap(new Vector2(640, 40));   // on the banner at the bottom of the screen
+            Frames(3);
+            Assert.Equal((int)mission, MenuManager.Instance.MissionId);
+            MissionDetailActions preview = GameObject.Find("MissionPreviewMenu").GetComponent<MissionDetailActions>();
+            Until(() => preview.title.text == "Cup");
+        }
+
+        [Fact]
         public void AdClickOpensTheTrackingUrlAndScoresTheAdOnTheServer()
         {
             Plan("VALTELOR");
@@ -156,17 +186,33 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RemoveAdsFlagStopsBothServicesAndAnUnpaidPurchaseLeavesThemRunning()
+        public void RemoveAdsUnpaidLeavesBothServicesRunningAndPaidWithAReceiptStopsThem()
         {
             Plan("ADMOB,VALTELOR");
+            lock (store.Lock)
+            {
+                store.Put("accounts", JObject.Parse("{name:'bea', email:'bea@example.com', password:'pw'}"));
+                store.Put("purchaseItems", JObject.Parse("{name:'No ads', purchaseCode:'disable_ads_android', purchaseType:'GOOGLE', price:'1.99'}"));
+            }
             StartScene();
-            Until(() => ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
-            IAPSingleton.Instance.purchaseScript.PurchaseProduct(new PurchaseItemData { PurchaseCode = "disable_ads" });
+            new GameObject("LogIn").AddComponent<LogInHandler>().onLogInClicked("bea@example.com", "pw");
+            Until(() => MenuManager.Instance.LoginStatus && ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
+            InAppPurchaseScript shop = IAPSingleton.Instance.purchaseScript;
+            shop.Init(false, false);
+            Until(() => !shop.FetchingProducts);
+            PurchaseItemData noAds = Assert.Single(shop.products);
+            shop.PurchaseProduct(noAds);   // the store answers unpaid
             Frames(5);
             Assert.Equal(0, PlayerPrefs.GetInt("AdsDisabled", 0));
             Assert.True(ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
 
-            PlayerPrefs.SetInt("AdsDisabled", 1);   // what the services' purchase handler stores for a paid "disable_ads"
+            // the store pays, and its side registers the receipt with the server
+            GoogleIAB.TestPurchaseHandler = sku => new GooglePurchase { productId = sku, purchaseToken = "token-1", originalJson = "{}" };
+            using (var http = new System.Net.Http.HttpClient())
+                http.PostAsync(Host + "/_state/receipts", new System.Net.Http.StringContent(
+                    "{receiptToken:'token-1', purchaseCode:'disable_ads_android', purchaseProvider:'GOOGLE'}")).Result.EnsureSuccessStatusCode();
+            shop.PurchaseProduct(noAds);
+            Until(() => PlayerPrefs.GetInt("AdsDisabled", 0) == 1);
             Frames(2);
             Assert.False(ValtelorAdService.Instance.isEnabled || AdMobService.Instance.isEnabled);
             ValtelorAdManager.Instance.StartServices();
