@@ -41,7 +41,6 @@ public static class GameplayScene
         gc.AddComponent<ScoreHandler>().settings = ScriptableObject.CreateInstance<ScoreSettings>();
         gc.AddComponent<HintExtension>();
         game.settings = Settings();
-        game.soundFX = gc.AddComponent<AudioSource>();
         game.musicFX = gc.AddComponent<AudioSource>();
         game.GameCamera = cam;
         game.terrainRoot = terrainRoot;
@@ -59,7 +58,7 @@ public static class GameplayScene
         commands.settingsCommand = ScriptableObject.CreateInstance<CommandSettings>();
 
         AudioManager audio = Make("AudioManager", null).AddComponent<AudioManager>();
-        audio.gameObject.AddComponent<AudioSource>();
+        game.soundFX = audio.gameObject.AddComponent<AudioSource>();   // the effects the settings' sound volume governs
         audio.gameController = game;
         game.audioManager = rule.audioManager = audio;
 
@@ -274,8 +273,8 @@ public static class GameplayScene
             }
             agent.audioScript = go.AddComponent<UnitAudioScript>();
             agent.audioScript.audioGroups = new[] {
-                new UnitAudioScript.AudioGroup { type = UnitAudioScript.AudioType.Shoot, clips = new AudioClip[0] },
-                new UnitAudioScript.AudioGroup { type = UnitAudioScript.AudioType.Death, clips = new AudioClip[0] } };
+                new UnitAudioScript.AudioGroup { type = UnitAudioScript.AudioType.Shoot, clips = new[] { new AudioClip { name = "Shoot" } } },
+                new UnitAudioScript.AudioGroup { type = UnitAudioScript.AudioType.Death, clips = new[] { new AudioClip { name = "Death" } } } };
             go.AddComponent<Rigidbody>().useGravity = false;
             go.AddComponent<CapsuleCollider>().radius = 0.5f;
             go.AddComponent<StandardUnitStatScript>();

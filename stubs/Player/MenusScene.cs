@@ -68,7 +68,10 @@ public static class MenusScene
         Menu<SettingsActions>(root, "SettingsMenu");
         SettingsGameActions game = Menu<SettingsGameActions>(root, "SettingsGameMenu");
         GameObject music = new GameObject("MenuMusic");
-        music.AddComponent<AudioSource>();
+        music.AddComponent<AudioSource>().clip = Resources.Load<AudioClip>("Configurations/Audio/MenuMusic");
+        music.AddComponent<MessageListener>();
+        music.AddComponent<AudioController>();
+        music.AddComponent<MenuMusicRemote>();   // bgSoundURL blank: the music is the source's own clip
         game.musicObjects = new[] { music };
         On(game.musicSlider, game, "OnChangeMusic");
         Toggles(game, 1, "plays05:OnClick5", "plays10:OnClick10", "plays15:OnClick15", "plays20:OnClick20");

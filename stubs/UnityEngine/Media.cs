@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering, texture, sound and animation types. Nothing is drawn or heard: textures hold their
 // size, pixels and image bytes (PNG/JPEG size read from the header, PNG really encoded), sources and animations hold
-// their play state.
+// their play state (a source writes what it plays to the console).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -170,10 +170,12 @@ namespace UnityEngine
         public float volume = 1f, time;
         bool playing;
         public bool isPlaying { get { return playing; } }
-        public void Play() { playing = clip != null; }
+        // no speaker: what would be heard is written to the console
+        public void Play() { playing = clip != null; if (playing) Heard(clip, volume); }
         public void Stop() { playing = false; }
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
+        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
+        public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) Heard(c, volume * volumeScale); }
+        static void Heard(AudioClip c, float v) { Console.Out.WriteLine("[sound] " + c.name + " at volume " + v.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)); }
     }
 
     public class AnimationClip : Object

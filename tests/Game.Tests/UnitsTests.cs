@@ -9,10 +9,9 @@ namespace Game.Tests
     // the dialogs they open, driven through the game's own scripts (the AI opponent is stopped unless a test needs it).
     public class UnitsTests : TestHost
     {
-        static GameController StartMatch(bool ai = false)
+        static GameController StartMatch(bool ai = false, bool menusLoaded = false)
         {
-            EngineHost.LoadScene("EntryScene");
-            Frames(1);
+            if (!menusLoaded) { EngineHost.LoadScene("EntryScene"); Frames(1); }
             BGUtilities.levelSettings = null;   // as a fresh start of the program has them
             ChangeTower.towerTypes = null;
             SceneLoader.SetGamePlayToHumanVsAI();
@@ -54,6 +53,7 @@ namespace Game.Tests
                 UnitTypesEnum.SaboM, UnitTypesEnum.SaboF, UnitTypesEnum.TechM, UnitTypesEnum.TechF, UnitTypesEnum.Tank, UnitTypesEnum.Heli })
                 Assert.Single(Units(p1), u => u.unitTypeEnum == t);
             Assert.Equal("10/30", GameObject.Find("HUD/Units/Value").GetComponent<UILabel>().text);
+            Assert.Equal("50", GameObject.Find("HUD/Score/Value").GetComponent<UILabel>().text);   // 5 a unit spawned
             EngineHost.Advance(5f);
             Assert.Equal(10, Stationed(p1.teamBase, p1));
         }
@@ -221,6 +221,58 @@ namespace Game.Tests
             MessengerService.Instance.PostMessage(UnitInfo.MASS_DESTROY_UNITS, MessageMode.Immediate);
             Frames(1);
             Assert.True(p1.teamBase != null && p2.teamBase != null);
+        }
+
+        [Fact]
+        public void TheMenuMusicAndAUnitsAttackSoundPlayAtTheVolumesTheSettingsHold()
+        {
+            PlayerPrefs.SetFloat(FFConstants.MUSIC_VALUE, 0.3f);
+            PlayerPrefs.SetFloat(FFConstants.SOUND_VALUE, 0.4f);
+            EngineHost.LoadScene("EntryScene");
+            EngineHost.Advance(0.3f);   // MenuMusicRemote's "UpdateAudioClip" is delivered
+            AudioSource music = GameObject.Find("MenuMusic").GetComponent<AudioSource>();
+            Assert.True(music.isPlaying);
+            Assert.Equal(0.3f, music.volume);
+
+            GameController game = StartMatch(false, true);
+            Team p1 = game.leftSide_Team;
+            game.rightSide_Team.baseSpawner.BuildOutpost(p1.teamBase.transform.position + new Vector3(3f, 0f, 0f));
+            GameObject.Find("HUD/SpawnBrute").SendMessage("SpawnBrute");
+            AudioSource effects = AudioManager.Instance.GetComponent<AudioSource>();
+            for (int i = 0; i < 200 && effects.clip == null; i++) Frames(1);
+            Assert.Equal("Shoot", effects.clip.name);   // the brutes attack the enemy outpost beside their base
+            Assert.Equal(0.4f, effects.volume);
+        }
+
+        [Fact]
+        public void TheChallengeCountdownRunsInRealTimeHoldsWhilePausedAndTakesTheTimeBonus()
+        {
+            EngineHost.LoadScene("EntryScene");
+            Frames(1);
+            EngineHost.LoadScene("ChallengeGamePlay");
+            Frames(3);
+            ChallengeGameController game = (ChallengeGameController)GameController.Instance;
+            UILabel label = game.challengeTimer.timerLabel;
+            Assert.Equal("01:00", label.text);   // the default level: 60 s
+            EngineHost.SceneObjects.Select(g => g.GetComponent<BasicDialogActions>()).First(d => d != null && d.gameObject.activeInHierarchy).OnClickOk();
+            RealTime(1.2f);
+            int left = Seconds(label.text);
+            Assert.InRange(left, 57, 59);
+            game.OnCheatButtonClicked();           // the time-bonus offer pauses the countdown
+            RealTime(3f);
+            MessengerService.Instance.PostMessage("OnBuyAccuracyBonusClicked", MessageMode.Immediate);
+            RealTime(0.1f);
+            Assert.InRange(Seconds(label.text), left + 9, left + 10);   // not drained by the 3 s paused
+            Assert.False(game.challengeTimer.HasExpired);
+        }
+
+        static int Seconds(string mmss) { return int.Parse(mmss.Substring(0, 2)) * 60 + int.Parse(mmss.Substring(3, 2)); }
+
+        // frames paced at the game's frame step in real time, as the device runs them (the timer reads the clock)
+        static void RealTime(float seconds)
+        {
+            System.DateTime end = System.DateTime.Now.AddSeconds(seconds);
+            while (System.DateTime.Now < end) { EngineHost.Frame(); System.Threading.Thread.Sleep((int)(EngineHost.FrameStep * 1000)); }
         }
 
         class Probe : ACommand
