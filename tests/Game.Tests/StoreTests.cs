@@ -186,6 +186,18 @@ namespace Game.Tests
             Assert.Contains("Facebook Share - Link: " + host + "/invite/", console.ToString());
         }
 
+        // The link's level comes back in the shared levels (mission 0, game 0, pack -2) and is the one to preview; the
+        // preview menu it then navigates to is not in this game (NavigationSettings has no LevelPreview scene).
+        [Fact]
+        public void ALevelLinkFetchesThatLevelFromTheServerToPreview()
+        {
+            lock (store.Lock) store.Put("missions", JObject.Parse("{'missionId':0,'games':[{'gameId':0,'packs':[{'packId':-2,'levels':[{'gameLevelId':77,'name':'Link level'}]}]}]}"));
+            Press("EtceteraContainer", "loadLevel", 77);
+            Until(() => MenuManager.Instance.levelToPreview != null);
+            Assert.Equal(77, MenuManager.Instance.levelToPreview.GameLevelId);
+            Assert.Same(MenuManager.Instance.levelToPreview, MenuManager.Instance.profiles.currentProfile.communityPack.Levels.Single());
+        }
+
         [Fact]
         public void LocationFromSettingsStartsTheServiceWhichADeviceWithoutGpsTurnsOff()
         {
