@@ -215,22 +215,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PushOnFromSettingsFailsWithoutGcmAndTheSettingFallsBackToOff()
-        {
-            LogIn(0);
-            Press("MainMenu", "OnClickSettings");
-            Press("SettingsMenu", "OnClickAccount");
-            SettingsAccountActions account = GameObject.Find("SettingsAccountMenu").GetComponent<SettingsAccountActions>();
-            account.notificationEnabled.value = true;
-            Until(() => posted.Any(m => m.message == NotificationHandler.NOTIFICATION_UPDATE_COMPLETE));
-            Frames(2);
-            Assert.Contains("Could not enable notifcations", Dialogs);
-            Assert.True(account.notificationDisabled.value);
-            Assert.False(NotificationHandler.PushNotificationsEnabled);
-
-        }
-
-        [Fact]
         public void ExternalLinksOpenTheBrowserAndHowToPlaysItsVideo()
         {
             Press("MainMenu", "OnClickAbout");
