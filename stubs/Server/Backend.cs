@@ -558,6 +558,7 @@ namespace StandIn.Server
             {
                 var go = new JObject();
                 foreach (var p in g.Properties()) if (p.Name != "packs") go[p.Name] = p.Value.DeepClone();
+                if (go["sequenceType"] == null) go["sequenceType"] = "NONE";   // every game has one (the client parses it)
                 var packs = new JArray();
                 foreach (JObject pk in Store.Children(g, "packs").OfType<JObject>())
                 {
