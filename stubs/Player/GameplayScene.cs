@@ -66,7 +66,8 @@ public static class GameplayScene
         audio.gameController = game;
         game.audioManager = rule.audioManager = audio;
 
-        Team p1 = MakeTeam("Player1", Sides.PLAYER_1), p2 = MakeTeam("Player2", Sides.PLAYER_2);
+        // named as the stats dialog (EndQuarterDialogActions) finds them
+        Team p1 = MakeTeam("LeftSide_Team", Sides.PLAYER_1), p2 = MakeTeam("RightSide_Team", Sides.PLAYER_2);
         p1.GetComponent<AIPlayerAgentScript>().opponent = p2;
         p2.GetComponent<AIPlayerAgentScript>().opponent = p1;
         game.leftSide_Team = game.activeTeam = p1;
@@ -83,7 +84,7 @@ public static class GameplayScene
         Make("Round", hud).AddComponent<RoundUI>().roundValueLabel = Label("Value", hud.transform.Find("Round").gameObject);
         foreach (Team t in new[] { p1, p2 })
         {
-            BaseHealthIUI health = Make(t.name + " Base Health", hud).AddComponent<BaseHealthIUI>();
+            BaseHealthIUI health = Make((t == p1 ? "Player1" : "Player2") + " Base Health", hud).AddComponent<BaseHealthIUI>();
             health.team = t;
             health.roundValueLabel = Label("Value", health.gameObject);
         }
@@ -100,6 +101,7 @@ public static class GameplayScene
             b.AddComponent<UnitSpawnActions>();
         }
         StoreObjects.Gameplay(game, hud);
+        game.QuitDialogPrefab = game.ChoiceDialogPrefab;   // "Are you sure you want to quit...": YES / NO
         if (challenge)
         {
             ChallengeGameController cgc = (ChallengeGameController)game;
@@ -139,6 +141,7 @@ public static class GameplayScene
         Wire(reinforce);
         reinforce.specialActionOnDeploy = true;
         actions.stats.dialog = Dialog("Stats", dialogs, typeof(QuitGameButtonScript));
+        Stats(actions.stats.dialog.AddComponent<EndQuarterDialogActions>());
         actions.pause.dialog = Dialog("Pause", dialogs, typeof(ResumeGameButtonScript), typeof(QuitGameButtonScript), typeof(SaveGameButtonScript));
         actions.customDialogs = new DialogAlias[] { "Quit", "Save&Quit", "Disconnect" };
         foreach (DialogAlias alias in actions.customDialogs)
@@ -378,6 +381,21 @@ public static class GameplayScene
         GameObject selector = Make("Selector", parent);
         selector.layer = 10;
         return selector.AddComponent<BoxCollider>();
+    }
+
+    // the stats dialog's board (EndQuarterDialogActions): its title, each side's name, mascot and goals (stat 5), its back button
+    static void Stats(EndQuarterDialogActions end)
+    {
+        GameObject go = end.gameObject;
+        end.Title = go.transform.Find("Text").GetComponent<UILabel>();
+        end.LTeamName = Label("LeftName", go);
+        end.RTeamName = Label("RightName", go);
+        end.LTeamLogo = Make("LeftLogo", go).AddComponent<UISprite>();
+        end.RTeamLogo = Make("RightLogo", go).AddComponent<UISprite>();
+        end.LStat5 = Label("LeftGoals", go);
+        end.RStat5 = Label("RightGoals", go);
+        end.BackButton = Button("Back", go);
+        end.BackButtonLabel = end.BackButton.transform.Find("Label").GetComponent<UILabel>();
     }
 
     // a dialog: inactive, with its buttons (each a UIButton with a label and its action script) and a text label

@@ -64,6 +64,10 @@ public static class MenusScene
         root.AddComponent<DialogsActions>();
 
         Menu<MainMenuActions>(root, "MainMenu").gameObject.AddComponent<MessageListener>();
+        GameObject resume = new GameObject("ResumeButton");   // enabled while a game is saved (BG_LEVEL_SETTINGS)
+        resume.transform.parent = root.transform.Find("MainMenu");
+        resume.AddComponent<UIButton>();
+        resume.AddComponent<ResumeSavedGameButtonScript>();
         Menu<GameModeActions>(root, "GameModeMenu");
         Menu<SettingsActions>(root, "SettingsMenu");
         SettingsGameActions game = Menu<SettingsGameActions>(root, "SettingsGameMenu");

@@ -154,6 +154,10 @@ namespace Game.Tests
             Assert.True(p1.wonGame);
             Assert.Equal(0f, Time.timeScale);
             Assert.True(GameObject.Find("GameDialogs").transform.Find("Stats").gameObject.activeSelf);
+            Assert.Equal("End of Game", Text("GameDialogs/Stats/Text"));
+            Assert.Equal(RuleController.Instance.numberOfEnemiesTouchBase.ToString(), Text("GameDialogs/Stats/LeftGoals"));
+            Assert.Equal("0", Text("GameDialogs/Stats/RightGoals"));
+            Assert.Equal("DONE", Text("GameDialogs/Stats/Back/Label"));
             Assert.Equal(1, BGUtilities.GetRoundNumber());
             Assert.Equal(p1.GetScore(), BGUtilities.GetAggregateScore());   // carried into the next round
             Assert.True(BGUtilities.GetTimePlayed() >= 10f);
@@ -235,10 +239,12 @@ namespace Game.Tests
 
             PlayerPrefs.SetInt("PLAYER_SKILL_LEVEL", 0);
             BGUtilities.SetRoundNumber(0);
-            GameObject button = new GameObject("Resume");
-            button.AddComponent<UIButton>();
-            button.AddComponent<ResumeSavedGameButtonScript>().ResumeGame();
-            EngineHost.LoadScene(MenuManager.Navigation.Game.sceneName);   // what the loader does on "LoadGameScene"
+            Menus();   // quit to the main menu: its resume button is on while a game is saved
+            Frames(2);
+            GameObject button = GameObject.Find("MainMenu/ResumeButton");
+            Assert.True(button.GetComponent<UIButton>().isEnabled);
+            button.SendMessage("ResumeGame");
+            for (int i = 0; i < 10 && !(Application.loadedLevelName == "GamePlay" && GameController.Instance != null); i++) Frames(1);
             Frames(3);
             game = GameController.Instance;
             Assert.Equal(base1, game.leftSide_Team.teamBase.transform.position);
@@ -247,6 +253,18 @@ namespace Game.Tests
             Assert.Equal(4, BGUtilities.GetRoundNumber());
             Assert.Equal("5", Text("HUD/Round/Value"));
             Assert.False(BGUtilities.IsResumingGame());
+        }
+
+        [Fact]
+        public void AChallengeKeepsTheLevelIdOfItsMission()
+        {
+            Menus();
+            MenuManager.Instance.LevelId = 7;   // as the challenge screen sets it for the mission's level
+            SceneLoader.SetGamePlayToChallenge();
+            EngineHost.LoadScene("ChallengeGamePlay");
+            Frames(3);
+            Assert.IsType<ChallengeGameController>(GameController.Instance);
+            Assert.Equal(7, MenuManager.Instance.LevelId);   // its score is filed under it
         }
 
         [Fact]

@@ -38,7 +38,9 @@ public class ChallengeGameController : GameController
 
         this.InitializeFromGameLevelData();
 
+	    int missionLevelId = MenuManager.Instance.LevelId;   // base.Start sets the single-player round's level id
 	    base.Start();
+	    MenuManager.Instance.LevelId = missionLevelId;
 
 		this.messageListener.AddMessageAction ("OnClickRetryChallenge", new ListenerAction(OnClickRetryChallenge));
 
