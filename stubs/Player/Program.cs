@@ -1,6 +1,6 @@
 // Stand-in for the Unity player: loads the first scene, runs frames, and takes one command a line from stdin:
 // send <object> <method> [arg|@object] | set <object> <component>.<field> <value> | key <KeyCode> | tap <x> <z> |
-// wait <seconds> | show (menus, dialogs, label texts, pictures) | quit. End of input = quit.
+// pause [off] | wait <seconds> | show (menus, dialogs, label texts, pictures) | quit. End of input = quit.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -68,6 +68,7 @@ public static class Program
                     Set(c, cf[1], rest ?? "");
                     break;
                 }
+            case "pause": EngineHost.Pause(w.Length < 2 || w[1] != "off"); break;   // the app to the background and back (home button)
             case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
             case "tap": EngineHost.Tap(new Vector2(Float(w[1]), Float(w[2]))); break;
             case "wait":
