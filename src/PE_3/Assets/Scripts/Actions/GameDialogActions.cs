@@ -88,7 +88,7 @@ public class GameDialogActions : MonoBehaviour
 
     private void AddDialog(DialogAlias dialog)
     {
-        if (dialog != null && dialog.dialog != null) // an alias the scene gave no dialog stays out
+        if (dialog != null)
         {
             aliasedDialogs[dialog.alias] = dialog.dialog;
         }
@@ -97,7 +97,7 @@ public class GameDialogActions : MonoBehaviour
     private GameObject GetDialog(string alias)
     {
         GameObject result = null;
-        if (alias != null) aliasedDialogs.TryGetValue(alias, out result);
+        aliasedDialogs.TryGetValue(alias, out result);
         return result;
     }
 
@@ -146,7 +146,6 @@ public class GameDialogActions : MonoBehaviour
     private void ShowDialog(GameObject dialog, MessageParams msg)
     {
         // show dialog...
-        if (dialog == null) return;
         dialog.SetActive(true);
         dialog.BroadcastMessage("Setup", msg);
     }
@@ -154,7 +153,7 @@ public class GameDialogActions : MonoBehaviour
     private void HideDialog(GameObject dialog)
     {
         // hide dialog
-        if (dialog != null) dialog.SetActive(false);
+        dialog.SetActive(false);
     }
 }
 
