@@ -288,7 +288,7 @@ public sealed class NavigationSettings : ScriptableObject
         while (backStack.Count > 0)
         {
             bso = backStack.pop();
-            if (bso.MenuName == menu.menuName)
+            if (bso.MenuName.Equals(menu.menuName))
             {
                 break;
             }
