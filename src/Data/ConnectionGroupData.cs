@@ -24,8 +24,8 @@ public class ConnectionGroupData
     [XmlElement("groupType", Type = typeof(string))]
     public string groupType;
 
-    [XmlElement("groupPermissions", Type = typeof(GroupPermissionsData))]
-    public GroupPermissionsData groupPermissions;
+    [XmlElement("groupPermissions", Type = typeof(PermissionsData))]
+    public PermissionsData groupPermissions;
 
     [XmlElement("connectionGroupId", Type = typeof(int))]
     public int connectionGroupId;
@@ -53,7 +53,7 @@ public class ConnectionGroupData
             groupType = response.getGroupType();
             if (response.groupPermissions != null)
             {
-                groupPermissions = (GroupPermissionsData)response.groupPermissions;
+                groupPermissions = (PermissionsData)response.groupPermissions;
             }
             connectionGroupId = response.connectionGroupId;
         }
@@ -91,7 +91,7 @@ public class ConnectionGroupData
             connectionGroup.thumbnailURL = response.thumbnailURL;
             connectionGroup.ownerId = response.ownerId;
             connectionGroup.groupType = response.groupType;
-            connectionGroup.groupPermissions = (GroupPermissions)response.groupPermissions;
+            connectionGroup.groupPermissions = (PermissionResponse)response.groupPermissions;
             connectionGroup.connectionGroupId = response.connectionGroupId;
         }
 

@@ -73,9 +73,6 @@ namespace Valtelor
         [XmlElement("inviteStatus", Type = typeof(string))]
         public string inviteStatus = string.Empty;
 
-        [XmlElement("missionType", Type = typeof(string))]
-        public string missionType = string.Empty;
-
         [XmlElement("owner", Type = typeof(AccountShortResponse))]
         public AccountShortResponse owner;
 
@@ -109,7 +106,6 @@ namespace Valtelor
             this.title = mission.getTitle();
             this.description = mission.getDescription();
             this.inviteStatus = mission.inviteStatus;
-            this.missionType = mission.missionType;
             if (mission.missionInvite != null)
             {
                 this.owner = mission.missionInvite.owner;
@@ -233,12 +229,6 @@ namespace Valtelor
         [XmlElement("sequenceType", Type = typeof(string))]
         public string sequenceType = string.Empty;
 
-        [XmlElement("costToRedeem", Type = typeof(long))]
-        public long costToRedeem;
-
-        [XmlElement("packOrder", Type = typeof(long))]
-        public long packOrder;
-
         [XmlArray("tickets"), XmlArrayItem(typeof(TicketData))]
         public List<TicketData> tickets = new List<TicketData>();
 
@@ -285,8 +275,6 @@ namespace Valtelor
             this.backgroundLocation = pack.background == null ? null : pack.background.fullURL;
             this.authorOverride = pack.authorOverride;
             this.sequenceType = pack.sequenceType;
-            this.costToRedeem = pack.costToRedeem;
-            this.packOrder = pack.packOrder;
             this.updatedDate = pack.updatedDate;
             this.startDate = pack.startDate;
             this.endDate = pack.endDate;

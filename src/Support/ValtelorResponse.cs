@@ -69,14 +69,6 @@ namespace Valtelor.Services.Responses.Games
 
 namespace Valtelor.Services.Responses.Common
 {
-    public class GroupPermissions
-    {
-        public bool add;
-        public bool delete;
-        public bool read;
-        public bool write;
-    }
-
     public class Contact
     {
         public string email;

@@ -1,12 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// Generates the battlefield's height field: a coarse control layer plus two finer noise layers, each a grid of
-/// random heights (as many cells per side as its density) smoothly interpolated. The same densities give the
-/// same terrain, so a resumed game rebuilds the saved one.
+/// Generates the battlefield's height field: three layers (control, noise 1, noise 2), each a grid of random heights
+/// with as many cells per side as its density, smoothly interpolated and averaged. The same densities give the same
+/// terrain, so a resumed game rebuilds the saved one.
 /// </summary>
 public class CreateTerrain : MonoBehaviour
 {
+    private const int Resolution = 65;
+
     public Terrain terrain;
     public PlaceTrees placeTrees;
 
@@ -14,34 +16,22 @@ public class CreateTerrain : MonoBehaviour
     public int noiseDensity1 = 6;
     public int noiseDensity2 = 10;
 
-    [Range(0f, 1f)] public float controlWeight = 0.6f;
-    [Range(0f, 1f)] public float noiseWeight1 = 0.25f;
-    [Range(0f, 1f)] public float noiseWeight2 = 0.15f;
-    public int resolution = 65;
-
-    public float[,] heights { get; private set; }
-    private string generatedFor;
-
+    /// <summary>Builds the height field from the densities (the game always asks for a rebuild).</summary>
     public void Generate(bool rebuild)
     {
-        string key = controlDensity + "/" + noiseDensity1 + "/" + noiseDensity2;
-        if (!rebuild && heights != null && generatedFor == key)
-            return;
-
-        heights = new float[resolution, resolution];
-        AddLayer(controlDensity, controlWeight, 1);
-        AddLayer(noiseDensity1, noiseWeight1, 2);
-        AddLayer(noiseDensity2, noiseWeight2, 3);
-        generatedFor = key;
+        float[,] heights = new float[Resolution, Resolution];
+        AddLayer(heights, controlDensity, 1);
+        AddLayer(heights, noiseDensity1, 2);
+        AddLayer(heights, noiseDensity2, 3);
 
         if (terrain != null)
         {
-            terrain.terrainData.heightmapResolution = resolution;
+            terrain.terrainData.heightmapResolution = Resolution;
             terrain.terrainData.SetHeights(0, 0, heights);
         }
     }
 
-    private void AddLayer(int density, float weight, int layer)
+    private void AddLayer(float[,] heights, int density, int layer)
     {
         int cells = Mathf.Max(1, density);
         System.Random rnd = new System.Random(((controlDensity * 31 + noiseDensity1) * 31 + noiseDensity2) * 7 + layer);
@@ -50,16 +40,16 @@ public class CreateTerrain : MonoBehaviour
             for (int x = 0; x <= cells; x++)
                 grid[y, x] = (float)rnd.NextDouble();
 
-        for (int y = 0; y < resolution; y++)
+        for (int y = 0; y < Resolution; y++)
         {
-            for (int x = 0; x < resolution; x++)
+            for (int x = 0; x < Resolution; x++)
             {
-                float gx = x * cells / (float)(resolution - 1), gy = y * cells / (float)(resolution - 1);
+                float gx = x * cells / (float)(Resolution - 1), gy = y * cells / (float)(Resolution - 1);
                 int x0 = Mathf.Min((int)gx, cells - 1), y0 = Mathf.Min((int)gy, cells - 1);
                 float tx = Smooth(gx - x0), ty = Smooth(gy - y0);
                 float top = Mathf.Lerp(grid[y0, x0], grid[y0, x0 + 1], tx);
                 float bottom = Mathf.Lerp(grid[y0 + 1, x0], grid[y0 + 1, x0 + 1], tx);
-                heights[y, x] += weight * Mathf.Lerp(top, bottom, ty);
+                heights[y, x] += Mathf.Lerp(top, bottom, ty) / 3f;
             }
         }
     }

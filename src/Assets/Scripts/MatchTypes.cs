@@ -25,9 +25,7 @@ public enum DifficultySettingEnum { Easy = 0, Med = 1, Hard = 2, Pro = 3 }
 /// <summary>Values of BGUtilities.GetNetImpl(): which network layer carries the match.</summary>
 public static class NetImpl
 {
-    public const int NONE = -1;      // BGUtilities.NO_IMPLEMENTATION
     public const int TNET = 0;       // BGUtilities.TNET_IMPLEMENTATION
-    public const int PF_TNET = 1;    // BGUtilities.PF_TNET_IMPLEMENATION
 }
 
 public interface ICommand

@@ -47,11 +47,6 @@ public class MessageParams
         set { parameters[key] = value; }
     }
 
-    public int Count
-    {
-        get { return parameters.Count; }
-    }
-
     /// <summary>The parameter as T, or default(T) when it is missing or of another type.</summary>
     public T GetParameter<T>(string key)
     {

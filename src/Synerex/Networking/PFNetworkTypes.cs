@@ -81,8 +81,6 @@ namespace Synerex
 
 	public static class PFSessionRole
 	{
-		public const int RoleNone = 0;
-		public const int RoleHost = 1;
 		public const int RoleClient = 2;
 	}
 

@@ -7,7 +7,7 @@ namespace Valtelor.Services.Responses.Common
 	public class ConnectionGroupResponse : ConnectionGroupShortResponse
 	{
 		public string description;
-		public GroupPermissions groupPermissions;
+		public PermissionResponse groupPermissions;
 		public int ownerId;
 		[NonSerialized]
 		public List<ConnectionResponse> connections = new List<ConnectionResponse>();

@@ -168,7 +168,9 @@ public static class PFTNManager
     }
 }
 
-/// <summary>The PFTNet game server a host peer runs (PFTNet.TcpServer on PFTNManager.serverAddress:serverPort).</summary>
+/// <summary>The PFTNet game server a host peer runs (PFTNet.TcpServer on PFTNManager.serverAddress:serverPort).
+/// Start's port is FFClientPeer's fixed 15834, the default of PFTNManager.serverPort: the server listens on that
+/// setting, where the players connect; openPort (a router port mapping) has no part on one machine.</summary>
 public static class PFTNServerInstance
 {
     public static PFTNet.TcpServer server;

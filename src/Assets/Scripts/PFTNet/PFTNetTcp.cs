@@ -119,8 +119,6 @@ namespace PFTNet
         private List<byte[]> saved = new List<byte[]>();
         private int nextId = 1;
 
-        public int port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
-
         public TcpServer(string address, int port)
         {
             listener = new TcpListener(IPAddress.Parse(address), port);

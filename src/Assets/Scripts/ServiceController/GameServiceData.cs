@@ -176,7 +176,7 @@ public class Comment
     }
 }
 
-/// <summary>Local copy of a set of add/delete/read/write rights.</summary>
+/// <summary>Local copy of a set of add/delete/read/write rights (a level's, a connection group's).</summary>
 [Serializable]
 public class PermissionsData
 {

@@ -516,7 +516,7 @@ namespace Valtelor
             AccountID = accountId;
         }
 
-        public UpdateMissionInviteRequest(long missionId, MissionInviteStatus status) : base(RequestType.None)
+        public UpdateMissionInviteRequest(long missionId, MissionInviteStatus status) : this()
         {
             MissionId = missionId;
             Status = status;
@@ -524,6 +524,8 @@ namespace Valtelor
             OnRequestError += (r) => ValtelorAPI.PostOnUpdateMissionInviteFailure(r.Response);
             OnRequestFailed += (r) => ValtelorAPI.PostOnUpdateMissionInviteFailure("Not connected to the internet");
         }
+
+        protected UpdateMissionInviteRequest() : base(RequestType.None) { }
 
         public override void Initialize()
         {
@@ -601,50 +603,17 @@ namespace Valtelor
         [Optional, FieldData("includeScores")]
         public string IncludeScores { get; set; }
     }
-    /// <summary>Saves a score for a mission level (ads, challenges); reply item: ScoreResponse.</summary>
-    public class ScoreSaveRequest : APIRequest
+    /// <summary>CreateScoreRequest as the ad and challenge code make it: empty, then filled field by field.</summary>
+    public class ScoreSaveRequest : CreateScoreRequest
     {
-        public ScoreSaveRequest() : base(RequestType.None) { }
+        public ScoreSaveRequest() : base(APIHandler.Instance.AppSettings.AppKey, 0, 0, 0, 0, 0, 0) { }
 
-        public override void Initialize()
-        {
-            base.Initialize();
-            API = string.Format("/api/{0}/score/create", API_VERSION);
-            RequiresValidIdentifier = true;
-            IsPost = true;
-        }
-
-        [Required, FieldData("missionId")]
-        public long MissionId { get; set; }
-        [Required, FieldData("gameId")]
-        public long GameId { get; set; }
-        [Required, FieldData("packId")]
-        public long PackId { get; set; }
-        [Required, FieldData("gameLevelId")]
-        public long GameLevelId { get; set; }
-        [Required, FieldData("points"), RequiresSecondarValidation("TimeTaken", new object[] { 0 }, 0)]
-        public int Points { get; set; }
-        [Required, FieldData("timeTaken")]
-        public int TimeTaken { get; set; }
+        public long GameLevelId { get { return LevelId; } set { LevelId = value; } }
     }
 
-    /// <summary>Changes the account's invite status for a mission; the reply is the refreshed app data.</summary>
-    public class MissionStatusRequest : APIRequest
+    /// <summary>An invite status change whose reply is the refreshed app data (the caller reads it, no invite events).</summary>
+    public class MissionStatusRequest : UpdateMissionInviteRequest
     {
-        public MissionStatusRequest() : base(RequestType.None) { }
-
-        public override void Initialize()
-        {
-            base.Initialize();
-            API = string.Format("/api/{0}/mission/invite/update", API_VERSION);
-            RequiresValidIdentifier = true;
-            IsPost = true;
-        }
-
-        [Required, FieldData("missionId"), FieldRequiresValidation(0L)]
-        public long MissionId { get; set; }
-        [Required, FieldData("status")]
-        public MissionInviteStatus Status { get; set; }
         [Optional, FieldData("returnAppResponse"), DefaultValue(true)]
         public bool ReturnAppResponse { get; set; }
     }

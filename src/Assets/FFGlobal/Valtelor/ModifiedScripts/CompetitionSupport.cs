@@ -102,8 +102,6 @@ public class RankItem
     public string name;
     public long accountId;
     public long scoreValue;
-    public long countValue;
-    public long timeValue;
 
     public RankItem() { rank = string.Empty; name = string.Empty; }
 
@@ -113,8 +111,6 @@ public class RankItem
         name = r.owner != null ? r.owner.getDisplay() : string.Empty;
         accountId = r.owner != null ? r.owner.accountId : 0;
         scoreValue = r.scoreValue;
-        countValue = r.countValue;
-        timeValue = r.timeValue;
     }
 }
 
@@ -227,13 +223,8 @@ public class SetupWinnerItem : MonoBehaviour
     public UILabel player2Label;
     public UILabel scoreLabel;
 
-    public long levelId;
-    public long winnerId;
-
     public void Setup(long levelId, long winnerId, long player1Id, string player1Name, int player1Score, long player2Id, string player2Name, int player2Score)
     {
-        this.levelId = levelId;
-        this.winnerId = winnerId;
         if (player1Label != null) player1Label.text = (winnerId == player1Id ? "* " : string.Empty) + player1Name;
         if (player2Label != null) player2Label.text = (winnerId == player2Id ? "* " : string.Empty) + player2Name;
         if (scoreLabel != null) scoreLabel.text = string.Format("{0} - {1}", player1Score, player2Score);

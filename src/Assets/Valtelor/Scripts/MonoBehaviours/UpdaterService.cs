@@ -9,7 +9,7 @@ using Valtelor.Services.Responses.Games;
 /// <summary>
 /// Keeps the local profile in step with the backend: the sync (app data into the profile, then the queued update
 /// tasks) posts "Sync Complete"; the store item fetch fills the profile's purchase items.
-/// Level and object payloads met while parsing responses are held here by id until the level/object is saved.
+/// Level and object payloads met while parsing responses are saved to disc by id (ValtelorIO).
 /// </summary>
 public class UpdaterService : SingletonScript<UpdaterService>
 {
@@ -33,10 +33,6 @@ public class UpdaterService : SingletonScript<UpdaterService>
 
     private List<UpdateTask> updateTasks = new List<UpdateTask>();
 
-    public Dictionary<long, string> GameLevelData = new Dictionary<long, string>();
-
-    public Dictionary<long, List<NameStringValueResponse>> GameObjectData = new Dictionary<long, List<NameStringValueResponse>>();
-
     public void AddUpdateTasks(UpdateTask[] tasks)
     {
         updateTasks.AddRange(tasks);
@@ -44,21 +40,12 @@ public class UpdaterService : SingletonScript<UpdaterService>
 
     public void QueueGameLevelData(long gameLevelId, string gameData)
     {
-        GameLevelData[gameLevelId] = gameData;
         ValtelorIO.SaveGameLevelData(gameLevelId, gameData);   // read back from disc (ValtelorIO.LoadGameLevelData, ValtelorAdService.IsDataReady)
-    }
-
-    // the queued level payloads are written where the game reads them (ValtelorIO.LoadGameLevelData)
-    void Update()
-    {
-        foreach (KeyValuePair<long, string> data in GameLevelData)
-            ValtelorIO.SaveGameLevelData(data.Key, data.Value);
-        GameLevelData.Clear();
     }
 
     public void QueueGameObjectData(long gameObjectId, List<NameStringValueResponse> items)
     {
-        GameObjectData[gameObjectId] = items;
+        ValtelorIO.SaveGameObjectData(gameObjectId, items);
     }
 
     public void StartSync(bool runUpdateTasks)
