@@ -48,7 +48,6 @@ public static class GameplayScene
         game.GameCamera = cam;
         game.terrainRoot = terrainRoot;
         game.basePrefab = BasePrefab(UnitPrefabs());
-        game.InfoDialogPrefab = game.ChoiceDialogPrefab = game.QuitDialogPrefab = game.EndQuarterDialogPrefab = EngineHost.MakeAsset(new GameObject("ChoiceDialog"));
 
         RuleController rule = Make("RuleController", null).AddComponent<RuleController>();
         rule.gameObject.AddComponent<TNObject>();

@@ -151,12 +151,7 @@ public static class MenusScene
     }
 
     public static GameObject ChoiceDialog() { return Dialog<ChoiceDialogActions>("ChoiceDialog"); }
-    public static GameObject ChoiceThreeDialog() { return Dialog<ChoiceThreeDialogActions>("ChoiceThreeDialog"); }
-    public static GameObject ChoiceFourDialog() { return Dialog<ChoiceFourDialogActions>("ChoiceFourDialog"); }
     public static GameObject InfoDialog() { return Dialog<InfoDialogActions>("InfoDialog"); }
-    public static GameObject WaitingDialog() { return Dialog<WaitingDialogActions>("WaitingDialog"); }
-    public static GameObject QuadButtonDialog() { return Dialog<QuadButtonDialogActions>("QuadButtonDialog"); }
-    public static GameObject EndQuarterDialog() { return Dialog<EndQuarterDialogActions>("EndQuarterDialog"); }
 
     // An IMGUI dialog (IDialogRenderer) under the DialogManager, tagged "Dialog". Its layout on the 800x480 grid:
     // the overlay fills the screen, the dialog box sits in the middle, its parts one row each down the box.

@@ -390,8 +390,6 @@ namespace StandIn.Server
             return Profile(a, true);
         }
 
-        long Tickets(JObject a, string field) { return N(a, field); }
-
         JObject Profile(JObject a, bool owner)
         {
             long id = N(a, "accountId");
@@ -404,8 +402,8 @@ namespace StandIn.Server
             var ranks = Ranks("POINTS", "TOTAL");
             JObject mine = ranks.FirstOrDefault(x => N(x["owner"], "accountId") == id);
             r["appInfo"] = new JObject {
-                ["ticketsAvailable"] = Tickets(a, "ticketsAvailable"), ["ticketsEarned"] = Tickets(a, "ticketsEarned"),
-                ["ticketsPurchased"] = Tickets(a, "ticketsPurchased"), ["ticketsUsed"] = Tickets(a, "ticketsUsed"),
+                ["ticketsAvailable"] = N(a, "ticketsAvailable"), ["ticketsEarned"] = N(a, "ticketsEarned"),
+                ["ticketsPurchased"] = N(a, "ticketsPurchased"), ["ticketsUsed"] = N(a, "ticketsUsed"),
                 ["points"] = store.Get("scores").Where(s => N(s, "accountId") == id).Sum(s => N(s, "points")),
                 ["rank"] = mine == null ? "" : T(mine, "rank"), ["requiresTermsAcceptance"] = false, ["termsAcceptedDate"] = N(a, "created"),
                 ["purchaseItemListResponse"] = List(items) };
@@ -484,6 +482,7 @@ namespace StandIn.Server
             store.Put("tickets", new JObject { ["accountId"] = N(me, "accountId"), ["actionType"] = action, ["count"] = count, ["purchaseCode"] = code,
                 ["objectId"] = L("objectId"), ["type"] = S("ticketObjectType"), ["receiptToken"] = S("receiptToken"), ["created"] = Store.Now });
             JObject profile = Profile(me, true);
+            // the client reads the reply as a ProfileResponse, or (returnProfileResponse=false) as an AppResponse holding it in "profile"
             if (!B("returnProfileResponse") && S("returnProfileResponse") != "") profile["profile"] = Profile(me, true);
             return profile;
         }

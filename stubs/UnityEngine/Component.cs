@@ -1,5 +1,5 @@
 // Stand-in for Unity's Component, Behaviour, MonoBehaviour (coroutines, Invoke), Transform (hierarchy and
-// local/world placement) and Camera (a plain top-down mapping: screen (x,y) <-> world (x,z), see HOST_API.md).
+// local/world placement) and Camera (a plain top-down mapping: screen (x,y) <-> world (x,z) below the camera's height).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,7 +28,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
         public Component GetComponentInParent(Type t) { return m_GameObject.GetComponentInParent(t); }
         public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 
         public void SendMessage(string m) { m_GameObject.SendMessage(m); }
         public void SendMessage(string m, object v) { m_GameObject.SendMessage(m, v); }
@@ -44,11 +43,8 @@ namespace UnityEngine
         public void BroadcastMessage(string m, object v, SendMessageOptions o) { m_GameObject.BroadcastMessage(m, v, o); }
 
         // Unity 4 shortcuts
-        public Camera camera { get { return GetComponent<Camera>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
     }
 
@@ -60,18 +56,15 @@ namespace UnityEngine
             get { return m_Enabled; }
             set { if (m_Enabled == value) return; m_Enabled = value; if (this is MonoBehaviour) Engine.Refresh((MonoBehaviour)this); }
         }
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal bool m_Awoken, m_On, m_Started;
-        public bool useGUILayout = true;
 
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
@@ -89,8 +82,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, time = Time.time + time, rate = repeatRate, frame = Time.frameCount }); }
         public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking() { return Engine.invokes.Exists(i => i.owner == this); }
-        public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.owner == this && i.method == methodName); }
     }
 
     public class Transform : Component, IEnumerable
@@ -124,9 +115,6 @@ namespace UnityEngine
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int i) { return m_Children[i]; }
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
-        public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.parent = null; }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
-        public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0; }
         public Transform Find(string path)
         {
             Transform t = this;
@@ -152,7 +140,6 @@ namespace UnityEngine
             set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale
         {
             get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
@@ -166,15 +153,12 @@ namespace UnityEngine
             Vector3 w = localPosition + localRotation * Vector3.Scale(localScale, p);
             return m_Parent == null ? w : m_Parent.TransformPoint(w);
         }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
         public Vector3 InverseTransformPoint(Vector3 w)
         {
             Vector3 p = m_Parent == null ? w : m_Parent.InverseTransformPoint(w);
             p = Quaternion.Inverse(localRotation) * (p - localPosition);
             return new Vector3(Div(p.x, localScale.x), Div(p.y, localScale.y), Div(p.z, localScale.z));
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(Vector3 d) { Translate(d, Space.Self); }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
@@ -188,12 +172,6 @@ namespace UnityEngine
             Quaternion q = Quaternion.Euler(euler);
             if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
         }
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-        }
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
         public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
         public void LookAt(Vector3 p) { LookAt(p, Vector3.up); }
@@ -201,21 +179,14 @@ namespace UnityEngine
     }
 
     public enum Space { World = 0, Self = 1 }
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public class Camera : Behaviour
     {
         float Height { get { return transform.position.y; } } // the camera looks straight down from its own height
-        public float fieldOfView = 60f, orthographicSize = 5f, depth, nearClipPlane = 0.3f, farClipPlane = 1000f, aspect = 16f / 9f;
-        public bool orthographic;
+        public float fieldOfView = 60f, depth;
         public int cullingMask = -1;
-        public Color backgroundColor;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public Rect pixelRect { get { return new Rect(0, 0, pixelWidth, pixelHeight); } }
-        public float pixelWidth { get { return Screen.width; } }
-        public float pixelHeight { get { return Screen.height; } }
 
         public static Camera main
         {
@@ -227,16 +198,9 @@ namespace UnityEngine
             }
         }
         public static Camera[] allCameras { get { return Array.FindAll(FindObjectsOfType<Camera>(), c => c.enabled); } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
         public void Render() { }
 
         public Ray ScreenPointToRay(Vector3 p) { return new Ray(new Vector3(p.x, Height, p.y), Vector3.down); }
         public Vector3 ScreenToWorldPoint(Vector3 p) { return new Vector3(p.x, Height - p.z, p.y); }
-        public Vector3 WorldToScreenPoint(Vector3 w) { return new Vector3(w.x, w.z, Height - w.y); }
-        public Vector3 WorldToViewportPoint(Vector3 w) { Vector3 s = WorldToScreenPoint(w); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-        public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z)); }
-        public Vector3 ScreenToViewportPoint(Vector3 p) { return new Vector3(p.x / Screen.width, p.y / Screen.height, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
-        public Ray ViewportPointToRay(Vector3 v) { return ScreenPointToRay(ViewportToScreenPoint(v)); }
     }
 }

@@ -7,30 +7,13 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
 
-    public class Event
-    {
-        public static Event current = new Event();
-        public EventType type = EventType.Repaint;
-        public Vector2 mousePosition;
-        public void Use() { type = EventType.Used; }
-    }
-
-    public class GUIContent
-    {
-        public string text = "";
-        public Texture image;
-        public GUIContent() { }
-        public GUIContent(string text) { this.text = text; }
-        public GUIContent(Texture image) { this.image = image; }
-    }
+    public class GUIContent { } // the game only names it (a using alias)
 
     [Serializable]
     public class GUIStyleState
     {
         public Texture2D background;
-        public Color textColor = Color.black;
     }
 
     [Serializable]
@@ -47,7 +30,6 @@ namespace UnityEngine
 
     public class GUISkin : ScriptableObject
     {
-        public Font font;
         public GUIStyle box = new GUIStyle { name = "box" }, label = new GUIStyle { name = "label" }, button = new GUIStyle { name = "button" },
             window = new GUIStyle { name = "window" };
         public GUIStyle[] customStyles = new GUIStyle[0];
@@ -62,7 +44,6 @@ namespace UnityEngine
             customStyles = l.ToArray();
             return made;
         }
-        public GUIStyle GetStyle(string styleName) { return FindStyle(styleName); }
     }
 
     public sealed class GUILayoutOption

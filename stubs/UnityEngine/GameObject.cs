@@ -109,14 +109,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-        public Component[] GetComponentsInParent(Type t, bool includeInactive = false)
-        {
-            var l = new List<Component>();
-            for (Transform p = m_Transform; p != null; p = p.parent)
-                if (includeInactive || p.gameObject.activeInHierarchy) l.AddRange(p.gameObject.GetComponents(t));
-            return l.ToArray();
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Engine.Cast<T>(GetComponentsInParent(typeof(T), includeInactive)); }
 
         void Collect(Type t, bool children, bool includeInactive, List<Component> l)
         {
@@ -124,14 +116,6 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (t.IsInstanceOfType(c) && !c.m_Destroyed) l.Add(c);
             if (children) foreach (Transform ch in m_Transform.m_Children) ch.gameObject.Collect(t, true, includeInactive, l);
         }
-
-        // Unity 4 shortcuts
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
 
         // ---- messages ----
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
@@ -194,8 +178,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { GameObject[] a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var l = new List<GameObject>();

@@ -1,7 +1,6 @@
 // Stand-in for Unity's Input: keys and taps come from the host (EngineHost.PressKey/Tap) and hold for one frame;
 // a tap is a mouse/touch press at the point in one frame and its release in the next. No device sensors
 // (LocationService is in Misc.cs).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -33,10 +32,8 @@ namespace UnityEngine
         static Touch[] current = new Touch[0];
         internal static Vector2? tapBegan; // the tap pressed this frame, for GUI
         public static Vector3 mousePosition { get; private set; }
-        public static bool multiTouchEnabled = true, simulateMouseWithTouches = true, compensateSensors = true;
-        public static Vector3 acceleration { get { return Vector3.zero; } }
+        public static bool simulateMouseWithTouches = true;
         public static readonly LocationService location = new LocationService();
-        public static string inputString { get { return ""; } }
 
         internal static void BeginFrame()
         {
@@ -65,31 +62,11 @@ namespace UnityEngine
         public static bool GetKey(KeyCode k) { return down.Contains(k) || (k == KeyCode.Mouse0 && mouseDown); }
         public static bool GetKeyDown(KeyCode k) { return GetKey(k); }
         public static bool GetKeyUp(KeyCode k) { return up.Contains(k) || (k == KeyCode.Mouse0 && mouseUp); }
-        public static bool GetKey(string name) { return GetKey(Parse(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
-        static KeyCode Parse(string name)
-        {
-            string n = name.Replace(" ", "");
-            if (n.Length == 1 && char.IsDigit(n[0])) n = "Alpha" + n;
-            if (n == "enter") n = "Return";
-            KeyCode k;
-            if (!Enum.TryParse(n, true, out k)) throw new ArgumentException("Input Key named: " + name + " is unknown");
-            return k;
-        }
-        public static bool anyKey { get { return down.Count > 0 || mouseDown; } }
-        public static bool anyKeyDown { get { return anyKey; } }
-
         public static bool GetMouseButton(int button) { return button == 0 && mouseDown; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
         public static int touchCount { get { return current.Length; } }
         public static Touch[] touches { get { return (Touch[])current.Clone(); } }
         public static Touch GetTouch(int index) { return current[index]; }
-        public static float GetAxis(string axisName) { return 0f; }
-        public static float GetAxisRaw(string axisName) { return 0f; }
-        public static bool GetButton(string buttonName) { return false; }
-        public static bool GetButtonDown(string buttonName) { return false; }
-        public static bool GetButtonUp(string buttonName) { return false; }
     }
 }

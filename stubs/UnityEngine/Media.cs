@@ -129,7 +129,6 @@ namespace UnityEngine
     }
 
     public class Sprite : Object { }
-    public class Font : Object { }
 
     public class Shader : Object
     {
@@ -178,32 +177,22 @@ namespace UnityEngine
         static void Heard(AudioClip c, float v) { Console.Out.WriteLine("[sound] " + c.name + " at volume " + v.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)); }
     }
 
-    public class AnimationClip : Object
-    {
-        public float length = 1f;
-    }
-
     public class AnimationState
     {
         public string name;
-        public AnimationClip clip;
         public float speed = 1f, time;
         public bool enabled;
-        public float length { get { return clip != null ? clip.length : 1f; } }
     }
 
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        public AnimationClip clip;
         string playing;
         public AnimationState this[string name]
         {
             get { AnimationState s; if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState { name = name }; return s; }
         }
         public bool isPlaying { get { return playing != null; } }
-        public bool IsPlaying(string name) { return playing == name; }
-        public bool Play() { return Play(clip != null ? clip.name : "default"); }
         public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
         public bool Play(string name, PlayMode mode) { playing = name; this[name].enabled = true; this[name].time = 0f; return true; }
         public void Stop() { playing = null; foreach (AnimationState s in states.Values) s.enabled = false; }

@@ -72,8 +72,6 @@ namespace UnityEngine
                 File.Move(tmp, FilePath, true);
             }
         }
-        // forget the loaded values so the next call reads the file again (host: after EngineHost.DataPath changes)
-        internal static void Unload() { lock (sync) prefs = null; }
     }
 
     public sealed class WWWForm
@@ -129,7 +127,6 @@ namespace UnityEngine
         volatile bool done;
         byte[] body = new byte[0];
         string err;
-        Dictionary<string, string> respHeaders = new Dictionary<string, string>();
         public readonly string url;
 
         public WWW(string url) : this(url, null, (Dictionary<string, string>)null) { }
@@ -162,12 +159,7 @@ namespace UnityEngine
                 try
                 {
                     HttpResponseMessage r = t.Result;
-                    Dictionary<string, string> hs = new Dictionary<string, string>();
-                    hs["STATUS"] = "HTTP/" + r.Version + " " + (int)r.StatusCode + " " + r.ReasonPhrase;
-                    foreach (var h in r.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    foreach (var h in r.Content.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
                     body = r.Content.ReadAsByteArrayAsync().Result;
-                    respHeaders = hs;
                     if ((int)r.StatusCode >= 400) err = (int)r.StatusCode + " " + r.ReasonPhrase;
                 }
                 catch (Exception e) { Exception b = e.GetBaseException(); err = b is TaskCanceledException ? "Aborted" : b.Message; }
@@ -180,7 +172,6 @@ namespace UnityEngine
         public string error { get { return done ? err : null; } }
         public byte[] bytes { get { return done ? body : new byte[0]; } }
         public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
-        public Dictionary<string, string> responseHeaders { get { return done ? respHeaders : new Dictionary<string, string>(); } }
         public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); LoadImageIntoTexture(t); return t; } }
         public void LoadImageIntoTexture(Texture2D tex) { if (done && tex != null) tex.LoadImage(body); }
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return new AudioClip { name = url }; }
@@ -198,7 +189,6 @@ namespace UnityEngine
         { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
     public sealed class HideInInspector : Attribute { }
-    public sealed class SerializeField : Attribute { }
     public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
@@ -269,9 +259,6 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
-    // the uGUI text widget (the game only opens the namespace)
-    public class Text : Behaviour
-    {
-        public string text = "";
-    }
+    // the game only opens the namespace: a placeholder so `using UnityEngine.UI;` resolves
+    internal static class Placeholder { }
 }

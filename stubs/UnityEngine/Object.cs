@@ -7,18 +7,14 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         static int nextId;
         int m_Id = ++nextId;
         string m_Name = "";
         internal bool m_Destroyed;
-        public HideFlags hideFlags;
 
         public virtual string name { get { return m_Name; } set { m_Name = value; } }
-        public int GetInstanceID() { return m_Id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override int GetHashCode() { return m_Id; }
         public override bool Equals(object o) { return o == null ? IsNull(this) : o is Object && (Object)o == this; }
@@ -151,7 +147,6 @@ namespace UnityEngine
         }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
-        public static void DestroyObject(Object obj) { Destroy(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             Component c = obj as Component;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's physics: colliders as axis-aligned bounds taken from their transform, rigidbodies as plain
-// fields (Physics.Simulate moves the non-kinematic ones by their velocity), ray/sphere casts against collider bounds.
+// fields (Physics.Simulate moves them by their velocity), ray/sphere casts against collider bounds.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
         // local centre and size of the shape before the transform's scale and rotation
         protected virtual Vector3 LocalCenter { get { return Vector3.zero; } }
         protected virtual Vector3 LocalSize { get { return Vector3.one; } }
@@ -108,11 +107,10 @@ namespace UnityEngine
     {
         public Vector3 velocity;
         public float mass = 1f;
-        public bool isKinematic, useGravity = true;
+        public bool useGravity = true;
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
         public void AddForce(Vector3 force, ForceMode mode)
         {
-            if (isKinematic) return;
             switch (mode)
             {
                 case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
@@ -129,21 +127,20 @@ namespace UnityEngine
         public Vector3 point, normal;
         public float distance;
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
 
-        // Moves every non-kinematic rigidbody of an active object by its velocity over step seconds.
+        // Moves every rigidbody of an active object by its velocity over step seconds.
         public static void Simulate(float step)
         {
             foreach (GameObject go in new List<GameObject>(EngineHost.SceneObjects))
             {
                 if (go == null || !go.activeInHierarchy) continue;
                 foreach (Rigidbody rb in go.GetComponents<Rigidbody>())
-                    if (!rb.isKinematic && rb.velocity != Vector3.zero) rb.transform.position += rb.velocity * step;
+                    if (rb.velocity != Vector3.zero) rb.transform.position += rb.velocity * step;
             }
         }
 

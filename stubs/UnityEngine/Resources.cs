@@ -19,14 +19,11 @@ namespace UnityEngine
             return so;
         }
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(string className) { Type t = Engine.FindType(className); return t != null ? CreateInstance(t) : null; }
     }
 
     public class TextAsset : Object
     {
         byte[] m_Bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Bytes = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public byte[] bytes { get { return m_Bytes; } }
         public string text { get { using (var r = new StreamReader(new MemoryStream(m_Bytes))) return r.ReadToEnd(); } }
@@ -42,7 +39,7 @@ namespace UnityEngine
         static readonly string[] textExts = { ".txt", ".json", ".xml", ".csv", ".bytes", ".html", ".htm", ".yaml" };
         static readonly string[] imageExts = { ".png", ".jpg", ".jpeg", ".psd", ".tga", ".gif" };
         static readonly string[] audioExts = { ".wav", ".mp3", ".ogg", ".aif", ".aiff" };
-        static readonly string[] artTypes = { "Texture", "Texture2D", "RenderTexture", "AudioClip", "GUISkin", "Material", "Font", "Sprite", "Shader", "AnimationClip", "PhysicMaterial", "Mesh" };
+        static readonly string[] artTypes = { "Texture", "Texture2D", "RenderTexture", "AudioClip", "GUISkin", "Material", "Sprite", "Shader", "PhysicMaterial", "Mesh" };
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
@@ -55,25 +52,6 @@ namespace UnityEngine
             r = LoadFile(path, type);
             if (r != null) cache[key] = r;
             return r;
-        }
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] LoadAll(string path, Type type)
-        {
-            var l = new List<Object>();
-            string pre = path.Length == 0 ? "" : path.TrimEnd('/') + "/";
-            foreach (var kv in registered) if (kv.Key.StartsWith(pre)) { Object o = Fit(kv.Value, type); if (o != null) l.Add(o); }
-            string dir = Path.Combine(EngineHost.ResourcesPath, path);
-            if (Directory.Exists(dir))
-                foreach (string f in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-                {
-                    if (f.EndsWith(".meta")) continue;
-                    string rel = Path.ChangeExtension(Path.GetRelativePath(EngineHost.ResourcesPath, f), null).Replace('\\', '/');
-                    if (registered.ContainsKey(rel)) continue;
-                    Object o = Load(rel, type);
-                    if (o != null) l.Add(o);
-                }
-            return l.ToArray();
         }
         public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }

@@ -1,8 +1,7 @@
 // Stand-in for the Google Mobile Ads Unity plug-in (2.x API, namespace GoogleMobileAds.Api). There is no ad account:
 // every LoadAd ends on the next frame in the AdFailedToLoad event ("No fill: no ad account"); nothing is ever
-// loaded or shown, and Show/Hide/Destroy only change local state.
+// loaded or shown, and a destroyed ad raises nothing more.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -12,9 +11,7 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-        public int Width, Height;
-        public AdSize(int width, int height) { Width = width; Height = height; }
+        public static readonly AdSize Banner = new AdSize();
     }
 
     public class AdFailedToLoadEventArgs : EventArgs
@@ -24,23 +21,15 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
-        public List<string> TestDevices = new List<string>();
-        public List<string> Keywords = new List<string>();
-        public Dictionary<string, string> Extras = new Dictionary<string, string>();
-        public Gender? Gender;
-        public DateTime? Birthday;
-        public bool? TagForChildDirectedTreatment;
-
         public class Builder
         {
-            readonly AdRequest request = new AdRequest();
-            public Builder AddTestDevice(string deviceId) { request.TestDevices.Add(deviceId); return this; }
-            public Builder AddKeyword(string keyword) { request.Keywords.Add(keyword); return this; }
-            public Builder SetGender(Gender gender) { request.Gender = gender; return this; }
-            public Builder SetBirthday(DateTime birthday) { request.Birthday = birthday; return this; }
-            public Builder TagForChildDirectedTreatment(bool tag) { request.TagForChildDirectedTreatment = tag; return this; }
-            public Builder AddExtra(string key, string value) { request.Extras[key] = value; return this; }
-            public AdRequest Build() { return request; }
+            public Builder AddTestDevice(string deviceId) { return this; }
+            public Builder AddKeyword(string keyword) { return this; }
+            public Builder SetGender(Gender gender) { return this; }
+            public Builder SetBirthday(DateTime birthday) { return this; }
+            public Builder TagForChildDirectedTreatment(bool tag) { return this; }
+            public Builder AddExtra(string key, string value) { return this; }
+            public AdRequest Build() { return new AdRequest(); }
         }
     }
 
@@ -54,9 +43,7 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> AdClosed;
         public event EventHandler<EventArgs> AdLeftApplication;
 
-        public readonly string AdUnitId;
-        protected bool destroyed;
-        protected AdBase(string adUnitId) { AdUnitId = adUnitId; }
+        bool destroyed;
 
         public void LoadAd(AdRequest request)
         {
@@ -72,17 +59,14 @@ namespace GoogleMobileAds.Api
 
     public class BannerView : AdBase
     {
-        public readonly AdSize Size;
-        public readonly AdPosition Position;
-        public bool Visible { get; private set; }
-        public BannerView(string adUnitId, AdSize size, AdPosition position) : base(adUnitId) { Size = size; Position = position; }
-        public void Show() { Visible = !destroyed; }
-        public void Hide() { Visible = false; }
+        public BannerView(string adUnitId, AdSize size, AdPosition position) { }
+        public void Show() { }
+        public void Hide() { }
     }
 
     public class InterstitialAd : AdBase
     {
-        public InterstitialAd(string adUnitId) : base(adUnitId) { }
+        public InterstitialAd(string adUnitId) { }
         public bool IsLoaded() { return false; }      // nothing is ever loaded without an ad account
         public void Show() { Debug.Log("InterstitialAd: nothing loaded to show"); }
     }

@@ -1,5 +1,5 @@
 // Stand-in for NGUI's input controls and layout (UIToggle, UIInput, UISlider, UIGrid, UICenterOnChild):
-// a changed value runs the control's onChange EventDelegates; the grid lays its children out in cells.
+// a changed value runs the control's onChange EventDelegates; the grid lays its children out in a row of cells.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -60,26 +60,20 @@ public class UISlider : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement { Horizontal, Vertical }
     public delegate void OnReposition();
+    const float cellWidth = 200f;                   // NGUI's default cell; no caller changes the arrangement
 
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public int maxPerLine = 0;
-    public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public bool hideInactive = true;
-    public bool repositionNow;
     public OnReposition onReposition;
     public Comparison<Transform> onCustomSort;
 
-    // The children to lay out, in layout order.
+    // The active children to lay out, in layout order.
     public List<Transform> GetChildList()
     {
         List<Transform> list = new List<Transform>();
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform t = transform.GetChild(i);
-            if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
+            if (t.gameObject.activeSelf) list.Add(t);
         }
         if (onCustomSort != null) list.Sort(onCustomSort);
         return list;
@@ -100,24 +94,15 @@ public class UIGrid : MonoBehaviour
 
     public void Reposition()
     {
-        repositionNow = false;
         ResetPosition(GetChildList());
         if (onReposition != null) onReposition();
     }
 
+    // one horizontal row of cells
     void ResetPosition(List<Transform> list)
     {
-        int x = 0, y = 0;
-        foreach (Transform t in list)
-        {
-            t.localPosition = arrangement == Arrangement.Horizontal
-                ? new Vector3(cellWidth * x, -cellHeight * y, t.localPosition.z)
-                : new Vector3(cellWidth * y, -cellHeight * x, t.localPosition.z);
-            if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
-        }
+        for (int i = 0; i < list.Count; i++) list[i].localPosition = new Vector3(cellWidth * i, 0f, list[i].localPosition.z);
     }
-
-    void Update() { if (repositionNow) Reposition(); }
 }
 
 // Centers a scroll view on a child; here it records which child is centered.

@@ -30,15 +30,11 @@ public static class GoogleIAB
     public static Func<string, GooglePurchase> TestPurchaseHandler;
 
     static readonly List<GooglePurchase> owned = new List<GooglePurchase>();
-    public static bool loggingEnabled, autoVerifySignatures = true;
-    public static string publicKey;
-
-    public static void enableLogging(bool enable) { loggingEnabled = enable; }
-    public static void setAutoVerifySignatures(bool verify) { autoVerifySignatures = verify; }
+    public static void enableLogging(bool enable) { }
+    public static void setAutoVerifySignatures(bool verify) { }
 
     public static void init(string key)
     {
-        publicKey = key;
         PluginRunner.Later(GoogleIABManager.OnBillingSupported);
     }
 

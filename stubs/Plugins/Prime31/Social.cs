@@ -11,8 +11,6 @@ namespace Prime31
     public class P31Error
     {
         public string message;
-        public string domain;
-        public int code;
         public P31Error(string message) { this.message = message; }
         public override string ToString() { return message; }
     }
@@ -56,8 +54,7 @@ namespace Prime31
 
     public static class FacebookCombo
     {
-        public static bool initialized;
-        public static void init() { initialized = true; }
+        public static void init() { }
         public static void login() { PluginRunner.Later(() => FacebookManager.OnLoginFailed(new P31Error("no account: Facebook login unavailable"))); }
         public static void logout() { }
     }
@@ -74,8 +71,7 @@ namespace Prime31
 
     public static class TwitterCombo
     {
-        public static string consumerKey;
-        public static void init(string key, string secret) { consumerKey = key; }
+        public static void init(string key, string secret) { }
         public static void showLoginDialog() { PluginRunner.Later(() => TwitterManager.OnLoginFailed("no account: Twitter login unavailable")); }
         public static string loggedInUsername() { return null; }
         public static void logout() { }

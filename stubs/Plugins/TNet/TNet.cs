@@ -1,7 +1,7 @@
 // Stand-in for Tasharen Network (TNet 2.x API as the game calls it: global TNManager/TNObject/TNServerInstance,
 // namespace TNet for Target, RFC, RCC, Serialization). Single-player local dispatch: nothing connects;
 // TNObject.Send calls the matching [RFC] methods on its own GameObject at once, TNManager.CreateEx calls the
-// registered [RCC] (which instantiates the prefab) locally, TNServerInstance.Start/Stop only flip its state.
+// registered [RCC] (which instantiates the prefab) locally, TNServerInstance.Stop has no server to stop.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -157,9 +157,7 @@ public static class TNManager
 public class TNObject : MonoBehaviour
 {
     public bool isMine { get { return true; } }    // offline every object belongs to this player
-    public bool isRegistered { get; private set; }
-
-    public void Register() { isRegistered = true; }
+    public void Register() { }   // offline: nothing to announce to a server
 
     public void Send(byte rfcId, TNet.Target target, params object[] args) { Dispatch(null, rfcId, target, args); }
     public void Send(string rfcName, TNet.Target target, params object[] args) { Dispatch(rfcName, 0, target, args); }
@@ -187,9 +185,5 @@ public class TNObject : MonoBehaviour
 
 public static class TNServerInstance
 {
-    public static bool isActive { get; private set; }
-    public static int tcpPort { get; private set; }
-
-    public static bool Start(int port) { tcpPort = port; isActive = true; return true; }
-    public static void Stop() { isActive = false; tcpPort = 0; }
+    public static void Stop() { }   // offline: no server runs
 }

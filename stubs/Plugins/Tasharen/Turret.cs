@@ -1,5 +1,5 @@
 // Stand-in for Tasharen's turret script (namespace Tasharen, from its tank/vehicle samples): it turns its head
-// toward the aim point the game sets each frame and counts the shots fired; nothing is drawn.
+// toward the aim point the game sets each frame; nothing is drawn, so firing shows nothing.
 using UnityEngine;
 
 namespace Tasharen
@@ -8,13 +8,11 @@ namespace Tasharen
     {
         public Transform head;                 // the part that turns; this object when not set
         public float turnSpeed = 180f;         // degrees per second
-        public int shotsFired;
-        public float lastFireTime = -1f;
         Vector3 target;
 
         public Vector3 targetPos { set { target = value; } }
 
-        public void Fire() { shotsFired++; lastFireTime = Time.time; }
+        public void Fire() { }
 
         void Update()
         {
