@@ -55,10 +55,7 @@ namespace Game.Tests
 
             public static void Init(string dataPath, int relayPort, int gamePort)
             {
-                EngineHost.DataPath = dataPath;
-                Directory.CreateDirectory(dataPath);
-                EngineHost.Reset();
-                Scenes.Register();
+                FreshStart(dataPath);
                 PFConstants.SYNEREX_PORT = relayPort;
                 PFTNManager.serverPort = gamePort;
                 events.Clear();
@@ -241,6 +238,8 @@ namespace Game.Tests
             FFPFController.Instance.DisableSynerex();
             if (other != null) { other.Run("Frame"); other.Run("Disable"); other.Unload(); }
             relay.Stop();
+            PFConstants.SYNEREX_PORT = 5081;   // the game's own ports
+            PFTNManager.serverPort = 15834;
             base.Dispose();
         }
 

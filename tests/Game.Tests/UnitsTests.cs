@@ -13,7 +13,6 @@ namespace Game.Tests
         {
             if (!menusLoaded) { EngineHost.LoadScene("EntryScene"); Frames(1); }
             BGUtilities.levelSettings = null;   // as a fresh start of the program has them
-            ChangeTower.towerTypes = null;
             SceneLoader.SetGamePlayToHumanVsAI();
             EngineHost.LoadScene(SceneLoader.SINGLEPLAYER_GAMESCENE);
             Frames(3);
