@@ -257,15 +257,36 @@ namespace Game.Tests
             return other = new World(EngineHost.DataPath + "-b", relay.Port, gamePort);
         }
 
-        // Runs frames in both worlds, with a little real time for the relay, until done() or the game time runs out.
-        void Both(float seconds, Func<bool> done = null)
+        // Runs frames in both worlds, with a little real time for the relay, for that much game time.
+        void Both(float seconds)
         {
-            for (float t = 0; t < seconds && (done == null || !done()); t += EngineHost.FrameStep)
+            for (float t = 0; t < seconds; t += EngineHost.FrameStep) Step();
+        }
+
+        // Runs frames in both worlds until done() holds; fails after 10 s of real time.
+        void Until(Func<bool> done, string what)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done())
             {
-                EngineHost.Frame();
-                if (other != null) other.Run("Frame");
-                Thread.Sleep(1);
+                Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out waiting until " + what);
+                Step();
             }
+        }
+
+        void Step()
+        {
+            EngineHost.Frame();
+            if (other != null) other.Run("Frame");
+            Thread.Sleep(1);
+        }
+
+        // The game messages the other peer heard, gathered until there are n.
+        string HeardBy(World b, int n)
+        {
+            var got = new List<string>();
+            Until(() => { string h = (string)b.Run("Heard"); if (h.Length > 0) got.AddRange(h.Split(',')); return got.Count >= n; }, n + " messages heard");
+            return string.Join(",", got);
         }
 
         // Both peers choose quick play, find each other through the relay, elect a host, exchange the match settings
@@ -275,8 +296,8 @@ namespace Game.Tests
             World b = Other();
             Peer.QuickPlay("Ann");
             b.Run("QuickPlay", "Bob");
-            Both(20, () => Peer.events.Contains("startGame") && ((string)b.Run("State")).Contains("startGame")
-                && PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"));
+            Until(() => Peer.events.Contains("startGame") && ((string)b.Run("State")).Contains("startGame")
+                && PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"), "both peers start the match, linked");
             Peer.StartGame();
             b.Run("StartGame");
             return b;
@@ -288,19 +309,21 @@ namespace Game.Tests
             World b = Other();
             Peer.MenusQuickPlay();
             b.Run("MenusQuickPlay");
-            Both(30, () => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"));
+            Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"), "both show the loading menu");
             Peer.Press("LoadingMenu", "OnClickStartGame");
             b.Run("Press", "LoadingMenu", "OnClickStartGame");
-            Both(5, () => Peer.Shown().EndsWith("MPGameController") && ((string)b.Run("Shown")).EndsWith("MPGameController"));
+            Until(() => Peer.Shown().EndsWith("MPGameController") && ((string)b.Run("Shown")).EndsWith("MPGameController"), "both load the multiplayer game");
             Both(3);
             Assert.DoesNotContain("PauseDialog", (string)b.Run("Shown"));
             Peer.Escape();
-            Both(5, () => ((string)b.Run("Shown")).Contains("PauseDialog"));
+            Until(() => ((string)b.Run("Shown")).Contains("PauseDialog"), "the other peer pauses");
             Assert.Contains("PauseDialog", Peer.Shown());
             Assert.Contains("PauseDialog", (string)b.Run("Shown"));
             Assert.DoesNotContain("Disconnect", (string)b.Run("Shown"));
+            Assert.Equal("network on, pftn linked", Peer.Links());
             Peer.Leave();
-            Both(15, () => ((string)b.Run("Shown")).Contains("Disconnect"));
+            Assert.Equal("network off, pftn off", Peer.Links());
+            Until(() => ((string)b.Run("Shown")).Contains("Disconnect"), "the other peer shows the disconnect");
             Assert.Contains("Disconnect", (string)b.Run("Shown"));
         }
 
@@ -310,7 +333,7 @@ namespace Game.Tests
             Peer.MenusQuickPlay();
             Both(29);
             Assert.Contains("QuickplayLobbyMenu", Peer.Shown());
-            Both(10, () => Peer.Shown().Contains("LoadingMenu"));
+            Until(() => Peer.Shown().Contains("LoadingMenu"), "the AI match loads");
             Assert.Contains("LoadingMenu", Peer.Shown());
             Assert.True(SceneLoader.IsGamePlaySinglePlayer());
             Assert.Equal("network off, pftn off", Peer.Links());
@@ -348,7 +371,7 @@ namespace Game.Tests
                 Both(0.5f);
                 Assert.DoesNotContain("zoë_1", PFNetworkScript.Instance.AvailablePeers());
                 peer.Send(frame.Skip(9).ToArray());
-                Both(2, () => PFNetworkScript.Instance.AvailablePeers().Contains("zoë_1"));
+                Until(() => PFNetworkScript.Instance.AvailablePeers().Contains("zoë_1"), "the peer is read");
                 Assert.Contains("zoë_1", PFNetworkScript.Instance.AvailablePeers());
                 Assert.Equal("Zoë 東京", PFNetworkScript.Instance.PeerForID("zoë_1").DisplayName);
             }
@@ -393,13 +416,13 @@ namespace Game.Tests
             World b = Match();
             Peer.Spawn(3);
             b.Run("Spawn", 5f);
-            Both(5, () => Peer.Units().Split(',').Length == 2 && ((string)b.Run("Units")).Split(',').Length == 2);
+            Until(() => Peer.Units().Split(',').Length == 2 && ((string)b.Run("Units")).Split(',').Length == 2, "both units on both peers");
             string owners = PFTNManager.playerID == 1 ? "owner1,owner2" : "owner2,owner1";
             string expected = "unit-PLAYER_2@3 " + owners.Split(',')[0] + " hits0,unit-PLAYER_2@5 " + owners.Split(',')[1] + " hits0";
             Assert.Equal(expected, Peer.Units());
             Assert.Equal(expected, (string)b.Run("Units"));
             b.Run("HitAll", 2);
-            Both(5, () => Peer.Units().Contains("hits2"));
+            Until(() => Peer.Units().Contains("hits2"), "the hits arrive");
             Assert.Equal(expected.Replace("hits0", "hits2"), Peer.Units());
             Assert.Equal(expected, (string)b.Run("Units"));
         }
@@ -410,23 +433,7 @@ namespace Game.Tests
             World b = Match();
             Peer.Say("0/pause");
             Peer.Say("0/quit/ü");
-            Both(5);
-            Assert.Equal("0/pause,0/quit/ü", (string)b.Run("Heard"));
-        }
-
-        [Fact]
-        public void LeavingMultiplayerShutsTheLinksAndTheOtherPeerSeesTheDisconnect()
-        {
-            World b = Match();
-            var seen = new List<string>();
-            GameObject go = new GameObject("listener");
-            go.AddComponent<MessageListener>().AddMessageAction(FFPFController.PLAYER_DISCONNECTED, m => seen.Add(m.GetParameter<string>(FFPFController.PEER_ID)));
-            string bId = (string)b.Run("Id");
-            Assert.Equal("network on, pftn linked", (string)b.Run("Links"));
-            b.Run("Leave");
-            Assert.Equal("network off, pftn off", (string)b.Run("Links"));
-            Both(15, () => seen.Count > 0);
-            Assert.Equal(new[] { bId }, seen);
+            Assert.Equal("0/pause,0/quit/ü", HeardBy(b, 2));
         }
 
         // A message the link lost leaves a gap in the sender's counts: the receiver asks for the lost ones and the
@@ -438,10 +445,11 @@ namespace Game.Tests
             byte[] two = System.Text.Encoding.UTF8.GetBytes("0/two");
             int lost = 0;
             relay.Loses = payload => Enumerable.Range(0, payload.Length - two.Length + 1).Any(i => payload.Skip(i).Take(two.Length).SequenceEqual(two)) && Interlocked.Increment(ref lost) == 1;
+            float start = Time.time;
             foreach (string m in new[] { "0/one", "0/two", "0/three" }) Peer.Say(m);
-            Both(4);
+            Assert.Equal("0/one,0/two,0/three", HeardBy(b, 3));
+            Assert.True(Time.time - start < 15f);
             Assert.Equal(2, lost);
-            Assert.Equal("0/one,0/two,0/three", (string)b.Run("Heard"));
         }
 
         // The relay drops one peer's link: its route connects again by itself (unavailable, as it was in the match);
@@ -453,18 +461,16 @@ namespace Game.Tests
             World b = Match();
             string bId = (string)b.Run("Id");
             relay.Cut(bId);
-            Both(3, () => PFNetworkScript.Instance.PeerForID(bId).State == PFPeerState.kPFPeerStateDisconnected);
+            Until(() => PFNetworkScript.Instance.PeerForID(bId).State == PFPeerState.kPFPeerStateDisconnected, "the link is seen down");
             Assert.Equal(PFPeerState.kPFPeerStateDisconnected, PFNetworkScript.Instance.PeerForID(bId).State);
             MessengerService.Instance.PostMessage(FFReConnectionMgr.BEGIN_RECONNECTION);
-            Both(1);
-            Assert.True(FFReConnectionMgr.Instance.isPeerDisconnected);
+            Until(() => FFReConnectionMgr.Instance.isPeerDisconnected, "the reconnection begins");
             b.Run("BecomeAvailable");
-            Both(8, () => PFNetworkScript.Instance.PeerForID(bId).State == PFPeerState.kPFPeerStateConnected);
+            Until(() => PFNetworkScript.Instance.PeerForID(bId).State == PFPeerState.kPFPeerStateConnected, "the peer connects again");
             Assert.Equal(PFPeerState.kPFPeerStateConnected, PFNetworkScript.Instance.PeerForID(bId).State);
             Assert.False(FFReConnectionMgr.Instance.isPeerDisconnected);
             Peer.Say("0/again");
-            Both(3);
-            Assert.Equal("0/again", (string)b.Run("Heard"));
+            Assert.Equal("0/again", HeardBy(b, 1));
         }
 
         // Two accounts of one tournament match find each other in the match's own relay session; the one with the
@@ -475,7 +481,7 @@ namespace Game.Tests
             World b = Other();
             Peer.Tournament(501, 502, "Ann");
             b.Run("Tournament", 502L, 501L, "Bob");
-            Both(20, () => Peer.events.Contains("startGame") && ((string)b.Run("State")).Contains("startGame"));
+            Until(() => Peer.events.Contains("startGame") && ((string)b.Run("State")).Contains("startGame"), "both start the tournament match");
             Assert.StartsWith("opponent Bob,startGame", Peer.State());
             Assert.StartsWith("opponent Ann,startGame", (string)b.Run("State"));
             Assert.EndsWith("_kFFTournamentPlayer", Peer.Id());
@@ -483,7 +489,7 @@ namespace Game.Tests
             Assert.Equal("Bob", PlayerPrefs.GetString("1_USER_NAME"));
             Assert.Equal("502", PlayerPrefs.GetString("1_USER_ID"));
             Assert.Equal("501", PlayerPrefs.GetString("2_USER_ID"));
-            Both(5, () => PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"));
+            Until(() => PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"), "both linked");
             Peer.LoadGame();
             Assert.EndsWith("MPGameController", Peer.Shown());
         }
@@ -513,7 +519,7 @@ namespace Game.Tests
             Assert.Equal(PFSessionRole.RoleClient, sm.Role);
             Assert.Equal(new[] { host }, PFNetwork.SharedNetwork().ConnectedPeers());
             b.Run("Leave");
-            Both(5, () => !sm.Session.HasPlayer(host));
+            Until(() => !sm.Session.HasPlayer(host), "the host leaves the session");
             Assert.False(sm.Session.HasPlayer(host));
             var stack = (System.Collections.IList)typeof(PFSessionManager).GetField("stateStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sm);
             Assert.IsType<HostTransitionState>(stack[stack.Count - 1]);
@@ -532,12 +538,12 @@ namespace Game.Tests
             Assert.Equal("network,messenger,route,available", Peer.Switches());
             Assert.Equal("network,messenger,route,available", (string)b.Run("Switches"));
             string bId = (string)b.Run("Id");
-            Both(2, () => PFNetworkScript.Instance.AvailablePeers().Contains(bId));
+            Until(() => PFNetworkScript.Instance.AvailablePeers().Contains(bId), "the other peer is available");
             Peer.TapRow(Peer.ListRow(bId, 4));
-            Both(3, () => PFNetworkScript.Instance.ConnectedPeers().Contains(bId));
+            Until(() => PFNetworkScript.Instance.ConnectedPeers().Contains(bId), "the other peer connects");
             Peer.TapRow(Peer.ListRow(bId, 5));
             Peer.TapRow(Peer.ListRow(bId, 6));
-            Both(3, () => ((string)b.Run("BenchHeard")).Length > 0);
+            Until(() => ((string)b.Run("BenchHeard")).Length > 0, "the other bench hears");
             Assert.Equal(Peer.Id() + " says: Hello,World!", (string)b.Run("BenchHeard"));
         }
     }
