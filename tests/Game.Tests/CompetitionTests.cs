@@ -150,26 +150,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void JoiningAChallengeSpendsItsCostOnceAndStartsTheChallengeGame()
-        {
-            long missionId = (long)Put("missions", Challenge)["missionId"];
-            long ann = Account("ann", 10);
-            LogIn("ann", ann);
-            MissionDetailActions detail = OpenMission(missionId);
-            Assert.Equal("3 Tickets", detail.cost.text);
-
-            detail.OnClickJoin();
-            Frames(2);
-            Assert.Equal("OkSpendTickets", PressOk());
-            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACTIVE", "the invite goes to ACTIVE");
-            Wait(0.5f);
-            Assert.Equal(7, ServerTickets(ann));
-            Assert.Equal(7, Tickets());
-            Assert.Equal((int)missionId, MenuManager.Instance.MissionId);
-            Assert.Equal("ChallengeGamePlay", FFUtility.GetGamePlayVar(SceneLoader.LEVEL_TO_LOAD, ""));
-        }
-
-        [Fact]
         public void WithoutEnoughTicketsTheStoreIsOfferedAndNothingIsPaid()
         {
             long missionId = (long)Put("missions", Challenge)["missionId"];
@@ -187,34 +167,36 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void QuittingAChallengeChargesNothingAndJoiningAgainPaysAgain()
+        public void JoiningAChallengePaysItsCostAndStartsItQuittingChargesNothingAndJoiningAgainPaysAgain()
         {
             long missionId = (long)Put("missions", Challenge)["missionId"];
             long ann = Account("ann", 10);
             LogIn("ann", ann);
             MissionDetailActions detail = OpenMission(missionId);
+            Assert.Equal("3 Tickets", detail.cost.text);
             detail.OnClickJoin();
             Frames(2);
             Assert.Equal("OkSpendTickets", PressOk());
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACTIVE", "joined");
-            Wait(0.5f);
+            Until(() => Tickets() == 7, "the client shows 7 tickets");
+            Assert.Equal(7, ServerTickets(ann));
+            Assert.Equal((int)missionId, MenuManager.Instance.MissionId);
+            Assert.Equal("ChallengeGamePlay", FFUtility.GetGamePlayVar(SceneLoader.LEVEL_TO_LOAD, ""));
 
             detail = OpenMission(missionId, true);
             Until(() => detail.quitButton.gameObject.activeSelf, "Quit shown for a joined challenge");
             detail.OnClickQuit();
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)["status"] == "QUIT", "quit");
-            Wait(0.5f);
+            Until(() => Tickets() == 7, "the client shows 7 tickets");
             Assert.Equal(7, ServerTickets(ann));
-            Assert.Equal(7, Tickets());
             Assert.Equal("QUIT", (string)Server("invites", i => (long)i["accountId"] == ann)["status"]);   // a quit does not start the game
 
             detail.OnClickJoin();
             Frames(2);
             Assert.Equal("OkSpendTickets", PressOk());
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)["status"] == "ACTIVE", "joined again");
-            Wait(0.5f);
+            Until(() => Tickets() == 4, "the client shows 4 tickets");
             Assert.Equal(4, ServerTickets(ann));
-            Assert.Equal(4, Tickets());
         }
     
 
@@ -267,9 +249,8 @@ namespace Game.Tests
             Frames(2);
             Assert.Equal("OkSpendTickets", PressOk());
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACCEPTED", "registered");
-            Wait(0.5f);
+            Until(() => Tickets() == 3, "the client shows 3 tickets");
             Assert.Equal(3, ServerTickets(ann));
-            Assert.Equal(3, Tickets());
 
             MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[14]);
             Frames(2);
