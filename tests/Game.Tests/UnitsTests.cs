@@ -40,14 +40,16 @@ namespace Game.Tests
         {
             Team p1 = StartMatch().leftSide_Team;
             string[] buttons = { "SpawnBrute", "SpawnScout", "SpawnSabo", "SpawnTech", "SpawnTank", "SpawnHeli" };
-            int[] costs = { 4, 2, 6, 4, 6, 5 };   // infantry come as a pair, each paid
+            var left = new List<int>();
             for (int i = 0; i < buttons.Length; i++)
             {
                 p1.resources = 20;
                 GameObject.Find("HUD/" + buttons[i]).SendMessage(buttons[i].Replace("Heli", "Helicopter"));
                 EngineHost.Advance(1.1f);
-                Assert.True(p1.resources <= 20 - costs[i] + 1, buttons[i]);   // +1: income may tick meanwhile
+                left.Add(p1.resources);
             }
+            // 20 less the cost (4, 2, 6, 4, 6, 5: infantry come as a pair, each paid); the income's tick at 5 s falls in the tank's second
+            Assert.Equal(new[] { 16, 18, 14, 16, 15, 15 }, left);
             foreach (UnitTypesEnum t in new[] { UnitTypesEnum.BruteM, UnitTypesEnum.BruteF, UnitTypesEnum.ScoutM, UnitTypesEnum.ScoutF,
                 UnitTypesEnum.SaboM, UnitTypesEnum.SaboF, UnitTypesEnum.TechM, UnitTypesEnum.TechF, UnitTypesEnum.Tank, UnitTypesEnum.Heli })
                 Assert.Single(Units(p1), u => u.unitTypeEnum == t);
@@ -68,7 +70,7 @@ namespace Game.Tests
             GameObject.Find("HUD/SpawnTank").SendMessage("SpawnTank");
             EngineHost.Advance(1.1f);
             Assert.Empty(Units(p1));
-            Assert.True(p1.resources >= 3);
+            Assert.Equal(3, p1.resources);
         }
 
         [Fact]
@@ -288,7 +290,7 @@ namespace Game.Tests
             EngineHost.Advance(1.1f);   // the start's own commands are done
             List<int> log = new List<int>();
             for (int i = 0; i < 13; i++) new Probe(CommandSingleton.Instance.gameObject, i, log).PostCommand();
-            while (log.Count == 0) Frames(1);
+            for (int i = 0; i < 40 && log.Count == 0; i++) Frames(1);   // the queue runs once a second
             Assert.Equal(Enumerable.Range(0, 10), log);
             EngineHost.Advance(0.9f);
             Assert.Equal(10, log.Count);
