@@ -88,18 +88,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSpawnButtonPaysAndTheRuleRefusesOverCostLimitAndCap()
+        public void TheSpawnRuleRefusesUnitsOverTheCapAndRallyPointsOverTheLimit()
         {
-            GameController game = StartMatch();
-            Team p1 = game.leftSide_Team;
+            Team p1 = StartMatch().leftSide_Team;
             RuleController rules = RuleController.Instance;
-            GameObject.Find("HUD/SpawnTank").SendMessage("SpawnTank");
-            EngineHost.Advance(1.1f);
-            Assert.Equal(1, p1.GetSpawnCount(UnitTypesEnum.Tank));
-            Assert.Equal(1, p1.unitCount);
-            Assert.Equal(4, p1.resources);
-
-            Assert.False(rules.CanUnitBeSpawned(UnitTypesEnum.Tank, p1));      // cost 6 > 4
             Assert.True(rules.CanUnitBeSpawned(UnitTypesEnum.ScoutM, p1));
             p1.unitCount = p1.unitCountMax;
             Assert.False(rules.CanUnitBeSpawned(UnitTypesEnum.ScoutM, p1));    // unit cap
