@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using StandIn.Server;
@@ -15,22 +13,10 @@ namespace Game.Tests
 {
     // Ads and the asset cache through the menus scene: the ad plan (global configs), the two ad services, the main
     // menu's banner cycler, the click, the interstitial, the image caches and ValtelorIO, against the server stand-in.
-    public class AdsTests : TestHost
+    public class AdsTests : BackendHost
     {
         static readonly byte[] Png = Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAIAAAABCAIAAAB7QOjdAAAAEElEQVR4nGP4z8DAwMDAAAAHAgEAFpZ5sgAAAABJRU5ErkJggg==");
-        readonly Store store = new Store();
-        readonly Backend backend;
-        readonly string Host;
-
-        public AdsTests()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-            backend = new Backend(store, port, null);
-            backend.Start();
-            Host = "http://127.0.0.1:" + port;
-        }
-
         public override void Dispose() { GoogleIAB.TestPurchaseHandler = null; base.Dispose(); backend.Stop(); }
 
         void Plan(string banner, string full = "VALTELOR")
@@ -53,15 +39,8 @@ namespace Game.Tests
 
         void StartScene()
         {
-            Resources.Load<ApplicationSettings>("Settings/ApplicationSettings").HostMachine = Host;
             EngineHost.LoadScene(Scenes.First);
             Frames(2);
-        }
-
-        static void Until(Func<bool> done, int max = 2000)
-        {
-            for (int i = 0; i < max && !done(); i++) { EngineHost.Frame(); Thread.Sleep(2); }
-            Assert.True(done(), "timed out");
         }
 
         static AdCycler Slot { get { return GameObject.Find("AdSlot").GetComponent<AdCycler>(); } }

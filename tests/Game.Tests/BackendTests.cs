@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Newtonsoft.Json.Linq;
-using StandIn.Server;
 using UnityEngine;
 using Valtelor;
 using Valtelor.Services.Exceptions;
@@ -18,30 +13,12 @@ namespace Game.Tests
 {
     // The Valtelor jobs through the Player's menus scene (APIHandler, MenuManager, the menu scripts, LogInHandler) against
     // the backend stand-in, started here on a free port. It checks every signature, with the key the scene holds (blank).
-    public class BackendTests : TestHost
+    public class BackendTests : BackendHost
     {
-        readonly Store store = new Store();
-        readonly Backend backend;
         readonly ApplicationSettings settings;
         readonly List<MessageParams> posted = new List<MessageParams>();
 
-        public BackendTests()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            backend = new Backend(store, port, "");
-            backend.Start();
-            settings = Resources.Load<ApplicationSettings>("Settings/ApplicationSettings");
-            settings.HostMachine = "http://127.0.0.1:" + port;
-        }
-
-        public override void Dispose()
-        {
-            backend.Stop();
-            base.Dispose();
-        }
+        public BackendTests() : base("") { settings = Resources.Load<ApplicationSettings>("Settings/ApplicationSettings"); }
 
         void Start()
         {
@@ -55,18 +32,6 @@ namespace Game.Tests
             MessageListener listener = new GameObject("recorder").AddComponent<MessageListener>();
             UnityEngine.Object.DontDestroyOnLoad(listener.gameObject);
             foreach (string n in names) listener.AddMessageAction(n, m => posted.Add(m));
-        }
-
-        // Runs frames until the condition holds (WWW is real HTTP: waits in real time, 10 s at most).
-        static void Until(Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out");
-                EngineHost.Frame();
-                Thread.Sleep(2);
-            }
         }
 
         static void Press(string obj, string method)

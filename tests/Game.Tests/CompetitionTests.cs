@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
-using StandIn.Server;
 using UnityEngine;
 using Valtelor;
 using Xunit;
@@ -13,36 +10,12 @@ namespace Game.Tests
 {
     // The competition screens (leaderboard, challenges, tournaments, tickets) in the menus scene, against the
     // backend stand-in started in-process.
-    public class CompetitionTests : TestHost
+    public class CompetitionTests : BackendHost
     {
-        readonly Store store = new Store();
-        readonly Backend backend;
-
         public CompetitionTests()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            backend = new Backend(store, port, null);
-            backend.Start();
             EngineHost.LoadScene(Scenes.First);
             Frames(3);
-            APIHandler.Instance.AppSettings.HostMachine = "http://127.0.0.1:" + port;
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            backend.Stop();
-        }
-
-        // Runs frames (in real time, so replies arrive) until the condition holds.
-        static void Until(Func<bool> done, string what)
-        {
-            DateTime end = DateTime.Now.AddSeconds(10);
-            while (!done() && DateTime.Now < end) { EngineHost.Frame(); Thread.Sleep(5); }
-            Assert.True(done(), what);
         }
 
         static void Wait(float seconds)

@@ -1,11 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Newtonsoft.Json.Linq;
-using StandIn.Server;
 using UnityEngine;
 using Xunit;
 
@@ -13,23 +9,10 @@ namespace Game.Tests
 {
     // Remote configuration through the menus scene: FFMasterConfigurationFactoryScript.Start makes the manager (the
     // factory scripts' create methods run) and FFMaterialUpdater.SyncCoroutine loads resources, disc, then the server.
-    public class ConfigTests : TestHost
+    public class ConfigTests : BackendHost
     {
-        Store store = new Store();
-        Backend backend;
         string lastInvalid, lastFailure;
         Exception lastException;
-
-        public ConfigTests()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-            backend = new Backend(store, port, null);
-            backend.Start();
-            Host = "http://127.0.0.1:" + port;
-        }
-
-        string Host;
-        public override void Dispose() { base.Dispose(); backend.Stop(); }
 
         void ServerConfig(string keys) { store.Put("appConfigs", JObject.Parse("{configVersion:'1.0', configJson:{keys:" + keys + "}}")); }
 
@@ -50,12 +33,6 @@ namespace Game.Tests
             Until(() => loaded);
             Frames(3);
             return cm;
-        }
-
-        static void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 1000 && !done(); i++) { EngineHost.Frame(); Thread.Sleep(5); }
-            Assert.True(done(), "timed out");
         }
 
         void Restart()

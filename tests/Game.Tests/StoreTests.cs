@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
-using StandIn.Server;
 using UnityEngine;
 using Xunit;
 
@@ -16,23 +12,15 @@ namespace Game.Tests
 {
     // Store, hints, social log-in and device jobs through the Player's scenes against the backend stand-in (started
     // here on a free port). The store stand-in answers unpaid unless a test makes it pay (GoogleIAB.TestPurchaseHandler).
-    public class StoreTests : TestHost
+    public class StoreTests : BackendHost
     {
         const string Pack = "1000coins_fingersoccer_android";
-        readonly Store store = new Store();
-        readonly Backend backend;
-        readonly string host;
         readonly List<MessageParams> posted = new List<MessageParams>();
         readonly StringWriter console = new StringWriter();
         readonly TextWriter oldOut = Console.Out;
 
         public StoreTests()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int port = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
-            backend = new Backend(store, port, null);
-            backend.Start();
-            host = "http://127.0.0.1:" + port;
-            Resources.Load<ApplicationSettings>("Settings/ApplicationSettings").HostMachine = host;
             lock (store.Lock)
             {
                 store.Put("purchaseItems", new JObject { ["id"] = 1, ["name"] = "Accuracy token", ["purchaseCode"] = "fs_accuracy_token", ["purchaseType"] = "VALTELOR", ["tickets"] = 1 });
@@ -52,13 +40,6 @@ namespace Game.Tests
             GoogleIAB.TestPurchaseHandler = null;
             Console.SetOut(oldOut);
             base.Dispose();
-            backend.Stop();
-        }
-
-        static void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 2000 && !done(); i++) { EngineHost.Frame(); Thread.Sleep(2); }
-            Assert.True(done(), "timed out");
         }
 
         static void Press(string target, string method, object arg = null)
@@ -155,7 +136,7 @@ namespace Game.Tests
 
             // the store's side registers the next receipt with the server
             using (var http = new HttpClient())
-                http.PostAsync(host + "/_state/receipts", new StringContent("{\"receiptToken\":\"token-2\",\"purchaseCode\":\"" + Pack + "\",\"purchaseProvider\":\"GOOGLE\"}", Encoding.UTF8)).Result.EnsureSuccessStatusCode();
+                http.PostAsync(Host + "/_state/receipts", new StringContent("{\"receiptToken\":\"token-2\",\"purchaseCode\":\"" + Pack + "\",\"purchaseProvider\":\"GOOGLE\"}", Encoding.UTF8)).Result.EnsureSuccessStatusCode();
             shop.PurchaseProduct(shop.products[0]);
             Until(() => Dialogs.Contains("Your purchase was successful."));
             Assert.Equal(1000, ServerCoins);
@@ -183,7 +164,7 @@ namespace Game.Tests
             FacebookContainer.Instance.performShareLevelToWall(77, (string)null, "My level", "", "Beat it");
             Until(() => posted.Any(m => (string)m["Title"] == "Facebook Login Failed"));
             lock (store.Lock) Assert.Equal(77, (long)store.Get("inviteLinks").Single()["gameLevelId"]);
-            Assert.Contains("Facebook Share - Link: " + host + "/invite/", console.ToString());
+            Assert.Contains("Facebook Share - Link: " + Host + "/invite/", console.ToString());
         }
 
         // The link's level comes back in the shared levels (mission 0, game 0, pack -2) and is the one to preview; the
@@ -226,7 +207,7 @@ namespace Game.Tests
             string log = console.ToString();
             Assert.Contains("OpenURL: http://www.gamestudio.example/about/", log);
             Assert.Contains("OpenURL: http://www.gamestudio.example/\n", log.Replace("\r", ""));
-            Assert.Contains("OpenURL: " + host + "/game/fingerfootball/rules.pdf", log);
+            Assert.Contains("OpenURL: " + Host + "/game/fingerfootball/rules.pdf", log);
             Assert.Contains("[movie] Kickoffs.mp4", log);
             Assert.Contains("EtceteraAndroid.showWebView: http://www.youtube.com/watch?v=abc", log);
         }

@@ -1,5 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using StandIn.Server;
 using UnityEngine;
 using Xunit;
 
@@ -41,6 +46,44 @@ namespace Game.Tests
         public virtual void Dispose()
         {
             EngineHost.Reset();
+        }
+    }
+
+    // A test against the backend stand-in, started in-process on a free port, with the scenes' HostMachine aimed at it.
+    public abstract class BackendHost : TestHost
+    {
+        protected readonly Store store = new Store();
+        protected readonly Backend backend;
+        protected readonly string Host;
+
+        protected BackendHost(string secret = null)
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            backend = new Backend(store, port, secret);
+            backend.Start();
+            Host = "http://127.0.0.1:" + port;
+            Resources.Load<ApplicationSettings>("Settings/ApplicationSettings").HostMachine = Host;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            backend.Stop();
+        }
+
+        // Runs frames (in real time: WWW is real HTTP) until the condition holds; fails after 10 s.
+        protected static void Until(Func<bool> done, string what = "the condition holds")
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out waiting until " + what);
+                EngineHost.Frame();
+                Thread.Sleep(2);
+            }
         }
     }
 }
