@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json.Linq;
-using StandIn.Server;
 using UnityEngine;
 using Valtelor;
 using Xunit;
@@ -13,36 +10,12 @@ namespace Game.Tests
 {
     // The competition screens (leaderboard, challenges, tournaments, tickets) in the menus scene, against the
     // backend stand-in started in-process.
-    public class CompetitionTests : TestHost
+    public class CompetitionTests : BackendHost
     {
-        readonly Store store = new Store();
-        readonly Backend backend;
-
         public CompetitionTests()
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            backend = new Backend(store, port, null);
-            backend.Start();
             EngineHost.LoadScene(Scenes.First);
             Frames(3);
-            APIHandler.Instance.AppSettings.HostMachine = "http://127.0.0.1:" + port;
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            backend.Stop();
-        }
-
-        // Runs frames (in real time, so replies arrive) until the condition holds.
-        static void Until(Func<bool> done, string what)
-        {
-            DateTime end = DateTime.Now.AddSeconds(10);
-            while (!done() && DateTime.Now < end) { EngineHost.Frame(); Thread.Sleep(5); }
-            Assert.True(done(), what);
         }
 
         static void Wait(float seconds)
@@ -150,26 +123,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void JoiningAChallengeSpendsItsCostOnceAndStartsTheChallengeGame()
-        {
-            long missionId = (long)Put("missions", Challenge)["missionId"];
-            long ann = Account("ann", 10);
-            LogIn("ann", ann);
-            MissionDetailActions detail = OpenMission(missionId);
-            Assert.Equal("3 Tickets", detail.cost.text);
-
-            detail.OnClickJoin();
-            Frames(2);
-            Assert.Equal("OkSpendTickets", PressOk());
-            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACTIVE", "the invite goes to ACTIVE");
-            Wait(0.5f);
-            Assert.Equal(7, ServerTickets(ann));
-            Assert.Equal(7, Tickets());
-            Assert.Equal((int)missionId, MenuManager.Instance.MissionId);
-            Assert.Equal("ChallengeGamePlay", FFUtility.GetGamePlayVar(SceneLoader.LEVEL_TO_LOAD, ""));
-        }
-
-        [Fact]
         public void WithoutEnoughTicketsTheStoreIsOfferedAndNothingIsPaid()
         {
             long missionId = (long)Put("missions", Challenge)["missionId"];
@@ -187,34 +140,36 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void QuittingAChallengeChargesNothingAndJoiningAgainPaysAgain()
+        public void JoiningAChallengePaysItsCostAndStartsItQuittingChargesNothingAndJoiningAgainPaysAgain()
         {
             long missionId = (long)Put("missions", Challenge)["missionId"];
             long ann = Account("ann", 10);
             LogIn("ann", ann);
             MissionDetailActions detail = OpenMission(missionId);
+            Assert.Equal("3 Tickets", detail.cost.text);
             detail.OnClickJoin();
             Frames(2);
             Assert.Equal("OkSpendTickets", PressOk());
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACTIVE", "joined");
-            Wait(0.5f);
+            Until(() => Tickets() == 7, "the client shows 7 tickets");
+            Assert.Equal(7, ServerTickets(ann));
+            Assert.Equal((int)missionId, MenuManager.Instance.MissionId);
+            Assert.Equal("ChallengeGamePlay", FFUtility.GetGamePlayVar(SceneLoader.LEVEL_TO_LOAD, ""));
 
             detail = OpenMission(missionId, true);
             Until(() => detail.quitButton.gameObject.activeSelf, "Quit shown for a joined challenge");
             detail.OnClickQuit();
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)["status"] == "QUIT", "quit");
-            Wait(0.5f);
+            Until(() => Tickets() == 7, "the client shows 7 tickets");
             Assert.Equal(7, ServerTickets(ann));
-            Assert.Equal(7, Tickets());
             Assert.Equal("QUIT", (string)Server("invites", i => (long)i["accountId"] == ann)["status"]);   // a quit does not start the game
 
             detail.OnClickJoin();
             Frames(2);
             Assert.Equal("OkSpendTickets", PressOk());
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)["status"] == "ACTIVE", "joined again");
-            Wait(0.5f);
+            Until(() => Tickets() == 4, "the client shows 4 tickets");
             Assert.Equal(4, ServerTickets(ann));
-            Assert.Equal(4, Tickets());
         }
     
 
@@ -267,9 +222,8 @@ namespace Game.Tests
             Frames(2);
             Assert.Equal("OkSpendTickets", PressOk());
             Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACCEPTED", "registered");
-            Wait(0.5f);
+            Until(() => Tickets() == 3, "the client shows 3 tickets");
             Assert.Equal(3, ServerTickets(ann));
-            Assert.Equal(3, Tickets());
 
             MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[14]);
             Frames(2);
