@@ -143,6 +143,7 @@ public static class Program
                 // the pictures a widget shows (the profile editor's league logos and mascots)
                 if (c is UISprite && !string.IsNullOrEmpty(((UISprite)c).spriteName)) Console.WriteLine(Path(go) + ": [sprite " + ((UISprite)c).spriteName + "]");
                 if (c is UITexture && ((UITexture)c).mainTexture != null) Console.WriteLine(Path(go) + ": [texture " + ((UITexture)c).mainTexture.name + "]");
+                if (c is UIButton && !((UIButton)c).isEnabled) Console.WriteLine(Path(go) + ": [disabled]");
             }
     }
 
