@@ -30,7 +30,7 @@ namespace Valtelor
 	
 	public class APIRequest
 	{
-		public static string HOST		= string.Empty; // set from ApplicationSettings.HostMachine
+		public static string HOST		= "https://test.valtelor.com";
 		public static string API_VERSION = "3.0";
 		
 		/// <summary>
@@ -151,7 +151,7 @@ namespace Valtelor
 			set;
 		}
 
-		[DefaultValue (EMPTY_STRING)]
+		[DefaultValue ("http://www.valtelor.com")]
 		public string Host {
 			get;
 			set;
