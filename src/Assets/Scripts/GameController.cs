@@ -439,7 +439,7 @@ public partial class GameController : Parent, IGameStatusUpdater
 		BGUtilities.PrepareNextLevel( allowPackLoop );
 
 		PauseGame(false);
-		MenuManager.Navigation.NavigateToGame(MenuManager.Navigation.Game, false, null);
+		MenuManager.Navigation.NavigateToGame(MenuManager.Navigation.Game);
 	}
 	protected virtual bool ShouldReturnFromEndOfPeriod()
 	{
