@@ -27,7 +27,7 @@ public static class Extensions
     {
         MessageParams msg = info.CreateMessage();
         msg["Prefab"] = dm.timedDialogPrefab;
-        msg["ConfirmMessage"] = info.ConfirmMessage ?? "timedDialogComplete";
+        msg["ConfirmMessage"] = "timedDialogComplete";
         MessengerService.Instance.PostMessage(msg);
     }
 
@@ -35,7 +35,7 @@ public static class Extensions
     {
         MessageParams msg = info.CreateMessage();
         msg["Prefab"] = dm.tutorialDialogPrefab;
-        msg["ConfirmMessage"] = info.ConfirmMessage ?? TutorialDialogComplete;
+        msg["ConfirmMessage"] = TutorialDialogComplete;
         MessengerService.Instance.PostMessage(msg);
     }
     #endregion

@@ -9,7 +9,6 @@ public class TimedDialogInfo : BaseDialogInfo, IDialogMessage, IDialogConfirmMes
 
     #region IDialogMessage Members
 
-    [DialogParameter("Message")]
     public string Message {
         get { return _message; }
         set { _message = value; }
@@ -19,7 +18,6 @@ public class TimedDialogInfo : BaseDialogInfo, IDialogMessage, IDialogConfirmMes
 
     #region IDialogConfirmMessage Members
 
-    [DialogParameter("ConfirmMessage")]
     public string ConfirmMessage {
         get { return _confirmMessage; }
         set { _confirmMessage = value; }
@@ -29,7 +27,6 @@ public class TimedDialogInfo : BaseDialogInfo, IDialogMessage, IDialogConfirmMes
 
     #region IDialogCompleteAction Members
 
-    [DialogParameter("OnCompleteDelegate")]
     public Action OnCompleteAction {
         get { return _onComplete; }
         set { _onComplete = value; }
@@ -39,7 +36,6 @@ public class TimedDialogInfo : BaseDialogInfo, IDialogMessage, IDialogConfirmMes
 
     #region IDialogDuration Members
 
-    [DialogParameter("Duration")]
     public float Duration {
         get { return _duration; }
         set { _duration = value; }
