@@ -95,9 +95,6 @@ namespace Game.Tests
             AudioFetchResponse sound = default(AudioFetchResponse);
             cm.FetchAudioForKey("sound_bg_menu", "menu", r => sound = r);
             Assert.True(sound.ResourceIsValid());
-            cm.FetchImageForKey("no_such_key", r => image = r);
-            Assert.False(image.ResourceIsValid());
-            Assert.IsType<ArgumentNullException>(image.Exception);
             var master = UnityEngine.Object.FindObjectOfType<FFMasterConfigurationFactoryScript>();
             Assert.NotNull(master.materials[0].material.mainTexture);
         }

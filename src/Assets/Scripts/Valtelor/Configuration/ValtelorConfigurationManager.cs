@@ -1050,7 +1050,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 	#region Image Loading Methods
 	private bool DefaultFilter(string url)
 	{
-		return (url == null || url.StartsWith(ResourcesIdent));	// no url: answered as a failed resource load
+		return (url.StartsWith(ResourcesIdent));
 	}
 
 	private string DefaultManipulation(string url)
@@ -1338,7 +1338,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 	{
 		string returnValue = liveURL;
 		
-		if(liveURL != null && liveToResourceMapping.ContainsKey(liveURL))
+		if(liveToResourceMapping.ContainsKey(liveURL))
 		{
 			returnValue = liveToResourceMapping[liveURL];
 		}

@@ -114,9 +114,7 @@ public class ValtelorConfigurationContainer
 
         try
         {
-            ConfigOption option = SingletonScript<ValtelorConfigurationManager>.Instance.ParseContent(configKey, content);
-            if (option == null) return false;
-            themeOptions[compoundKey] = option;
+            themeOptions[compoundKey] = SingletonScript<ValtelorConfigurationManager>.Instance.ParseContent(configKey, content);
         }
         catch (Exception)
         {
