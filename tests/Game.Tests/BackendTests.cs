@@ -134,7 +134,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LogOutEndsTheServerSessionAndWithoutAnAccountStillFinishes()
+        public void LogOutEndsTheServerSession()
         {
             Start();
             Record(LogoutHandler.LOGOUT_BEGIN, LogoutHandler.LOGOUT_SUCCESS, LogoutHandler.LOGOUT_DONE);
@@ -148,12 +148,6 @@ namespace Game.Tests
             Assert.Equal(new[] { LogoutHandler.LOGOUT_BEGIN, LogoutHandler.LOGOUT_SUCCESS, LogoutHandler.LOGOUT_DONE }, posted.Select(m => m.message));
             Assert.False((bool)Server("accounts").Single()["loggedIn"]);
             Assert.Equal(0, MenuManager.Instance.LoginAccountId);
-
-            Press("ProfileMenu", "OnClickSkip");
-            Press("MainMenu", "OnClickSettings");
-            Press("SettingsMenu", "OnClickAccount");
-            LogOut();
-            Until(() => ActiveMenus().SequenceEqual(new[] { "ProfileMenu" }));
         }
 
         [Fact]

@@ -80,8 +80,6 @@ public class LogoutHandler : MonoBehaviour
 		else 
 		{
 			logout();
-			MessengerService.Instance.PostMessage (LogoutHandler.LOGOUT_SUCCESS);
-			SendDoneMessage ();
 		}
 	}
 #endregion

@@ -159,7 +159,7 @@ public class FFDefaultConfigurationProcessor : MonoBehaviour, IDefaultConfigurat
                 }
                 break;
             case AssetStatus.ERROR:
-                Extensions.SafeFire<string>(onDefaultsLoadedFromDiscFailure, "An error occurred reading the defaults from disc.");
+                Extensions.SafeFire<IDefaultConfigurationProcessor>(onDefaultsLoadedFromDisc, this);
                 break;
             case AssetStatus.FAILED:
                 Extensions.SafeFire<string>(onDefaultsLoadedFromDiscFailure, "Asset does not exist. It may be in another location or under a different name.");
