@@ -14,13 +14,13 @@ public enum UnitTypesEnum { None, Base, RallyPoint, Outpost, BruteM, BruteF, Sco
 public enum GameModes { PLACE_RALLY, SELECT_RALLY, SELECT_DEPLOYMENT }
 
 /// <summary>Game a profile is playing (UserData.playingGame).</summary>
-public enum GAME_TYPE { NONE, SINGLE_PLAYER, MULTIPLAYER, TOURNAMENT, CHALLENGE }
+public enum GAME_TYPE { }
 
 /// <summary>Result of checking a team's objectives.</summary>
 public enum ObjectiveStatus { InProgress, Complete, Failed }
 
 /// <summary>Difficulty levels, same numbers as RuleController.difficulty.</summary>
-public enum DifficultySettingEnum { Easy = 0, Med = 1, Hard = 2, Pro = 3 }
+public enum DifficultySettingEnum { Med = 1, Hard = 2, Pro = 3 }
 
 /// <summary>Values of BGUtilities.GetNetImpl(): which network layer carries the match.</summary>
 public static class NetImpl

@@ -13,8 +13,6 @@ public enum FFMPlayerType
 
 public enum PeerType
 {
-	kHost = 0,
-	kJoinee,
 	kClient
 }
 

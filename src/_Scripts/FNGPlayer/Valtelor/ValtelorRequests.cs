@@ -41,9 +41,8 @@ namespace Valtelor
             {
                 result = wrapped ? JsonConvert.DeserializeObject<WrappedValtelorResponse<T>>(body).item : JsonConvert.DeserializeObject<T>(body);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                exception(e);
                 exception(new ValtelorJsonFormatMismatchException(body, typeof(T)));
                 return;
             }

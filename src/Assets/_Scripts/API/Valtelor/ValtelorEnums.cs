@@ -13,7 +13,6 @@ namespace Valtelor
     /// <summary>Reason a request failed its validation (APIRequest.Validate).</summary>
     public enum InvalidType
     {
-        NONE,
         REQUIRED_VALUE_NULL,
         FIELD_SECONDARY_VALIDATION,
         FIELD_VALIDATION_NULL,
@@ -41,7 +40,7 @@ namespace Valtelor
     public enum MissionInviteStatus { AVAILABLE, INVITED, PENDING, ACCEPTED, ACTIVE, UPDATED, COMPLETED, QUIT, FAILED, BUY_BACK }
 
     /// <summary>Account kinds as the server names them in profileInfo.accountType.</summary>
-    public enum AccountType { USER, GUEST, AI }
+    public enum AccountType { GUEST, AI }
 
     public enum Difficulty { EASY, MEDIUM, HARD, VERY_HARD }
 
@@ -51,36 +50,36 @@ namespace Valtelor
 
     public enum SortFields { LEVEL_UPDATED, LEVEL_CREATED }
 
-    public enum Ownership { MINE, FRIENDS, COMMUNITY, PURCHASED }
+    public enum Ownership { }
 
-    public enum ResponseGroup { MISSIONS, GAMES, PACKS, LEVELS, OBJECTS, MESSAGES, PROFILE }
+    public enum ResponseGroup { }
 
     public enum PurchaseType { VALTELOR, IOS, GOOGLE, AMAZON, MAC, WP8 }
 
-    public enum ActionType { DATA, CREATE, UPDATE, DELETE }
+    public enum ActionType { DATA }
 
-    public enum CreativeType { CONFIG, AD, MISSION }
+    public enum CreativeType { CONFIG, AD }
 
     public enum GameDataSuffix { fs_challenge1 }
 
-    public enum SequenceType { NONE, LINEAR, RANDOM }
+    public enum SequenceType { NONE, LINEAR }
 
-    public enum FlagObjectType { NOT_USED, GAME_LEVEL, ASSET, ALBUM, ACCOUNT, NOTE, MISSION }
+    public enum FlagObjectType { NOT_USED }
 
     public enum TicketObjectType { TICKETS, APPLICATION }
 
     public enum TicketActionType { PURCHASED, REDEEMED }
 
-    public enum ProfileFilters { PROFILE, APP_INFO, CONNECTIONS }
+    public enum ProfileFilters { PROFILE }
 
-    public enum LeaderboardMode { GLOBAL, FRIENDS }
+    public enum LeaderboardMode { GLOBAL }
 
     public enum RankType { POINTS, ACTIONS, CREATIONS }
 
     public enum LeaderboardSortFields { TOP, TOTAL, TOTAL_COUNT, TOTAL_TIME }
 
-    public enum PermissionsVisibility { PUBLIC, FRIENDS, PRIVATE }
+    public enum PermissionsVisibility { PUBLIC }
 }
 
 /// <summary>A peer's status, sent to peers by name.</summary>
-public enum UserStatus { NONE, ONLINE, PLAYING, AWAY }
+public enum UserStatus { NONE }
