@@ -291,9 +291,16 @@ public class FFDefaultConfigurationProcessor : MonoBehaviour, IDefaultConfigurat
         bool success = false;
         string invalidReason = "Because we said so.";
 
-        try {
-        response = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(defaultsOnDisc);
-        } catch (Exception e) { response = null; Extensions.SafeFire<Exception>(onDefaultsLoadedFromDiscException, e); return "Malformed Data"; }
+        try
+        {
+            response = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(defaultsOnDisc);
+        }
+        catch (Exception e)
+        {
+            response = null;
+            Extensions.SafeFire<Exception>(onDefaultsLoadedFromDiscException, e);
+            return "Malformed Data";
+        }
 
         success = true && response != null;
         if (!success)
