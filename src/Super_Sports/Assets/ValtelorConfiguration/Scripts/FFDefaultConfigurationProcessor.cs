@@ -159,7 +159,7 @@ public class FFDefaultConfigurationProcessor : MonoBehaviour, IDefaultConfigurat
                 }
                 break;
             case AssetStatus.ERROR:
-                Extensions.SafeFire<string>(onDefaultsLoadedFromDiscFailure, "An error occurred reading the defaults from disc.");
+                Extensions.SafeFire<IDefaultConfigurationProcessor>(onDefaultsLoadedFromDisc, this);
                 break;
             case AssetStatus.FAILED:
                 Extensions.SafeFire<string>(onDefaultsLoadedFromDiscFailure, "Asset does not exist. It may be in another location or under a different name.");
@@ -291,9 +291,16 @@ public class FFDefaultConfigurationProcessor : MonoBehaviour, IDefaultConfigurat
         bool success = false;
         string invalidReason = "Because we said so.";
 
-        try {
-        response = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(defaultsOnDisc);
-        } catch (Exception e) { response = null; Extensions.SafeFire<Exception>(onDefaultsLoadedFromDiscException, e); return "Malformed Data"; }
+        try
+        {
+            response = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(defaultsOnDisc);
+        }
+        catch (Exception e)
+        {
+            response = null;
+            Extensions.SafeFire<Exception>(onDefaultsLoadedFromDiscException, e);
+            return "Malformed Data";
+        }
 
         success = true && response != null;
         if (!success)
