@@ -83,11 +83,11 @@ namespace UnityEngine
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         { files.Add(Tuple.Create(fieldName, contents ?? new byte[0], fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream")); }
 
-        public Dictionary<string, string> headers
+        public Hashtable headers
         {
             get
             {
-                Dictionary<string, string> h = new Dictionary<string, string>();
+                Hashtable h = new Hashtable();
                 h["Content-Type"] = files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=\"" + boundary + "\"";
                 return h;
             }

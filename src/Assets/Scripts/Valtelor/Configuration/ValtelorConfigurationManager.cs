@@ -293,7 +293,6 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 	private bool useDefaultServerConfiguration;
 	private bool useBrandServerConfiguration;
 	private bool lowerAppVersionBrandSupport;
-	private bool masterLoadedFired;
 	private string minAppVersionSupported;
 	
 	private SourcedValtelorConfigurationContainerList SourcedConfigurationContainers = new SourcedValtelorConfigurationContainerList();
@@ -588,9 +587,8 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 			brandDone = container.internalLoaded();
 		}
 		
-		if(!masterLoadedFired && diskDone && resourcesDone && serverDone && brandDone)
+		if(diskDone && resourcesDone && serverDone && brandDone)
 		{
-			masterLoadedFired = true;
 			onMasterConfigurationLoaded.SafeFire(this);
 			SourcedConfigurationContainers.setLoadedForAll(false);
 		}
@@ -743,7 +741,6 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 
 	public void UpdateMaster()
 	{
-		masterLoadedFired = false;
 		bool defaultFromResources = UseDefaultResourcesConfiguration;
 		bool defaultFromDisc = UseDefaultDiscConfiguration;
 		bool defaultFromServer = UseDefaultServerConfiguration;

@@ -166,7 +166,6 @@ public class FFDefaultConfigurationProcessor : MonoBehaviour, IDefaultConfigurat
                 break;
             default:
                 Debug.LogWarning("Contents for default configuration could not be loaded from saved file on disc. The defaults provided with the app will be the only values defined");
-                Extensions.SafeFire<string>(onDefaultsLoadedFromDiscFailure, asset.assetStatus.ToString());
                 break;
         }
     }

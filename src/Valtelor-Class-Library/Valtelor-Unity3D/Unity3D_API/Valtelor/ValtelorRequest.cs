@@ -707,7 +707,7 @@ namespace Valtelor
 		{
 			WebFormHeaders = new Hashtable ();
 			
-			foreach (KeyValuePair<string, string> header in WebForm.headers)
+			foreach (DictionaryEntry header in WebForm.headers)
 			{
 				WebFormHeaders.Add (header.Key, header.Value);
 			}
