@@ -46,8 +46,6 @@ public class BackStack
 
 	public BackStackObject popAll()
 	{
-		if(saveStateList.Count == 0)
-			return null;
 		if(menuNameList.Count > 1)
 		{
 			menuNameList.RemoveRange(1, menuNameList.Count - 1);

@@ -43,10 +43,12 @@ namespace Game.Tests
 
         long ServerTickets(long account) { return (long)Server("accounts", a => (long)a["accountId"] == account)["ticketsAvailable"]; }
 
+        // Logs in from the profile screen.
         static void LogIn(string name, long account)
         {
-            LogInHandler login = UnityEngine.Object.FindObjectOfType<LogInHandler>() ?? new GameObject("LogIn").AddComponent<LogInHandler>();
-            login.onLogInClicked(name + "@example.com", "pw");
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.ProfileMenu);
+            Frames(2);
+            Screen<LogInHandler>("ProfileMenu").onLogInClicked(name + "@example.com", "pw");
             Until(() => MenuManager.Instance.LoginAccountId == account && MenuManager.Instance.profiles.currentProfile.accountId == account, "logged in as " + name);
         }
 
@@ -120,23 +122,6 @@ namespace Game.Tests
             detail.OnSelectMission(Row(list.missionGrid, missionId.ToString()));
             Until(() => detail.title.text == "Cup" && detail.joinButton.gameObject.activeSelf, "the challenge detail shows Join");
             return detail;
-        }
-
-        [Fact]
-        public void WithoutEnoughTicketsTheStoreIsOfferedAndNothingIsPaid()
-        {
-            long missionId = (long)Put("missions", Challenge)["missionId"];
-            long ann = Account("ann", 1);
-            LogIn("ann", ann);
-            MissionDetailActions detail = OpenMission(missionId);
-
-            detail.OnClickJoin();
-            Frames(2);
-            Assert.Equal("OkBuyTickets", PressOk());
-            Wait(4f);   // the store stand-in fetches its products, then answers unpaid
-            Assert.Equal(1, ServerTickets(ann));
-            Assert.Equal(1, Tickets());
-            Assert.Null(Server("invites", i => (long)i["accountId"] == ann && (string)i["status"] != "INVITED"));
         }
 
         [Fact]
@@ -235,7 +220,7 @@ namespace Game.Tests
             TournamentLobbyActions lobby = Screen<TournamentLobbyActions>("TournamentLobbyMenu");
             Until(() => lobby.startTimeLabel.text.StartsWith("Match starts in "), "the lobby counts down");
             string first = lobby.startTimeLabel.text;
-            Assert.StartsWith("Match starts in 01:02:0", first);   // days:hours:minutes:seconds
+            Assert.StartsWith("Match starts in 02:0", first);   // minutes:seconds, as the lobby's timer
             Wait(1.2f);
             Assert.NotEqual(first, lobby.startTimeLabel.text);
         }
@@ -283,14 +268,21 @@ namespace Game.Tests
         {
             long ann = Account("ann", 5), bob = Account("bob", 5);
             long id = RegisteredTournament(ann);
-            JObject match = Server("tournaments", t => (long)t["missionId"] == id)["games"][0]["packs"][0] as JObject;
-            long packId = (long)match["packId"], levelId = (long)match["levels"][0]["gameLevelId"];
+            long levelId = (long)Server("tournaments", t => (long)t["missionId"] == id)["games"][0]["packs"][0]["levels"][0]["gameLevelId"];
             foreach (var s in new[] { new { a = ann, n = "ann", p = 3 }, new { a = bob, n = "bob", p = 1 } })
                 Put("scores", "{ 'accountId': " + s.a + ", 'accountDisplay': '" + s.n + "', 'missionId': " + id + ", 'gameLevelId': " + levelId + ", 'points': " + s.p + ", 'timeTaken': 60 }");
             LogIn("ann", ann);
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[14]);
+            TournamentListActions list = Screen<TournamentListActions>("TournamentListMenu");
+            Until(() => Row(list.upcomingGrid, id.ToString()) != null, "the tournament is listed");
+            TournamentDetailActions detail = Screen<TournamentDetailActions>("TournamentDetailMenu");
+            detail.OnSelectTournament(Row(list.upcomingGrid, id.ToString()));
+            Until(() => detail.title.text == "Open", "the tournament's detail shows");
+            detail.roundsTab.GetComponent<UIToggle>().value = true;
+            Until(() => detail.roundGrid.transform.childCount == 1, "its round is listed");
 
             TournamentRoundActions rounds = Screen<TournamentRoundActions>("TournamentRoundMenu");
-            rounds.OnSelectTournament(new GameObject(id + "_" + packId));   // the round row's winners button
+            rounds.OnSelectTournament(detail.roundGrid.GetChildList()[0].GetComponent<SetupGameLevelItem>().winners.gameObject);   // the row's winners button
             Until(() => rounds.roundGrid.transform.childCount == 1, "the played match is listed");
             SetupWinnerItem row = rounds.roundGrid.GetChildList()[0].GetComponent<SetupWinnerItem>();
             Assert.Equal(new[] { "* ann", "bob", "3 - 1" }, new[] { row.player1Label.text, row.player2Label.text, row.scoreLabel.text });

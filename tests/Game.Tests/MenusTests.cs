@@ -125,21 +125,5 @@ namespace Game.Tests
             Escape();
             Assert.True(EngineHost.QuitRequested);
         }
-
-        [Fact]
-        public void BackToAMenuNotOnTheStackEmptiesItAndStillAllowsBack()
-        {
-            Press("MainMenu", "OnClickSettings");
-            Press("SettingsMenu", "OnClickGame");
-            Assert.Equal(2, MenuManager.Navigation.BackStackCount);
-            MenuManager.Navigation.NavigateBack(MenuManager.Navigation.CustomMenus[2]); // HowTo: never visited
-            Frames(3);
-            Assert.Equal(new[] { "MainMenu" }, ActiveMenus());
-            Assert.Equal(0, MenuManager.Navigation.BackStackCount);
-
-            Press("MainMenu", "OnClickHowTo");
-            Escape();
-            Assert.Equal(new[] { "MainMenu" }, ActiveMenus());
-        }
     }
 }

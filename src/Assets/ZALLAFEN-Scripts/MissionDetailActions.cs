@@ -315,7 +315,11 @@ public class MissionDetailActions : MonoBehaviour, IMenuVisibilty
 		DialogManager.Instance.HideLoading();
 		this.mission = response;
 		this.missionInvite = response.missionInvite;
-		if (missionInvite == null || missionInvite.status != MissionInviteStatus.ACCEPTED) { UpdateMissionDetail(); return; } // only joining pays and starts
+		if (missionInvite == null || missionInvite.status != MissionInviteStatus.ACCEPTED) // only joining pays and starts
+		{
+			UpdateMissionDetail();
+			return;
+		}
 
 		// If mission has a cost, update tickets charged
 		if (MenuManager.Instance.profiles.currentProfile != null

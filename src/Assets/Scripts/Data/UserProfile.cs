@@ -164,15 +164,7 @@ public class ProfileContainer : ScriptableObject
         string file = ProfileFile(accountId);
         if (accountId == "0" || !File.Exists(file))
             return false;
-        try
-        {
-            profile = JsonConvert.DeserializeObject<UserProfile>(File.ReadAllText(file));
-        }
-        catch (Exception e)
-        {
-            Debug.LogError(e.Message);
-            profile = null;
-        }
+        profile = JsonConvert.DeserializeObject<UserProfile>(File.ReadAllText(file));
         if (profile != null)
             profiles[accountId] = profile;
         return profile != null;
@@ -193,15 +185,8 @@ public class ProfileContainer : ScriptableObject
     {
         if (profile.accountId == 0)
             return;
-        try
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(ProfileFile("0")));
-            File.WriteAllText(ProfileFile(profile.accountId.ToString()), JsonConvert.SerializeObject(profile, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
-        }
-        catch (Exception e)
-        {
-            Debug.LogError(e.Message);
-        }
+        Directory.CreateDirectory(Path.GetDirectoryName(ProfileFile("0")));
+        File.WriteAllText(ProfileFile(profile.accountId.ToString()), JsonConvert.SerializeObject(profile, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
     }
 
     private static string ProfileFile(string accountId)

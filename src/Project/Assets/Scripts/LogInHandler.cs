@@ -9,110 +9,110 @@ using Valtelor.Services.Responses.Common;
 /// </summary>
 public class LogInHandler : MonoBehaviour
 {
-    public const string LOGIN_SUCCESS = "Valtelor Login Successful";
-    public const string LOGIN_INVALID = "Valtelor Login Invalid";
+	public const string LOGIN_SUCCESS = "Valtelor Login Successful";
+	public const string LOGIN_INVALID = "Valtelor Login Invalid";
 
-    public void onLogInClicked(string email, string password)
-    {
-        LoginRequestEncoded request = new LoginRequestEncoded();
-        request.Email = email;
-        request.Password = password;
-        Send(request, email, password, "Login");
-        ValtelorAPI.Login(request);
-    }
+	public void onLogInClicked(string email, string password)
+	{
+		LoginRequestEncoded request = new LoginRequestEncoded();
+		request.Email = email;
+		request.Password = password;
+		Send(request, email, password, "Login");
+		ValtelorAPI.Login(request);
+	}
 
-    public void OnCreateAccountClicked(string name, string email, string password)
-    {
-        SignupFullNameRequestEncoded request = new SignupFullNameRequestEncoded();
-        request.Name = name;
-        request.Email = email;
-        request.Password = password;
-        Send(request, email, password, "Signup");
-        ValtelorAPI.Signup(request);
-    }
+	public void OnCreateAccountClicked(string name, string email, string password)
+	{
+		SignupFullNameRequestEncoded request = new SignupFullNameRequestEncoded();
+		request.Name = name;
+		request.Email = email;
+		request.Password = password;
+		Send(request, email, password, "Signup");
+		ValtelorAPI.Signup(request);
+	}
 
-    public void OnSkipClicked()
-    {
-        MenuManager.Instance.LoginStatus = false;
-        MenuManager.Instance.LoginAccountId = 0;
-        UserProfile guest;
-        MenuManager.Instance.profiles.LoadGuestProfile(out guest);
-        MenuManager.Instance.profiles.currentProfile = guest;
-        ValtelorAPI.SendAnalytic("Login_Skipped");
-        MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MainMenu);
-    }
+	public void OnSkipClicked()
+	{
+		MenuManager.Instance.LoginStatus = false;
+		MenuManager.Instance.LoginAccountId = 0;
+		UserProfile guest;
+		MenuManager.Instance.profiles.LoadGuestProfile(out guest);
+		MenuManager.Instance.profiles.currentProfile = guest;
+		ValtelorAPI.SendAnalytic("Login_Skipped");
+		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MainMenu);
+	}
 
-    // Facebook session first, then the backend log-in with its access token.
-    public void onLogInWFacebookClicked()
-    {
-        FacebookContainer.Instance.performFacebookLogIn(() =>
-        {
-            LoginWFacebookRequest request = new LoginWFacebookRequest();
-            request.FBToken = FacebookContainer.Instance.AccessToken;
-            Send(request, string.Empty, string.Empty, "Login_Facebook");
-            ValtelorAPI.LoginWFacebook(request);
-        }, (error) =>
-        {
-            ValtelorAPI.SendAnalytic("Login_Facebook_Failed");
-            DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.LoginFailed.FB.Title"], error.message);
-        });
-    }
+	// Facebook session first, then the backend log-in with its access token.
+	public void onLogInWFacebookClicked()
+	{
+		FacebookContainer.Instance.performFacebookLogIn(() =>
+		{
+			LoginWFacebookRequest request = new LoginWFacebookRequest();
+			request.FBToken = FacebookContainer.Instance.AccessToken;
+			Send(request, string.Empty, string.Empty, "Login_Facebook");
+			ValtelorAPI.LoginWFacebook(request);
+		}, (error) =>
+		{
+			ValtelorAPI.SendAnalytic("Login_Facebook_Failed");
+			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.LoginFailed.FB.Title"], error.message);
+		});
+	}
 
-    // The backend has no Twitter log-in (no request for it): only a failed Twitter session is answered.
-    public void onLogInWTwitterClicked()
-    {
-        TwitterContainer.Instance.LogInFailure = (error) =>
-        {
-            ValtelorAPI.SendAnalytic("Login_Twitter_Failed");
-            DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.LoginFailed.Twitter.Title"], error);
-        };
-        TwitterContainer.Instance.Login();
-    }
+	// The backend has no Twitter log-in (no request for it): only a failed Twitter session is answered.
+	public void onLogInWTwitterClicked()
+	{
+		TwitterContainer.Instance.LogInFailure = (error) =>
+		{
+			ValtelorAPI.SendAnalytic("Login_Twitter_Failed");
+			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.LoginFailed.Twitter.Title"], error);
+		};
+		TwitterContainer.Instance.Login();
+	}
 
-    private void Send(APIRequest request, string email, string password, string kind)
-    {
-        request.OnRequestBegin += (obj) => { DialogManager.Instance.ShowLoading(obj); };
-        request.OnRequestEnd += (obj) => { DialogManager.Instance.HideLoading(obj); };
-        request.OnRequestCompletion += (obj) =>
-        {
-            ProfileResponse response = obj.GetResponse<ProfileResponse>();
-            if (response == null)
-            {
-                ValtelorAPI.SendAnalytic(kind + "_Failed_Exception");
-                DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.ServerError.Message"], (System.Action)null);
-            }
-            else if (!response.valid || response.profileInfo == null)
-            {
-                ValtelorAPI.SendAnalytic(kind + "_Failed_Invalid");
-                MessengerService.Instance.PostMessage(LOGIN_INVALID);
-                DialogManager.Instance.ShowAlert(response.getMessage(), (System.Action)null);
-            }
-            else
-            {
-                LoggedIn(response, email, password);
-                ValtelorAPI.SendAnalytic(kind + "_Success", response.profileInfo.accountId);
-            }
-        };
-        request.OnRequestError += (obj) =>
-        {
-            ValtelorAPI.SendAnalytic(kind + "_Failed_Error");
-            DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.ServerUnavailable.Message"], (System.Action)null);
-        };
-    }
+	private void Send(APIRequest request, string email, string password, string kind)
+	{
+		request.OnRequestBegin += (obj) => { DialogManager.Instance.ShowLoading(obj); };
+		request.OnRequestEnd += (obj) => { DialogManager.Instance.HideLoading(obj); };
+		request.OnRequestCompletion += (obj) =>
+		{
+			ProfileResponse response = obj.GetResponse<ProfileResponse>();
+			if (response == null)
+			{
+				ValtelorAPI.SendAnalytic(kind + "_Failed_Exception");
+				DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.ServerError.Message"], (System.Action)null);
+			}
+			else if (!response.valid || response.profileInfo == null)
+			{
+				ValtelorAPI.SendAnalytic(kind + "_Failed_Invalid");
+				MessengerService.Instance.PostMessage(LOGIN_INVALID);
+				DialogManager.Instance.ShowAlert(response.getMessage(), (System.Action)null);
+			}
+			else
+			{
+				LoggedIn(response, email, password);
+				ValtelorAPI.SendAnalytic(kind + "_Success", response.profileInfo.accountId);
+			}
+		};
+		request.OnRequestError += (obj) =>
+		{
+			ValtelorAPI.SendAnalytic(kind + "_Failed_Error");
+			DialogManager.Instance.ShowAlert(LocalizationManager.Instance["Dialog.Alert.ServerUnavailable.Message"], (System.Action)null);
+		};
+	}
 
-    private void LoggedIn(ProfileResponse response, string email, string password)
-    {
-        int accountId = (int)response.profileInfo.accountId;
-        MenuManager.Instance.LoginAccountId = accountId;
-        MenuManager.Instance.LoginStatus = true;
-        PlayerPrefs.SetString("ValtelorLoginEmail", email);
-        PlayerPrefs.SetString("ValtelorLoginPassword", password);
-        PlayerPrefs.SetString("name", response.profileInfo.getDisplay());
+	private void LoggedIn(ProfileResponse response, string email, string password)
+	{
+		int accountId = (int)response.profileInfo.accountId;
+		MenuManager.Instance.LoginAccountId = accountId;
+		MenuManager.Instance.LoginStatus = true;
+		PlayerPrefs.SetString("ValtelorLoginEmail", email);
+		PlayerPrefs.SetString("ValtelorLoginPassword", password);
+		PlayerPrefs.SetString("name", response.profileInfo.getDisplay());
 
-        MenuManager.Instance.profiles.UpdateProfile(new UserProfile(accountId, response), true);
-        MenuManager.Instance.profiles.currentProfile = MenuManager.Instance.profiles.getProfile(accountId.ToString());
+		MenuManager.Instance.profiles.UpdateProfile(new UserProfile(accountId, response), true);
+		MenuManager.Instance.profiles.currentProfile = MenuManager.Instance.profiles.getProfile(accountId.ToString());
 
-        MessengerService.Instance.PostMessage(LOGIN_SUCCESS);
-        MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MainMenu);
-    }
+		MessengerService.Instance.PostMessage(LOGIN_SUCCESS);
+		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MainMenu);
+	}
 }

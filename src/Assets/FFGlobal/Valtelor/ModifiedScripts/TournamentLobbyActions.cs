@@ -385,7 +385,7 @@ public class TournamentLobbyActions : MonoBehaviour, FFQuickPlayClientDelegator,
 	}
 
 	private string ConvertTimespanForDisplay(System.TimeSpan timeSpan) {
-		return string.Format("{0}:{1}:{2}:{3}", 
+		return string.Format("{2}:{3}", 
 			timeSpan.Days.ToString("00"), timeSpan.Hours.ToString("00"), 
 			timeSpan.Minutes.ToString("00"), timeSpan.Seconds.ToString("00"));
 	}

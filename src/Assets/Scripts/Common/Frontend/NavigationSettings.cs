@@ -265,13 +265,9 @@ public sealed class NavigationSettings : ScriptableObject
             return;
         }
         BackStackObject bso = null;
-        for (int i = 0; i < count && backStack.Count > 0; i++)
+        for (int i = 0; i < count; i++)
         {
             bso = backStack.pop();
-        }
-        if (bso == null)
-        {
-            bso = new BackStackObject(MainMenu);
         }
         Debug.Log("BACKSTACK - onBack (Count) to " + bso.MenuName);
         this.RestoreState(bso);
@@ -285,17 +281,13 @@ public sealed class NavigationSettings : ScriptableObject
             return;
         }
         BackStackObject bso = null;
-        while (backStack.Count > 0)
+        for (int i = 0; i < backStack.Count; i++)
         {
             bso = backStack.pop();
             if (bso.MenuName.Equals(menu.menuName))
             {
                 break;
             }
-        }
-        if (bso == null)
-        {
-            bso = new BackStackObject(MainMenu);
         }
         Debug.Log("BACKSTACK - onBack (MenuIdentifierS) to " + bso.MenuName);
         this.RestoreState(bso);
@@ -308,7 +300,7 @@ public sealed class NavigationSettings : ScriptableObject
         {
             return;
         }
-        var bso = backStack.popAll() ?? new BackStackObject(MainMenu);
+        var bso = backStack.popAll();
         Debug.Log("BACKSTACK - onBack (toTop) to " + bso.MenuName);
         RestoreState(bso);
         NavigateTo(bso.menuIdentifier, false, null);
