@@ -48,7 +48,7 @@ public static class ConfigObjects
     static GameObject ListItem(string name, string picture, string highlight)
     {
         GameObject prefab = EngineHost.MakeAsset(new GameObject(name));
-        prefab.AddComponent<UIToggle>();
+        prefab.AddComponent<UIToggle>().group = 21;   // one choice at a time, as a radio list
         SetupPlayerToggle item = prefab.AddComponent<SetupPlayerToggle>();
         item.label = Widget<UILabel>(prefab, "label");
         foreach (string field in new[] { picture, highlight })

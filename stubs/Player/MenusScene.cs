@@ -2,7 +2,7 @@
 // Menu objects (tag "Menu") are named after their menu: MainMenu, GameModeMenu, SettingsMenu, SettingsGameMenu,
 // SettingsAccountMenu, ProfileMenu (EditProfileActions), ProfilesMenu, HowToMenu, LoadingMenu, PlayerStatsMenu,
 // MultipleDeviceMenu, MultiplayerLobbyMenu, LeaderboardMenu, MissionMenu, MissionPreviewMenu, TournamentLobbyMenu,
-// TournamentListMenu, TournamentDetailMenu, TournamentRoundMenu, QuickplayLobbyMenu, UserLevelObjectsMenu.
+// TournamentListMenu, TournamentDetailMenu, TournamentRoundMenu, QuickplayLobbyMenu, UserLevelObjectsMenu, LevelPreviewMenu.
 // The widgets a script's fields link are blank NGUI widgets on children named after the field.
 using System;
 using System.Reflection;
@@ -57,7 +57,9 @@ public static class MenusScene
         ads.AddComponent<ValtelorAdManager>();
 
         new GameObject("LocationContainer").AddComponent<LocationContainer>();
-        new GameObject("EtceteraContainer").AddComponent<EtceteraContainer>();
+        GameObject etcetera = new GameObject("EtceteraContainer");
+        etcetera.AddComponent<EtceteraContainer>();
+        etcetera.AddComponent<GCMManager>();
 
         GameObject root = new GameObject("UI Root");
         root.SetActive(false);
@@ -96,6 +98,9 @@ public static class MenusScene
         LoadingActions loading = Menu<LoadingActions>(root, "LoadingMenu", "gameOver");
         loading.gameOver = Child(loading, "gameOver").AddComponent<PlayVideo>().GetComponent<UITexture>();
         loading.gameObject.AddComponent<SceneLoader>();
+        GameObject tip = Child(loading, "QuickTipButton");   // a random quick tip while the player waits
+        tip.AddComponent<UIButton>();
+        tip.AddComponent<QuickTipTutorial>().tutorialIds = new[] { 1, 2, 3, 4 };
         Menu<PlayerStatsActions>(root, "PlayerStatsMenu");
         MultipleDeviceActions device = Menu<MultipleDeviceActions>(root, "MultipleDeviceMenu");
         Toggles(device, 7, "QuickGame:OnClickQuickGame", "HostGame:OnClickHostGame", "JoinGame:OnClickJoinGame");
@@ -109,6 +114,7 @@ public static class MenusScene
         Menu<TournamentRoundActions>(root, "TournamentRoundMenu");
         Menu<QuickplayLobby>(root, "QuickplayLobbyMenu");
         Menu<UserLevelObjectsMenu>(root, "UserLevelObjectsMenu");
+        Menu<LevelPreviewMenu>(root, "LevelPreviewMenu");
         CompetitionScene.Build(root);
 
         ConfigObjects.Add();

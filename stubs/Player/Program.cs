@@ -85,9 +85,11 @@ public static class Program
 
     static GameObject Find(string name)
     {
-        GameObject go = GameObject.Find(name)
-            ?? EngineHost.SceneObjects.FirstOrDefault(g => g.name == name || Path(g) == name || Path(g).EndsWith("/" + name));
-        if (go == null) Console.WriteLine("no object " + name);
+        int n, at = name.LastIndexOf('#');   // name#n: the n-th object of that name (rows of a list), shown ones first
+        if (at > 0 && int.TryParse(name.Substring(at + 1), out n)) name = name.Substring(0, at); else n = 1;
+        GameObject go = (n == 1 ? GameObject.Find(name) : null) ?? EngineHost.SceneObjects.Where(g => g.name == name || Path(g) == name
+            || Path(g).EndsWith("/" + name)).OrderBy(g => !g.activeInHierarchy).Skip(n - 1).FirstOrDefault();
+        if (go == null) Console.WriteLine("no object " + name + (n > 1 ? "#" + n : ""));
         return go;
     }
 

@@ -1,8 +1,8 @@
 // The store, social and device objects of the scenes (called from MenusScene.Build and GameplayScene.Build), as a
 // Unity scene would hold them. Menus scene (the store object itself is made in AdObjects): the Facebook and
-// Twitter containers with their settings assets (no app keys), the Etcetera container and GCM manager, the location
-// manager beside the LocationContainer, an external-link button on the main menu. Gameplay scenes: the dialog root
-// that shows the game's dialogs, the controller's choice/info dialog prefabs, and the coin counter on the HUD.
+// Twitter containers with their settings assets (no app keys), the location manager beside the LocationContainer, an
+// external-link button on the main menu. Gameplay scenes: the dialog root that shows the game's dialogs, the
+// controller's choice/info dialog prefabs, and the coin counter on the HUD.
 using UnityEngine;
 
 public static class StoreObjects
@@ -14,10 +14,6 @@ public static class StoreObjects
         social.AddComponent<FacebookContainer>().settings = ScriptableObject.CreateInstance<FacebookSettings>();
         social.AddComponent<TwitterContainer>().settings = ScriptableObject.CreateInstance<TwitterSettings>();
         social.SetActive(true);
-
-        GameObject device = new GameObject("EtceteraContainer");
-        device.AddComponent<EtceteraContainer>();
-        device.AddComponent<GCMManager>();
 
         // LocationContainer broadcasts StartService/StopService to its own object
         GameObject.Find("LocationContainer").AddComponent<LocationManager>();

@@ -19,7 +19,7 @@ namespace StandIn.Server
     public class Backend
     {
         readonly Store store;
-        readonly HttpListener listener = new HttpListener();
+        HttpListener listener;
         readonly string secret;
         readonly int port;
         readonly Random random = new Random();
@@ -30,13 +30,20 @@ namespace StandIn.Server
             this.store = store;
             this.port = port;
             this.secret = secret;
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Prefixes.Add("http://localhost:" + port + "/");
         }
 
         public void Start()
         {
-            listener.Start();
+            // .NET's HttpListener throws ArgumentNullException from Start when a client connects as it opens the
+            // port, leaving that socket open until collected: collect it and start a new listener
+            for (int tries = 1; ; tries++)
+            {
+                listener = new HttpListener();
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Prefixes.Add("http://localhost:" + port + "/");
+                try { listener.Start(); break; }
+                catch (ArgumentNullException) when (tries < 20) { GC.Collect(); GC.WaitForPendingFinalizers(); }
+            }
             new Thread(() => {
                 while (listener.IsListening)
                 {
@@ -335,7 +342,7 @@ namespace StandIn.Server
                 {
                     var statuses = Csv("status");
                     var ids = store.Get("invites").Where(i => N(i, "accountId") == L("accountId") && (statuses.Count == 0 || statuses.Contains(T(i, "status")))).Select(i => N(i, "missionId")).ToList();
-                    return List(ids.Select(id => store.FindMission(id)).Where(m => m != null).Select(m => MissionOut(m, me, false)));
+                    return List(ids.Select(id => store.Find("missions", "missionId", id)).Where(m => m != null).Select(m => MissionOut(m, me, false)));
                 }
                 case "tournament/search": return TournamentSearch(me);
                 case "tournament/round/search": return RoundSearch(me);
@@ -549,10 +556,11 @@ namespace StandIn.Server
             {
                 o["inviteStatus"] = T(inv, "status");
                 o["missionInviteId"] = inv["id"];
-                o["missionInvite"] = new JObject { ["id"] = inv["id"], ["status"] = inv["status"], ["title"] = m["title"], ["updated"] = inv["updated"],
-                    ["owner"] = new JObject { ["accountId"] = N(me, "accountId"), ["display"] = T(me, "name") } };
+                o["missionInvite"] = new JObject { ["id"] = inv["id"], ["status"] = inv["status"], ["title"] = m["title"], ["updated"] = N(inv, "updated"),
+                    ["owner"] = new JObject { ["accountId"] = N(me, "accountId"), ["display"] = T(me, "name"), ["profileImage"] = me["profileImage"] } };
             }
             var games = new JArray();
+            var asked = Csv("gameLevelIds");   // a level fetch gets only the levels it asks for
             foreach (JObject g in Store.Children(m, "games").OfType<JObject>())
             {
                 var go = new JObject();
@@ -563,7 +571,7 @@ namespace StandIn.Server
                 {
                     var po = new JObject();
                     foreach (var p in pk.Properties()) if (p.Name != "levels") po[p.Name] = p.Value.DeepClone();
-                    var levels = Store.Children(pk, "levels").OfType<JObject>().ToList();
+                    var levels = Store.Children(pk, "levels").OfType<JObject>().Where(l => asked.Count == 0 || asked.Contains(T(l, "gameLevelId"))).ToList();
                     po["levels"] = Bare(levels.Select(l => LevelOut(l, withScores, m)));
                     if (withScores)   // a round's scores: the winner of each match played
                         po["scores"] = Bare(levels.Select(l => LevelScores(m, l)).Where(s => s.Select(x => N(x, "accountId")).Distinct().Count() >= 2).Select(s => s[0].DeepClone()));
@@ -685,8 +693,9 @@ namespace StandIn.Server
             foreach (JObject t in store.Get("tournaments"))
             {
                 JObject inv = Invite(me, t);
+                if (inv == null || !Joined.Contains(T(inv, "status"))) continue;   // not for a tournament quit or forfeited
                 var levels = Levels(t).ToList();
-                if (inv != null && Joined.Contains(T(inv, "status")) && !levels.Any(x => Players(x.Item3).Contains(id)))
+                if (!levels.Any(x => Players(x.Item3).Contains(id)))
                 {
                     var free = levels.FirstOrDefault(x => x.Item2 == levels[0].Item2 && Players(x.Item3).Count < 2);
                     if (free != null) ((JArray)free.Item3["players"]).Add(id);
@@ -725,7 +734,7 @@ namespace StandIn.Server
 
         static JObject Short(JObject a)
         {
-            return new JObject { ["accountId"] = a["accountId"], ["accountType"] = a["accountType"] ?? "USER", ["display"] = T(a, "name"), ["username"] = T(a, "name") };
+            return new JObject { ["accountId"] = a["accountId"], ["accountType"] = a["accountType"] ?? "USER", ["display"] = T(a, "name"), ["username"] = T(a, "name"), ["profileImage"] = a["profileImage"] };
         }
 
         JObject TournamentScore()

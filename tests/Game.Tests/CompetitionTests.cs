@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -125,6 +126,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGuestsJoinIsRefusedAskingForAnAccount()
+        {
+            long missionId = (long)Put("missions", Challenge)["missionId"];
+            var dialogs = new List<string>();
+            new GameObject("recorder").AddComponent<MessageListener>().AddMessageAction("CreateDialog", m => dialogs.Add((string)m["Message"]));
+            MissionDetailActions detail = OpenMission(missionId);
+            detail.OnClickJoin();
+            Frames(2);
+            Assert.Equal("Please log in with a non-guest account", dialogs.Last());
+            Assert.Null(Server("invites", i => true));
+        }
+
+        // A challenge invite stored without an update time is still listed; tournament invites are not challenges.
+        [Fact]
+        public void TheActiveChallengesListTheJoinedChallengesOnly()
+        {
+            long missionId = (long)Put("missions", Challenge)["missionId"];
+            long ann = Account("ann", 5);
+            long tournament = RegisteredTournament(ann);
+            Put("invites", "{ 'missionId': " + missionId + ", 'accountId': " + ann + ", 'status': 'ACCEPTED', 'paid': true }");
+            LogIn("ann", ann);
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MissionMenu);
+            MissionListActions list = Screen<MissionListActions>("MissionMenu");
+            Frames(2);
+            list.activeToggle.value = true;
+            Until(() => Row(list.missionGrid, missionId.ToString()) != null, "the challenge is listed as active");
+            Assert.Null(Row(list.missionGrid, tournament.ToString()));
+        }
+
+        [Fact]
         public void JoiningAChallengePaysItsCostAndStartsItQuittingChargesNothingAndJoiningAgainPaysAgain()
         {
             long missionId = (long)Put("missions", Challenge)["missionId"];
@@ -226,10 +257,10 @@ namespace Game.Tests
         }
 
         // A tournament starting now with one match, which ann has registered for (paid), listed in her rounds.
-        long RegisteredTournament(long account)
+        long RegisteredTournament(long account, string title = "Open")
         {
             long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            long id = (long)Put("tournaments", "{ 'title': 'Open', 'costToPlay': 2, 'minimumToPlay': 1, 'startDate': " + now + ", 'endDate': " + (now + 86400000)
+            long id = (long)Put("tournaments", "{ 'title': '" + title + "', 'costToPlay': 2, 'minimumToPlay': 1, 'startDate': " + now + ", 'endDate': " + (now + 86400000)
                 + ", 'games': [ { 'packs': [ { 'name': 'Round 1', 'startDate': " + now + ", 'levels': [ { 'name': 'Match 1', 'difficulty': 'EASY', 'startDate': " + (now + 3000) + " } ] } ] } ] }")["missionId"];
             Put("invites", "{ 'missionId': " + id + ", 'accountId': " + account + ", 'status': 'ACCEPTED', 'paid': true, 'updated': " + now + " }");
             return id;
@@ -261,6 +292,38 @@ namespace Game.Tests
             Until(() => Server("scores", s => (long)s["missionId"] == id && (long)s["accountId"] == ann) != null, "the tournament score is sent");
             long ai = (long)Server("accounts", a => (string)a["accountType"] == "AI")["accountId"];
             Assert.NotNull(Server("scores", s => (long)s["missionId"] == id && (long)s["accountId"] == ai));
+        }
+
+        [Fact]
+        public void EachRoundRowPlaysItsOwnMatchAndAForfeitedTournamentsRoundIsNoLongerListed()
+        {
+            long ann = Account("ann", 5);
+            LogIn("ann", ann);
+            RegisteredTournament(ann);
+            long second = RegisteredTournament(ann, "Second");
+            GameModeActions mode = Screen<GameModeActions>("GameModeMenu");
+            TournamentListActions list = Screen<TournamentListActions>("TournamentListMenu");
+            mode.OnClickTournament();
+            Frames(2);
+            list.roundTab.GetComponent<UIToggle>().value = true;
+            Until(() => list.roundGrid.transform.childCount == 2, "both rounds are listed");
+            list.roundGrid.GetChildList().Select(t => t.GetComponent<SetupGameLevelItem>()).Single(r => r.title.text == "Second Round 1 Match 1").OnPlayRound();
+            TournamentLobbyActions lobby = Screen<TournamentLobbyActions>("TournamentLobbyMenu");
+            Until(() => lobby.gameObject.activeInHierarchy, "the lobby shows");
+            Assert.Equal("Second", lobby.tournamentNameLabel.text);
+
+            bool answered = false;   // the forfeit's answer, which a shown tournament list would take as its own
+            Action<Valtelor.Services.Responses.Games.MissionResponse> answer = r => answered = true;
+            ValtelorAPI.onUpdateMissionInviteSuccess += answer;
+            lobby.OnForfeitClicked();
+            Until(() => answered, "the forfeit is answered");
+            ValtelorAPI.onUpdateMissionInviteSuccess -= answer;
+            Assert.Equal("FAILED", (string)Server("invites", i => (long)i["missionId"] == second)["status"]);
+            mode.OnClickTournament();
+            Frames(2);
+            list.roundTab.GetComponent<UIToggle>().value = true;
+            Until(() => list.roundGrid.transform.childCount == 1, "one round is listed");
+            Assert.Equal("Open Round 1 Match 1", list.roundGrid.GetChildList()[0].GetComponent<SetupGameLevelItem>().title.text);
         }
 
         [Fact]

@@ -52,21 +52,73 @@ namespace Game.Tests
             Assert.Equal(0, MenuManager.Navigation.BackStackCount);
         }
 
-        [Fact]
-        public void MusicVolumeIsKeptAcrossARestart()
+        static void Restart()
         {
-            Press("MainMenu", "OnClickSettings");
-            Press("SettingsMenu", "OnClickGame");
-            GameObject.Find("musicSlider").GetComponent<UISlider>().value = 0.8f;
-            Press("SettingsGameMenu", "OnClickBack");
-
             EngineHost.Reset(); // a new run of the Player on the same PlayerPrefs folder
             Scenes.Register();
             EngineHost.LoadScene(Scenes.First);
             Frames(4);
+        }
+
+        [Fact]
+        public void MusicVolumeAndPlayCallAreKeptAcrossARestart()
+        {
+            Press("MainMenu", "OnClickSettings");
+            Press("SettingsMenu", "OnClickGame");
+            GameObject.Find("musicSlider").GetComponent<UISlider>().value = 0.8f;
+            GameObject.Find("playsDefense").GetComponent<UIToggle>().value = true;
+            Press("SettingsGameMenu", "OnClickBack");
+
+            Restart();
             Press("MainMenu", "OnClickSettings");
             Press("SettingsMenu", "OnClickGame");
             Assert.Equal(0.8f, GameObject.Find("musicSlider").GetComponent<UISlider>().value);
+            Assert.True(GameObject.Find("playsDefense").GetComponent<UIToggle>().value);
+            Press("SettingsGameMenu", "OnClickBack");   // a second visit saves the play call it shows
+            Assert.Equal("Defense", PlayerPrefs.GetString("PLAY_CALL"));
+        }
+
+        [Fact]
+        public void TheLoadingScreensQuickTipShowsARandomTipUnlessTutorialsAreOff()
+        {
+            Press("MainMenu", "OnClickPlay");
+            Press("GameModeMenu", "OnClickSinglePlayer");
+            Press("QuickTipButton", "ShowRandomQuickTip");
+            string[] tips = MenuManager.Instance.tutorials.tutorials.Select(t => t.name).ToArray();
+            Assert.Contains(GameObject.Find("TutorialDialog(Clone)/titleLabel").GetComponent<UILabel>().text, tips);
+            Press("TutorialDialog(Clone)", "OnClickOk");
+
+            Escape();
+            Escape();
+            Press("MainMenu", "OnClickSettings");
+            Press("SettingsMenu", "OnClickGame");
+            GameObject.Find("tutorialsDisabled").GetComponent<UIToggle>().value = true;
+            Escape();
+            Escape();
+            Press("MainMenu", "OnClickPlay");
+            Press("GameModeMenu", "OnClickSinglePlayer");
+            Press("QuickTipButton", "ShowRandomQuickTip");
+            Assert.Null(GameObject.Find("TutorialDialog(Clone)"));
+        }
+
+        // Next on the league tab picks the second league, on the mascot tab its second mascot; Skip keeps them.
+        [Fact]
+        public void TheProfileEditorsNextPicksALeagueAndAMascotKeptAfterARestart()
+        {
+            Press("MainMenu", "OnClickProfile");
+            Press("ProfileMenu", "OnClickNext");
+            GameObject.Find("mascotTab").GetComponent<UIToggle>().value = true;
+            Frames(2);
+            Press("ProfileMenu", "OnClickNext");
+            Press("ProfileMenu", "OnClickSkip");
+
+            Restart();
+            Press("MainMenu", "OnClickProfile");
+            UIGrid grid = GameObject.Find("ProfileMenu/grid").GetComponent<UIGrid>();
+            Assert.Equal("1", Assert.Single(grid.GetChildList(), t => t.GetComponent<UIToggle>().value).GetComponent<SetupPlayerToggle>()._leagueIndex);
+            GameObject.Find("mascotTab").GetComponent<UIToggle>().value = true;
+            Frames(2);
+            Assert.Equal("mascot02", Assert.Single(grid.GetChildList(), t => t.GetComponent<UIToggle>().value).GetComponent<SetupPlayerToggle>().mascot.spriteName);
         }
 
         [Fact]

@@ -157,26 +157,37 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("ProfileMenu"));
         }
 
-        [Fact]
-        public void SharingALevelGetsAnInviteLinkThenTheFeedNeedsAFacebookLogInThatFails()
+        // A level link (the device hands the game a level id) fetches that level from the server's shared levels
+        // (mission 0, game 0, pack -2) and opens its preview.
+        void OpenLevelLink(int levelId)
         {
-            LogIn(0);
-            FacebookContainer.Instance.performShareLevelToWall(77, (string)null, "My level", "", "Beat it");
-            Until(() => posted.Any(m => (string)m["Title"] == "Facebook Login Failed"));
-            lock (store.Lock) Assert.Equal(77, (long)store.Get("inviteLinks").Single()["gameLevelId"]);
-            Assert.Contains("Facebook Share - Link: " + Host + "/invite/", console.ToString());
+            lock (store.Lock) store.Put("missions", JObject.Parse("{'missionId':0,'games':[{'gameId':0,'packs':[{'packId':-2,'levels':[{'gameLevelId':77,'name':'Canyon'},{'gameLevelId':78,'name':'Ridge'}]}]}]}"));
+            Press("EtceteraContainer", "loadLevel", levelId);
+            Until(() => GameObject.Find("LevelPreviewMenu") != null, "the level preview shows");
         }
 
-        // The link's level comes back in the shared levels (mission 0, game 0, pack -2) and is the one to preview; the
-        // preview menu it then navigates to is not in this game (NavigationSettings has no LevelPreview scene).
         [Fact]
-        public void ALevelLinkFetchesThatLevelFromTheServerToPreview()
+        public void ALevelLinkPreviewsThatLevelWhoseShareNeedsAFacebookLogInThatFailsAndBackReturns()
         {
-            lock (store.Lock) store.Put("missions", JObject.Parse("{'missionId':0,'games':[{'gameId':0,'packs':[{'packId':-2,'levels':[{'gameLevelId':77,'name':'Link level'}]}]}]}"));
-            Press("EtceteraContainer", "loadLevel", 77);
-            Until(() => MenuManager.Instance.levelToPreview != null);
-            Assert.Equal(77, MenuManager.Instance.levelToPreview.GameLevelId);
-            Assert.Same(MenuManager.Instance.levelToPreview, MenuManager.Instance.profiles.currentProfile.communityPack.Levels.Single());
+            OpenLevelLink(78);
+            Assert.Equal("Ridge", GameObject.Find("LevelPreviewMenu/title").GetComponent<UILabel>().text);
+            Press("LevelPreviewMenu", "OnClickShare");
+            Until(() => posted.Any(m => (string)m["Title"] == "Facebook Login Failed"), "the Facebook log-in fails");
+            Assert.Contains("Facebook Share - Link: " + Host + "/invite/", console.ToString());
+            lock (store.Lock) Assert.Equal(78, (long)store.Get("inviteLinks").Single()["gameLevelId"]);
+            Until(() => { lock (store.Lock) return store.Get("analytics").Any(a => (string)a["tag"] == "Level_Shared_FB" && (string)a["customId"] == "78"); }, "the share analytic names the level");
+            Press("AlertDialog(Clone)", "OnClickOk");
+            Press("LevelPreviewMenu", "OnClickBack");
+            Assert.NotNull(GameObject.Find("MainMenu"));
+        }
+
+        [Fact]
+        public void PlayOnALevelPreviewStartsTheGame()
+        {
+            OpenLevelLink(77);
+            Assert.Equal("Canyon", GameObject.Find("LevelPreviewMenu/title").GetComponent<UILabel>().text);
+            Press("LevelPreviewMenu", "OnClickPlay");
+            Until(() => Application.loadedLevelName == "GamePlay" && GameController.Instance != null, "the game loads");
         }
 
         [Fact]

@@ -66,6 +66,17 @@ public class SettingsGameActions : MonoBehaviour
 		
 		musicSlider.value = musicValue;
 		
+		if(PlayerPrefs.GetString ("PLAY_CALL") == "Defense")
+		{
+			playCalls = "Defense";
+			playsDefense.value = true;
+		}
+		else
+		{
+			playCalls = "Offense";
+			playsOffense.value = true;
+		}
+		
 		if(TutorialContainer.AreTutorialsEnabled())
 		{
 			tutorialsEnabled.value = true;

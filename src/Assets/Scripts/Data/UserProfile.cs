@@ -170,12 +170,13 @@ public class ProfileContainer : ScriptableObject
         return profile != null;
     }
 
-    /// <summary>The profile used while nobody is logged in (account 0).</summary>
+    /// <summary>The profile used while nobody is logged in (account 0, a GUEST account).</summary>
     public bool LoadGuestProfile(out UserProfile profile)
     {
         if (!profiles.TryGetValue("0", out profile))
         {
             profile = new UserProfile();
+            profile.profileInfo = new ProfileInfoResponse { accountType = AccountType.GUEST.ToString() };
             profiles["0"] = profile;
         }
         return true;

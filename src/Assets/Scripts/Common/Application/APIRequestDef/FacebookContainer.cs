@@ -364,7 +364,7 @@ public class FacebookContainer : MonoBehaviour
 						performShareToWall( inviteResponse.url, picture.thumbnailURL, name, caption, description );
 					}
 
-					ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Level_Shared_FB, gameLevelId);
+					ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Level_Shared_FB, MenuManager.Instance.levelToPreview.gameLevelId);
 				}
 				
 				//Failure for some reason
@@ -400,7 +400,7 @@ public class FacebookContainer : MonoBehaviour
 					
 					Instance.performShareToWall( inviteResponse.url, pictureURL, name, caption, description );
 					
-					ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Level_Shared_FB, gameLevelId);
+					ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Level_Shared_FB, MenuManager.Instance.levelToPreview.gameLevelId);
 				}
 				
 				//Failure for some reason
