@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
@@ -43,10 +44,12 @@ namespace Game.Tests
 
         long ServerTickets(long account) { return (long)Server("accounts", a => (long)a["accountId"] == account)["ticketsAvailable"]; }
 
+        // Logs in from the profile screen.
         static void LogIn(string name, long account)
         {
-            LogInHandler login = UnityEngine.Object.FindObjectOfType<LogInHandler>() ?? new GameObject("LogIn").AddComponent<LogInHandler>();
-            login.onLogInClicked(name + "@example.com", "pw");
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.ProfileMenu);
+            Frames(2);
+            Screen<LogInHandler>("ProfileMenu").onLogInClicked(name + "@example.com", "pw");
             Until(() => MenuManager.Instance.LoginAccountId == account && MenuManager.Instance.profiles.currentProfile.accountId == account, "logged in as " + name);
         }
 
@@ -123,20 +126,33 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithoutEnoughTicketsTheStoreIsOfferedAndNothingIsPaid()
+        public void AGuestsJoinIsRefusedAskingForAnAccount()
         {
             long missionId = (long)Put("missions", Challenge)["missionId"];
-            long ann = Account("ann", 1);
-            LogIn("ann", ann);
+            var dialogs = new List<string>();
+            new GameObject("recorder").AddComponent<MessageListener>().AddMessageAction("CreateDialog", m => dialogs.Add((string)m["Message"]));
             MissionDetailActions detail = OpenMission(missionId);
-
             detail.OnClickJoin();
             Frames(2);
-            Assert.Equal("OkBuyTickets", PressOk());
-            Wait(4f);   // the store stand-in fetches its products, then answers unpaid
-            Assert.Equal(1, ServerTickets(ann));
-            Assert.Equal(1, Tickets());
-            Assert.Null(Server("invites", i => (long)i["accountId"] == ann && (string)i["status"] != "INVITED"));
+            Assert.Equal("Please log in with a non-guest account", dialogs.Last());
+            Assert.Null(Server("invites", i => true));
+        }
+
+        // A challenge invite stored without an update time is still listed; tournament invites are not challenges.
+        [Fact]
+        public void TheActiveChallengesListTheJoinedChallengesOnly()
+        {
+            long missionId = (long)Put("missions", Challenge)["missionId"];
+            long ann = Account("ann", 5);
+            long tournament = RegisteredTournament(ann);
+            Put("invites", "{ 'missionId': " + missionId + ", 'accountId': " + ann + ", 'status': 'ACCEPTED', 'paid': true }");
+            LogIn("ann", ann);
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MissionMenu);
+            MissionListActions list = Screen<MissionListActions>("MissionMenu");
+            Frames(2);
+            list.activeToggle.value = true;
+            Until(() => Row(list.missionGrid, missionId.ToString()) != null, "the challenge is listed as active");
+            Assert.Null(Row(list.missionGrid, tournament.ToString()));
         }
 
         [Fact]
@@ -235,16 +251,16 @@ namespace Game.Tests
             TournamentLobbyActions lobby = Screen<TournamentLobbyActions>("TournamentLobbyMenu");
             Until(() => lobby.startTimeLabel.text.StartsWith("Match starts in "), "the lobby counts down");
             string first = lobby.startTimeLabel.text;
-            Assert.StartsWith("Match starts in 01:02:0", first);   // days:hours:minutes:seconds
+            Assert.StartsWith("Match starts in 02:0", first);   // minutes:seconds, as the lobby's timer
             Wait(1.2f);
             Assert.NotEqual(first, lobby.startTimeLabel.text);
         }
 
         // A tournament starting now with one match, which ann has registered for (paid), listed in her rounds.
-        long RegisteredTournament(long account)
+        long RegisteredTournament(long account, string title = "Open")
         {
             long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            long id = (long)Put("tournaments", "{ 'title': 'Open', 'costToPlay': 2, 'minimumToPlay': 1, 'startDate': " + now + ", 'endDate': " + (now + 86400000)
+            long id = (long)Put("tournaments", "{ 'title': '" + title + "', 'costToPlay': 2, 'minimumToPlay': 1, 'startDate': " + now + ", 'endDate': " + (now + 86400000)
                 + ", 'games': [ { 'packs': [ { 'name': 'Round 1', 'startDate': " + now + ", 'levels': [ { 'name': 'Match 1', 'difficulty': 'EASY', 'startDate': " + (now + 3000) + " } ] } ] } ] }")["missionId"];
             Put("invites", "{ 'missionId': " + id + ", 'accountId': " + account + ", 'status': 'ACCEPTED', 'paid': true, 'updated': " + now + " }");
             return id;
@@ -279,18 +295,57 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachRoundRowPlaysItsOwnMatchAndAForfeitedTournamentsRoundIsNoLongerListed()
+        {
+            long ann = Account("ann", 5);
+            LogIn("ann", ann);
+            RegisteredTournament(ann);
+            long second = RegisteredTournament(ann, "Second");
+            GameModeActions mode = Screen<GameModeActions>("GameModeMenu");
+            TournamentListActions list = Screen<TournamentListActions>("TournamentListMenu");
+            mode.OnClickTournament();
+            Frames(2);
+            list.roundTab.GetComponent<UIToggle>().value = true;
+            Until(() => list.roundGrid.transform.childCount == 2, "both rounds are listed");
+            list.roundGrid.GetChildList().Select(t => t.GetComponent<SetupGameLevelItem>()).Single(r => r.title.text == "Second Round 1 Match 1").OnPlayRound();
+            TournamentLobbyActions lobby = Screen<TournamentLobbyActions>("TournamentLobbyMenu");
+            Until(() => lobby.gameObject.activeInHierarchy, "the lobby shows");
+            Assert.Equal("Second", lobby.tournamentNameLabel.text);
+
+            bool answered = false;   // the forfeit's answer, which a shown tournament list would take as its own
+            Action<Valtelor.Services.Responses.Games.MissionResponse> answer = r => answered = true;
+            ValtelorAPI.onUpdateMissionInviteSuccess += answer;
+            lobby.OnForfeitClicked();
+            Until(() => answered, "the forfeit is answered");
+            ValtelorAPI.onUpdateMissionInviteSuccess -= answer;
+            Assert.Equal("FAILED", (string)Server("invites", i => (long)i["missionId"] == second)["status"]);
+            mode.OnClickTournament();
+            Frames(2);
+            list.roundTab.GetComponent<UIToggle>().value = true;
+            Until(() => list.roundGrid.transform.childCount == 1, "one round is listed");
+            Assert.Equal("Open Round 1 Match 1", list.roundGrid.GetChildList()[0].GetComponent<SetupGameLevelItem>().title.text);
+        }
+
+        [Fact]
         public void TheWinnersScreenListsEachPlayedMatchWithItsWinnerAndScore()
         {
             long ann = Account("ann", 5), bob = Account("bob", 5);
             long id = RegisteredTournament(ann);
-            JObject match = Server("tournaments", t => (long)t["missionId"] == id)["games"][0]["packs"][0] as JObject;
-            long packId = (long)match["packId"], levelId = (long)match["levels"][0]["gameLevelId"];
+            long levelId = (long)Server("tournaments", t => (long)t["missionId"] == id)["games"][0]["packs"][0]["levels"][0]["gameLevelId"];
             foreach (var s in new[] { new { a = ann, n = "ann", p = 3 }, new { a = bob, n = "bob", p = 1 } })
                 Put("scores", "{ 'accountId': " + s.a + ", 'accountDisplay': '" + s.n + "', 'missionId': " + id + ", 'gameLevelId': " + levelId + ", 'points': " + s.p + ", 'timeTaken': 60 }");
             LogIn("ann", ann);
+            MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[14]);
+            TournamentListActions list = Screen<TournamentListActions>("TournamentListMenu");
+            Until(() => Row(list.upcomingGrid, id.ToString()) != null, "the tournament is listed");
+            TournamentDetailActions detail = Screen<TournamentDetailActions>("TournamentDetailMenu");
+            detail.OnSelectTournament(Row(list.upcomingGrid, id.ToString()));
+            Until(() => detail.title.text == "Open", "the tournament's detail shows");
+            detail.roundsTab.GetComponent<UIToggle>().value = true;
+            Until(() => detail.roundGrid.transform.childCount == 1, "its round is listed");
 
             TournamentRoundActions rounds = Screen<TournamentRoundActions>("TournamentRoundMenu");
-            rounds.OnSelectTournament(new GameObject(id + "_" + packId));   // the round row's winners button
+            rounds.OnSelectTournament(detail.roundGrid.GetChildList()[0].GetComponent<SetupGameLevelItem>().winners.gameObject);   // the row's winners button
             Until(() => rounds.roundGrid.transform.childCount == 1, "the played match is listed");
             SetupWinnerItem row = rounds.roundGrid.GetChildList()[0].GetComponent<SetupWinnerItem>();
             Assert.Equal(new[] { "* ann", "bob", "3 - 1" }, new[] { row.player1Label.text, row.player2Label.text, row.scoreLabel.text });

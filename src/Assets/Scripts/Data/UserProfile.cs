@@ -164,26 +164,19 @@ public class ProfileContainer : ScriptableObject
         string file = ProfileFile(accountId);
         if (accountId == "0" || !File.Exists(file))
             return false;
-        try
-        {
-            profile = JsonConvert.DeserializeObject<UserProfile>(File.ReadAllText(file));
-        }
-        catch (Exception e)
-        {
-            Debug.LogError(e.Message);
-            profile = null;
-        }
+        profile = JsonConvert.DeserializeObject<UserProfile>(File.ReadAllText(file));
         if (profile != null)
             profiles[accountId] = profile;
         return profile != null;
     }
 
-    /// <summary>The profile used while nobody is logged in (account 0).</summary>
+    /// <summary>The profile used while nobody is logged in (account 0, a GUEST account).</summary>
     public bool LoadGuestProfile(out UserProfile profile)
     {
         if (!profiles.TryGetValue("0", out profile))
         {
             profile = new UserProfile();
+            profile.profileInfo = new ProfileInfoResponse { accountType = AccountType.GUEST.ToString() };
             profiles["0"] = profile;
         }
         return true;
@@ -193,15 +186,8 @@ public class ProfileContainer : ScriptableObject
     {
         if (profile.accountId == 0)
             return;
-        try
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(ProfileFile("0")));
-            File.WriteAllText(ProfileFile(profile.accountId.ToString()), JsonConvert.SerializeObject(profile, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
-        }
-        catch (Exception e)
-        {
-            Debug.LogError(e.Message);
-        }
+        Directory.CreateDirectory(Path.GetDirectoryName(ProfileFile("0")));
+        File.WriteAllText(ProfileFile(profile.accountId.ToString()), JsonConvert.SerializeObject(profile, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
     }
 
     private static string ProfileFile(string accountId)
