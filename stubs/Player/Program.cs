@@ -129,7 +129,8 @@ public static class Program
         foreach (GameObject go in EngineHost.SceneObjects.Where(g => g.activeInHierarchy))
         {
             if (go.CompareTag("Menu")) Console.WriteLine("menu: " + Path(go));
-            if (go.CompareTag("Dialog")) Console.WriteLine("dialog: " + Path(go));
+            // an on-screen (IMGUI) dialog only while it is shown
+            if (go.CompareTag("Dialog") && go.GetComponents<Component>().OfType<IDialogRenderer>().All(d => d.isActive())) Console.WriteLine("dialog: " + Path(go));
         }
         foreach (GameObject go in EngineHost.SceneObjects.Where(g => g.activeInHierarchy))
             foreach (Component c in go.GetComponents<Component>())

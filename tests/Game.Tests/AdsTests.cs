@@ -22,6 +22,7 @@ namespace Game.Tests
         void Plan(string banner, string full = "VALTELOR")
         {
             store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.AdMobBanner, setting = "ca-app-pub-test/1" }));
+            store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.AdMobInterstitial, setting = "ca-app-pub-test/2" }));
             store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.Keywords, setting = "game,strategy" }));
             store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.Banner, setting = banner }));
             store.Put("globalConfigs", JObject.FromObject(new { globalConfigId = AdObjects.Interstitial, setting = full }));
@@ -29,13 +30,14 @@ namespace Game.Tests
 
         void Ad(int n, string layout = "click_banner", string info = "")
         {
-            store.Put("assets", JObject.FromObject(new { path = "ads/ad" + n + ".png", base64 = Convert.ToBase64String(Png) }));
+            foreach (string image in new[] { "ad", "icon" })
+                store.Put("assets", JObject.FromObject(new { path = "ads/" + image + n + ".png", base64 = Convert.ToBase64String(Png) }));
             store.Put("ads", JObject.Parse("{title:'Ad " + n + "', games:[{packs:[{levels:[{gameDataSuffix:'" + layout + "', image:{fullURL:'"
-                + Host + "/assets/ads/ad" + n + ".png'}, icon:{fullURL:''}, gameData:" + Newtonsoft.Json.JsonConvert.ToString(
+                + Host + "/assets/ads/ad" + n + ".png'}, icon:{fullURL:'" + Host + "/assets/ads/icon" + n + ".png'}, gameData:" + Newtonsoft.Json.JsonConvert.ToString(
                 Newtonsoft.Json.JsonConvert.SerializeObject(new { type = "CLICK", action = Host + "/click/ad" + n, info = info, points = 5 })) + "}]}]}]}"));
         }
 
-        long Hits(int n) { lock (store.Lock) return (long?)store.Find("assets", "path", "ads/ad" + n + ".png")["hits"] ?? 0; }
+        long Hits(string image) { lock (store.Lock) return (long?)store.Find("assets", "path", "ads/" + image + ".png")["hits"] ?? 0; }
 
         void StartScene()
         {
@@ -45,12 +47,27 @@ namespace Game.Tests
 
         static AdCycler Slot { get { return GameObject.Find("AdSlot").GetComponent<AdCycler>(); } }
 
+        static InterstitialAdDialog Interstitial { get { return GameObject.Find("InterstitialAdDialog").GetComponent<InterstitialAdDialog>(); } }
+
+        static int Count(StringWriter output, string line) { return output.ToString().Split('\n').Count(l => l.StartsWith(line)); }
+
+        // a single-player match started from the main menu and won at once, as MatchTests end one: the stats screen
+        static void PlayAMatchToItsEnd()
+        {
+            foreach (string press in new[] { "MainMenu.OnClickPlay", "GameModeMenu.OnClickSinglePlayer", "LoadingMenu.OnClickStartGame" })
+            { GameObject.Find(press.Split('.')[0]).SendMessage(press.Split('.')[1]); Frames(3); }
+            Frames(4);
+            for (int i = 0; i < RuleController.Instance.numberOfEnemiesTouchBase; i++) GameController.Instance.leftSide_Team.IncrementMyUnitsReachedEnemyBase();
+        }
+
         [Fact]
-        public void MainMenuLoadsTheAdPlanAndStartsBothServices()
+        public void MainMenuLoadsTheAdPlanAndStartsAdMobAloneWhereALayoutListsIt()
         {
             Plan("ADMOB,VALTELOR");
             StartScene();
-            Until(() => ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
+            Until(() => AdMobService.Instance.isEnabled);
+            Frames(2);
+            Assert.False(ValtelorAdService.Instance.isEnabled);
             ValtelorAdManager m = ValtelorAdManager.Instance;
             Assert.Equal(new[] { AdServices.ADMOB, AdServices.VALTELOR }, m.CurrentAdServices(AdLayoutType.click_banner));
             Assert.Equal(new[] { AdServices.VALTELOR }, m.CurrentAdServices(AdLayoutType.click_full));
@@ -59,29 +76,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BannerFallsBackFromAdMobAndCyclesTheTwoAdsEachImageDownloadedOnce()
+        public void AnAdMobBannerWithNoFillIsRequestedOnceATurnAndTheSlotTriesAgain()
         {
-            Plan("ADMOB,VALTELOR");
+            Plan("ADMOB");
+            StartScene();
+            var output = new StringWriter(); TextWriter old = Console.Out; Console.SetOut(output);
+            try { Until(() => Count(output, "AdCycler: ADMOB ad failed to load, trying the next service") >= 3); } finally { Console.SetOut(old); }
+            Assert.Contains("AdMobService: HandleFailedToReceiveAd event received with message: No fill", output.ToString());
+            Assert.Equal(Count(output, "AdCycler: showing ADMOB ad"), Count(output, "AdMobService: Requesting banner"));
+        }
+
+        [Fact]
+        public void TheBannerCyclesTheTwoAdsEachDrawingItsOwnLargeImage()
+        {
+            Plan("VALTELOR");
             Ad(1); Ad(2);
             StartScene();
-            var shown = new List<string>();
-            var output = new StringWriter(); TextWriter old = Console.Out; Console.SetOut(output);
-            try {
-            for (int i = 0; i < 1200 && shown.Count(s => s != "ADMOB") < 4; i++)
+            Assert.True(Screen.width >= 1024);
+            var shown = new List<int>();
+            Until(() =>
             {
-                EngineHost.Frame(); Thread.Sleep(2);
-                AdWrapper ad = Slot.currentAd;
-                string now = ad == null ? null : ad.adService == AdServices.ADMOB ? "ADMOB" : "ad" + ad.levelId;
-                if (now != null && (shown.Count == 0 || shown.Last() != now)) shown.Add(now);
-            }
-            } finally { Console.SetOut(old); }
-            // AdMob (no fill) gives way to a Valtelor ad each turn; both Valtelor ads come up, each image fetched once
-            Assert.Contains("AdMobService: HandleFailedToReceiveAd event received with message: No fill", output.ToString());
-            Assert.Contains("AdCycler: ADMOB ad failed to load, trying the next service", output.ToString());
-            Assert.Equal(new[] { "ad1", "ad2" }, shown.Where(s => s != "ADMOB").Distinct().OrderBy(s => s));
+                if (Slot.currentAd != null && !shown.Contains(Slot.currentAd.levelId)) shown.Add(Slot.currentAd.levelId);
+                return shown.Count == 2 && Hits("icon1") > 0 && Hits("icon2") > 0;
+            }, "both ads drew their own large image");
             Assert.True(Slot.currentAd.adImage.actualImage != null);
-            Assert.Equal(1, Hits(1));
-            Assert.Equal(1, Hits(2));
         }
 
         [Fact]
@@ -165,7 +183,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RemoveAdsUnpaidLeavesBothServicesRunningAndPaidWithAReceiptStopsThem()
+        public void RemoveAdsUnpaidLeavesAdMobRunningAndPaidWithAReceiptStopsIt()
         {
             Plan("ADMOB,VALTELOR");
             lock (store.Lock)
@@ -174,8 +192,10 @@ namespace Game.Tests
                 store.Put("purchaseItems", JObject.Parse("{name:'No ads', purchaseCode:'disable_ads_android', purchaseType:'GOOGLE', price:'1.99'}"));
             }
             StartScene();
-            new GameObject("LogIn").AddComponent<LogInHandler>().onLogInClicked("bea@example.com", "pw");
-            Until(() => MenuManager.Instance.LoginStatus && ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
+            GameObject.Find("MainMenu").SendMessage("OnClickProfile");
+            Frames(3);
+            GameObject.Find("ProfileMenu").GetComponent<LogInHandler>().onLogInClicked("bea@example.com", "pw");
+            Until(() => MenuManager.Instance.LoginStatus && AdMobService.Instance.isEnabled);
             InAppPurchaseScript shop = IAPSingleton.Instance.purchaseScript;
             shop.Init(false, false);
             Until(() => !shop.FetchingProducts);
@@ -183,7 +203,7 @@ namespace Game.Tests
             shop.PurchaseProduct(noAds);   // the store answers unpaid
             Frames(5);
             Assert.Equal(0, PlayerPrefs.GetInt("AdsDisabled", 0));
-            Assert.True(ValtelorAdService.Instance.isEnabled && AdMobService.Instance.isEnabled);
+            Assert.True(AdMobService.Instance.isEnabled);
 
             // the store pays, and its side registers the receipt with the server
             GoogleIAB.TestPurchaseHandler = sku => new GooglePurchase { productId = sku, purchaseToken = "token-1", originalJson = "{}" };
@@ -199,21 +219,40 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WinnerDialogOpensTheInterstitialWhichClosesWhenItsAdIsClicked()
+        public void AMatchsEndOpensTheInterstitialWhoseAdATapOpensScoresAndCloses()
         {
             Plan("VALTELOR", "VALTELOR");
             Ad(3, "click_full");
             StartScene();
             Until(() => ValtelorAdManager.Instance.AdsAvailableFor(AdLayoutType.click_full));
-            MessengerService.Instance.PostMessage("Winner Dialog");   // as DialogManager.ShowWinnerDialog posts it
-            Frames(2);
-            InterstitialAdDialog dialog = GameObject.Find("InterstitialAdDialog").GetComponent<InterstitialAdDialog>();
-            Assert.True(dialog.isActive());
-            Until(() => dialog.adCycler.CurrentAd != null);
-            Assert.Equal(AdLayoutType.click_full, dialog.adCycler.CurrentAd.adType);
-            ValtelorAdManager.Instance.PreviewAd(dialog.adCycler.CurrentAd);
-            Frames(2);
-            Assert.False(dialog.isActive());
+            PlayAMatchToItsEnd();
+            Until(() => Interstitial.isActive() && Interstitial.adCycler.CurrentAd != null, "the interstitial shows its ad");
+            Assert.Equal(0f, Time.timeScale);   // the stats screen stops the match's time
+            AdWrapper ad = Interstitial.adCycler.CurrentAd;
+            Assert.Equal(AdLayoutType.click_full, ad.adType);
+            var output = new StringWriter(); TextWriter old = Console.Out; Console.SetOut(output);
+            try { EngineHost.Tap(new Vector2(640, 360)); Frames(2); } finally { Console.SetOut(old); }   // on the full-screen ad
+            Assert.Contains("OpenURL: " + Host + "/click/ad3?deviceId=", output.ToString());
+            Assert.False(Interstitial.isActive());
+            Until(() => { lock (store.Lock) return store.Get("scores").Any(x => (int)x["gameLevelId"] == ad.levelId); });
+        }
+
+        [Fact]
+        public void AnInterstitialWhoseAdMobAdFailsAsksTheLayoutsNextRunningService()
+        {
+            Plan("VALTELOR", "ADMOB,VALTELOR");
+            StartScene();
+            Until(() => ValtelorAdManager.Instance.AdsAvailableFor(AdLayoutType.click_full));
+            var output = new StringWriter(); TextWriter old = Console.Out; Console.SetOut(output);
+            try
+            {
+                PlayAMatchToItsEnd();
+                Until(() => Interstitial.isActive() && Count(output, "AdCycler: ADMOB ad failed to load, trying the next service") == 1);
+                Frames(3);
+            }
+            finally { Console.SetOut(old); }
+            // AdMob runs alone (it wins over Valtelor), so NextAdService gives AdMob again
+            Assert.Equal(2, Count(output, "AdCycler: showing ADMOB ad 0 (click_full)"));
         }
 
         [Fact]
@@ -237,7 +276,7 @@ namespace Game.Tests
             // asked again, the evicted image comes from its disc copy: the server saw one request each
             ImageAsset again = MenuManager.Instance.caches.GetAsset("ProfileImages", Host + "/assets/ads/ad1.png");
             Until(() => again.assetStatus == AssetStatus.COMPLETE);
-            Assert.Equal(1, Hits(1));
+            Assert.Equal(1, Hits("ad1"));
             Assert.NotNull(again.GetImage());
         }
 

@@ -97,11 +97,12 @@ namespace Valtelor
 
         private IEnumerator StartRequestingAds()
         {
-            while (!(allowAds && ValtelorAdManager.Instance != null && ValtelorAdManager.Instance.AdsAvailableFor(adType)))
+            do
             {
                 yield return new WaitForEndOfFrame();
-            }
-            Invoke("requestAndPlaceAds", 0.1f);
+            } while (!(allowAds && ValtelorAdManager.Instance != null && ValtelorAdManager.Instance.AdsAvailableFor(adType)));
+            // on the next frame, not in game time: the interstitial opens at a match's end, which stops time
+            requestAndPlaceAds();
         }
 
         private void requestAndPlaceAds()
@@ -151,15 +152,21 @@ namespace Valtelor
             }
         }
 
-        // A network's ad that fails to load gives way at once to the next service of this layout.
+        // A network's ad that fails to load gives way at once to the next service of this layout; a one-ad cycler
+        // (the interstitial's) asks once more while the failed ad is still its own.
         private void AdFailedToLoad(AdWrapper ad)
         {
             Debug.Log(string.Format("AdCycler: {0} ad failed to load, trying the next service", ad.adService));
-            if (currentAd == ad) currentAd = null;
+            bool current = currentAd == ad;
+            if (current) currentAd = null;
             if (cyclingEnabled)
             {
                 CancelInvoke("requestAndPlaceAds");
                 Invoke("requestAndPlaceAds", 0.1f);
+            }
+            else if (oneAdPerEnable && current)
+            {
+                requestAndPlaceAds();
             }
         }
 

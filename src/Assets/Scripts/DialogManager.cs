@@ -460,7 +460,6 @@ public class DialogManager : MonoBehaviour
 		
 		IDialogRenderer d = GetDialog(WinnerDialog);
 		d.showDialog(data);
-		MessengerService.Instance.PostMessage("Winner Dialog");
 	}
 
 	public void ShowWinnerDialog(bool showInstantReplay, 
@@ -486,7 +485,6 @@ public class DialogManager : MonoBehaviour
 		
 		IDialogRenderer d = GetDialog(WinnerDialog);
 		d.showDialog(data);
-		MessengerService.Instance.PostMessage("Winner Dialog");
 	}
 
 	public void ShowDialog<DialogType>(int depth) where DialogType : IDialogRenderer

@@ -602,6 +602,7 @@ public partial class GameController : Parent, IGameStatusUpdater
 		mp["CurrentQuarter"] = 2;
 
 		MessengerService.Instance.PostMessage( mp, MessageMode.Immediate );
+		MessengerService.Instance.PostMessage( "Winner Dialog" );
 	}
 
 	public void ShowPauseMenuDialog()

@@ -678,7 +678,7 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 			if(IsServiceSetToAnAdLayoutType(AdServices.ADMOB))
 			{
 				shouldStartAdMob = true;
-				// a layout may list both (NextAdService rotates them and falls back): Valtelor keeps running beside AdMob
+				shouldStartValtelor = false;
 			}		
 		}
 		if(shouldStartValtelor)

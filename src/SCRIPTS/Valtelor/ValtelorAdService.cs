@@ -521,7 +521,7 @@ public class ValtelorAdService : MonoBehaviour
         }
 
         // Extra data is just loaded while the app is running
-        ad.loadImage = MenuManager.Instance.caches.GetAsset(GetImageCache(url != ad.image.fullURL, ad.adType), url);   // the layout's cache (FlushImageCache clears it)
+        ad.loadImage = new ImageAsset(url);
         ValtelorIO.FetchAsset(ad.loadImage, false);
     }
 

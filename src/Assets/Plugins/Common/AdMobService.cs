@@ -205,6 +205,7 @@ public class AdMobService : MonoBehaviour
                             } else {
                                 // render an ad and wait for the above request to pay off.
                                 RenderAd(ad);
+                                return;
                             }
                         } else {
                             return;

@@ -103,6 +103,7 @@ public class AdRenderScript : BaseRendererScript<AdWrapper> {
     
     void adLoadedRect (AdWrapper ad) {
 
+        if (lowRes != ad.adImage) { hiRes = null; }   // another ad: its own large image
         lowRes = ad.adImage;
         if (lowRes == null) { return; }
         
