@@ -168,6 +168,7 @@ public static class GameplayScene
         pause.choiceTwoButton = Button("ChoiceTwo", dialog);
         pause.choiceTwo = pause.choiceTwoButton.GetComponentInChildren<UILabel>();
         menu.AddComponent<GameplayMenuActions>().pauseDialog = pause;
+        NetObjects.Gameplay();
     }
 
     static GameSettings Settings()

@@ -112,6 +112,7 @@ public static class MenusScene
         CompetitionScene.Build(root);
 
         ConfigObjects.Add();
+        NetObjects.Menus();
         AdObjects.Add(ads, menus, dm, root.transform.Find("MainMenu").gameObject);
         StoreObjects.Add(root);
 

@@ -10,10 +10,10 @@ using UnityEngine;
 
 public static class Program
 {
-    static int Main()
+    static int Main(string[] args)
     {
         Scenes.Register();
-        EngineHost.LoadScene(Scenes.First);
+        EngineHost.LoadScene(args.Length > 0 ? args[0] : Scenes.First);   // a named scene (a test scene), else the first
         Frames(2);
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
@@ -145,6 +145,7 @@ public static class Program
                 if (c is UITexture && ((UITexture)c).mainTexture != null) Console.WriteLine(Path(go) + ": [texture " + ((UITexture)c).mainTexture.name + "]");
                 if (c is UIButton && !((UIButton)c).isEnabled) Console.WriteLine(Path(go) + ": [disabled]");
             }
+        foreach (string row in EngineHost.GuiRows) Console.WriteLine("gui: " + row);   // what OnGUI laid out (GUILayout)
     }
 
     static string Path(GameObject go)

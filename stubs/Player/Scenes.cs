@@ -10,5 +10,8 @@ public static class Scenes
         EngineHost.RegisterScene("EntryScene", MenusScene.Build);
         EngineHost.RegisterScene("GamePlay", GameplayScene.Build);
         EngineHost.RegisterScene("ChallengeGamePlay", GameplayScene.BuildChallenge);
+        EngineHost.RegisterScene("FullTest", TestScenes.FullTest);
+        EngineHost.RegisterScene("ConfigUnitTests", TestScenes.ConfigUnitTests);
+        EngineHost.RegisterScene("ConfigMasterUnitTests", TestScenes.ConfigMasterUnitTests);
     }
 }

@@ -195,10 +195,13 @@ namespace StandIn.Server
             Announce(p.Session);
         }
 
-        /// <summary>A broken link (for tests): closes the relay's socket to that peer, as a dropped connection.</summary>
+        /// <summary>A broken link (for tests): closes the relay's socket to that peer, as a dropped connection, and
+        /// tells the others at once (before the peer can connect again in its place).</summary>
         public void Cut(string id)
         {
-            lock (peers) foreach (Peer p in peers.Where(x => x.Id == id)) p.Tcp.Client.Shutdown(SocketShutdown.Both);
+            List<Peer> cut;
+            lock (peers) cut = peers.Where(x => x.Id == id).ToList();
+            foreach (Peer p in cut) { p.Tcp.Client.Shutdown(SocketShutdown.Both); Leave(p); }
         }
 
         static void Send(Peer to, List<byte> frame)

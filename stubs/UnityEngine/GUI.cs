@@ -66,7 +66,7 @@ namespace UnityEngine
         public static bool enabled = true;
         public static Matrix4x4 matrix = Matrix4x4.identity;
 
-        static Vector2 Offset { get { return offsets.Count > 0 ? offsets.Peek() : Vector2.zero; } }
+        internal static Vector2 Offset { get { return offsets.Count > 0 ? offsets.Peek() : Vector2.zero; } }
         internal static void Push(Rect r) { offsets.Push(Offset + r.position); }
         internal static void Pop() { if (offsets.Count > 0) offsets.Pop(); }
         // the tap in GUI space (y down, through GUI.matrix's scale/offset) inside r: used up by this control
@@ -119,10 +119,16 @@ namespace UnityEngine
             return new Rect(0f, row - h, Screen.width, h);
         }
 
-        public static void Label(string text, params GUILayoutOption[] options) { Next(options); }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Next(options); }
+        public static void Label(string text, params GUILayoutOption[] options) { Next(options); EngineHost.GuiRows.Add(text); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { Next(options); EngineHost.GuiRows.Add(text); }
         public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { Next(options); }
-        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Hit(Next(options)); }
+        public static bool Button(string text, params GUILayoutOption[] options)
+        {
+            Rect r = Next(options);
+            Vector2 c = r.center + GUI.Offset;
+            EngineHost.GuiRows.Add("[" + text + "] tap " + (int)c.x + " " + (int)(Screen.height - c.y));
+            return GUI.Hit(r);
+        }
         public static void Space(float pixels) { row += pixels; }
         public static void FlexibleSpace() { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }

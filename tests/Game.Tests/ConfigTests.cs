@@ -188,13 +188,6 @@ namespace Game.Tests
         [Fact]
         public void ConfigurationUnitTestScriptsRunAgainstTheManager()
         {
-            EngineHost.RegisterScene("ConfigUnitTests", () =>
-            {
-                MenusScene.Build();
-                GameObject tests = new GameObject("ConfigUnitTests");
-                tests.AddComponent<UnitTestConfigurationFactoryScript>().defaultsFileResourcesLocation = "Configurations/Defaults";
-                tests.AddComponent<TestLoading>();
-            });
             ServerConfig("{}");
             var log = new StringWriter();
             TextWriter console = Console.Out;
@@ -205,17 +198,10 @@ namespace Game.Tests
             Assert.Contains("Because we said so.", log.ToString());   // TestLoading heard the test processor's resources load
             Assert.Contains("Malformed Data", log.ToString());
         }
-            [Fact]
+
+        [Fact]
         public void MasterUnitTestFactoryLeavesTheTestProcessorIdleUntilAskedForDiscAndServer()
         {
-            EngineHost.RegisterScene("ConfigMasterUnitTests", () =>
-            {
-                MenusScene.Build();
-                GameObject tests = new GameObject("ConfigUnitTests");
-                tests.AddComponent<UnitTestMasterConfigurationFactoryScript>().defaultsFileResourcesLocation = "Configurations/Defaults";
-                tests.AddComponent<TestLoading>();
-                tests.AddComponent<ThemeOptionsUnitTest>();
-            });
             string disc = Path.Combine(EngineHost.DataPath, "Valtelor/Configuration/Test/Defaults.json");
             Directory.CreateDirectory(Path.GetDirectoryName(disc));
             File.WriteAllText(disc, "{keys:{}}");
@@ -234,5 +220,5 @@ namespace Game.Tests
             }
             finally { Console.SetOut(console); }
         }
-}
+    }
 }

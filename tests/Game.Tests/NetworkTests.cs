@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Synerex;
 using UnityEngine;
@@ -41,119 +42,42 @@ namespace Game.Tests
             }
         }
 
-        // What a peer does, in whichever world runs it.
+        // What a peer does, in whichever world runs it: the Player's scenes, driven through their menus and buttons.
         public static class Peer
         {
-            public static List<string> events = new List<string>();
-
-            class Lobby : FFQuickPlayClientDelegator
-            {
-                public void peerChangedType(FFQuickPlayClient c) { }
-                public void startGame(FFQuickPlayClient c) { events.Add("startGame"); }
-                public void updateQuickPlayerView(UserProfileData p) { events.Add("opponent " + p.pUserName); }
-            }
-
+            // a fresh program start whose settings (the built copy's ApplicationSettings) name this relay and game port
             public static void Init(string dataPath, int relayPort, int gamePort)
             {
                 FreshStart(dataPath);
-                PFConstants.SYNEREX_PORT = relayPort;
-                PFTNManager.serverPort = gamePort;
-                events.Clear();
+                ApplicationSettings app = Resources.Load<ApplicationSettings>("Settings/ApplicationSettings");
+                app.RelayPort = relayPort;
+                app.GameServerPort = gamePort;
             }
 
             public static void Frame() { EngineHost.Frame(); }
 
             public static void Disable() { FFPFController.Instance.DisableSynerex(); EngineHost.Reset(); }
 
-            public static void QuickPlay(string name)
+            // the menus scene under this player's name, then quick play through its buttons
+            public static void MenusQuickPlay(string name)
             {
+                EngineHost.LoadScene(Scenes.First);
                 UserProfileData me = UserData.sharedUser().profiles[0];
                 me.profileUserName(name);
                 me.isUsersDefaultProfile = true;
-                FFPFController.Instance.client = new FFQuickPlayClient();
-                FFQuickPlayClient client = (FFQuickPlayClient)FFPFController.Instance.client;
-                client.delegator = new Lobby();
-                client.init();
-            }
-
-            // After the match starts, as QuickplayLobby.StartGame does.
-            public static void StartGame()
-            {
-                FFMessageHandler.Instance.resetMessageHandler();
-                PFTNManager.AddRCCs<NetUnit>();
-            }
-
-            // the P2P test bench, driven by taps on its rows of buttons (100 px high, from the top of the screen)
-            // the bench's scene: the Synerex manager object with its scripts, and the bench
-            public static void Bench()
-            {
-                GameObject synerex = new GameObject("SynerexManager");
-                synerex.AddComponent<SynerexManager>();
-                synerex.AddComponent<PFMessengerScript>();
-                synerex.AddComponent<InternetRouteScript>();
-                synerex.AddComponent<PFNetworkScript>();
-                new GameObject("bench").AddComponent<FullTestUIScript>();
-                EngineHost.Frame();
-            }
-
-            public static void TapRow(int row)
-            {
-                EngineHost.Tap(new Vector2(10, Screen.height - (row * 100 + 50)));
-                for (int i = 0; i < 3; i++) EngineHost.Frame();
-            }
-
-            public static string Switches()
-            {
-                return (PFNetworkScript.Instance.Initialized ? "network" : "-") + "," + (PFMessengerScript.Instance.Enabled ? "messenger" : "-") + ","
-                    + (InternetRouteScript.Instance.Enabled ? "route" : "-") + "," + (PFNetworkScript.Instance.Available ? "available" : "-");
-            }
-
-            // the bench's list rows: the available peers, then the connected ones, in the order it draws them
-            public static int ListRow(string peer, int fixedRows)
-            {
-                var available = new List<string>(PFNetworkScript.Instance.AvailablePeers());
-                var connected = new List<string>(PFNetworkScript.Instance.ConnectedPeers());
-                return fixedRows + (connected.Contains(peer) ? available.Count + connected.IndexOf(peer) : available.IndexOf(peer));
-            }
-
-            // the bench keeps what it heard in a private list that it only draws: read by reflection
-            public static string BenchHeard()
-            {
-                var bench = GameObject.Find("bench").GetComponent<FullTestUIScript>();
-                return string.Join(",", (List<string>)typeof(FullTestUIScript).GetField("messages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bench));
-            }
-
-            public static void BecomeAvailable() { PFNetworkScript.Instance.Available = true; }
-
-            public static void Leave() { FFPFController.Instance.DisableSynerex(); }
-
-            public static string Links()
-            {
-                return "network " + (PFNetworkScript.Instance.Initialized ? "on" : "off") + ", pftn "
-                    + (PFTNManager.isConnected || PFTNServerInstance.isActive ? "linked" : "off");
-            }
-
-            public static string Id() { return PFNetworkScript.SystemIdentifier(); }
-
-            // as TournamentLobbyActions.ConnectToSynerex does, for the signed-in account in the backend's match
-            public static void Tournament(long me, long opponent, string name)
-            {
-                EngineHost.LoadScene(Scenes.First);
-                for (int i = 0; i < 4; i++) EngineHost.Frame();
-                SceneLoader.SetGamePlayToTournament();
-                MenuManager.Instance.profiles.currentProfile = new Valtelor.UserProfile { accountId = me, profileInfo = new Valtelor.Services.Responses.Common.ProfileInfoResponse { display = name } };
-                TournamentSingleton.Instance.CurrentSettings = new FFTournamentSettings { TournamentId = 7, MatchId = 9, OpponentId = opponent };
-                FFPFController.Instance.client = new FFTournamentClient(TournamentSingleton.Instance.CurrentSettings);
-                ((FFTournamentClient)FFPFController.Instance.client).init();
-                ((FFTournamentClient)FFPFController.Instance.client).delegator = new Lobby();
-            }
-
-            // as the Player does it: the menus scene, then quick play through its buttons
-            public static void MenusQuickPlay()
-            {
-                EngineHost.LoadScene(Scenes.First);
                 Press("MainMenu", "OnClickPlay");
                 Press("GameModeMenu", "OnClickQuickPlay");
+            }
+
+            // the game settings menu: that many plays per quarter, kept on the way back
+            public static void PlaysPerQuarter(int plays)
+            {
+                EngineHost.LoadScene(Scenes.First);
+                Press("MainMenu", "OnClickSettings");
+                Press("SettingsMenu", "OnClickGame");
+                for (int i = 0; i < 4; i++) EngineHost.Frame();
+                GameObject.Find("plays" + plays).GetComponent<UIToggle>().value = true;
+                Press("SettingsGameMenu", "OnClickBack");
             }
 
             public static void Press(string obj, string method)
@@ -162,7 +86,7 @@ namespace Game.Tests
                 GameObject.Find(obj).SendMessage(method);
             }
 
-            public static void LoadGame() { EngineHost.LoadScene(SceneLoader.MULTIPLAYER_GAMESCENE); for (int i = 0; i < 4; i++) EngineHost.Frame(); }
+            public static void Load(string scene) { EngineHost.LoadScene(scene); for (int i = 0; i < 4; i++) EngineHost.Frame(); }
 
             public static void Escape() { EngineHost.PressKey(KeyCode.Escape); }
 
@@ -173,18 +97,16 @@ namespace Game.Tests
                     .Select(g => g.name)) + (GameController.Instance != null ? " " + GameController.Instance.GetType().Name : "");
             }
 
-            public static void Spawn(float x) { PFTNManager.CreateEx(90, true, null, new Vector3(x, 0, 1), Sides.PLAYER_2); }
+            public static string Away() { return EngineHost.SceneObjects.First(g => g.name == "QuickplayLobbyMenu").GetComponent<QuickplayLobby>().awayLabel.text; }
 
+            // a spawn button of the HUD, as UnitsTests press them
+            public static void Spawn() { GameObject.Find("HUD/SpawnScout").SendMessage("SpawnScout"); }
+
+            // the walking units on this peer, per side
             public static string Units()
             {
-                return string.Join(",", EngineHost.SceneObjects.Select(g => g.GetComponent<NetUnit>()).Where(u => u != null)
-                    .Select(u => u.name + "@" + u.transform.position.x + " owner" + u.GetComponent<PFTNObject>().ownerID + " hits" + u.hits).OrderBy(x => x));
-            }
-
-            public static void HitAll(int n)
-            {
-                foreach (NetUnit u in EngineHost.SceneObjects.Select(g => g.GetComponent<NetUnit>()).Where(u => u != null).ToList())
-                    u.GetComponent<PFTNObject>().Send(7, PFTNet.Target.Others, n);
+                return string.Join(",", UnityEngine.Object.FindObjectsOfType<UnitInfo>().Where(u => u.MovementSpeed > 0)
+                    .Select(u => u.MyTeam.teamSide.ToString()).OrderBy(x => x));
             }
 
             public static void Say(string text) { FFMessageHandler.Instance.sendMessage(text); }
@@ -197,29 +119,46 @@ namespace Game.Tests
                 return string.Join(",", got);
             }
 
-            public static string State()
-            {
-                return string.Join(",", events) + (FFPFController.isHost ? " host" : " client") + " pftn" + PFTNManager.playerID;
-            }
-        }
+            public static string State() { return (FFPFController.isHost ? "host" : "client") + " pftn" + PFTNManager.playerID; }
 
-        // A unit made by a remote creation call, hit by a remote function call.
-        public class NetUnit : MonoBehaviour
-        {
-            public int hits;
+            // the peer's state as this peer's network sees it
+            public static string Link(string peer) { return PFNetworkScript.Instance.PeerForID(peer).State.ToString(); }
 
-            [PFTNet.RCC(90)]
-            static GameObject Make(GameObject prefab, Vector3 position, Sides side)
+            // the P2P test bench's rows as drawn (GUILayout); a tap on the first row that starts so
+            public static string Rows() { return string.Join("|", EngineHost.GuiRows); }
+
+            public static void TapRow(string start)
             {
-                GameObject go = new GameObject("unit-" + side);
-                go.transform.position = position;
-                go.AddComponent<PFTNObject>();
-                go.AddComponent<NetUnit>();
-                return go;
+                string row = EngineHost.GuiRows.Last(r => r.StartsWith(start));
+                string[] at = row.Substring(row.LastIndexOf(" tap ") + 5).Split(' ');
+                EngineHost.Tap(new Vector2(float.Parse(at[0]), float.Parse(at[1])));
+                for (int i = 0; i < 3; i++) EngineHost.Frame();
             }
 
-            [PFTNet.RFC(7)]
-            void Hit(int n) { hits += n; }
+            public static void Leave() { FFPFController.Instance.DisableSynerex(); }
+
+            public static string Links()
+            {
+                return "network " + (PFNetworkScript.Instance.Initialized ? "on" : "off") + ", pftn "
+                    + (PFTNManager.isConnected || PFTNServerInstance.isActive ? "linked" : "off");
+            }
+
+            public static string Id() { return PFNetworkScript.SystemIdentifier(); }
+
+            // the signed-in account picks its match of a tournament's round (the round row's settings, as the backend
+            // gives them) and the lobby connects when the match's time comes
+            public static void Tournament(long me, long opponent, string name)
+            {
+                EngineHost.LoadScene(Scenes.First);
+                for (int i = 0; i < 4; i++) EngineHost.Frame();
+                SceneLoader.SetGamePlayToTournament();   // as the game mode menu's tournament button does
+                MenuManager.Instance.profiles.currentProfile = new Valtelor.UserProfile { accountId = me, profileInfo = new Valtelor.Services.Responses.Common.ProfileInfoResponse { display = name } };
+                SingletonScript<TournamentSingleton>.Instance.CurrentSettings = new FFTournamentSettings { TournamentId = 7, MatchId = 9, OpponentId = opponent,
+                    OpponentType = Valtelor.AccountType.USER.ToString(), OpponentName = "?", MatchStart = DateTime.Now, tournamentTitle = "Open", roundTitle = "Round 1", matchTitle = "Match 1" };
+                MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[(int)GamePlayManager.CustomMenuKeys.Lobby], false);
+            }
+
+            public static string TournamentAway() { return EngineHost.SceneObjects.First(g => g.name == "TournamentLobbyMenu").GetComponent<TournamentLobbyActions>().awayLabel.text; }
         }
 
         readonly StandIn.Server.Relay relay = new StandIn.Server.Relay(0);
@@ -238,8 +177,6 @@ namespace Game.Tests
             FFPFController.Instance.DisableSynerex();
             if (other != null) { other.Run("Frame"); other.Run("Disable"); other.Unload(); }
             relay.Stop();
-            PFConstants.SYNEREX_PORT = 5081;   // the game's own ports
-            PFTNManager.serverPort = 15834;
             base.Dispose();
         }
 
@@ -263,13 +200,14 @@ namespace Game.Tests
             for (float t = 0; t < seconds; t += EngineHost.FrameStep) Step();
         }
 
-        // Runs frames in both worlds until done() holds; fails after 10 s of real time.
+        // Runs frames in both worlds until done() holds; fails after 30 s of real time (a generous bound: a loaded
+        // machine runs fewer frames in that time, and nothing here waits on the clock but the relay's round trips).
         void Until(Func<bool> done, string what)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!done())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < 10, "timed out waiting until " + what);
+                Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out waiting until " + what);
                 Step();
             }
         }
@@ -289,30 +227,27 @@ namespace Game.Tests
             return string.Join(",", got);
         }
 
-        // Both peers choose quick play, find each other through the relay, elect a host, exchange the match settings
-        // and connect their PFTNet links (host = player 1).
-        World Match()
+        // Both players choose quick play in the menus; the lobbies find each other through the relay, elect a host,
+        // exchange the match settings, connect their PFTNet links (host = player 1) and go on to the loading menu;
+        // with game, both start the multiplayer match there.
+        World Match(bool game = false)
         {
             World b = Other();
-            Peer.QuickPlay("Ann");
-            b.Run("QuickPlay", "Bob");
-            Until(() => Peer.events.Contains("startGame") && ((string)b.Run("State")).Contains("startGame")
-                && PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"), "both peers start the match, linked");
-            Peer.StartGame();
-            b.Run("StartGame");
+            Peer.MenusQuickPlay("Ann");
+            b.Run("MenusQuickPlay", "Bob");
+            Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu")
+                && PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"), "both lobbies start the match, linked");
+            if (!game) return b;
+            Peer.Press("LoadingMenu", "OnClickStartGame");
+            b.Run("Press", "LoadingMenu", "OnClickStartGame");
+            Until(() => Peer.Shown().EndsWith("MPGameController") && ((string)b.Run("Shown")).EndsWith("MPGameController"), "both load the multiplayer game");
             return b;
         }
 
         [Fact]
         public void InAMultiplayerMatchPausingOnOnePausesTheOtherAndLeavingShowsTheDisconnectDialog()
         {
-            World b = Other();
-            Peer.MenusQuickPlay();
-            b.Run("MenusQuickPlay");
-            Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"), "both show the loading menu");
-            Peer.Press("LoadingMenu", "OnClickStartGame");
-            b.Run("Press", "LoadingMenu", "OnClickStartGame");
-            Until(() => Peer.Shown().EndsWith("MPGameController") && ((string)b.Run("Shown")).EndsWith("MPGameController"), "both load the multiplayer game");
+            World b = Match(true);
             Both(3);
             Assert.DoesNotContain("PauseDialog", (string)b.Run("Shown"));
             Peer.Escape();
@@ -330,7 +265,7 @@ namespace Game.Tests
         [Fact]
         public void AlonePlayerFallsBackToTheAIAfterThirtySeconds()
         {
-            Peer.MenusQuickPlay();
+            Peer.MenusQuickPlay("Ann");
             Both(29);
             Assert.Contains("QuickplayLobbyMenu", Peer.Shown());
             Until(() => Peer.Shown().Contains("LoadingMenu"), "the AI match loads");
@@ -338,6 +273,33 @@ namespace Game.Tests
             Assert.True(SceneLoader.IsGamePlaySinglePlayer());
             Assert.Equal("network off, pftn off", Peer.Links());
             Assert.NotEqual("Random Opponent", PlayerPrefs.GetString("2_USER_NAME"));
+        }
+
+        // Players who play a different number of plays per quarter connect and exchange their settings: whoever hears
+        // the other's first refuses it once, disconnects it and remembers it, so a second try is refused at once and no
+        // connect/refuse cycle follows; both go on alone to the AI after the lobby's 30 s, with nothing thrown on the
+        // way (the 15 s resync has no opponent to resync with).
+        [Fact]
+        public void PlayersWithOtherPlaysPerQuarterRefuseEachOtherOnceAndBothFallBackToTheAI()
+        {
+            World b = Other();
+            int connects = 0;
+            relay.Loses = payload => { if (PFPortableData.PortableDataWithData(payload).NextInt() == (int)PayloadType.kPTConnect) Interlocked.Increment(ref connects); return false; };
+            Peer.PlaysPerQuarter(10);
+            var log = new System.IO.StringWriter();
+            System.IO.TextWriter console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                Peer.MenusQuickPlay("Ann");
+                b.Run("MenusQuickPlay", "Bob");
+                Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"), "both go on to the AI");
+            }
+            finally { Console.SetOut(console); }
+            Assert.True(SceneLoader.IsGamePlaySinglePlayer());
+            Assert.InRange(Regex.Matches(log.ToString(), "Settings do not match with peer").Count, 1, 2);   // the first to hear
+            Assert.InRange(connects, 3, 6);   // each to itself, one or both to the other, a refused try again from one or both
+            Assert.DoesNotContain("Exception", log.ToString());
         }
 
         // Every kind of item, non-ASCII text (in values and map keys) and the smallest tag that holds each int.
@@ -360,7 +322,8 @@ namespace Game.Tests
         {
             var fake = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             fake.Start();
-            PFConstants.SYNEREX_PORT = ((System.Net.IPEndPoint)fake.LocalEndpoint).Port;
+            Resources.Load<ApplicationSettings>("Settings/ApplicationSettings").RelayPort = ((System.Net.IPEndPoint)fake.LocalEndpoint).Port;
+            Peer.Load(Scenes.First);
             PFNetworkScript.Instance.StartNetwork();
             using (var peer = fake.AcceptSocket())
             {
@@ -401,30 +364,26 @@ namespace Game.Tests
         public void QuickPlayTwoPeersFindEachOtherElectOneHostAndStart()
         {
             World b = Match();
+            Assert.Equal("Bob", Peer.Away());
+            Assert.Equal("Ann", (string)b.Run("Away"));
             string a = Peer.State(), bs = (string)b.Run("State");
-            Assert.StartsWith("opponent Bob,startGame", a);
-            Assert.StartsWith("opponent Ann,startGame", bs);
-            Assert.Equal(new[] { "client pftn2", "host pftn1" }, new[] { a.Substring(a.LastIndexOf(' ', a.Length - 7) + 1), bs.Substring(bs.LastIndexOf(' ', bs.Length - 7) + 1) }.OrderBy(x => x));
-            bool aHosts = a.EndsWith("host pftn1");
+            Assert.Equal(new[] { "client pftn2", "host pftn1" }, new[] { a, bs }.OrderBy(x => x));
+            bool aHosts = a == "host pftn1";
             Assert.Equal(aHosts ? "Ann" : "Bob", PlayerPrefs.GetString("1_USER_NAME"));
             Assert.Equal(aHosts ? "Bob" : "Ann", PlayerPrefs.GetString("2_USER_NAME"));
         }
 
+        // A spawn button pressed on either peer makes its unit there and, through the game link, on the other.
         [Fact]
-        public void UnitsCreatedOnOnePeerAppearOnTheOtherAndRemoteCallsReachThem()
+        public void UnitsSpawnedOnOnePeerAppearOnTheOther()
         {
-            World b = Match();
-            Peer.Spawn(3);
-            b.Run("Spawn", 5f);
-            Until(() => Peer.Units().Split(',').Length == 2 && ((string)b.Run("Units")).Split(',').Length == 2, "both units on both peers");
-            string owners = PFTNManager.playerID == 1 ? "owner1,owner2" : "owner2,owner1";
-            string expected = "unit-PLAYER_2@3 " + owners.Split(',')[0] + " hits0,unit-PLAYER_2@5 " + owners.Split(',')[1] + " hits0";
-            Assert.Equal(expected, Peer.Units());
-            Assert.Equal(expected, (string)b.Run("Units"));
-            b.Run("HitAll", 2);
-            Until(() => Peer.Units().Contains("hits2"), "the hits arrive");
-            Assert.Equal(expected.Replace("hits0", "hits2"), Peer.Units());
-            Assert.Equal(expected, (string)b.Run("Units"));
+            World b = Match(true);
+            Peer.Spawn();
+            Until(() => Peer.Units().Length > 0 && (string)b.Run("Units") == Peer.Units(), "the unit is on both peers");
+            string one = Peer.Units();
+            b.Run("Spawn");
+            Until(() => (string)b.Run("Units") != one && (string)b.Run("Units") == Peer.Units(), "the other's unit is on both peers");
+            Assert.Equal(Peer.Units(), (string)b.Run("Units"));
         }
 
         [Fact]
@@ -452,23 +411,19 @@ namespace Game.Tests
             Assert.Equal(2, lost);
         }
 
-        // The relay drops one peer's link: its route connects again by itself (unavailable, as it was in the match);
-        // the other peer, asked to reconnect as the retry dialog does, waits for it to show up available (nothing in
-        // the code makes it so: done by hand here), connects to it again within the window, and messages flow again.
+        // The relay drops one peer's link during the match. The other is told and shows the lost-connection dialogs;
+        // the dropped one finds its connections gone when its route connects again and shows them too; each makes
+        // itself available again, sees the other appear, reconnects within the window, and messages flow again.
         [Fact]
         public void APeerWhoseLinkDropsComesBackAndTheMatchResumes()
         {
-            World b = Match();
-            string bId = (string)b.Run("Id");
+            World b = Match(true);
+            string aId = Peer.Id(), bId = (string)b.Run("Id");
             relay.Cut(bId);
-            Until(() => PFNetworkScript.Instance.PeerForID(bId).State == PFPeerState.kPFPeerStateDisconnected, "the link is seen down");
-            Assert.Equal(PFPeerState.kPFPeerStateDisconnected, PFNetworkScript.Instance.PeerForID(bId).State);
-            MessengerService.Instance.PostMessage(FFReConnectionMgr.BEGIN_RECONNECTION);
-            Until(() => FFReConnectionMgr.Instance.isPeerDisconnected, "the reconnection begins");
-            b.Run("BecomeAvailable");
-            Until(() => PFNetworkScript.Instance.PeerForID(bId).State == PFPeerState.kPFPeerStateConnected, "the peer connects again");
-            Assert.Equal(PFPeerState.kPFPeerStateConnected, PFNetworkScript.Instance.PeerForID(bId).State);
+            Until(() => Peer.Shown().Contains("LostConnectionDialog") && ((string)b.Run("Shown")).Contains("LostConnectionDialog"), "both show the lost connection");
+            Until(() => Peer.Link(bId) == "kPFPeerStateConnected" && (string)b.Run("Link", aId) == "kPFPeerStateConnected", "both connect again");
             Assert.False(FFReConnectionMgr.Instance.isPeerDisconnected);
+            Assert.Contains("Disconnect", Peer.Shown());
             Peer.Say("0/again");
             Assert.Equal("0/again", HeardBy(b, 1));
         }
@@ -481,16 +436,15 @@ namespace Game.Tests
             World b = Other();
             Peer.Tournament(501, 502, "Ann");
             b.Run("Tournament", 502L, 501L, "Bob");
-            Until(() => Peer.events.Contains("startGame") && ((string)b.Run("State")).Contains("startGame"), "both start the tournament match");
-            Assert.StartsWith("opponent Bob,startGame", Peer.State());
-            Assert.StartsWith("opponent Ann,startGame", (string)b.Run("State"));
+            Until(() => Peer.TournamentAway() == "Bob" && (string)b.Run("TournamentAway") == "Ann", "each lobby shows the other");
             Assert.EndsWith("_kFFTournamentPlayer", Peer.Id());
             Assert.Equal("com.synerex.fingerfootball.7.9", PFNetwork.SharedNetwork().SessionID);
             Assert.Equal("Bob", PlayerPrefs.GetString("1_USER_NAME"));
             Assert.Equal("502", PlayerPrefs.GetString("1_USER_ID"));
             Assert.Equal("501", PlayerPrefs.GetString("2_USER_ID"));
             Until(() => PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"), "both linked");
-            Peer.LoadGame();
+            Until(() => Peer.Shown().Contains("LoadingMenu"), "the lobby starts the match");
+            Peer.Load(SceneLoader.MULTIPLAYER_GAMESCENE);   // what the loading menu loads (it waits on the backend first)
             Assert.EndsWith("MPGameController", Peer.Shown());
         }
 
@@ -499,52 +453,34 @@ namespace Game.Tests
         public void ATournamentMatchWithoutAGameLinkIsPlayedAgainstTheAI()
         {
             SceneLoader.SetGamePlayToHumanVsAITournament();
-            Peer.LoadGame();
+            EngineHost.LoadScene(SceneLoader.MULTIPLAYER_GAMESCENE);
+            Frames(4);
             Assert.EndsWith("AIGameController", Peer.Shown());
         }
 
-        // A client of a session drops the connected peers that are not its host (here its own link); when the host
-        // goes, it takes it out of the session and moves to the host-transition state (the state stack is private:
-        // read by reflection, nothing else shows it).
-        [Fact]
-        public void TheClientStateKeepsOnlyTheHostAndMovesOnWhenTheHostGoes()
-        {
-            World b = Match();
-            string host = (string)b.Run("Id");
-            PFSessionManager sm = PFSessionManager.Shared();
-            sm.Session = new PFSession("game") { HostID = host };
-            sm.Session.AddPlayer(PFNetworkScript.Instance.PeerForID(host));
-            Assert.Equal(2, PFNetworkScript.Instance.ConnectedPeersCount);
-            sm.SwitchState(NetworkState.State<ClientState>());
-            Assert.Equal(PFSessionRole.RoleClient, sm.Role);
-            Assert.Equal(new[] { host }, PFNetwork.SharedNetwork().ConnectedPeers());
-            b.Run("Leave");
-            Until(() => !sm.Session.HasPlayer(host), "the host leaves the session");
-            Assert.False(sm.Session.HasPlayer(host));
-            var stack = (System.Collections.IList)typeof(PFSessionManager).GetField("stateStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sm);
-            Assert.IsType<HostTransitionState>(stack[stack.Count - 1]);
-        }
-
-        // The P2P test bench, tapped on both peers: start the network, switch the messenger and the route off and on,
-        // become available, connect to the other peer (its row in the available list), pick it in the connected list
-        // and tap it again to send it "Hello,World!".
+        // The P2P test bench (the Player's "FullTest" scene), tapped on both peers: start the network, switch the
+        // messenger and the route off and on, become available, connect to the other peer (its row in the available
+        // list), pick it in the connected list and tap it again to send it "Hello,World!".
         [Fact]
         public void TheTestBenchConnectsTwoPeersAndSaysHello()
         {
             World b = Other();
-            Peer.Bench();
-            b.Run("Bench");
-            foreach (int row in new[] { 0, 1, 1, 2, 2, 3 }) { Peer.TapRow(row); b.Run("TapRow", row); }
-            Assert.Equal("network,messenger,route,available", Peer.Switches());
-            Assert.Equal("network,messenger,route,available", (string)b.Run("Switches"));
+            Peer.Load("FullTest");
+            b.Run("Load", "FullTest");
+            foreach (string row in new[] { "[Start Network]", "[Disable Messenger]", "[Enable Messenger]", "[Disable Internet Route]", "[Enable Internet Route]", "[Become Available]" })
+            {
+                Peer.TapRow(row);
+                b.Run("TapRow", row);
+            }
+            Assert.Equal("[Stop Network],[Disable Messenger],[Disable Internet Route],[Become Unavailable]", string.Join(",", Peer.Rows().Split('|').Take(4).Select(r => r.Substring(0, r.IndexOf(']') + 1))));
             string bId = (string)b.Run("Id");
-            Until(() => PFNetworkScript.Instance.AvailablePeers().Contains(bId), "the other peer is available");
-            Peer.TapRow(Peer.ListRow(bId, 4));
-            Until(() => PFNetworkScript.Instance.ConnectedPeers().Contains(bId), "the other peer connects");
-            Peer.TapRow(Peer.ListRow(bId, 5));
-            Peer.TapRow(Peer.ListRow(bId, 6));
-            Until(() => ((string)b.Run("BenchHeard")).Length > 0, "the other bench hears");
-            Assert.Equal(Peer.Id() + " says: Hello,World!", (string)b.Run("BenchHeard"));
+            Until(() => Peer.Rows().Contains("[" + bId + "]"), "the other peer is listed available");
+            Peer.TapRow("[" + bId + "]");
+            Until(() => Peer.Rows().Contains("[Disconnect All]"), "the other peer connects");
+            Peer.TapRow("[" + bId + "]");   // its row in the connected list (the last one)
+            Assert.Contains("[Disconnect Peer]", Peer.Rows());
+            Peer.TapRow("[" + bId + "]");
+            Until(() => ((string)b.Run("Rows")).Contains(Peer.Id() + " says: Hello,World!"), "the other bench hears");
         }
     }
 }

@@ -26,9 +26,11 @@ namespace Game.Tests
             EngineHost.DataPath = dataPath;
             Directory.CreateDirectory(dataPath);
             EngineHost.Reset();
-            // no test reaches the shipped HostMachine: a backend test aims it at its own server, the rest are refused
+            // no test reaches the shipped HostMachine or relay: a backend or network test aims them at its own server,
+            // the rest are refused
             ApplicationSettings app = Resources.Load<ApplicationSettings>("Settings/ApplicationSettings");
             app.HostMachine = "http://127.0.0.1:1";
+            app.RelayPort = 1;
             EngineHost.RegisterResource("Settings/ApplicationSettings", app);
             // the game's statics outlive the engine reset: give each test a fresh program start
             MenuManager.SharedVariables.Clear();

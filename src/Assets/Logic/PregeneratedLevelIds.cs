@@ -20,7 +20,6 @@ public class PregeneratedLevelIds : MonoBehaviour
         case ApplicationSettings.HOST_MODE.PRODUCTION:
           return prodIds;
         case ApplicationSettings.HOST_MODE.TEST:
-        case ApplicationSettings.HOST_MODE.DEVELOPMENT:
           return testIds;
       }
 

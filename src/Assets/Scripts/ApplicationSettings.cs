@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The application's settings asset (MenuManager.AppSettings / APIHandler.AppSettings): the backend host and keys,
-/// versions, the gameplay scene and build switches. Shipped as Resources/Settings/ApplicationSettings.json.
+/// versions, the relay and game-server addresses, the gameplay scene and build switches. Shipped as Resources/Settings/ApplicationSettings.json.
 /// </summary>
 public class ApplicationSettings : ScriptableObject
 {
@@ -17,6 +17,10 @@ public class ApplicationSettings : ScriptableObject
 
     public HOST_MODE HostMode = HOST_MODE.TEST;
     public string HostMachine;
+    public string RelayHost;        // the Synerex relay (PFConstants.SYNEREX_HOST / SYNEREX_PORT)
+    public int RelayPort;
+    public string GameServerAddress; // where a host's PFTNet game server listens and its players connect (PFTNManager)
+    public int GameServerPort;
     public string GameScene;
 
     public bool AmazonBuild;

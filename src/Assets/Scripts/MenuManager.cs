@@ -469,6 +469,10 @@ public class MenuManager : MonoBehaviour
         instance = this;
 
         Instance.PersistentDataPath = Application.persistentDataPath;
+        Synerex.PFConstants.SYNEREX_HOST = AppSettings.RelayHost;
+        Synerex.PFConstants.SYNEREX_PORT = AppSettings.RelayPort;
+        PFTNManager.serverAddress = AppSettings.GameServerAddress;
+        PFTNManager.serverPort = AppSettings.GameServerPort;
 
         MissionId = 0;
         ChallengeId = 0;

@@ -304,7 +304,7 @@ public class FFClientPeer : FFPeer
 	
 	public override bool peerShouldAcceptConnection( string peerID )
 	{
-		return ( !FFPFController.inGame && FFPFController.Instance.RoomForNewGamePlayer() );
+		return ( !rejectedPeers.Contains( peerID ) && !FFPFController.inGame && FFPFController.Instance.RoomForNewGamePlayer() );
 	}
 	
 	public override void peerConnected( string peerID )
@@ -315,6 +315,7 @@ public class FFClientPeer : FFPeer
 		{
 			peerLookingCoroutine = FFPFController.Instance.StartCoroutine( LookForPeers() );
 		}
+		peerState = PFPeerState.kPFPeerStateConnected;
 
 		ValidateHost();
 		
@@ -323,7 +324,13 @@ public class FFClientPeer : FFPeer
 			isLookingForPeers = false;
 			PFNetworkScript.Instance.Available = false;
 			SetPlayerInformation();
-			foreach (string other in PFNetworkScript.Instance.ConnectedPeers()) if (!FFPFController.IsPeerMyself(other)) sendSettingsToHost(other);
+			foreach (string other in PFNetworkScript.Instance.ConnectedPeers())
+			{
+				if (!FFPFController.IsPeerMyself(other))
+				{
+					sendSettingsToHost(other);
+				}
+			}
 			if (FFPFController.isHost)
 			{
 				PFTNServerInstance.Start( 15834, true );

@@ -237,7 +237,10 @@ public class FFPFController : SingletonScript<FFPFController>, PFNetworkDelegato
 		while(true)
 		{
 			yield return new WaitForSeconds(RESYNC_TIME);
-			resyncWithPeer(FFReConnectionMgr.Instance.connectedPeerId);
+			if (FFReConnectionMgr.Instance.connectedPeerId.IsNotNull())
+			{
+				resyncWithPeer(FFReConnectionMgr.Instance.connectedPeerId);
+			}
 		}
 	}
 	

@@ -291,6 +291,10 @@ public class FFReConnectionMgr : SingletonScript<FFReConnectionMgr>, PeerStatusD
 	public void connectionWithPeerFailed(string peerID)
 	{
 		Log.t("FFReConnectionMgr", "Testing :: FFReConnectionMgr :: connectionWithPeerFailed");
+		if (Time.time == reconnectionStartTime) // failed at once: retried when the peer appears, or fails at the window's end
+		{
+			return;
+		}
 		timeSinceLastAttempt += Time.time - reconnectionStartTime;
 		if (!double.IsNaN(reconnectionStartTime))
 		{
@@ -339,6 +343,7 @@ public class FFReConnectionMgr : SingletonScript<FFReConnectionMgr>, PeerStatusD
 		if (ret)
 		{
             NotifyLostConnection();
+            SingletonScript<PFNetworkScript>.Instance.Available = true;
         }
     }
 

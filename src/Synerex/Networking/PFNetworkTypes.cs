@@ -132,9 +132,6 @@ namespace Common
 {
 	public enum SessionState
 	{
-		kPFSessionStateLobby = 0,
-		kPFSessionStateStarting,
-		kPFSessionStatePlaying,
-		kPFSessionStateEnded
+		kPFSessionStateLobby = 0
 	}
 }

@@ -30,6 +30,7 @@ public class MPGameController : GameController
 	{
 		base.Start();
 		FFReConnectionMgr.Instance.onLostConnection += HidePauseMenu;
+		FFReConnectionMgr.Instance.ffpfControllerDelegator();
 	}
 
 	public override void OnDestroy ()

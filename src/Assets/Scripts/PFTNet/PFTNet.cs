@@ -41,7 +41,8 @@ namespace PFTNet
         void SendDestroy(uint objectID);
     }
 
-    /// <summary>Buffer limits for every TCP connection; a transport reads them when it opens one.</summary>
+    /// <summary>Buffer limits for every TCP connection (global configs 47-49); the transport sets them on the socket it
+    /// opens: the receive buffer (bytes), room for sendBufferCount such buffers to send, and how long a send may wait (s).</summary>
     public static class TcpProtocol
     {
         public static int maxBufferSize = 200;
@@ -72,8 +73,8 @@ namespace PFTNet
 public static class PFTNManager
 {
     public static PFTNet.IPFTNTransport transport = new PFTNet.TcpTransport();
-    public static string serverAddress = "127.0.0.1"; // where the host's game server listens (one machine: loopback)
-    public static int serverPort = 15834;             // the port FFClientPeer starts it on
+    public static string serverAddress = "127.0.0.1"; // where the host's game server listens and its players connect
+    public static int serverPort = 15834;             // FFClientPeer's port; both set at start from ApplicationSettings
 
     private static Dictionary<int, MethodInfo> rccs = new Dictionary<int, MethodInfo>();
     private static uint lastObjectID = 0;

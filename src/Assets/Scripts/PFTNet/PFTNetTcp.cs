@@ -185,6 +185,9 @@ namespace PFTNet
             Disconnect();
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             socket.NoDelay = true;
+            socket.ReceiveBufferSize = TcpProtocol.maxBufferSize;
+            socket.SendBufferSize = TcpProtocol.maxBufferSize * TcpProtocol.sendBufferCount;
+            socket.SendTimeout = (int)(TcpProtocol.sendBufferDelay * 1000f);
             try { socket.Connect(PFTNManager.serverAddress, PFTNManager.serverPort); }
             catch (SocketException ex)
             {

@@ -457,6 +457,7 @@ namespace Synerex {
 						int amt = socket.Receive(buf);
 						if(amt == 0) {
 							this.SocketIsConnected = false;
+							DisconnectAll();
 							socket.Shutdown(SocketShutdown.Both);
 							socket.Close();
 							socket = CreateSocket();
@@ -469,6 +470,7 @@ namespace Synerex {
 				} catch(Exception ex) {
 					Log.e("(InternetRoute) Error in Tick, Exception follows.", ex);
 					this.SocketIsConnected = false;
+					DisconnectAll();
 					socket.Shutdown(SocketShutdown.Both);
 					socket.Close();
 					socket = CreateSocket();

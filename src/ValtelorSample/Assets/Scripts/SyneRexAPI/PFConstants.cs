@@ -3,8 +3,8 @@ namespace Synerex
 {
     public class PFConstants
 	{
-		public static string SYNEREX_HOST = "127.0.0.1"; // the relay (was 203.0.113.10:9001); the server stand-in listens here
-		public static int SYNEREX_PORT = 5081;
+		public static string SYNEREX_HOST = "203.0.113.10"; // replaced at start by ApplicationSettings.RelayHost/RelayPort
+		public static int SYNEREX_PORT = 9001;
 
 		// game-level network ids (BGUtilities net implementation; the UnitInfo.TakeDamage RFC)
 		public static class Net
