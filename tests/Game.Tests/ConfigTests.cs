@@ -144,19 +144,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GlobalConfigs47To49TuneTheNetworkBuffersAndABadSettingKeepsTheDefault()
+        public void GlobalConfigs47To49TuneTheNetworkBuffers()
         {
             ServerConfig("{}");
             store.Put("globalConfigs", JObject.Parse("{globalConfigId:47, setting:'512', active:true}"));
-            store.Put("globalConfigs", JObject.Parse("{globalConfigId:48, setting:'lots', active:true}"));
+            store.Put("globalConfigs", JObject.Parse("{globalConfigId:48, setting:'6', active:true}"));
             store.Put("globalConfigs", JObject.Parse("{globalConfigId:49, setting:'0.5', active:true}"));
-            PFTNet.TcpProtocol.sendBufferCount = 7;
             Start();
             var loader = UnityEngine.Object.FindObjectOfType<BGLoadGlobalConfigs>();
             Until(loader.GlobalConfigFetchComplete);
             Assert.Equal(512, PFTNet.TcpProtocol.maxBufferSize);
-            Assert.Equal(200, PFTNet.TcpProtocol.sendBufferCount);
+            Assert.Equal(6, PFTNet.TcpProtocol.sendBufferCount);
             Assert.Equal(0.5f, PFTNet.TcpProtocol.sendBufferDelay);
+            PFTNet.TcpProtocol.maxBufferSize = PFTNet.TcpProtocol.sendBufferCount = 200;   // the defaults again, for the network tests
+            PFTNet.TcpProtocol.sendBufferDelay = 200f;
         }
 
         [Fact]

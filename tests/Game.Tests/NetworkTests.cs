@@ -154,7 +154,7 @@ namespace Game.Tests
                 SceneLoader.SetGamePlayToTournament();   // as the game mode menu's tournament button does
                 MenuManager.Instance.profiles.currentProfile = new Valtelor.UserProfile { accountId = me, profileInfo = new Valtelor.Services.Responses.Common.ProfileInfoResponse { display = name } };
                 SingletonScript<TournamentSingleton>.Instance.CurrentSettings = new FFTournamentSettings { TournamentId = 7, MatchId = 9, OpponentId = opponent,
-                    OpponentType = Valtelor.AccountType.USER.ToString(), OpponentName = "?", MatchStart = DateTime.Now, tournamentTitle = "Open", roundTitle = "Round 1", matchTitle = "Match 1" };
+                    OpponentType = "USER", OpponentName = "?", MatchStart = DateTime.Now, tournamentTitle = "Open", roundTitle = "Round 1", matchTitle = "Match 1" };
                 MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[(int)GamePlayManager.CustomMenuKeys.Lobby], false);
             }
 
