@@ -174,7 +174,7 @@ public static class GameplayScene
     static GameSettings Settings()
     {
         GameSettings s = ScriptableObject.CreateInstance<GameSettings>();
-        s.terrainSizeByDifficulty = new[] { new Vector3(200, 20, 200), new Vector3(250, 20, 250), new Vector3(300, 20, 300), new Vector3(350, 20, 350) };
+        s.terrainSizeByDifficulty = new[] { new Vector3(250, 20, 250), new Vector3(300, 20, 300), new Vector3(350, 20, 350), new Vector3(400, 20, 400) };
         s.terrainEdgeOffset = new Vector3(10, 0, 10);
         s.baseSpawnAreas = new[] { new Vector3(60, 0, 60), new Vector3(75, 0, 75), new Vector3(90, 0, 90), new Vector3(105, 0, 105) };
         s.minBaseDistances = new[] { 60f, 75f, 90f, 105f };
@@ -189,7 +189,7 @@ public static class GameplayScene
         RuleControllerSettings s = ScriptableObject.CreateInstance<RuleControllerSettings>();
         s.units = new[] {
             Info(UnitTypesEnum.Base, 0, 0, 10, 10, 1, 1, 1, 1, 4, 4, 0),
-            Info(UnitTypesEnum.RallyPoint, 0, 0, 4, 4, 0, 0, 1, 1, 0, 0, 0, 6, 5, 4, 3),
+            Info(UnitTypesEnum.RallyPoint, 0, 0, 4, 4, 0, 0, 1, 1, 0, 0, 0),
             Info(UnitTypesEnum.Outpost, 5, 0, 6, 10, 1, 3, 2, 1, 5, 8, 0, 2, 2, 1, 1),
             Info(UnitTypesEnum.BruteM, 2, 3, 4, 6, 1, 3, 1, 0.5f, 1, 2, 0), Info(UnitTypesEnum.BruteF, 2, 3, 4, 6, 1, 3, 1, 0.5f, 1, 2, 0),
             Info(UnitTypesEnum.ScoutM, 1, 5, 2, 4, 1, 2, 1, 0.5f, 3, 5, 20), Info(UnitTypesEnum.ScoutF, 1, 5, 2, 4, 1, 2, 1, 0.5f, 3, 5, 20),

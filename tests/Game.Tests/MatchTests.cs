@@ -58,7 +58,7 @@ namespace Game.Tests
             Assert.Same(p1, p1.teamBase.GetComponent<UnitInfo>().MyTeam);
             Assert.Equal(29, p1.teamBase.layer);
             Assert.Equal(28, p2.teamBase.layer);
-            Assert.Equal(new Vector3(200, 20, 200), GameObject.Find("DEFAULT").GetComponent<Terrain>().terrainData.size);
+            Assert.Equal(new Vector3(250, 20, 250), GameObject.Find("DEFAULT").GetComponent<Terrain>().terrainData.size);
             Assert.Same(p1, Team.GetTeam(Sides.PLAYER_1));
             Assert.Equal(101, MenuManager.Instance.LevelId);
             Assert.Equal("10/50", Text("HUD/Resources/Value"));
@@ -88,7 +88,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSpawnRuleRefusesUnitsOverTheCapAndRallyPointsOverTheLimit()
+        public void TheSpawnRuleRefusesUnitsOverTheCapAndOutpostsOverTheLimit()
         {
             Team p1 = StartMatch().leftSide_Team;
             RuleController rules = RuleController.Instance;
@@ -96,8 +96,8 @@ namespace Game.Tests
             p1.unitCount = p1.unitCountMax;
             Assert.False(rules.CanUnitBeSpawned(UnitTypesEnum.ScoutM, p1));    // unit cap
             Assert.True(rules.CanUnitBeSpawned(UnitTypesEnum.RallyPoint, p1)); // buildings don't count
-            for (int i = 0; i < 6; i++) p1.IncrementUnitSpawned(UnitTypesEnum.RallyPoint);
-            Assert.False(rules.CanUnitBeSpawned(UnitTypesEnum.RallyPoint, p1)); // 6 rally points on Easy
+            for (int i = 0; i < 2; i++) p1.IncrementUnitSpawned(UnitTypesEnum.Outpost);
+            Assert.False(rules.CanUnitBeSpawned(UnitTypesEnum.Outpost, p1));   // 2 outposts on Easy
         }
 
         [Fact]
@@ -204,6 +204,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheAIEndsAMatchLeftToRunByReachingThePlayersBase()
+        {
+            UnityEngine.Random.seed = 4;   // a match whose AI explores to the terrain's edge before it finds the player's base
+            GameController game = StartMatch();
+            Team ai = game.rightSide_Team;
+            for (int s = 0; s < 600 && !game.gameOver; s++) EngineHost.Advance(1f);   // a match takes about 3 minutes of game time
+            Assert.True(ai.wonGame);
+            Assert.Equal(RuleController.Instance.numberOfEnemiesTouchBase, ai.GetMyUnitsReachedEnemyBase());
+            Assert.Equal("0/5", Text("HUD/Player1 Base Health/Value"));
+            Assert.True(GameObject.Find("GameDialogs").transform.Find("Stats").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void LaterRoundsTakeTheirLevelIdABiggerFieldMoreResourcesAndAStrongerAI()
         {
             Menus();
@@ -211,7 +224,7 @@ namespace Game.Tests
             BGUtilities.SaveLevelSettings();   // as the stats screen does at the end of round 3
             GameController game = StartMatch();
             Assert.Equal(104, MenuManager.Instance.LevelId);
-            Assert.Equal(new Vector3(250, 20, 250), GameObject.Find("DEFAULT").GetComponent<Terrain>().terrainData.size);
+            Assert.Equal(new Vector3(300, 20, 300), GameObject.Find("DEFAULT").GetComponent<Terrain>().terrainData.size);
             Assert.Equal(16, game.leftSide_Team.resources);
             Assert.Equal("4", Text("HUD/Round/Value"));
             EngineHost.Advance(1f);

@@ -431,6 +431,9 @@ public class AIPlayerAgentScript : MonoBehaviour
 		while(!terrainBounds.Contains(nextRallyPoint))
 		{
 			nextRallyPoint = GetNextPositionForExplorationNode(node, opponent.teamBase);
+			// near the edge every direction may lead off the terrain: keep the point on it
+			nextRallyPoint.x = Mathf.Clamp(nextRallyPoint.x, terrainBounds.min.x, terrainBounds.max.x);
+			nextRallyPoint.z = Mathf.Clamp(nextRallyPoint.z, terrainBounds.min.z, terrainBounds.max.z);
 		}
 		
 		CommandSingleton.Instance.SetRallyPoint(me.teamBase, nextRallyPoint, false, delegate(GameObject rally) {
