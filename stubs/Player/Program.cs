@@ -48,6 +48,8 @@ public static class Program
                 {
                     GameObject go = Find(w[1]);
                     if (go == null) break;
+                    UIButton button = go.GetComponent<UIButton>();   // a disabled NGUI button doesn't fire
+                    if (button != null && !button.isEnabled) { Console.WriteLine(w[1] + " is disabled"); break; }
                     if (go.activeInHierarchy) { go.SendMessage(w[2], Parse(rest), SendMessageOptions.DontRequireReceiver); break; }
                     // a button wired to a script on an inactive object calls it directly, as NGUI's EventDelegate does
                     object arg = Parse(rest);

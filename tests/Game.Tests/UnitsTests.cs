@@ -147,6 +147,15 @@ namespace Game.Tests
             p1.resources = 50;
             for (int i = 0; i < 2; i++) { GameObject.Find("HUD/SpawnBrute").SendMessage("SpawnBrute"); EngineHost.Advance(1.1f); }
             EngineHost.Advance(3f);
+            // the territory reaches the enemy base: a rally point inside the base's area (radius 55), then each inside the last one's (15)
+            Vector3 from = p1.teamBase.transform.position, to = p2.teamBase.transform.position;
+            float length = Vector3.Distance(from, to) - 60f;
+            int steps = Mathf.CeilToInt(length / 14f);
+            for (int i = 0; i <= steps; i++)
+            {
+                Tap(from + (to - from).normalized * (50f + i * length / steps));
+                Press("Terrain", "SetRallyPoint", "PlaceRallyPoint");
+            }
             Tap(p1.teamBase.transform.position);
             Assert.True(Dialog("Base").activeSelf);
             Assert.False(Button("Base", "MoveUnitsHere").isEnabled);   // nothing selected yet
@@ -155,6 +164,7 @@ namespace Game.Tests
 
             Tap(p2.teamBase.transform.position);
             Assert.Equal("Attack", Dialog("Base").transform.Find("MoveUnitsHere/Label").GetComponent<UILabel>().text);
+            Assert.True(Button("Base", "MoveUnitsHere").isEnabled);
             Press("Base", "MoveUnitsHere", "MoveUnitsHere");
             Assert.Null(p1.TopAction());
             Assert.All(Units(p1), u => Assert.Same(p2.teamBase, u.GetComponent<UnitAgentScript>().rallyPoint));
