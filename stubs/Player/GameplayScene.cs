@@ -144,6 +144,9 @@ public static class GameplayScene
         actions.customDialogs = new DialogAlias[] { "Quit", "Save&Quit", "Disconnect" };
         foreach (DialogAlias alias in actions.customDialogs)
             alias.dialog = Dialog(alias.alias, dialogs, typeof(ConfirmPositiveButtonScript), typeof(ConfirmNegativeButtonScript));
+        // the texts the dialogs show, in the game's own words (GameController's pause and quit dialogs)
+        dialogs.transform.Find("Pause/Text").GetComponent<UILabel>().text = "Paused";
+        dialogs.transform.Find("Quit/Text").GetComponent<UILabel>().text = "Are you sure you want to quit the current game and return to the main menu?";
     }
 
     // the multiplayer parts: the in-game message handler (pause/quit sync with the other peer through FFMessageHandler),
@@ -427,6 +430,7 @@ public static class GameplayScene
         if (c is UnitButtonActionScript)
             ((UnitButtonActionScript)c).unitType = c is BuildTowerButtonScript || c is ConvertRallyPointButtonScript ? UnitTypesEnum.Outpost : UnitTypesEnum.RallyPoint;
         if (c is UnitsStationedHere) ((UnitsStationedHere)c).stationedLabel = label;
+        if (c is BaseActionButtonScript) ((BaseActionButtonScript)c).buttonLabel = label;   // "Yes", "No", "OK"
         if (c is TowerStatsUI) ((TowerStatsUI)c).statsLabel = label;
     }
 
