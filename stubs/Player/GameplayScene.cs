@@ -17,6 +17,7 @@ public static class GameplayScene
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
         cam.transform.position = new Vector3(0f, 100f, 0f);
+        cam.AddComponent<CameraPinchScript>().zoomCamera = cam.GetComponent<Camera>();   // a pinch zooms, a drag pans the camera
 
         GameObject terrainRoot = Make("Terrain Root", null);
         terrainRoot.tag = "Terrain";
@@ -73,6 +74,7 @@ public static class GameplayScene
         if (multi) Multiplayer((MPGameController)game, p1, p2);
 
         GameObject hud = Make("HUD", null);
+        hud.AddComponent<SetGameModeOnActive>().gameModeOnEnable = SetGameModeOnActive.GameMode.BATTLE_FIELD;
         game.messageLabel = Label("Message", hud);
         game.timer = Make("Time", hud).AddComponent<GameTimer>();
         game.timer.label = game.timer.gameObject.AddComponent<UILabel>();
@@ -113,7 +115,7 @@ public static class GameplayScene
             cgc.QuitDialogPrefab = retry.gameObject;
         }
 
-        // touch input: a tap on the map opens the dialog of what lies under it
+        // touch input: a tap on the map opens the dialog of what lies under it; a drag pans the camera
         GameObject input = Make("Input", null);
         input.AddComponent<EasyTouch>();
         TapController tap = input.AddComponent<TapController>();
@@ -123,6 +125,9 @@ public static class GameplayScene
         tap.sphereCastMask = (1 << 8) | (1 << 9) | (1 << 10);
         tap.rallypointSpawnMask = 1 << 9;
         tap.raycastSelectorMask = 1 << 10;
+        DragController drag = input.AddComponent<DragController>();
+        drag.defaultDragObject = cam.transform;   // a drag goes to the camera's OnDragContinue (CameraPinchScript)
+        drag.invert = true;                       // the map follows the finger
 
         GameObject dialogs = Make("GameDialogs", null);
         GameDialogActions actions = dialogs.AddComponent<GameDialogActions>();

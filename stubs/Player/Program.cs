@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: loads the first scene, runs frames, and takes one command a line from stdin:
 // send <object> <method> [arg|@object] | set <object> <component>.<field> <value> | key <KeyCode> | tap <x> <z> |
-// pause [off] | wait <seconds> | show (menus, dialogs, label texts, pictures) | quit. End of input = quit.
+// drag <dx> <dz> | pinch <d> | pause [off] | wait <seconds> | show (menus, dialogs, label texts, pictures) | quit.
+// End of input = quit.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -73,6 +74,8 @@ public static class Program
             case "pause": EngineHost.Pause(w.Length < 2 || w[1] != "off"); break;   // the app to the background and back (home button)
             case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
             case "tap": EngineHost.Tap(new Vector2(Float(w[1]), Float(w[2]))); break;
+            case "drag": EngineHost.Drag(new Vector2(Float(w[1]), Float(w[2]))); View(); break;
+            case "pinch": EngineHost.Pinch(Float(w[1])); View(); break;
             case "wait":
                 {   // paced in real time so network replies can arrive
                     float end = Time.realtimeSinceStartup + Float(w[1]) - 0.0001f;
@@ -93,6 +96,14 @@ public static class Program
             || Path(g).EndsWith("/" + name)).OrderBy(g => !g.activeInHierarchy).Skip(n - 1).FirstOrDefault();
         if (go == null) Console.WriteLine("no object " + name + (n > 1 ? "#" + n : ""));
         return go;
+    }
+
+    // a gesture takes three frames (fingers down, moved, lifted); then where the camera looks
+    static void View()
+    {
+        Frames(3);
+        Camera c = Camera.main;
+        if (c != null) Console.WriteLine("camera: " + c.transform.position + " field of view " + c.fieldOfView.ToString("0.#"));
     }
 
     static float Float(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }

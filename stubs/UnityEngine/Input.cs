@@ -1,5 +1,6 @@
 // Stand-in for Unity's Input: keys and taps come from the host (EngineHost.PressKey/Tap) and hold for one frame;
-// a tap is a mouse/touch press at the point in one frame and its release in the next. No device sensors
+// a tap is a mouse/touch press at the point in one frame and its release in the next; a drag or pinch is one or two
+// touches down, moved and lifted over three frames. No device sensors
 // (LocationService is in Misc.cs).
 using System.Collections.Generic;
 
@@ -27,6 +28,7 @@ namespace UnityEngine
     {
         internal static readonly List<KeyCode> queuedKeys = new List<KeyCode>();
         internal static readonly List<Vector2> queuedTaps = new List<Vector2>();
+        internal static readonly List<Touch[]> queuedTouches = new List<Touch[]>();   // a gesture's touches, frame by frame
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
         static bool mouseDown, mouseUp, releasing;
         static Touch[] current = new Touch[0];
@@ -51,13 +53,26 @@ namespace UnityEngine
                 tapBegan = p;
                 current = new[] { MakeTouch(TouchPhase.Began) };
             }
+            else if (queuedTouches.Count > 0) { current = queuedTouches[0]; queuedTouches.RemoveAt(0); }
+        }
+        // the fingers down at their points, moved to their ends in the next frame, lifted in the one after
+        internal static void QueueGesture(Vector2[] from, Vector2[] to)
+        {
+            Touch[][] frames = { new Touch[from.Length], new Touch[from.Length], new Touch[from.Length] };
+            for (int i = 0; i < from.Length; i++)
+            {
+                frames[0][i] = new Touch { fingerId = i, position = from[i], rawPosition = from[i], phase = TouchPhase.Began };
+                frames[1][i] = new Touch { fingerId = i, position = to[i], rawPosition = to[i], deltaPosition = to[i] - from[i], deltaTime = Time.deltaTime, phase = TouchPhase.Moved };
+                frames[2][i] = new Touch { fingerId = i, position = to[i], rawPosition = to[i], phase = TouchPhase.Ended };
+            }
+            queuedTouches.AddRange(frames);
         }
         static Touch MakeTouch(TouchPhase ph)
         {
             Vector2 p = new Vector2(mousePosition.x, mousePosition.y);
             return new Touch { fingerId = 0, tapCount = 1, position = p, rawPosition = p, deltaTime = Time.deltaTime, phase = ph };
         }
-        internal static void Reset() { queuedKeys.Clear(); queuedTaps.Clear(); down.Clear(); up.Clear(); mouseDown = mouseUp = releasing = false; tapBegan = null; current = new Touch[0]; }
+        internal static void Reset() { queuedKeys.Clear(); queuedTaps.Clear(); queuedTouches.Clear(); down.Clear(); up.Clear(); mouseDown = mouseUp = releasing = false; tapBegan = null; current = new Touch[0]; }
 
         public static bool GetKey(KeyCode k) { return down.Contains(k) || (k == KeyCode.Mouse0 && mouseDown); }
         public static bool GetKeyDown(KeyCode k) { return GetKey(k); }

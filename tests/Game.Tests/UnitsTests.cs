@@ -94,6 +94,23 @@ namespace Game.Tests
             Assert.Equal("2", Label(Dialog("Rally Point"), "UnitsStationedHere", rally.transform.position));
         }
 
+        [Fact]
+        public void ADragPansTheCameraAndAPinchZoomsItWithinItsLimits()
+        {
+            StartMatch();
+            Camera cam = Camera.main;
+            Vector3 at = cam.transform.position;
+            EngineHost.Drag(new Vector2(200f, -100f));
+            Frames(3);
+            Assert.True(Vector3.Distance(at + new Vector3(-6f, 0f, 3f), cam.transform.position) < 0.01f);   // the map follows the finger
+            EngineHost.Pinch(30f);
+            Frames(3);
+            Assert.Equal(45f, cam.fieldOfView);   // fingers apart zoom in
+            EngineHost.Pinch(-100f);
+            Frames(3);
+            Assert.Equal(75f, cam.fieldOfView);   // together zoom out, no wider than its limit
+        }
+
         // the text of a dialog's label after a tap on the thing it shows
         static string Label(GameObject dialog, string child, Vector3 tapAt)
         {

@@ -1,7 +1,8 @@
 // Stand-in for EasyTouch (Hedgehog Team, 3.x API): each frame it reads the engine's Input (touches, else the
-// left mouse button, which the host's taps feed) and raises On_SimpleTap when a press is released, with the screen
-// position. The host makes no drags or pinches, so those events never fire. An EasyTouch object creates itself on
-// the first tap subscription when the scene holds none.
+// left mouse button, which the host's taps feed) and raises the gesture events the game subscribes to: a simple tap
+// when a press is released unmoved, drag start/drag/end for one finger that moves (deltaPosition), pinch in/out/end
+// for two fingers that come together or part (deltaPinch: how far their distance changed). An EasyTouch object creates
+// itself on the first subscription when the scene holds none.
 using UnityEngine;
 
 public class Gesture
@@ -18,17 +19,18 @@ public class EasyTouch : MonoBehaviour
     public delegate void GestureHandler(Gesture gesture);
 
     static EasyTouch instance;
-    static event GestureHandler simpleTap;
+    static event GestureHandler simpleTap, dragStart, drag, dragEnd, pinchIn, pinchOut, pinchEnd;
 
     public static event GestureHandler On_SimpleTap { add { Ensure(); simpleTap += value; } remove { simpleTap -= value; } }
-    public static event GestureHandler On_DragStart { add { } remove { } }
-    public static event GestureHandler On_Drag { add { } remove { } }
-    public static event GestureHandler On_DragEnd { add { } remove { } }
-    public static event GestureHandler On_PinchIn { add { } remove { } }
-    public static event GestureHandler On_PinchOut { add { } remove { } }
-    public static event GestureHandler On_PinchEnd { add { } remove { } }
+    public static event GestureHandler On_DragStart { add { Ensure(); dragStart += value; } remove { dragStart -= value; } }
+    public static event GestureHandler On_Drag { add { Ensure(); drag += value; } remove { drag -= value; } }
+    public static event GestureHandler On_DragEnd { add { Ensure(); dragEnd += value; } remove { dragEnd -= value; } }
+    public static event GestureHandler On_PinchIn { add { Ensure(); pinchIn += value; } remove { pinchIn -= value; } }
+    public static event GestureHandler On_PinchOut { add { Ensure(); pinchOut += value; } remove { pinchOut -= value; } }
+    public static event GestureHandler On_PinchEnd { add { Ensure(); pinchEnd += value; } remove { pinchEnd -= value; } }
 
-    bool pressed;
+    bool pressed, dragging;
+    float pinchDistance;
 
     static void Ensure()
     {
@@ -44,13 +46,16 @@ public class EasyTouch : MonoBehaviour
     void Update()
     {
         if (instance != this) return;
-        bool down, up;
-        Vector2 pos;
+        bool down, up, moved = false;
+        Vector2 pos, delta = Vector2.zero;
         Touch[] touches = Input.touches;
+        if (touches.Length == 2) { Pinch(touches[0], touches[1]); return; }
         if (touches.Length > 0)
         {
             pos = touches[0].position;
+            delta = touches[0].deltaPosition;
             down = touches[0].phase == TouchPhase.Began;
+            moved = touches[0].phase == TouchPhase.Moved;
             up = touches[0].phase == TouchPhase.Ended || touches[0].phase == TouchPhase.Canceled;
         }
         else
@@ -60,10 +65,29 @@ public class EasyTouch : MonoBehaviour
             pos = Input.mousePosition;
         }
         if (down) pressed = true;
+        Gesture g = new Gesture { position = pos, deltaPosition = delta, touchCount = 1 };
+        if (moved && pressed)
+        {
+            if (!dragging) Raise(dragStart, g);
+            dragging = true;
+            Raise(drag, g);
+        }
         if (up && pressed)
         {
             pressed = false;
-            if (simpleTap != null) simpleTap(new Gesture { position = pos, touchCount = 1 });
+            Raise(dragging ? dragEnd : simpleTap, g);
+            dragging = false;
         }
     }
+
+    void Pinch(Touch a, Touch b)
+    {
+        float distance = Vector2.Distance(a.position, b.position);
+        Gesture g = new Gesture { position = (a.position + b.position) / 2f, touchCount = 2, deltaPinch = Mathf.Abs(distance - pinchDistance) };
+        if (a.phase == TouchPhase.Moved || b.phase == TouchPhase.Moved) Raise(distance > pinchDistance ? pinchOut : pinchIn, g);
+        if (a.phase == TouchPhase.Ended || b.phase == TouchPhase.Ended) Raise(pinchEnd, g);
+        pinchDistance = distance;
+    }
+
+    static void Raise(GestureHandler handler, Gesture g) { if (handler != null) handler(g); }
 }
