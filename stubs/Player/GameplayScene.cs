@@ -46,6 +46,8 @@ public static class GameplayScene
         gc.AddComponent<HintExtension>();
         game.settings = Settings();
         game.musicFX = gc.AddComponent<AudioSource>();
+        game.musicFX.clip = Resources.Load<AudioClip>("Configurations/Audio/GameMusic");
+        game.musicFX.playOnAwake = true;
         game.GameCamera = cam;
         game.terrainRoot = terrainRoot;
         game.basePrefab = BasePrefab(UnitPrefabs());

@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering, texture, sound and animation types. Nothing is drawn or heard: textures hold their
 // size, pixels and image bytes (PNG/JPEG size read from the header, PNG really encoded), sources and animations hold
-// their play state (a source writes what it plays to the console).
+// their play state (a source writes what it plays to the console; one marked playOnAwake plays as its object wakes).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -167,8 +167,23 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f, time;
-        bool playing;
+        public bool playOnAwake;
+        bool playing, on;
+        internal static readonly List<AudioSource> awoken = new List<AudioSource>();
         public bool isPlaying { get { return playing; } }
+        // the engine calls this as the object turns active: a source marked playOnAwake plays, heard from the frame's end
+        // (at the volume the scripts' Awake and Start gave it, as the mixer hears it)
+        internal void Refresh()
+        {
+            bool now = enabled && gameObject.activeInHierarchy;
+            if (now && !on && playOnAwake && clip != null) { playing = true; awoken.Add(this); }
+            on = now;
+        }
+        internal static void EndFrame()
+        {
+            foreach (AudioSource a in awoken) if (a.playing) Heard(a.clip, a.volume);
+            awoken.Clear();
+        }
         // no speaker: what would be heard is written to the console
         public void Play() { playing = clip != null; if (playing) Heard(clip, volume); }
         public void Stop() { playing = false; }

@@ -252,7 +252,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMenuMusicAndAUnitsAttackSoundPlayAtTheVolumesTheSettingsHold()
+        public void TheMenuMusicTheMatchMusicAndAUnitsAttackSoundPlayAtTheVolumesTheSettingsHold()
         {
             PlayerPrefs.SetFloat(FFConstants.MUSIC_VALUE, 0.3f);
             PlayerPrefs.SetFloat(FFConstants.SOUND_VALUE, 0.4f);
@@ -263,6 +263,9 @@ namespace Game.Tests
             Assert.Equal(0.3f, music.volume);
 
             GameController game = StartMatch(false, true);
+            Assert.True(game.musicFX.isPlaying);   // the match's music source plays on awake
+            Assert.Equal("GameMusic", game.musicFX.clip.name);
+            Assert.Equal(0.3f, game.musicFX.volume);
             Team p1 = game.leftSide_Team;
             game.rightSide_Team.baseSpawner.BuildOutpost(p1.teamBase.transform.position + new Vector3(3f, 0f, 0f));
             GameObject.Find("HUD/SpawnBrute").SendMessage("SpawnBrute");
