@@ -586,8 +586,13 @@ public class UnitAgentScript : MonoBehaviour
 	{		
 		state = mode;		
 		// NET CALL: the other peers' copies follow the state (netSwitchMode)
-		if (BGUtilities.GetNetImpl() == NetImpl.TNET) { if (tno != null && tno.isMine) tno.Send(101, TNet.Target.Others, mode); }
-		else if (pftno != null && pftno.isMine) pftno.Send(101, PFTNet.Target.Others, mode);
+		if (BGUtilities.GetNetImpl() == NetImpl.TNET)
+		{
+			if (tno != null && tno.isMine)
+				tno.Send(101, TNet.Target.Others, mode);
+		}
+		else if (pftno != null && pftno.isMine)
+			pftno.Send(101, PFTNet.Target.Others, mode);
 
 
 
