@@ -7,24 +7,11 @@ namespace Game.Tests
     // The single-player match in the Player's "GamePlay" scene, driven through the game's own controllers.
     public class MatchTests : TestHost
     {
-        // The menus scene's persistent objects the match uses (MenuManager, APIHandler); made here when EntryScene has none.
+        // The menus scene's persistent objects the match uses (MenuManager, APIHandler).
         static void Menus()
         {
             EngineHost.LoadScene("EntryScene");
             Frames(1);
-            if (MenuManager.Instance != null) return;
-            GameObject go = new GameObject("MenuManager");
-            go.SetActive(false);
-            MenuManager menus = go.AddComponent<MenuManager>();
-            go.AddComponent<MessageListener>();
-            menus.navigation = ScriptableObject.CreateInstance<NavigationSettings>();
-            menus.navigation.MainMenu = new MenuIdentifier("MainMenuActions") { sceneName = "EntryScene" };
-            menus.navigation.Game = new MenuIdentifier("") { sceneName = "GamePlay" };
-            menus.AppSettings = ScriptableObject.CreateInstance<ApplicationSettings>();
-            menus.AppSettings.HostMode = ApplicationSettings.HOST_MODE.DEVELOPMENT;
-            go.AddComponent<APIHandler>().AppSettings = menus.AppSettings;
-            go.AddComponent<LocationContainer>();
-            go.SetActive(true);
         }
 
         // a single-player game started the way the menus start one (SceneLoader's vars, then the scene load)
@@ -175,32 +162,30 @@ namespace Game.Tests
             Assert.True(BGUtilities.GetCurrentTimePlayed() > 4f);
         }
 
-        class ScoreProbe : ScoreHandler
+        // The score a won match files as its stats screen shows (at the backend stand-in), from a fresh start each time.
+        public class Scores : BackendHost
         {
-            public int Win(Team team) { return CalculateWinScore(GameType.SINGLE_PLAYER, team); }
-        }
-
-        [Fact]
-        public void TheScoreCountsTheTeamsDeedsAndGrowsWithDifficulty()
-        {
-            GameController game = StartMatch();
-            Team p1 = game.leftSide_Team;
-            ScoreSettings settings = ScoreHandler.Instance.settings;
-            ScoreProbe probe = new GameObject("probe").AddComponent<ScoreProbe>();
-            probe.settings = settings;
-            p1.IncrementUnitSpawned(UnitTypesEnum.BruteM);
-            p1.IncrementUnitSpawned(UnitTypesEnum.Outpost);
-            p1.IncrementUnitsKilled();
-            p1.wonGame = true;
-            Assert.Equal(5 + 10 + 5 + 1000, p1.GetScore());
-            int[] expected = { 1020, 1360, 1701, 2040 };
-            for (int d = 0; d < 4; d++)
+            [Fact]
+            public void TheWinScoreCountsTheTeamsDeedsAndGrowsWithDifficulty()
             {
-                RuleController.Instance.difficulty = d;
-                Assert.Equal(expected[d], probe.Win(p1));
+                int[] expected = { 1020, 1360, 1701, 2040, 2 };   // Easy .. Pro; basic training (Easy): a thousandth, rounded up
+                for (int d = 0; d < expected.Length; d++)
+                {
+                    FreshStart(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N")));
+                    Resources.Load<ApplicationSettings>("Settings/ApplicationSettings").HostMachine = Host;
+                    PlayerPrefs.SetInt("PLAYER_SKILL_LEVEL", d % 4);
+                    BGUtilities.SetBasicTraining(d == 4);
+                    Team p1 = StartMatch().leftSide_Team;
+                    p1.IncrementUnitSpawned(UnitTypesEnum.BruteM);
+                    p1.IncrementUnitSpawned(UnitTypesEnum.Outpost);
+                    p1.IncrementUnitsKilled();
+                    for (int i = 0; i < RuleController.Instance.numberOfEnemiesTouchBase; i++) p1.IncrementMyUnitsReachedEnemyBase();
+                    Frames(6);
+                    Assert.True(GameObject.Find("GameDialogs").transform.Find("Stats").gameObject.activeSelf);
+                    Until(() => store.Get("scores").Count() == d + 1, "the score is filed");
+                    Assert.Equal(expected[d], (int)store.Get("scores").Last()["points"]);   // 5 + 10 + 5 + 1000 for the win, by difficulty
+                }
             }
-            BGUtilities.SetBasicTraining(true);
-            Assert.Equal(3, probe.Win(p1));   // basic training: a thousandth, rounded up
         }
 
         [Fact]
