@@ -17,6 +17,7 @@ public static class GameplayScene
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
         cam.transform.position = new Vector3(0f, 100f, 0f);
+        cam.AddComponent<CameraPinchScript>().zoomCamera = cam.GetComponent<Camera>();   // a pinch zooms, a drag pans the camera
 
         GameObject terrainRoot = Make("Terrain Root", null);
         terrainRoot.tag = "Terrain";
@@ -45,6 +46,8 @@ public static class GameplayScene
         gc.AddComponent<HintExtension>();
         game.settings = Settings();
         game.musicFX = gc.AddComponent<AudioSource>();
+        game.musicFX.clip = Resources.Load<AudioClip>("Configurations/Audio/GameMusic");
+        game.musicFX.playOnAwake = true;
         game.GameCamera = cam;
         game.terrainRoot = terrainRoot;
         game.basePrefab = BasePrefab(UnitPrefabs());
@@ -73,6 +76,7 @@ public static class GameplayScene
         if (multi) Multiplayer((MPGameController)game, p1, p2);
 
         GameObject hud = Make("HUD", null);
+        hud.AddComponent<SetGameModeOnActive>().gameModeOnEnable = SetGameModeOnActive.GameMode.BATTLE_FIELD;
         game.messageLabel = Label("Message", hud);
         game.timer = Make("Time", hud).AddComponent<GameTimer>();
         game.timer.label = game.timer.gameObject.AddComponent<UILabel>();
@@ -113,7 +117,7 @@ public static class GameplayScene
             cgc.QuitDialogPrefab = retry.gameObject;
         }
 
-        // touch input: a tap on the map opens the dialog of what lies under it
+        // touch input: a tap on the map opens the dialog of what lies under it; a drag pans the camera
         GameObject input = Make("Input", null);
         input.AddComponent<EasyTouch>();
         TapController tap = input.AddComponent<TapController>();
@@ -123,6 +127,9 @@ public static class GameplayScene
         tap.sphereCastMask = (1 << 8) | (1 << 9) | (1 << 10);
         tap.rallypointSpawnMask = 1 << 9;
         tap.raycastSelectorMask = 1 << 10;
+        DragController drag = input.AddComponent<DragController>();
+        drag.defaultDragObject = cam.transform;   // a drag goes to the camera's OnDragContinue (CameraPinchScript)
+        drag.invert = true;                       // the map follows the finger
 
         GameObject dialogs = Make("GameDialogs", null);
         GameDialogActions actions = dialogs.AddComponent<GameDialogActions>();
@@ -144,6 +151,9 @@ public static class GameplayScene
         actions.customDialogs = new DialogAlias[] { "Quit", "Save&Quit", "Disconnect" };
         foreach (DialogAlias alias in actions.customDialogs)
             alias.dialog = Dialog(alias.alias, dialogs, typeof(ConfirmPositiveButtonScript), typeof(ConfirmNegativeButtonScript));
+        // the texts the dialogs show, in the game's own words (GameController's pause and quit dialogs)
+        dialogs.transform.Find("Pause/Text").GetComponent<UILabel>().text = "Paused";
+        dialogs.transform.Find("Quit/Text").GetComponent<UILabel>().text = "Are you sure you want to quit the current game and return to the main menu?";
     }
 
     // the multiplayer parts: the in-game message handler (pause/quit sync with the other peer through FFMessageHandler),
@@ -174,7 +184,7 @@ public static class GameplayScene
     static GameSettings Settings()
     {
         GameSettings s = ScriptableObject.CreateInstance<GameSettings>();
-        s.terrainSizeByDifficulty = new[] { new Vector3(200, 20, 200), new Vector3(250, 20, 250), new Vector3(300, 20, 300), new Vector3(350, 20, 350) };
+        s.terrainSizeByDifficulty = new[] { new Vector3(250, 20, 250), new Vector3(300, 20, 300), new Vector3(350, 20, 350), new Vector3(400, 20, 400) };
         s.terrainEdgeOffset = new Vector3(10, 0, 10);
         s.baseSpawnAreas = new[] { new Vector3(60, 0, 60), new Vector3(75, 0, 75), new Vector3(90, 0, 90), new Vector3(105, 0, 105) };
         s.minBaseDistances = new[] { 60f, 75f, 90f, 105f };
@@ -189,7 +199,7 @@ public static class GameplayScene
         RuleControllerSettings s = ScriptableObject.CreateInstance<RuleControllerSettings>();
         s.units = new[] {
             Info(UnitTypesEnum.Base, 0, 0, 10, 10, 1, 1, 1, 1, 4, 4, 0),
-            Info(UnitTypesEnum.RallyPoint, 0, 0, 4, 4, 0, 0, 1, 1, 0, 0, 0, 6, 5, 4, 3),
+            Info(UnitTypesEnum.RallyPoint, 0, 0, 4, 4, 0, 0, 1, 1, 0, 0, 0),
             Info(UnitTypesEnum.Outpost, 5, 0, 6, 10, 1, 3, 2, 1, 5, 8, 0, 2, 2, 1, 1),
             Info(UnitTypesEnum.BruteM, 2, 3, 4, 6, 1, 3, 1, 0.5f, 1, 2, 0), Info(UnitTypesEnum.BruteF, 2, 3, 4, 6, 1, 3, 1, 0.5f, 1, 2, 0),
             Info(UnitTypesEnum.ScoutM, 1, 5, 2, 4, 1, 2, 1, 0.5f, 3, 5, 20), Info(UnitTypesEnum.ScoutF, 1, 5, 2, 4, 1, 2, 1, 0.5f, 3, 5, 20),
@@ -427,6 +437,7 @@ public static class GameplayScene
         if (c is UnitButtonActionScript)
             ((UnitButtonActionScript)c).unitType = c is BuildTowerButtonScript || c is ConvertRallyPointButtonScript ? UnitTypesEnum.Outpost : UnitTypesEnum.RallyPoint;
         if (c is UnitsStationedHere) ((UnitsStationedHere)c).stationedLabel = label;
+        if (c is BaseActionButtonScript) ((BaseActionButtonScript)c).buttonLabel = label;   // "Yes", "No", "OK"
         if (c is TowerStatsUI) ((TowerStatsUI)c).statsLabel = label;
     }
 

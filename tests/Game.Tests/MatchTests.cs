@@ -7,24 +7,11 @@ namespace Game.Tests
     // The single-player match in the Player's "GamePlay" scene, driven through the game's own controllers.
     public class MatchTests : TestHost
     {
-        // The menus scene's persistent objects the match uses (MenuManager, APIHandler); made here when EntryScene has none.
+        // The menus scene's persistent objects the match uses (MenuManager, APIHandler).
         static void Menus()
         {
             EngineHost.LoadScene("EntryScene");
             Frames(1);
-            if (MenuManager.Instance != null) return;
-            GameObject go = new GameObject("MenuManager");
-            go.SetActive(false);
-            MenuManager menus = go.AddComponent<MenuManager>();
-            go.AddComponent<MessageListener>();
-            menus.navigation = ScriptableObject.CreateInstance<NavigationSettings>();
-            menus.navigation.MainMenu = new MenuIdentifier("MainMenuActions") { sceneName = "EntryScene" };
-            menus.navigation.Game = new MenuIdentifier("") { sceneName = "GamePlay" };
-            menus.AppSettings = ScriptableObject.CreateInstance<ApplicationSettings>();
-            menus.AppSettings.HostMode = ApplicationSettings.HOST_MODE.DEVELOPMENT;
-            go.AddComponent<APIHandler>().AppSettings = menus.AppSettings;
-            go.AddComponent<LocationContainer>();
-            go.SetActive(true);
         }
 
         // a single-player game started the way the menus start one (SceneLoader's vars, then the scene load)
@@ -58,7 +45,7 @@ namespace Game.Tests
             Assert.Same(p1, p1.teamBase.GetComponent<UnitInfo>().MyTeam);
             Assert.Equal(29, p1.teamBase.layer);
             Assert.Equal(28, p2.teamBase.layer);
-            Assert.Equal(new Vector3(200, 20, 200), GameObject.Find("DEFAULT").GetComponent<Terrain>().terrainData.size);
+            Assert.Equal(new Vector3(250, 20, 250), GameObject.Find("DEFAULT").GetComponent<Terrain>().terrainData.size);
             Assert.Same(p1, Team.GetTeam(Sides.PLAYER_1));
             Assert.Equal(101, MenuManager.Instance.LevelId);
             Assert.Equal("10/50", Text("HUD/Resources/Value"));
@@ -88,7 +75,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSpawnRuleRefusesUnitsOverTheCapAndRallyPointsOverTheLimit()
+        public void TheSpawnRuleRefusesUnitsOverTheCapAndOutpostsOverTheLimit()
         {
             Team p1 = StartMatch().leftSide_Team;
             RuleController rules = RuleController.Instance;
@@ -96,8 +83,8 @@ namespace Game.Tests
             p1.unitCount = p1.unitCountMax;
             Assert.False(rules.CanUnitBeSpawned(UnitTypesEnum.ScoutM, p1));    // unit cap
             Assert.True(rules.CanUnitBeSpawned(UnitTypesEnum.RallyPoint, p1)); // buildings don't count
-            for (int i = 0; i < 6; i++) p1.IncrementUnitSpawned(UnitTypesEnum.RallyPoint);
-            Assert.False(rules.CanUnitBeSpawned(UnitTypesEnum.RallyPoint, p1)); // 6 rally points on Easy
+            for (int i = 0; i < 2; i++) p1.IncrementUnitSpawned(UnitTypesEnum.Outpost);
+            Assert.False(rules.CanUnitBeSpawned(UnitTypesEnum.Outpost, p1));   // 2 outposts on Easy
         }
 
         [Fact]
@@ -175,32 +162,43 @@ namespace Game.Tests
             Assert.True(BGUtilities.GetCurrentTimePlayed() > 4f);
         }
 
-        class ScoreProbe : ScoreHandler
+        // The score a won match files as its stats screen shows (at the backend stand-in), from a fresh start each time.
+        public class Scores : BackendHost
         {
-            public int Win(Team team) { return CalculateWinScore(GameType.SINGLE_PLAYER, team); }
+            [Fact]
+            public void TheWinScoreCountsTheTeamsDeedsAndGrowsWithDifficulty()
+            {
+                int[] expected = { 1020, 1360, 1701, 2040, 2 };   // Easy .. Pro; basic training (Easy): a thousandth, rounded up
+                for (int d = 0; d < expected.Length; d++)
+                {
+                    FreshStart(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N")));
+                    Resources.Load<ApplicationSettings>("Settings/ApplicationSettings").HostMachine = Host;
+                    PlayerPrefs.SetInt("PLAYER_SKILL_LEVEL", d % 4);
+                    BGUtilities.SetBasicTraining(d == 4);
+                    Team p1 = StartMatch().leftSide_Team;
+                    p1.IncrementUnitSpawned(UnitTypesEnum.BruteM);
+                    p1.IncrementUnitSpawned(UnitTypesEnum.Outpost);
+                    p1.IncrementUnitsKilled();
+                    for (int i = 0; i < RuleController.Instance.numberOfEnemiesTouchBase; i++) p1.IncrementMyUnitsReachedEnemyBase();
+                    Frames(6);
+                    Assert.True(GameObject.Find("GameDialogs").transform.Find("Stats").gameObject.activeSelf);
+                    Until(() => store.Get("scores").Count() == d + 1, "the score is filed");
+                    Assert.Equal(expected[d], (int)store.Get("scores").Last()["points"]);   // 5 + 10 + 5 + 1000 for the win, by difficulty
+                }
+            }
         }
 
         [Fact]
-        public void TheScoreCountsTheTeamsDeedsAndGrowsWithDifficulty()
+        public void TheAIEndsAMatchLeftToRunByReachingThePlayersBase()
         {
+            UnityEngine.Random.seed = 4;   // a match whose AI explores to the terrain's edge before it finds the player's base
             GameController game = StartMatch();
-            Team p1 = game.leftSide_Team;
-            ScoreSettings settings = ScoreHandler.Instance.settings;
-            ScoreProbe probe = new GameObject("probe").AddComponent<ScoreProbe>();
-            probe.settings = settings;
-            p1.IncrementUnitSpawned(UnitTypesEnum.BruteM);
-            p1.IncrementUnitSpawned(UnitTypesEnum.Outpost);
-            p1.IncrementUnitsKilled();
-            p1.wonGame = true;
-            Assert.Equal(5 + 10 + 5 + 1000, p1.GetScore());
-            int[] expected = { 1020, 1360, 1701, 2040 };
-            for (int d = 0; d < 4; d++)
-            {
-                RuleController.Instance.difficulty = d;
-                Assert.Equal(expected[d], probe.Win(p1));
-            }
-            BGUtilities.SetBasicTraining(true);
-            Assert.Equal(3, probe.Win(p1));   // basic training: a thousandth, rounded up
+            Team ai = game.rightSide_Team;
+            for (int s = 0; s < 600 && !game.gameOver; s++) EngineHost.Advance(1f);   // a match takes about 3 minutes of game time
+            Assert.True(ai.wonGame);
+            Assert.Equal(RuleController.Instance.numberOfEnemiesTouchBase, ai.GetMyUnitsReachedEnemyBase());
+            Assert.Equal("0/5", Text("HUD/Player1 Base Health/Value"));
+            Assert.True(GameObject.Find("GameDialogs").transform.Find("Stats").gameObject.activeSelf);
         }
 
         [Fact]
@@ -211,7 +209,7 @@ namespace Game.Tests
             BGUtilities.SaveLevelSettings();   // as the stats screen does at the end of round 3
             GameController game = StartMatch();
             Assert.Equal(104, MenuManager.Instance.LevelId);
-            Assert.Equal(new Vector3(250, 20, 250), GameObject.Find("DEFAULT").GetComponent<Terrain>().terrainData.size);
+            Assert.Equal(new Vector3(300, 20, 300), GameObject.Find("DEFAULT").GetComponent<Terrain>().terrainData.size);
             Assert.Equal(16, game.leftSide_Team.resources);
             Assert.Equal("4", Text("HUD/Round/Value"));
             EngineHost.Advance(1f);

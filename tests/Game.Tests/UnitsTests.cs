@@ -94,6 +94,23 @@ namespace Game.Tests
             Assert.Equal("2", Label(Dialog("Rally Point"), "UnitsStationedHere", rally.transform.position));
         }
 
+        [Fact]
+        public void ADragPansTheCameraAndAPinchZoomsItWithinItsLimits()
+        {
+            StartMatch();
+            Camera cam = Camera.main;
+            Vector3 at = cam.transform.position;
+            EngineHost.Drag(new Vector2(200f, -100f));
+            Frames(3);
+            Assert.True(Vector3.Distance(at + new Vector3(-6f, 0f, 3f), cam.transform.position) < 0.01f);   // the map follows the finger
+            EngineHost.Pinch(30f);
+            Frames(3);
+            Assert.Equal(45f, cam.fieldOfView);   // fingers apart zoom in
+            EngineHost.Pinch(-100f);
+            Frames(3);
+            Assert.Equal(75f, cam.fieldOfView);   // together zoom out, no wider than its limit
+        }
+
         // the text of a dialog's label after a tap on the thing it shows
         static string Label(GameObject dialog, string child, Vector3 tapAt)
         {
@@ -147,6 +164,15 @@ namespace Game.Tests
             p1.resources = 50;
             for (int i = 0; i < 2; i++) { GameObject.Find("HUD/SpawnBrute").SendMessage("SpawnBrute"); EngineHost.Advance(1.1f); }
             EngineHost.Advance(3f);
+            // the territory reaches the enemy base: a rally point inside the base's area (radius 55), then each inside the last one's (15)
+            Vector3 from = p1.teamBase.transform.position, to = p2.teamBase.transform.position;
+            float length = Vector3.Distance(from, to) - 60f;
+            int steps = Mathf.CeilToInt(length / 14f);
+            for (int i = 0; i <= steps; i++)
+            {
+                Tap(from + (to - from).normalized * (50f + i * length / steps));
+                Press("Terrain", "SetRallyPoint", "PlaceRallyPoint");
+            }
             Tap(p1.teamBase.transform.position);
             Assert.True(Dialog("Base").activeSelf);
             Assert.False(Button("Base", "MoveUnitsHere").isEnabled);   // nothing selected yet
@@ -155,6 +181,7 @@ namespace Game.Tests
 
             Tap(p2.teamBase.transform.position);
             Assert.Equal("Attack", Dialog("Base").transform.Find("MoveUnitsHere/Label").GetComponent<UILabel>().text);
+            Assert.True(Button("Base", "MoveUnitsHere").isEnabled);
             Press("Base", "MoveUnitsHere", "MoveUnitsHere");
             Assert.Null(p1.TopAction());
             Assert.All(Units(p1), u => Assert.Same(p2.teamBase, u.GetComponent<UnitAgentScript>().rallyPoint));
@@ -225,7 +252,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMenuMusicAndAUnitsAttackSoundPlayAtTheVolumesTheSettingsHold()
+        public void TheMenuMusicTheMatchMusicAndAUnitsAttackSoundPlayAtTheVolumesTheSettingsHold()
         {
             PlayerPrefs.SetFloat(FFConstants.MUSIC_VALUE, 0.3f);
             PlayerPrefs.SetFloat(FFConstants.SOUND_VALUE, 0.4f);
@@ -236,6 +263,9 @@ namespace Game.Tests
             Assert.Equal(0.3f, music.volume);
 
             GameController game = StartMatch(false, true);
+            Assert.True(game.musicFX.isPlaying);   // the match's music source plays on awake
+            Assert.Equal("GameMusic", game.musicFX.clip.name);
+            Assert.Equal(0.3f, game.musicFX.volume);
             Team p1 = game.leftSide_Team;
             game.rightSide_Team.baseSpawner.BuildOutpost(p1.teamBase.transform.position + new Vector3(3f, 0f, 0f));
             GameObject.Find("HUD/SpawnBrute").SendMessage("SpawnBrute");
