@@ -91,7 +91,7 @@ public class AIPlayerAgentScript : MonoBehaviour
 			Debug.LogWarning (string.Format ("AI decision delay: {0}", time));
 			yield return new WaitForSeconds(time);
 
-			if(BGUtilities.GetNetImpl() == NetImpl.TNET ? TNManager.isHosting : PFTNManager.isHosting)
+			if(TNManager.isHosting)
 			{
 				if(IsAttackPathSet())
 				{
