@@ -169,7 +169,6 @@ public class PFNetworkScript : SingletonScript<PFNetworkScript>, PFNetworkDelega
 	/// </summary>
 	public void Shutdown()
 	{
-		StopCoroutine("TickCoroutine");
 		PFNetwork.SharedNetwork().Shutdown();
 	}
 
