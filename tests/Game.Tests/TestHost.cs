@@ -36,6 +36,8 @@ namespace Game.Tests
             MenuManager.SharedVariables.Clear();
             BGUtilities.levelSettings = null;
             ChangeTower.towerTypes = null;
+            foreach (var handlers in typeof(GoogleIABManager).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+                handlers.SetValue(null, null);   // the store's events: no handlers of an earlier test's store object
             UnityEngine.Random.seed = 1;   // the AI's choices repeat from run to run
             Scenes.Register();
         }

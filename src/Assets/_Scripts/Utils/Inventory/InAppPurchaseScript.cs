@@ -92,10 +92,6 @@ public class InAppPurchaseScript : MonoBehaviour
     
             GoogleIABManager.purchaseFailedEvent -= PurchaseFailed;
             GoogleIABManager.purchaseSucceededEvent -= PurchaseSuccessfulGoogle;
-            GoogleIABManager.consumePurchaseSucceededEvent -= consumePurchaseSucceededEventGoogle;
-            GoogleIABManager.consumePurchaseFailedEvent -= consumePurchaseFailedEventGoogle;
-            GoogleIABManager.queryInventorySucceededEvent -= queryInventorySucceededEventGoogle;
-            GoogleIABManager.queryInventoryFailedEvent -= queryInventoryFailedEventGoogle;
     }
 
     private List<PurchaseItemData> GetProductList()
