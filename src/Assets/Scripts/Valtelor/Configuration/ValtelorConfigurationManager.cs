@@ -466,10 +466,10 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 		base.Init();
 		SourcedConfigurationContainers.Clear();
 		
-		AddSource(SourceLocations.DEFAULTS_RESOURCES.ToString(), UseDefaultResourcesConfiguration);
-		AddSource(SourceLocations.DEFAULTS_DISC.ToString(), UseDefaultDiscConfiguration);
-		AddSource(SourceLocations.DEFAULTS_SERVER.ToString(), UseDefaultServerConfiguration);
-		AddSource(SourceLocations.BRANDS_SERVER.ToString(), UseBrandServerConfiguration);
+		AddSource(SourceLocations.DEFAULTS_RESOURCES.ToString(), useDefaultResourcesConfiguration);
+		AddSource(SourceLocations.DEFAULTS_DISC.ToString(), useDefaultDiscConfiguration);
+		AddSource(SourceLocations.DEFAULTS_SERVER.ToString(), useDefaultServerConfiguration);
+		AddSource(SourceLocations.BRANDS_SERVER.ToString(), useBrandServerConfiguration);
 		
 		/*	List holds higher order (higher priority) first.
 		 * 
