@@ -220,14 +220,14 @@ namespace Game.Tests
         public void PausingSavesTheGameAndResumeRestoresRoundBasesAndDifficulty()
         {
             Menus();
-            PlayerPrefs.SetInt("PLAYER_SKILL_LEVEL", 2);
+            PlayerPrefs.SetInt("PLAYER_SKILL_LEVEL", 0);   // a 0 is saved too (DefaultValueHandling.Include), not left to the -1 "unset"
             BGUtilities.SetRoundNumber(4);
             GameController game = StartMatch();
             Vector3 base1 = game.leftSide_Team.teamBase.transform.position, base2 = game.rightSide_Team.teamBase.transform.position;
             EngineHost.Pause(true);
             Assert.True(BGUtilities.IsGameSaved());
 
-            PlayerPrefs.SetInt("PLAYER_SKILL_LEVEL", 0);
+            PlayerPrefs.SetInt("PLAYER_SKILL_LEVEL", 2);
             BGUtilities.SetRoundNumber(0);
             Menus();   // quit to the main menu: its resume button is on while a game is saved
             Frames(2);
@@ -239,7 +239,7 @@ namespace Game.Tests
             game = GameController.Instance;
             Assert.Equal(base1, game.leftSide_Team.teamBase.transform.position);
             Assert.Equal(base2, game.rightSide_Team.teamBase.transform.position);
-            Assert.Equal(2, RuleController.Instance.difficulty);
+            Assert.Equal(0, RuleController.Instance.difficulty);
             Assert.Equal(4, BGUtilities.GetRoundNumber());
             Assert.Equal("5", Text("HUD/Round/Value"));
             Assert.False(BGUtilities.IsResumingGame());
