@@ -234,7 +234,7 @@ namespace Game.Tests
         {
             World b = Other();
             Peer.MenusQuickPlay("Ann");
-            b.Run("MenusQuickPlay", "Bob");
+            b.Run("MenusQuickPlay", "Zoë");   // a name beyond ASCII (PortableDataWriter sends its UTF-8 byte count)
             Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu")
                 && PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"), "both lobbies start the match, linked");
             if (!game) return b;
@@ -364,13 +364,13 @@ namespace Game.Tests
         public void QuickPlayTwoPeersFindEachOtherElectOneHostAndStart()
         {
             World b = Match();
-            Assert.Equal("Bob", Peer.Away());
+            Assert.Equal("Zoë", Peer.Away());
             Assert.Equal("Ann", (string)b.Run("Away"));
             string a = Peer.State(), bs = (string)b.Run("State");
             Assert.Equal(new[] { "client pftn2", "host pftn1" }, new[] { a, bs }.OrderBy(x => x));
             bool aHosts = a == "host pftn1";
-            Assert.Equal(aHosts ? "Ann" : "Bob", PlayerPrefs.GetString("1_USER_NAME"));
-            Assert.Equal(aHosts ? "Bob" : "Ann", PlayerPrefs.GetString("2_USER_NAME"));
+            Assert.Equal(aHosts ? "Ann" : "Zoë", PlayerPrefs.GetString("1_USER_NAME"));
+            Assert.Equal(aHosts ? "Zoë" : "Ann", PlayerPrefs.GetString("2_USER_NAME"));
         }
 
         // A spawn button pressed on either peer makes its unit there and, through the game link, on the other.
