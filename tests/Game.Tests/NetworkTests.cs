@@ -316,7 +316,8 @@ namespace Game.Tests
             Assert.Equal(-5, back.NextInt());
         }
 
-        // A relay frame split over two reads is held until its rest arrives; the display name is UTF-8 counted in bytes.
+        // A relay frame split over reads (in its header, in a name) is held until its rest arrives; the display name is
+        // UTF-8 counted in bytes.
         [Fact]
         public void TheRouteWaitsForTheRestOfASplitFrame()
         {
@@ -330,7 +331,9 @@ namespace Game.Tests
                 var frame = new List<byte> { 1, 0, 0, 1 };
                 foreach (string text in new[] { "zoë_1", "Zoë 東京" }) { byte[] b = System.Text.Encoding.UTF8.GetBytes(text); frame.Add((byte)b.Length); frame.AddRange(b); }
                 frame.Add(1);
-                peer.Send(frame.Take(9).ToArray());
+                peer.Send(frame.Take(2).ToArray());   // split inside the header's peer count
+                Both(0.5f);
+                peer.Send(frame.Skip(2).Take(7).ToArray());   // and inside a name
                 Both(0.5f);
                 Assert.DoesNotContain("zoë_1", PFNetworkScript.Instance.AvailablePeers());
                 peer.Send(frame.Skip(9).ToArray());
