@@ -245,6 +245,10 @@ namespace Game.Tests
             Assert.Equal(28, rally.layer);
             Assert.Equal(1, p2.GetBuildingsCaptured());
             Assert.Equal(0, p1.GetBuildingsCaptured());
+            CommandSingleton.Instance.DamageUnit(rally, p1.teamBase, 100, SvS.DamageUnitCommand.DamageType.Normal);
+            EngineHost.Advance(1.1f);
+            Assert.Same(p1, tower.MyTeam);
+            Assert.Equal(1, p1.GetBuildingsCaptured());   // each side counts its own captures
 
             MessengerService.Instance.PostMessage(UnitInfo.MASS_DESTROY_UNITS, MessageMode.Immediate);
             Frames(1);
