@@ -106,6 +106,8 @@ namespace Game.Tests
             Account("bea@example.com", "pw", 7);
             LogInFromTheProfileMenu("bea@example.com", "wrong");
             Until(() => Alerts.Count == 1);
+            Frames(2);
+            Assert.NotNull(GameObject.Find("AlertDialog(Clone)"));   // the loading dialog's hide leaves the alert
             Assert.Equal("Wrong e-mail or password", Alerts[0]);
             Assert.Contains(posted, m => m.message == LogInHandler.LOGIN_INVALID);
 
