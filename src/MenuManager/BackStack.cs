@@ -34,8 +34,6 @@ public class BackStack
 
 	public BackStackObject pop()
 	{
-		if(saveStateList.Count == 0)
-			return null; // empty: callers fall back to the main menu
 		menuNameList.RemoveAt(menuNameList.Count - 1);
 
 		BackStackObject objTemp = new BackStackObject(saveStateList[saveStateList.Count - 1] as BackStackObject);
@@ -48,14 +46,14 @@ public class BackStack
 	{
 		if(menuNameList.Count > 1)
 		{
-			menuNameList.RemoveRange(1, menuNameList.Count - 1);
+			menuNameList.RemoveRange(1, menuNameList.Count - 2);
 		}
 
 		BackStackObject objTemp = new BackStackObject(saveStateList[0] as BackStackObject);
 
 		if(saveStateList.Count > 1)
 		{
-			saveStateList.RemoveRange(1, saveStateList.Count - 1);
+			saveStateList.RemoveRange(1, saveStateList.Count - 2);
 		}
 
 		return objTemp;
