@@ -21,9 +21,6 @@ public class WaitingDialogActions : MonoBehaviour {
         if(mp.HasParameter<string>("OnCloseMessage")) {
             onCloseMessage = mp.GetParameter<string>("OnCloseMessage");
         }
-        if(mp.HasParameter<string>("Message")) {
-            onUpdateLoadingMessage(mp); // the text ShowLoading sends
-        }
     }
 
     private void onUpdateLoadingMessage(MessageParams mp) {
