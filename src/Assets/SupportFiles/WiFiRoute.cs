@@ -436,7 +436,7 @@ namespace Synerex {
 		
 		private void ConnectSocket(Socket socket) {
 			try {
-				socket.Connect(PFConstants.SYNEREX_HOST, PFConstants.SYNEREX_PORT);
+				socket.Connect("203.0.113.10", 9001);
 		        SocketIsConnected = true;
 		        sendIdentification();
 		    } catch(SocketException ex) {
