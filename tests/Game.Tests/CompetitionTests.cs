@@ -163,10 +163,15 @@ namespace Game.Tests
             LogIn("ann", ann);
             MissionDetailActions detail = OpenMission(missionId);
             Assert.Equal("3 Tickets", detail.cost.text);
+            bool started = false;
+            Action<Valtelor.Services.Responses.Games.MissionResponse> heard = r => started |= r.missionInvite != null && r.missionInvite.status == MissionInviteStatus.ACTIVE;
+            ValtelorAPI.onUpdateMissionInviteSuccess += heard;
             detail.OnClickJoin();
             Frames(2);
             Assert.Equal("OkSpendTickets", PressOk());
-            Until(() => (string)Server("invites", i => (long)i["accountId"] == ann)?["status"] == "ACTIVE", "joined");
+            Until(() => started, "joined: the client heard the challenge start");   // before the list screen listens to updates
+            ValtelorAPI.onUpdateMissionInviteSuccess -= heard;
+            Assert.Equal("ACTIVE", (string)Server("invites", i => (long)i["accountId"] == ann)["status"]);
             Until(() => Tickets() == 7, "the client shows 7 tickets");
             Assert.Equal(7, ServerTickets(ann));
             Assert.Equal((int)missionId, MenuManager.Instance.MissionId);
