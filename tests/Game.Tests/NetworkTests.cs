@@ -234,7 +234,7 @@ namespace Game.Tests
         {
             World b = Other();
             Peer.MenusQuickPlay("Ann");
-            b.Run("MenusQuickPlay", "Bob");
+            b.Run("MenusQuickPlay", "Zoë");   // a name beyond ASCII (PortableDataWriter sends its UTF-8 byte count)
             Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu")
                 && PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"), "both lobbies start the match, linked");
             if (!game) return b;
@@ -316,7 +316,8 @@ namespace Game.Tests
             Assert.Equal(-5, back.NextInt());
         }
 
-        // A relay frame split over two reads is held until its rest arrives; the display name is UTF-8 counted in bytes.
+        // A relay frame split over reads (in its header, in a name) is held until its rest arrives; the display name is
+        // UTF-8 counted in bytes.
         [Fact]
         public void TheRouteWaitsForTheRestOfASplitFrame()
         {
@@ -330,7 +331,9 @@ namespace Game.Tests
                 var frame = new List<byte> { 1, 0, 0, 1 };
                 foreach (string text in new[] { "zoë_1", "Zoë 東京" }) { byte[] b = System.Text.Encoding.UTF8.GetBytes(text); frame.Add((byte)b.Length); frame.AddRange(b); }
                 frame.Add(1);
-                peer.Send(frame.Take(9).ToArray());
+                peer.Send(frame.Take(2).ToArray());   // split inside the header's peer count
+                Both(0.5f);
+                peer.Send(frame.Skip(2).Take(7).ToArray());   // and inside a name
                 Both(0.5f);
                 Assert.DoesNotContain("zoë_1", PFNetworkScript.Instance.AvailablePeers());
                 peer.Send(frame.Skip(9).ToArray());
@@ -364,13 +367,13 @@ namespace Game.Tests
         public void QuickPlayTwoPeersFindEachOtherElectOneHostAndStart()
         {
             World b = Match();
-            Assert.Equal("Bob", Peer.Away());
+            Assert.Equal("Zoë", Peer.Away());
             Assert.Equal("Ann", (string)b.Run("Away"));
             string a = Peer.State(), bs = (string)b.Run("State");
             Assert.Equal(new[] { "client pftn2", "host pftn1" }, new[] { a, bs }.OrderBy(x => x));
             bool aHosts = a == "host pftn1";
-            Assert.Equal(aHosts ? "Ann" : "Bob", PlayerPrefs.GetString("1_USER_NAME"));
-            Assert.Equal(aHosts ? "Bob" : "Ann", PlayerPrefs.GetString("2_USER_NAME"));
+            Assert.Equal(aHosts ? "Ann" : "Zoë", PlayerPrefs.GetString("1_USER_NAME"));
+            Assert.Equal(aHosts ? "Zoë" : "Ann", PlayerPrefs.GetString("2_USER_NAME"));
         }
 
         // A spawn button pressed on either peer makes its unit there and, through the game link, on the other.
