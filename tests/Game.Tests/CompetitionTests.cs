@@ -145,11 +145,12 @@ namespace Game.Tests
             long missionId = (long)Put("missions", Challenge)["missionId"];
             long ann = Account("ann", 5);
             long tournament = RegisteredTournament(ann);
-            Put("invites", "{ 'missionId': " + missionId + ", 'accountId': " + ann + ", 'status': 'ACCEPTED', 'paid': true }");
+            Put("invites", "{ 'missionId': " + missionId + ", 'accountId': " + ann + ", 'status': 'ACTIVE', 'paid': true }");
             LogIn("ann", ann);
             MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MissionMenu);
             MissionListActions list = Screen<MissionListActions>("MissionMenu");
             Frames(2);
+            Until(() => list.message.text != "Loading available challenges list...", "the available tab is loaded");   // its reply can't fill the active tab
             list.activeToggle.value = true;
             Until(() => Row(list.missionGrid, missionId.ToString()) != null, "the challenge is listed as active");
             Assert.Null(Row(list.missionGrid, tournament.ToString()));
