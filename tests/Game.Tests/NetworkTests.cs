@@ -417,8 +417,9 @@ namespace Game.Tests
         // The relay drops one peer's link during the match. The other is told and shows the lost-connection dialogs;
         // the dropped one finds its connections gone when its route connects again and shows them too; each makes
         // itself available again, sees the other appear, reconnects within the window, and messages flow again.
+        // Then the host stops: the client's reconnection fails, and the alert's Continue ends its match.
         [Fact]
-        public void APeerWhoseLinkDropsComesBackAndTheMatchResumes()
+        public void APeerWhoseLinkDropsComesBackAndTheMatchResumesAndWhenTheHostStopsContinueEndsTheMatch()
         {
             World b = Match(true);
             string aId = Peer.Id(), bId = (string)b.Run("Id");
@@ -429,6 +430,13 @@ namespace Game.Tests
             Assert.Contains("Disconnect", Peer.Shown());
             Peer.Say("0/again");
             Assert.Equal("0/again", HeardBy(b, 1));
+
+            bool aHosts = Peer.State().StartsWith("host");
+            if (aHosts) Peer.Disable(); else b.Run("Disable");
+            Func<string> client = () => aHosts ? (string)b.Run("Shown") : Peer.Shown();
+            Until(() => client().Contains("RetryConnectionAlert"), "the client's reconnection fails");
+            if (aHosts) b.Run("Press", "RetryConnectionAlert", "OnClickOk"); else Peer.Press("RetryConnectionAlert", "OnClickOk");
+            Until(() => client().Contains("MainMenu"), "the client leaves the match to the main menu");
         }
 
         // Two accounts of one tournament match find each other in the match's own relay session; the one with the

@@ -29,6 +29,7 @@ public class MPGameController : GameController
 	public override void Start() 
 	{
 		base.Start();
+		messageListener.AddMessageAction("terminateGame", msg => showTerminateGameDialog());
 		FFReConnectionMgr.Instance.onLostConnection += HidePauseMenu;
 		FFReConnectionMgr.Instance.ffpfControllerDelegator();
 	}
