@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-namespace Valtelor.Services.Responses
-{
+namespace Valtelor.Services.Responses {
 	/// <summary>Basic reply of every Valtelor service: valid flag and message.</summary>
-	public class ValtelorResponse : ValtelorSimpleResponse
-	{
+	public class ValtelorResponse : ValtelorSimpleResponse {
 		public bool valid;
 		public string message;
 
@@ -13,8 +11,7 @@ namespace Valtelor.Services.Responses
 	}
 
 	/// <summary>A reply holding a list of items.</summary>
-	public class ValtelorListResponse<T> : ValtelorResponse
-	{
+	public class ValtelorListResponse<T> : ValtelorResponse {
 		public List<T> items;
 		public int count;
 
@@ -22,8 +19,7 @@ namespace Valtelor.Services.Responses
 	}
 
 	/// <summary>A reply holding a page of search results.</summary>
-	public class ValtelorSearchResponse<T> : ValtelorResponse
-	{
+	public class ValtelorSearchResponse<T> : ValtelorResponse {
 		public List<T> items;
 		public int count;
 		public bool hasMoreResults;
@@ -31,8 +27,7 @@ namespace Valtelor.Services.Responses
 		public List<T> getItems() { return returnEmptyListIfNull(items); }
 	}
 
-	public class ValtelorSimpleListResponse<T> : ValtelorResponse
-	{
+	public class ValtelorSimpleListResponse<T> : ValtelorResponse {
 		public List<T> items;
 		public int count;
 
@@ -40,20 +35,16 @@ namespace Valtelor.Services.Responses
 	}
 }
 
-namespace Valtelor.Services.Responses.Games
-{
+namespace Valtelor.Services.Responses.Games {
 	/// <summary>Game data sent to or from the server; action tells what to do with it.</summary>
-	public abstract class GameDataType : ValtelorResponse
-	{
+	public abstract class GameDataType : ValtelorResponse {
 		public string action;
 	}
 
-	public abstract class PackAndUpGameDataType : GameDataType
-	{
+	public abstract class PackAndUpGameDataType : GameDataType {
 	}
 
-	public class GameDataListType<T> : GameDataType
-	{
+	public class GameDataListType<T> : GameDataType {
 		public List<T> items;
 		public int count;
 		public bool hasMoreResults;
@@ -62,22 +53,17 @@ namespace Valtelor.Services.Responses.Games
 	}
 
 	/// <summary>Base of things an account posts (scores, tickets).</summary>
-	public abstract class PostableType : ValtelorResponse
-	{
+	public abstract class PostableType : ValtelorResponse {
 	}
 }
 
-namespace Valtelor.Services.Responses.Common
-{
-	public class Contact
-	{
+namespace Valtelor.Services.Responses.Common {
+	public class Contact {
 		public string email;
-		public string phone;
 	}
 }
 
-namespace Valtelor.Services.Responses.Mission
-{
+namespace Valtelor.Services.Responses.Mission {
 	public interface IAlbumId { long albumId { get; set; } }
 
 	public interface INoteableId { long noteableId { get; set; } }

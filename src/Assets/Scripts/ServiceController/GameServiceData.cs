@@ -6,8 +6,7 @@ using Valtelor.Services.Responses.Games;
 
 /// <summary>Local copy of a score posted on a mission, game, pack, level or object.</summary>
 [Serializable]
-public class ScoreData
-{
+public class ScoreData {
     [XmlElement("scoreId", Type = typeof(long))]
     public long scoreId;
 
@@ -32,8 +31,7 @@ public class ScoreData
     [XmlElement("gameType", Type = typeof(string))]
     public string gameType = string.Empty;
 
-    public static explicit operator ScoreData(ScoreResponse response)
-    {
+    public static explicit operator ScoreData(ScoreResponse response) {
         ScoreData score = new ScoreData();
         score.scoreId = response.scoreId;
         score.points = response.points;
@@ -46,8 +44,7 @@ public class ScoreData
         return score;
     }
 
-    public static explicit operator ScoreResponse(ScoreData score)
-    {
+    public static explicit operator ScoreResponse(ScoreData score) {
         ScoreResponse response = new ScoreResponse();
         response.scoreId = score.scoreId;
         response.points = score.points;
@@ -63,8 +60,7 @@ public class ScoreData
 
 /// <summary>Local copy of a ticket given to a level, object or pack.</summary>
 [Serializable]
-public class TicketData
-{
+public class TicketData {
     [XmlElement("id", Type = typeof(long))]
     public long id;
 
@@ -98,8 +94,7 @@ public class TicketData
     [XmlElement("sender", Type = typeof(AccountShortResponse))]
     public AccountShortResponse sender;
 
-    public static explicit operator TicketData(TicketResponse response)
-    {
+    public static explicit operator TicketData(TicketResponse response) {
         TicketData ticket = new TicketData();
         ticket.id = response.id;
         ticket.accountId = response.accountId;
@@ -116,8 +111,7 @@ public class TicketData
         return ticket;
     }
 
-    public static explicit operator TicketResponse(TicketData ticket)
-    {
+    public static explicit operator TicketResponse(TicketData ticket) {
         TicketResponse response = new TicketResponse();
         response.id = ticket.id;
         response.accountId = ticket.accountId;
@@ -136,8 +130,7 @@ public class TicketData
 
 /// <summary>Local copy of a comment (note) left on a level.</summary>
 [Serializable]
-public class Comment
-{
+public class Comment {
     [XmlElement("noteId", Type = typeof(long))]
     public long noteId;
 
@@ -159,12 +152,10 @@ public class Comment
     [XmlElement("tags", Type = typeof(string))]
     public string tags = string.Empty;
 
-    public Comment()
-    {
+    public Comment() {
     }
 
-    public Comment(NoteResponse note)
-    {
+    public Comment(NoteResponse note) {
         noteId = note.noteId;
         comment = note.getComment();
         if (note.owner != null)
@@ -178,8 +169,7 @@ public class Comment
 
 /// <summary>Local copy of a set of add/delete/read/write rights (a level's, a connection group's).</summary>
 [Serializable]
-public class PermissionsData
-{
+public class PermissionsData {
     [XmlElement("add", Type = typeof(bool))]
     public bool add;
 
@@ -192,8 +182,7 @@ public class PermissionsData
     [XmlElement("write", Type = typeof(bool))]
     public bool write;
 
-    public static explicit operator PermissionsData(PermissionResponse response)
-    {
+    public static explicit operator PermissionsData(PermissionResponse response) {
         if (response == null)
             return null;
         PermissionsData permissions = new PermissionsData();
@@ -204,8 +193,7 @@ public class PermissionsData
         return permissions;
     }
 
-    public static explicit operator PermissionResponse(PermissionsData permissions)
-    {
+    public static explicit operator PermissionResponse(PermissionsData permissions) {
         if (permissions == null)
             return null;
         PermissionResponse response = new PermissionResponse();
@@ -219,8 +207,7 @@ public class PermissionsData
 
 /// <summary>Local copy of the rights one connection or connection group has on a level.</summary>
 [Serializable]
-public class UserPermissionsData
-{
+public class UserPermissionsData {
     [XmlElement("connection", Type = typeof(ConnectionData))]
     public ConnectionData connection;
 
@@ -239,8 +226,7 @@ public class UserPermissionsData
     [XmlElement("friendGroup", Type = typeof(bool))]
     public bool friendGroup;
 
-    public static explicit operator UserPermissionsData(UserPermissionsResponse response)
-    {
+    public static explicit operator UserPermissionsData(UserPermissionsResponse response) {
         UserPermissionsData data = new UserPermissionsData();
         if (response.connection != null)
             data.connection = (ConnectionData)response.connection;
@@ -254,8 +240,7 @@ public class UserPermissionsData
         return data;
     }
 
-    public static explicit operator UserPermissionsResponse(UserPermissionsData data)
-    {
+    public static explicit operator UserPermissionsResponse(UserPermissionsData data) {
         UserPermissionsResponse response = new UserPermissionsResponse();
         if (data.connection != null)
             response.connection = (ConnectionResponse)data.connection;

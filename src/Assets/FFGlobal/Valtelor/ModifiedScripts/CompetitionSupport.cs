@@ -5,8 +5,7 @@ using Valtelor;
 using Valtelor.Services.Responses.Games;
 
 /// <summary>The ids of the tournament match being played (tournament = mission, round = pack, match = level).</summary>
-public class BaseTournamentSettings
-{
+public class BaseTournamentSettings {
 	public long TournamentId { get; set; }
 	public long GameId { get; set; }
 	public long RoundId { get; set; }
@@ -17,12 +16,10 @@ public class BaseTournamentSettings
 namespace Valtelor.Services.Tournament { }
 
 /// <summary>Holds the current tournament match and reports its status changes to the backend.</summary>
-public class TournamentSingleton : SingletonScript<TournamentSingleton>
-{
+public class TournamentSingleton : SingletonScript<TournamentSingleton> {
 	public BaseTournamentSettings CurrentSettings { get; set; }
 
-	public void setTournamentSettings(BaseTournamentSettings settings)
-	{
+	public void setTournamentSettings(BaseTournamentSettings settings) {
 		CurrentSettings = settings;
 	}
 
@@ -37,58 +34,49 @@ public class TournamentSingleton : SingletonScript<TournamentSingleton>
 	public void TournamantMatchQuit(long matchId) { SendMatchStatus("Quit", matchId); }
 
 	/// <summary>The account leaves the tournament (quit from a match).</summary>
-	public void quitTournament(BaseTournamentSettings settings)
-	{
+	public void quitTournament(BaseTournamentSettings settings) {
 		UpdateInvite(settings, MissionInviteStatus.QUIT);
 	}
 
 	/// <summary>The account gives up the match (left the lobby).</summary>
-	public void forfeitTournament(BaseTournamentSettings settings)
-	{
+	public void forfeitTournament(BaseTournamentSettings settings) {
 		UpdateInvite(settings, MissionInviteStatus.FAILED);
 	}
 
-	private void UpdateInvite(BaseTournamentSettings settings, MissionInviteStatus status)
-	{
+	private void UpdateInvite(BaseTournamentSettings settings, MissionInviteStatus status) {
 		if (settings == null || settings.TournamentId == 0)
 			return;
 		ValtelorAPI.UpdateMissionInvite(settings.TournamentId, settings.GameId, settings.RoundId, settings.MatchId, status);
 	}
 
-	private void SendMatchStatus(string status, long matchId)
-	{
+	private void SendMatchStatus(string status, long matchId) {
 		Debug.Log(string.Format("Tournament match {0}: {1}", matchId, status));
 		ValtelorAPI.SendAnalytic("Tournament_Match_" + status, matchId);
 	}
 }
 
 /// <summary>State of the brand challenge being played from the mission screens.</summary>
-public class ValtelorChallengeSingleton : SingletonScript<ValtelorChallengeSingleton>
-{
+public class ValtelorChallengeSingleton : SingletonScript<ValtelorChallengeSingleton> {
 	public bool ChallengeIsCompleted { get; private set; }
 
 	/// <summary>Starts a new challenge attempt: the next game is the challenge game.</summary>
-	public void SetChallengeValues()
-	{
+	public void SetChallengeValues() {
 		ChallengeIsCompleted = false;
 		SceneLoader.SetGamePlayToChallenge();
 	}
 
 	/// <summary>Goes to the loading screen, which starts the challenge game.</summary>
-	public void GoToChallenge()
-	{
+	public void GoToChallenge() {
 		ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Mission_Played, (long)MenuManager.Instance.MissionId);
 		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.CustomMenus[11], false);
 	}
 
-	public void ChallengeCompleted()
-	{
+	public void ChallengeCompleted() {
 		if (ChallengeIsCompleted)
 			return;
 		ChallengeIsCompleted = true;
 		long missionId = MenuManager.Instance.MissionId;
-		if (missionId != 0)
-		{
+		if (missionId != 0) {
 			ValtelorAPI.UpdateMissionInvite(missionId, MissionInviteStatus.COMPLETED);
 			ValtelorAPI.SendAnalytic(AnalyticDefinedTags.Mission_Completed, missionId);
 		}
@@ -96,8 +84,7 @@ public class ValtelorChallengeSingleton : SingletonScript<ValtelorChallengeSingl
 }
 
 /// <summary>One row of a leaderboard.</summary>
-public class RankItem
-{
+public class RankItem {
 	public string rank;
 	public string name;
 	public long accountId;
@@ -105,8 +92,7 @@ public class RankItem
 
 	public RankItem() { rank = string.Empty; name = string.Empty; }
 
-	public RankItem(RankResponse r)
-	{
+	public RankItem(RankResponse r) {
 		rank = r.getRank();
 		name = r.owner != null ? r.owner.getDisplay() : string.Empty;
 		accountId = r.owner != null ? r.owner.accountId : 0;
@@ -115,47 +101,38 @@ public class RankItem
 }
 
 /// <summary>The rankings of the last leaderboard reply, by mode / sort / rank type.</summary>
-public class LeaderboardObject
-{
+public class LeaderboardObject {
 	private List<RankListResponse> rankings = new List<RankListResponse>();
 
-	public void Cleanup()
-	{
+	public void Cleanup() {
 		rankings = new List<RankListResponse>();
 	}
 
-	public void Populate(RankFullResponse response)
-	{
+	public void Populate(RankFullResponse response) {
 		rankings = response.getRankings();
 	}
 
-	private RankListResponse Find(LeaderboardMode mode, LeaderboardSortFields sort, RankType type)
-	{
-		foreach (RankListResponse list in rankings)
-		{
+	private RankListResponse Find(LeaderboardMode mode, LeaderboardSortFields sort, RankType type) {
+		foreach (RankListResponse list in rankings) {
 			if (Same(list.leaderboardMode, mode.ToString()) && Same(list.sortField, sort.ToString()) && Same(list.rankType, type.ToString()))
 				return list;
 		}
 		return rankings.Count == 1 ? rankings[0] : null;
 	}
 
-	private static bool Same(string a, string b)
-	{
+	private static bool Same(string a, string b) {
 		return string.IsNullOrEmpty(a) || string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 	}
 
-	public RankItem GetLeaderboardForUser(LeaderboardMode mode, LeaderboardSortFields sort, RankType type)
-	{
+	public RankItem GetLeaderboardForUser(LeaderboardMode mode, LeaderboardSortFields sort, RankType type) {
 		RankListResponse list = Find(mode, sort, type);
 		return (list == null || list.userRank == null) ? new RankItem() : new RankItem(list.userRank);
 	}
 
-	public List<RankItem> GetLeaderboardList(LeaderboardMode mode, LeaderboardSortFields sort, RankType type)
-	{
+	public List<RankItem> GetLeaderboardList(LeaderboardMode mode, LeaderboardSortFields sort, RankType type) {
 		List<RankItem> result = new List<RankItem>();
 		RankListResponse list = Find(mode, sort, type);
-		if (list != null)
-		{
+		if (list != null) {
 			foreach (RankResponse r in list.getItems())
 				result.Add(new RankItem(r));
 		}
@@ -163,19 +140,16 @@ public class LeaderboardObject
 	}
 }
 
-public class SetupRankItem : MonoBehaviour
-{
+public class SetupRankItem : MonoBehaviour {
 	public UILabel rankLabel;
 	public UILabel nameLabel;
 	public UILabel pointsLabel;
 
-	public void Setup(RankItem item)
-	{
+	public void Setup(RankItem item) {
 		Setup(item.rank, item.name, item.scoreValue.ToString());
 	}
 
-	public void Setup(string rank, string name, string points)
-	{
+	public void Setup(string rank, string name, string points) {
 		if (rankLabel != null) rankLabel.text = rank;
 		if (nameLabel != null) nameLabel.text = name;
 		if (pointsLabel != null) pointsLabel.text = points;
@@ -183,8 +157,7 @@ public class SetupRankItem : MonoBehaviour
 }
 
 /// <summary>A tournament / mission row; its object is named by the mission id (read back by the list's buttons).</summary>
-public class SetupTournamentItem : MonoBehaviour
-{
+public class SetupTournamentItem : MonoBehaviour {
 	public UILabel titleLabel;
 	public UILabel dateLabel;
 	public UILabel descriptionLabel;
@@ -193,8 +166,7 @@ public class SetupTournamentItem : MonoBehaviour
 	public DateTime startTime;
 	public DateTime endTime;
 
-	public void Setup(long missionId, string title, DateTime start, DateTime end, string description)
-	{
+	public void Setup(long missionId, string title, DateTime start, DateTime end, string description) {
 		this.missionId = missionId;
 		startTime = start;
 		endTime = end;
@@ -205,8 +177,7 @@ public class SetupTournamentItem : MonoBehaviour
 	}
 }
 
-public class WinnerData
-{
+public class WinnerData {
 	public long levelId;
 	public long winnerId;
 	public long player1Id;
@@ -217,14 +188,12 @@ public class WinnerData
 	public int player2Score;
 }
 
-public class SetupWinnerItem : MonoBehaviour
-{
+public class SetupWinnerItem : MonoBehaviour {
 	public UILabel player1Label;
 	public UILabel player2Label;
 	public UILabel scoreLabel;
 
-	public void Setup(long levelId, long winnerId, long player1Id, string player1Name, int player1Score, long player2Id, string player2Name, int player2Score)
-	{
+	public void Setup(long levelId, long winnerId, long player1Id, string player1Name, int player1Score, long player2Id, string player2Name, int player2Score) {
 		if (player1Label != null) player1Label.text = (winnerId == player1Id ? "* " : string.Empty) + player1Name;
 		if (player2Label != null) player2Label.text = (winnerId == player2Id ? "* " : string.Empty) + player2Name;
 		if (scoreLabel != null) scoreLabel.text = string.Format("{0} - {1}", player1Score, player2Score);

@@ -4,30 +4,30 @@ using UnityEngine;
 /// It must wake before the ad services' Start (they subscribe to its purchases).</summary>
 public class IAPSingleton : MonoBehaviour
 {
-	private static IAPSingleton instance;
-	public InAppPurchaseScript purchaseScript;
+    private static IAPSingleton instance;
+    public InAppPurchaseScript purchaseScript;
 
-	public static IAPSingleton Instance
-	{
-		get { return instance; }
-	}
+    public static IAPSingleton Instance
+    {
+        get { return instance; }
+    }
 
-	void Awake()
-	{
-		if (instance != null && instance != this)
-		{
-			Destroy(gameObject);
-			return;
-		}
-		instance = this;
-		if (purchaseScript == null)
-		{
-			purchaseScript = GetComponent<InAppPurchaseScript>();
-		}
-		if (purchaseScript == null)
-		{
-			purchaseScript = gameObject.AddComponent<InAppPurchaseScript>();
-		}
-		DontDestroyOnLoad(gameObject);
-	}
+    void Awake()
+    {
+        if (instance != null && instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        instance = this;
+        if (purchaseScript == null)
+        {
+            purchaseScript = GetComponent<InAppPurchaseScript>();
+        }
+        if (purchaseScript == null)
+        {
+            purchaseScript = gameObject.AddComponent<InAppPurchaseScript>();
+        }
+        DontDestroyOnLoad(gameObject);
+    }
 }
