@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-    public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+    public enum AdPosition { Top, Bottom }
     public enum Gender { Unknown, Male, Female }
 
     public class AdSize

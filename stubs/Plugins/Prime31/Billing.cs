@@ -1,6 +1,6 @@
 // Stand-in for Prime31's Google In-App Billing and Amazon IAP plug-ins. A store that answers unpaid: init reports
 // billing supported, an inventory/item query returns the SKUs asked (no prices known, no purchases), a purchase ends
-// in the failed event as cancelled. Only a test may make a purchase succeed, through TestPurchaseHandler.
+// in the failed event as cancelled. Only a test may make a purchase succeed, through GoogleIAB.TestPurchaseHandler.
 // Answers come on the next frame, as the native plug-ins answer through UnitySendMessage.
 using System;
 using System.Collections.Generic;
@@ -102,10 +102,6 @@ public class AmazonReceipt
 
 public static class AmazonIAP
 {
-    /// <summary>For tests only (not in the real plug-in): when set, initiatePurchaseRequest succeeds with the receipt
-    /// it returns for the SKU (null = the purchase fails).</summary>
-    public static Func<string, AmazonReceipt> TestPurchaseHandler;
-
     public static void initiateItemDataRequest(string[] skus)
     {
         List<AmazonItem> items = new List<AmazonItem>();
@@ -116,9 +112,7 @@ public static class AmazonIAP
 
     public static void initiatePurchaseRequest(string sku)
     {
-        AmazonReceipt r = TestPurchaseHandler != null ? TestPurchaseHandler(sku) : null;
-        if (r == null) PluginRunner.Later(() => AmazonIAPManager.OnPurchaseFailed(sku, "purchase cancelled"));
-        else PluginRunner.Later(() => AmazonIAPManager.OnPurchaseSuccessful(r));
+        PluginRunner.Later(() => AmazonIAPManager.OnPurchaseFailed(sku, "purchase cancelled"));
     }
 }
 
@@ -131,5 +125,4 @@ public static class AmazonIAPManager
 
     internal static void OnItemData(List<string> unavailable, List<AmazonItem> items) { if (itemDataRequestFinishedEvent != null) itemDataRequestFinishedEvent(unavailable, items); }
     internal static void OnPurchaseFailed(string sku, string reason) { if (purchaseFailedEvent != null) purchaseFailedEvent(sku, reason); }
-    internal static void OnPurchaseSuccessful(AmazonReceipt r) { if (purchaseSuccessfulEvent != null) purchaseSuccessfulEvent(r); }
 }
