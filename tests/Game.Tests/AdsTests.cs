@@ -175,11 +175,21 @@ namespace Game.Tests
             Ad(1, "click_banner", Host + "/info/ad1");
             StartScene();
             Until(() => Slot.currentAd != null && Slot.currentAd.adData != null);
-            ValtelorAdManager.Instance.PreviewAd(Slot.currentAd);
-            Frames(5);
+            AdWrapper ad = Slot.currentAd;
+            ValtelorAdManager.Instance.PreviewAd(ad);
             MultibuttonDialog dialog = GameObject.Find("MultibuttonDialog").GetComponent<MultibuttonDialog>();
+            // a click's score is in within tens of ms (the test above): 2 s of frames with the dialog up score nothing
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Until(() => { lock (store.Lock) return clock.Elapsed.TotalSeconds > 2 || store.Get("scores").Count > 0; });
             Assert.True(dialog.isActive());
             lock (store.Lock) Assert.Empty(store.Get("scores"));
+            // learn more, tapped where the dialog draws it
+            string row = EngineHost.GuiRows.Single(r => r.StartsWith("[learn more] tap "));
+            string[] at = row.Substring(row.LastIndexOf(" tap ") + 5).Split(' ');
+            EngineHost.Tap(new Vector2(float.Parse(at[0]), float.Parse(at[1])));
+            Until(() => { lock (store.Lock) return store.Get("scores").Count == 1; });
+            Assert.False(dialog.isActive());
+            lock (store.Lock) { JObject s = store.Get("scores")[0]; Assert.Equal(ad.levelId, (int)s["gameLevelId"]); Assert.Equal(5, (int)s["points"]); }
         }
 
         [Fact]
