@@ -34,8 +34,6 @@ public class BackStack
 
 	public BackStackObject pop()
 	{
-		if(saveStateList.Count == 0)
-			return null; // empty: callers fall back to the main menu
 		menuNameList.RemoveAt(menuNameList.Count - 1);
 
 		BackStackObject objTemp = new BackStackObject(saveStateList[saveStateList.Count - 1] as BackStackObject);

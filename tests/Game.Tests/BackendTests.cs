@@ -102,14 +102,13 @@ namespace Game.Tests
         public void WrongPasswordShowsTheServersMessageAndEmptyEmailIsRefusedBeforeSending()
         {
             Start();
-            Record("CreateDialog", LogInHandler.LOGIN_INVALID);
+            Record("CreateDialog");
             Account("bea@example.com", "pw", 7);
             LogInFromTheProfileMenu("bea@example.com", "wrong");
             Until(() => Alerts.Count == 1);
             Frames(2);
-            Assert.NotNull(GameObject.Find("AlertDialog(Clone)"));   // the loading dialog's hide leaves the alert
-            Assert.Equal("Wrong e-mail or password", Alerts[0]);
-            Assert.Contains(posted, m => m.message == LogInHandler.LOGIN_INVALID);
+            // the loading dialog's hide leaves the alert, which shows the server's message
+            Assert.Equal("Wrong e-mail or password", GameObject.Find("AlertDialog(Clone)").GetComponent<BasicDialogActions>().messageLabel.text);
 
             Type("emailField", "");
             Type("passwordField", "pw");

@@ -9,9 +9,6 @@ using Valtelor.Services.Responses.Common;
 /// </summary>
 public class LogInHandler : MonoBehaviour
 {
-	public const string LOGIN_SUCCESS = "Valtelor Login Successful";
-	public const string LOGIN_INVALID = "Valtelor Login Invalid";
-
 	public void onLogInClicked(string email, string password)
 	{
 		LoginRequestEncoded request = new LoginRequestEncoded();
@@ -84,7 +81,6 @@ public class LogInHandler : MonoBehaviour
 			else if (!response.valid || response.profileInfo == null)
 			{
 				ValtelorAPI.SendAnalytic(kind + "_Failed_Invalid");
-				MessengerService.Instance.PostMessage(LOGIN_INVALID);
 				DialogManager.Instance.ShowAlert(response.getMessage(), (System.Action)null);
 			}
 			else
@@ -112,7 +108,6 @@ public class LogInHandler : MonoBehaviour
 		MenuManager.Instance.profiles.UpdateProfile(new UserProfile(accountId, response), true);
 		MenuManager.Instance.profiles.currentProfile = MenuManager.Instance.profiles.getProfile(accountId.ToString());
 
-		MessengerService.Instance.PostMessage(LOGIN_SUCCESS);
 		MenuManager.Navigation.NavigateTo(MenuManager.Navigation.MainMenu);
 	}
 }
