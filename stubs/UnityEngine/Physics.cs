@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics: colliders as axis-aligned bounds taken from their transform, rigidbodies as plain
-// fields (Physics.Simulate moves them by their velocity), ray/sphere casts against collider bounds.
+// fields (Physics.Simulate moves them by their velocity), ray/sphere casts against collider bounds; a SphereCollider is
+// hit as a sphere (its centre, its radius times the transform's largest scale, plus the cast's radius).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -160,6 +161,19 @@ namespace UnityEngine
             Bounds b = c.bounds;
             if (radius > 0f) b.Expand(radius * 2f);
             float d;
+            SphereCollider sc = c as SphereCollider;
+            if (sc != null)
+            {
+                Vector3 s = sc.transform.lossyScale, oc = ray.origin - b.center;
+                float r = sc.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)) + radius;
+                float along = Vector3.Dot(oc, ray.direction), disc = along * along - oc.sqrMagnitude + r * r;
+                if (disc < 0f || -along + Mathf.Sqrt(disc) < 0f) return false;
+                d = Mathf.Max(0f, -along - Mathf.Sqrt(disc));
+                if (d > maxDistance) return false;
+                Vector3 sn = (ray.GetPoint(d) - b.center).normalized;
+                hit.collider = c; hit.point = ray.GetPoint(d) - sn * radius; hit.normal = sn; hit.distance = d;
+                return true;
+            }
             if (!b.IntersectRay(ray, out d) || d > maxDistance) return false;
             Vector3 p = ray.GetPoint(d), n = Vector3.zero;
             Vector3 mn = b.min, mx = b.max;

@@ -166,6 +166,9 @@ namespace Game.Tests
             EngineHost.Advance(3f);
             // the territory reaches the enemy base: a rally point inside the base's area (radius 55), then each inside the last one's (15)
             Vector3 from = p1.teamBase.transform.position, to = p2.teamBase.transform.position;
+            Tap(from + new Vector3(-System.Math.Sign(from.x), 0f, -System.Math.Sign(from.z)).normalized * 58f);   // the area is round
+            Assert.True(Dialog("Terrain").activeSelf);
+            Assert.False(Button("Terrain", "SetRallyPoint").isEnabled);
             float length = Vector3.Distance(from, to) - 60f;
             int steps = Mathf.CeilToInt(length / 14f);
             for (int i = 0; i <= steps; i++)
