@@ -537,7 +537,7 @@ public class TournamentDetailActions : MonoBehaviour, IMenuVisibilty
 		UserPermissionsResponse opponent;
 		bool winner;
 		
-		List<GameResponse> games = mission.games.getItems();
+		List<GameResponse> games = mission.games != null ? mission.games.getItems() : null;
 		if(games != null && games.Count > 0)
 		{
 			GameResponse game = games[0];
