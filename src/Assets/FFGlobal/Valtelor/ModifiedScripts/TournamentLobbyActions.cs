@@ -35,6 +35,7 @@ public class TournamentLobbyActions : MonoBehaviour, FFQuickPlayClientDelegator,
 	//Flags
 	private bool matched = false;
 	private bool playerIsAI = false;
+	private bool connectStarted = false;
 	
 	//Config Variables
 	public int allowConnectBeforeGameInSeconds;
@@ -76,6 +77,7 @@ public class TournamentLobbyActions : MonoBehaviour, FFQuickPlayClientDelegator,
 		
 		matched = false;
 		playerIsAI = false;
+		connectStarted = false;
 		
 		SetVariablesFromSettings(SingletonScript<TournamentSingleton>.Instance.CurrentSettings as FFTournamentSettings);
 	}
@@ -342,6 +344,8 @@ public class TournamentLobbyActions : MonoBehaviour, FFQuickPlayClientDelegator,
 			}
 		}
 		
+		connectStarted = true;
+		
 		if(playerIsAI) {
 			StartCoroutine("StartAIAccountGame");
 		} else {
@@ -494,7 +498,7 @@ private void CheckIn() {
 #endregion Tournament Services
 
 	void OnApplicationFocus(bool focusStatus) {
-		if(focusStatus && enabled) {
+		if(focusStatus && enabled && !connectStarted) {
 			
 			StopCoroutine("WaitForProperTimeToConnect");
 			StartCoroutine("WaitForProperTimeToConnect");
