@@ -142,7 +142,7 @@ public class TournamentRoundActions : MonoBehaviour, IMenuVisibilty {
 
 		champion.gameObject.SetActive(false);
 		int count = 0;
-		List<Valtelor.Services.Responses.Games.GameResponse> games = mission.games.getItems();
+		List<Valtelor.Services.Responses.Games.GameResponse> games = mission.games != null ? mission.games.getItems() : null;
 		if(games != null && games.Count > 0) {
 			List<Valtelor.Services.Responses.Games.PackResponse> packs = games[0].getPacks();
 			if(packs != null && packs.Count > 0) {
@@ -206,7 +206,7 @@ public class TournamentRoundActions : MonoBehaviour, IMenuVisibilty {
 			}
 		}
 		roundGrid.Reposition();
-		title.text = System.String.Format("{0} - {1}", mission.getTitle(), pack.getName());
+		title.text = pack != null ? System.String.Format("{0} - {1}", mission.getTitle(), pack.getName()) : mission.getTitle();
 		
 		UIToggle toggle = roundsTab.GetComponentInChildren<UIToggle>();
 		if(toggle.value) {
