@@ -49,7 +49,7 @@ public class BGLoadGlobalConfigs : MonoBehaviour
         if (response.item.setting != null)
         {
           int result = 200;
-          int.TryParse(response.item.setting, out result);
+          if (!int.TryParse(response.item.setting, out result)) result = 200;
           PFTNet.TcpProtocol.SetMaxBufferSizeForAll(result);
         }
       }
@@ -87,7 +87,7 @@ public class BGLoadGlobalConfigs : MonoBehaviour
         if (response.item.setting != null)
         {
           int result = 200;
-          int.TryParse(response.item.setting, out result);
+          if (!int.TryParse(response.item.setting, out result)) result = 200;
           PFTNet.TcpProtocol.SetSendBufferCountForAll(result);
         }
       }
@@ -125,7 +125,7 @@ public class BGLoadGlobalConfigs : MonoBehaviour
         if (response.item.setting != null)
         {
           float result = 200f;
-          float.TryParse(response.item.setting, out result);
+          if (!float.TryParse(response.item.setting, out result)) result = 200f;
           PFTNet.TcpProtocol.SetSendBufferDelayForAll(result);
         }
       }
