@@ -31,11 +31,11 @@ public class ARM
 
         if (preservation == PreserveAR.WIDTH)
         {
-            resolutionWidthToTargetWidth = resolutionHeightToTargetHeight * rectAspectRatio;
+            resolutionWidthToTargetWidth = resolutionHeightToTargetHeight;
         }
         else if (preservation == PreserveAR.HEIGHT)
         {
-            resolutionHeightToTargetHeight = resolutionWidthToTargetWidth / rectAspectRatio;
+            resolutionHeightToTargetHeight = resolutionWidthToTargetWidth;
         }
 
         Vector2 scaleAdjust = new Vector2(resolutionWidthToTargetWidth, resolutionHeightToTargetHeight);
@@ -139,11 +139,11 @@ public class ARM
 
         if (rect.preservation == PreserveAR.WIDTH)
         {
-            resolutionWidthToTargetWidth = resolutionHeightToTargetHeight * rectAspectRatio;
+            resolutionWidthToTargetWidth = resolutionHeightToTargetHeight;
         }
         else if (rect.preservation == PreserveAR.HEIGHT)
         {
-            resolutionHeightToTargetHeight = resolutionWidthToTargetWidth / rectAspectRatio;
+            resolutionHeightToTargetHeight = resolutionWidthToTargetWidth;
         }
 
         Vector2 scaleAdjust = new Vector2(resolutionWidthToTargetWidth, resolutionHeightToTargetHeight);
@@ -243,9 +243,12 @@ public class ARRect
         }
 
         Vector2 previousScreenPosition = this.screenPosition;
+        bool previousIsPercentage = this.screenPositionIsPercentage;
         this.screenPosition = screenPos;
+        this.screenPositionIsPercentage = true;
         Rect ret = this.GetRectAR();
         this.screenPosition = previousScreenPosition;
+        this.screenPositionIsPercentage = previousIsPercentage;
 
         return ret;
     }
@@ -551,7 +554,7 @@ public class ScrollViewer
                 break;
             case TouchPhase.Moved:
                 MyTouch newTouch = new MyTouch(touch);
-                if (mouseTouch.phase == TouchPhase.Began)
+                if (mouseTouch != null && mouseTouch.phase == TouchPhase.Began)
                 {
                 //Check if over xxx amount
                     Vector2 adjTouch = mouseTouch.position - newTouch.position;
