@@ -113,6 +113,10 @@ public class AdMobService : MonoBehaviour
                         currentAd.isShowing = false;
                         currentAd.didFail = false;
                     } else {
+                        if (!currentAd.isLoading) {
+                            interstitial.Destroy();
+                            interstitial = null;
+                        }
                         return;
                     }
                 }
@@ -148,6 +152,9 @@ public class AdMobService : MonoBehaviour
                 string bannerUnitId = ad.googleAdMobUnitId;
                 
                 Debug.Log(string.Format("AdMobService: Requesting banner with UnitId of {0}", bannerUnitId));
+                if (bannerView != null) {
+                    bannerView.Destroy();
+                }
                 bannerView = new BannerView(bannerUnitId, AdSize.Banner, ad.AdMobAdPosition);
                 
                 // Register for ad events.
@@ -484,7 +491,6 @@ public class AdMobService : MonoBehaviour
     public void HandleInterstitialOpened(object sender, EventArgs args)
     {   
         Debug.Log("AdMobService: HandleInterstitialOpened event received");
-        if (currentAd != null) { currentAd.adClicked(); }
     }
     
     void HandleInterstitialClosing(object sender, EventArgs args)
