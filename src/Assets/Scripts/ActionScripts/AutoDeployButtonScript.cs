@@ -18,9 +18,7 @@ public class AutoDeployButtonScript : SetRallyPointButtonScript {
         itemSelected = msg.GetParameter<bool>("ItemSelected");
 
         // If terrain
-        if(item != null && item.tag == "Terrain") {
-            terrainTargeted = true;
-        }
+        terrainTargeted = item != null && item.tag == "Terrain";
 
         base.Setup(msg);
     }
