@@ -13,9 +13,7 @@ public class BuildTowerButtonScript : SetRallyPointButtonScript  {
         item = msg.GetParameter<GameObject>("Item");
 
         // If terrain
-        if(item != null && item.tag == "Terrain") {
-            terrainTargeted = true;
-        }
+        terrainTargeted = item != null && item.tag == "Terrain";
 
         base.Setup(msg);
     }
