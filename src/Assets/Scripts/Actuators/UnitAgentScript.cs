@@ -603,7 +603,10 @@ public class UnitAgentScript : MonoBehaviour
     [PFTNet.RFC(101)]
     private void netSwitchMode(ActionState mode)
     {
-        state = mode;
+        if (mode == ActionState.DEATH && state != ActionState.DEATH)
+            SwitchToModeDeath();
+        else
+            state = mode;
     }
 
 	// movement actuators
