@@ -281,7 +281,7 @@ public sealed class NavigationSettings : ScriptableObject
             return;
         }
         BackStackObject bso = null;
-        for (int i = 0; i < backStack.Count; i++)
+        for (int i = 0, n = backStack.Count; i < n; i++)
         {
             bso = backStack.pop();
             if (bso.MenuName.Equals(menu.menuName))
