@@ -278,6 +278,9 @@ public class DialogManager : MonoBehaviour
 
 	public void ShowLoadLevel(string levelname, string scene, System.Action onBeginLoad)
 	{
+		if (onBeginLoad != null) {
+			onBeginLoad();
+		}
 		BeginLoad(levelname, scene);
 	}
 
@@ -293,11 +296,16 @@ public class DialogManager : MonoBehaviour
 	
 	IEnumerator LoadWait() {
 		
+		bool hidden = false;
 		while (!sync.isDone) {
-			if (sync.progress > 0.9f) {
+			if (sync.progress > 0.9f && !hidden) {
 				HideLoading();
+				hidden = true;
 			}
 			yield return new WaitForEndOfFrame();
+		}
+		if (!hidden) {
+			HideLoading();
 		}
 	}
 
