@@ -147,8 +147,9 @@ public static class Extensions
             if (frameIndex == 0)
             {
                 // path relative to the project folder
-                fileName = frame.GetFileName();
-                fileName = fileName.Remove(0, Application.dataPath.Length - "Assets".Length);
+                fileName = frame.GetFileName() ?? string.Empty;
+                if (fileName.Length > 0)
+                    fileName = fileName.Remove(0, Application.dataPath.Length - "Assets".Length);
                 lineNumber = frame.GetFileLineNumber();
                 columnNumber = frame.GetFileColumnNumber();
             }
