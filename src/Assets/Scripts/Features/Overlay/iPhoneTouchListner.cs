@@ -20,12 +20,16 @@ public class iPhoneTouchListner : MonoBehaviour {
         }
 
 		int fingerCount = 0;
+		bool anyMoved = false;
 		ArrayList touchesArray = new ArrayList();
 		foreach(Touch touch in Input.touches) {
 			if(touch.phase == TouchPhase.Canceled) {
 				continue;
 			}
 			fingerCount++;
+			if(touch.phase == TouchPhase.Moved) {
+				anyMoved = true;
+			}
 			touchesArray.Add(touch.position);
 		}
 		if(fingerCount > 0) {
@@ -39,7 +43,7 @@ public class iPhoneTouchListner : MonoBehaviour {
 				if((first.phase == TouchPhase.Began) && (first.phase != TouchPhase.Canceled)) {
 					listner.iPhoneTouchBegan(touchesArray, fingerCount, first.tapCount);
 				}
-				else if((first.phase == TouchPhase.Moved) && (first.phase != TouchPhase.Canceled)) {
+				else if(((first.phase == TouchPhase.Moved) || ((first.phase == TouchPhase.Stationary) && anyMoved)) && (first.phase != TouchPhase.Canceled)) {
 					listner.iPhoneTouchMoved(touchesArray, fingerCount, first.tapCount);
 				}
 				else if((first.phase == TouchPhase.Ended) && (first.phase != TouchPhase.Canceled)) {
