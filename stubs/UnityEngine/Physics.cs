@@ -214,5 +214,6 @@ namespace UnityEngine
             hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
             return hits.Count > 0;
         }
+        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance, int layerMask) { return CastAll(ray, radius, maxDistance, layerMask).ToArray(); }
     }
 }

@@ -87,12 +87,16 @@ public class DetectUnitByTrigger : DetectUnitPerceptron, IConvertOwnership {
     }
 
     public static GameObject[] FindAllUnitsInRange(Vector3 position, float range, int layers) {
-        RaycastHit hit;
+        RaycastHit[] hits;
         Ray ray = new Ray(position + Vector3.up * 1000f, down);
 
-        if (Physics.SphereCast(ray, range, out hit, 10000f, layers)) {
-            GameObject got = hit.transform.root.gameObject;
-            return new GameObject[] { got };
+        hits = Physics.SphereCastAll(ray, range, 10000f, layers);
+        if (hits.Length > 0) {
+            GameObject[] got = new GameObject[hits.Length];
+            for (int i = 0; i < hits.Length; i++) {
+                got[i] = hits[i].transform.root.gameObject;
+            }
+            return got;
         }
 
         return new GameObject[] { };
