@@ -31,7 +31,7 @@ public class GenericHoverScript : MonoBehaviour {
 			Ray ray = new Ray(mTrans.position + up * 100f, mTrans.rotation * down);
 
 			RaycastHit hit;
-			if (Physics.Raycast(ray, out hit, rayDistance, hoverMask)) {
+			if (Physics.Raycast(ray, out hit, rayDistance + 100f, hoverMask)) {
 				if (useTerrainSampling) {
 
 					Hover(hit.collider.GetComponent<Terrain>().SampleHeight(mTrans.position) + hit.transform.position.y);
