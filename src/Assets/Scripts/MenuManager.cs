@@ -582,6 +582,7 @@ public class MenuManager : MonoBehaviour
             else
             {
                 tempForwardStackObject = null;
+                backPressed = false;
             }
 
             foreach (GameObject menu in Menus)
@@ -793,5 +794,6 @@ public class MenuManager : MonoBehaviour
     {
         BackStackObject bSObj = m.GetParameter<BackStackObject>("BackState");
         tempBackStackObject = bSObj;
+        backPressed = true;
     }
 }
