@@ -50,6 +50,7 @@ namespace PFTNet
             while (buffer.Count >= 4)
             {
                 int len = BitConverter.ToInt32(buffer.GetRange(0, 4).ToArray(), 0);
+                if (len <= 0) { closed = true; buffer.Clear(); break; }
                 if (buffer.Count < 4 + len) break;
                 frames.Add(buffer.GetRange(4, len).ToArray());
                 buffer.RemoveRange(0, 4 + len);
@@ -150,6 +151,13 @@ namespace PFTNet
             }
         }
 
+        private static bool SavedFor(byte[] frame, uint objectID)
+        {
+            BinaryReader r = new BinaryReader(new MemoryStream(frame, 5, frame.Length - 5));
+            if (frame[4] == TcpFrames.Create) { r.ReadInt32(); r.ReadString(); }
+            return r.ReadUInt32() == objectID;
+        }
+
         private void Forward(Player from, byte[] body)
         {
             byte[] frame = new byte[body.Length + 4];
@@ -162,6 +170,11 @@ namespace PFTNet
                 Target target = (Target)body[5];
                 save = target == Target.AllSaved || target == Target.OthersSaved;
                 hostOnly = target == Target.Host;
+            }
+            if (body[0] == TcpFrames.Destroy && body.Length >= 5)
+            {
+                uint gone = BitConverter.ToUInt32(body, 1);
+                saved.RemoveAll(f => SavedFor(f, gone));
             }
             if (save) saved.Add(frame);
             foreach (Player p in players)
