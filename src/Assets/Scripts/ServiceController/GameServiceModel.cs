@@ -88,6 +88,7 @@ public sealed class DefaultGameLevel : IDeletable, IGameLevel {
     [XmlElement("levelData", Type = typeof(string)), HideInInspector]
     public string levelData {
         set {
+            _levelData = value;
             ValtelorIO.SaveGameLevelData(this.gameLevelId, value);
         }
         get {
