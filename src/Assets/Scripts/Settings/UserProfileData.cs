@@ -65,7 +65,7 @@ public class UserProfileData
 			return;
 		}
 		
-		initUserProfileData(in_userProfile.pUserNameStr, in_userProfile.pTeamLogoStr, null);
+		initUserProfileData(in_userProfile.pUserNameStr, null, in_userProfile.pTeamLogoStr);
 	}
 	
 	public void profileUserName(string in_userName)
@@ -80,12 +80,12 @@ public class UserProfileData
 	public static UserProfileData createProfileWithName(string name)
 	{
 		UserProfileData activeProfile = UserData.sharedUser().GetActiveProfile();
-		string originalLogo = activeProfile.pTeamLogo;
+		string originalLogo = activeProfile != null ? activeProfile.pTeamLogo : null;
 
 		string randomLeagueIndex = MascotAtlasHelper.Instance.GetRandomLeagueIndex();
 		string mascotName = "";
 		
-		while( !originalLogo.Equals(mascotName) )
+		while( string.IsNullOrEmpty(mascotName) || mascotName.Equals(originalLogo) )
 		{
 			mascotName = MascotAtlasHelper.Instance.GetRandomMascotName( randomLeagueIndex );
 		}
