@@ -63,6 +63,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 				if(container.enabled)
 				{
 					container.doneLoading = loaded;
+					container.loadFailed = loaded;
 				}
 			}
 		}
@@ -587,7 +588,13 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 			brandDone = container.internalLoaded();
 		}
 		
-		if(diskDone && resourcesDone && serverDone && brandDone)
+		bool anyEnabled = false;
+		foreach(SourcedValtelorConfigurationContainer source in SourcedConfigurationContainers.Values)
+		{
+			anyEnabled |= source.enabled;
+		}
+		
+		if(anyEnabled && diskDone && resourcesDone && serverDone && brandDone)
 		{
 			onMasterConfigurationLoaded.SafeFire(this);
 			SourcedConfigurationContainers.setLoadedForAll(false);
