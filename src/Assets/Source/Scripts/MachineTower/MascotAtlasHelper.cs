@@ -59,7 +59,7 @@ public sealed class MascotAtlasHelper : SingletonScript<MascotAtlasHelper>
                 else
                 {
                     var index = activeLeagueIndicies.IndexOf(value);
-                    if (index >= activeLeagueIndicies.Count)
+                    if (index >= activeLeagueIndicies.Count - 1)
                         index = 0;
                     else
                         index += 1;
