@@ -1049,6 +1049,7 @@ public class AppDataHelper {
 
 				if (levelData["mission"] == 0 && levelData["game"] == 0)
 				{
+					curCompleteLevelPack = profile.getGamePackById(levelData["pack"]);
 					curCompleteLevel = profile.getGameLevelById(levelData["pack"], levelData["level"]);
 				}
 				else
