@@ -85,6 +85,7 @@ namespace Valtelor
 		public void AddAssetIds( params long[] assetIds )
 		{
 			AddParamsToList<long>(ref AssetIdsList, assetIds);
+			AssetIds = String.Join(",", AssetIdsList.ToArray());
 		}
 	}
 }
