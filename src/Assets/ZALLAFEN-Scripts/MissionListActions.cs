@@ -207,6 +207,8 @@ public class MissionListActions : MonoBehaviour, IMenuVisibilty
 		{
 			yield return new WaitForEndOfFrame();
 		}
+
+		DialogManager.Instance.HideLoading();
 	}
 
 	private void CleanupList(string text, UIWidget widget)
