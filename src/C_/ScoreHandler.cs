@@ -285,7 +285,8 @@ public class ScoreHandler : MonoBehaviour
 
     private CustomeAnalyticRequest BuildScoreRequest(int score)
     {
-        int difficulty = RuleController.Instance.difficulty;
+        // Scores passed in are already scaled by difficulty in the Calculate methods
+        int difficulty = 0;
         switch (difficulty)
         {
             case 0:
