@@ -113,7 +113,7 @@ public class BaseUnitSpawner : UnitSpawner {
         // Generate a random radius while ensuring it is larger than the minimum
         while (dist < minRadius)
         {
-            dist = Mathf.Sqrt(Random.Range(0f, 1f)) * range;
+            dist = Mathf.Max(minRadius, Mathf.Sqrt(Random.Range(minRadius * minRadius, range * range)));
         }
 
         float x = dist * Mathf.Cos(theta);
