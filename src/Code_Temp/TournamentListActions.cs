@@ -225,6 +225,8 @@ public class TournamentListActions : MonoBehaviour, IMenuVisibilty
 
         while (!serverCallComplete)
             yield return new WaitForEndOfFrame();
+
+        DialogManager.Instance.HideLoading();
     }
 
     private void OnUpcomingSuccess(MissionSearchResponse response)
