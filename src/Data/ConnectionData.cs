@@ -68,6 +68,7 @@ public class ConnectionData
             locationDisplay = response.getLocationDisplay();
             isFriendRequested = response.isFriendRequested;
             isFriendRequestPending = response.isFriendRequestPending;
+            title = response.title;
         }
     }
 
