@@ -90,6 +90,10 @@ namespace Valtelor
         {
             get
             {
+                if (string.IsNullOrEmpty(sequenceType))
+                {
+                    return default(SequenceType);
+                }
                 return (SequenceType)Enum.Parse(typeof(SequenceType), sequenceType, true);
             }
             set
