@@ -46,14 +46,14 @@ public class BackStack
 	{
 		if(menuNameList.Count > 1)
 		{
-			menuNameList.RemoveRange(1, menuNameList.Count - 2);
+			menuNameList.RemoveRange(1, menuNameList.Count - 1);
 		}
 
 		BackStackObject objTemp = new BackStackObject(saveStateList[0] as BackStackObject);
 
 		if(saveStateList.Count > 1)
 		{
-			saveStateList.RemoveRange(1, saveStateList.Count - 2);
+			saveStateList.RemoveRange(1, saveStateList.Count - 1);
 		}
 
 		return objTemp;
