@@ -102,7 +102,7 @@ public class LogInHandler : MonoBehaviour
 		MenuManager.Instance.LoginAccountId = accountId;
 		MenuManager.Instance.LoginStatus = true;
 		PlayerPrefs.SetString("ValtelorLoginEmail", email);
-		PlayerPrefs.SetString("ValtelorLoginPassword", password);
+		PlayerPrefs.DeleteKey("ValtelorLoginPassword");
 		PlayerPrefs.SetString("name", response.profileInfo.getDisplay());
 
 		MenuManager.Instance.profiles.UpdateProfile(new UserProfile(accountId, response), true);
