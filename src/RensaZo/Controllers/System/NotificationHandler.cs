@@ -201,6 +201,7 @@ public class NotificationHandler : MonoBehaviour {
 
 	private void registerTokenSuccess(APIRequest request)
 	{
+		DialogManager.Instance.HideLoading(request);
 		PushNotificationsEnabled = true;
 		PlayerPrefs.SetInt("PUSH_QUESTION", 1);
 		
