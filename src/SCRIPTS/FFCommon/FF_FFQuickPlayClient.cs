@@ -25,7 +25,7 @@ public class FFQuickPlayClient : FFPeerDelegator
 	public void closeNetwork()
 	{
 		FFClientPeer client = peer as FFClientPeer;
-		if (peer != null)
+		if (client != null)
 		{
 			client.StopLookingForPeers();
 			client.StopLookingForServer();
