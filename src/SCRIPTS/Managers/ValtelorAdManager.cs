@@ -96,6 +96,10 @@ public class ValtelorAdManager : MonoBehaviour {
 	
 	public AdWrapper ShowAd(AdWrapper ad)
 	{
+		if(ad == null)
+		{
+			return null;
+		}
 		switch(ad.adService)
 		{
 		case AdServices.VALTELOR:
@@ -439,6 +443,10 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 	{
 		AdWrapper ad = null;
 		ad = RequestAd(type, adService);
+		if(ad == null)
+		{
+			return;
+		}
 		ad.clearSystemActions();
 		ad.onAdLoaded +=  onLoaded;
 		ad.onAdFailedToLoad += onFailedToLoad;
