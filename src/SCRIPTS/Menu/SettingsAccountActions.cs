@@ -93,7 +93,7 @@ private void OnDisable()
 	
 	public void toggleNotificationDisabled()
 	{
-        if (UIToggle.current.value) {
+        if (UIToggle.current.value == (UIToggle.current == notificationDisabled)) {
             Debug.Log("toggleNotificationDisabled");
             //only setup if the setting does exist
             if(NotificationHandler.PushNotificationsEnabled == true)
@@ -126,7 +126,7 @@ private void OnDisable()
 	
 	public void toggleLocationDisabled()
 	{
-        if (UIToggle.current.value) {
+        if (UIToggle.current.value == (UIToggle.current == locationDisabled)) {
             Debug.Log("toggleLocationDisabled");
             if (LocationContainer.Instance.LocationsEnabled == true)
             {
