@@ -41,6 +41,12 @@ namespace Synerex {
 					this.socket = CreateSocket();
 					if(socket != null) {
 						ConnectSocket(socket);
+						if(!socketIsConnected) {
+							Log.w("(InternetRoute) Unable to connect socket, disabling route.");
+							socket.Close();
+							socket = null;
+							return;
+						}
 					}
 					else {
 						Log.w("(InternetRoute) Unable to create socket, disabling route.");
@@ -54,6 +60,7 @@ namespace Synerex {
 					
 					socket.Close();
 					socket = null;
+					this.SocketIsConnected = false;
 				}
 				this.enabled = enableVal;	
 			}
@@ -471,7 +478,8 @@ namespace Synerex {
 					Log.e("(InternetRoute) Error in Tick, Exception follows.", ex);
 					this.SocketIsConnected = false;
 					DisconnectAll();
-					socket.Shutdown(SocketShutdown.Both);
+					if(socket.Connected)
+						socket.Shutdown(SocketShutdown.Both);
 					socket.Close();
 					socket = CreateSocket();
 					this.ConnectSocket(socket);
