@@ -91,6 +91,10 @@ namespace Valtelor
             image = level.image;
             icon = level.icon;
 
+            if (!string.IsNullOrEmpty(tempData))
+            {
+                adData = MissionService.GenerateObjectFromJson<AdMissionData>(tempData);
+            }
             GenerateAdData();
         }
 
