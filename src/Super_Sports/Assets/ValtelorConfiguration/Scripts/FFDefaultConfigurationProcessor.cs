@@ -185,7 +185,22 @@ public class FFDefaultConfigurationProcessor : MonoBehaviour, IDefaultConfigurat
 
     void OnSuccess(ApplicationConfigurationResponse response)
     {
-        FFConfigDescriptorResponse rawResponse = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(response.configJson);
+        FFConfigDescriptorResponse rawResponse = null;
+        try
+        {
+            rawResponse = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(response.configJson);
+        }
+        catch (Exception e)
+        {
+            OnException(e);
+            return;
+        }
+
+        if (rawResponse == null)
+        {
+            OnFailure("Malformed Data");
+            return;
+        }
 
         ApplyDefaults(rawResponse);
         serverCallComplete = true;
