@@ -504,7 +504,10 @@ namespace Synerex
             this.UpdateDisplayName(peerID, route);
             
             if(state == PFPeerState.kPFPeerStateConnected)
+            {
                 p.AssociatedRoute = route.RouteID();
+                reconnectPeers.Remove(peerID);
+            }
             else if(state == PFPeerState.kPFPeerStateDisconnected || state == PFPeerState.kPFPeerStateReconnecting)
                 p.AssociatedRoute = PFNetworkRoute.kPFNetworkRouteAny;
                 
