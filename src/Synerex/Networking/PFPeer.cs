@@ -102,7 +102,7 @@ namespace Synerex
 
         public override int GetHashCode ()
         {
-            return base.GetHashCode ();
+            return this.identifier.GetHashCode ();
         }
 
         public bool CheckAvailableRoute(int route)
