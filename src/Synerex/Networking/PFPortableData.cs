@@ -10,6 +10,7 @@ namespace Synerex
     {
         private List<object> items = new List<object>();
         private List<object>.Enumerator itemsEnum;
+        private bool itemsEnumStarted = false;
         public int Size { get { return items.Count; }}
         public ArrayList Items { get { return new ArrayList(items); } }
         
@@ -114,6 +115,11 @@ namespace Synerex
         
 		public object NextItem()
 		{
+            if(!itemsEnumStarted)
+            {
+                itemsEnum = items.GetEnumerator();
+                itemsEnumStarted = true;
+            }
             itemsEnum.MoveNext();
             return itemsEnum.Current;
 		}
