@@ -326,6 +326,11 @@ namespace Valtelor
 			{
 				if(APIHandler.Instance.LogApiCalls)
 					Debug.Log("OMG wtf just happened... the WWW object is null!");
+				ProcessingResponse	= true;
+				Response		= string.Empty;
+				HasError		= true;
+				ResponseReady	= true;
+				yield break;
 			}
 			else if (!WebRequest.isDone)
 			{
@@ -483,7 +488,7 @@ namespace Valtelor
 		{
 			bool result = request.IsDone;
 			
-			if (result)
+			if (result && request.WebRequest != null)
 			{
 				request.WebRequest.Dispose();
 				request.WebRequest = null;
