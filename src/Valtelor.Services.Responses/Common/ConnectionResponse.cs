@@ -24,7 +24,7 @@ namespace Valtelor.Services.Responses.Common
 		}
 
 		public long getConnectionId(){
-			return returnZeroIfNull(connectionAccountId);
+			return connectionId;
 		}
 
 		public long getConnectionPendingId(){
