@@ -288,6 +288,8 @@ namespace Game.Tests
             Until(() => again.assetStatus == AssetStatus.COMPLETE);
             Assert.Equal(1, Hits("ad1"));
             Assert.NotNull(again.GetImage());
+            // back in the eviction order: now the oldest (ad2) goes out
+            Assert.Equal(new[] { AssetStatus.COMPLETE, AssetStatus.UNFETCHED, AssetStatus.COMPLETE }, a.Select(x => x.assetStatus));
         }
 
         [Fact]

@@ -74,6 +74,7 @@ namespace Valtelor {
 
 			if(fetchIfUnfetched && asset.assetStatus == AssetStatus.UNFETCHED)
 			{
+				if(!asset.predefined && !cacheOrder.Contains(imageURL)) CacheURL(asset);
 				FetchAsset(asset);
 			}
 
