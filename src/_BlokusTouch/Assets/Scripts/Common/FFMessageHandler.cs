@@ -138,7 +138,7 @@ public class FFMessageHandler : SingletonScript<FFMessageHandler>, FFMessageQueu
 		int sendLock = Convert.ToInt32(synchronizeMessageCounts[SENT_SYNCHRONIZE_MESSAGE]);
 		int receivedlock = Convert.ToInt32(synchronizeMessageCounts[RECEIVED_SYCHRONIZE_MESSAGE]);
 		Log.d("Testing :: FFMessageHandler :: synchronizationDone :: sent {0} : received {1}", sendLock, receivedlock);
-		if( sendLock == receivedlock )
+		if( receivedlock >= sendLock * (totalPlayers - 1) )
 		{
 			successFlag = true;
 			removeWaitAlert();
