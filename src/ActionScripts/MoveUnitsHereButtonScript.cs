@@ -17,6 +17,7 @@ public class MoveUnitsHereButtonScript : SetRallyPointButtonScript {
         item = msg.GetParameter<GameObject>("Item");
 
         // If terrain
+        terrainTargeted = false;
         if(item != null) {
             if(item.tag == "Terrain") {
                 terrainTargeted = true;
