@@ -154,6 +154,10 @@ namespace Game.Tests
             list.activeToggle.value = true;
             Until(() => Row(list.missionGrid, missionId.ToString()) != null, "the challenge is listed as active");
             Assert.Null(Row(list.missionGrid, tournament.ToString()));
+
+            list.OnQuitMission(new GameObject("999"));   // a challenge the server doesn't know: its refusal takes the loading down too
+            Until(() => EngineHost.SceneObjects.Any(g => g.name == "LoadingDialog(Clone)"), "the loading shows");
+            Until(() => !EngineHost.SceneObjects.Any(g => g.name == "LoadingDialog(Clone)"), "the loading is hidden");
         }
 
         [Fact]
@@ -286,6 +290,9 @@ namespace Game.Tests
             TournamentLobbyActions lobby = Screen<TournamentLobbyActions>("TournamentLobbyMenu");
             lobby.gracePeriodInSeconds = 1;
             list.roundGrid.GetChildList()[0].GetComponent<SetupGameLevelItem>().OnPlayRound();
+            Until(() => SingletonScript<FFPFController>.Instance.client != null, "the lobby connects");
+            EngineHost.Pause(true);   // the app leaves and comes back inside the connect window
+            EngineHost.Pause(false);
 
             Until(() => lobby.startTimeLabel.text == lobby.opponentNoShowMessage, "the opponent is reported missing");
             Until(() => lobby.awayLabel.text.StartsWith("AI Player"), "the substitute is the opponent");
@@ -298,6 +305,7 @@ namespace Game.Tests
             Until(() => Server("scores", s => (long)s["missionId"] == id && (long)s["accountId"] == ann) != null, "the tournament score is sent");
             long ai = (long)Server("accounts", a => (string)a["accountType"] == "AI")["accountId"];
             Assert.NotNull(Server("scores", s => (long)s["missionId"] == id && (long)s["accountId"] == ai));
+            lock (store.Lock) Assert.Single(store.Get("analytics"), a => (string)a["tag"] == "Tournament_Match_Opponent_NoShow");
         }
 
         [Fact]
