@@ -76,8 +76,18 @@ public class FFBrandConfigurationProcessor : MonoBehaviour, IBrandConfigurationP
                     {
                         if (!string.IsNullOrEmpty(cr.action))
                         {
-                            FFConfigDescriptorResponse CDR = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(cr.action);
-                            rawResponses.Add(CDR);
+                            FFConfigDescriptorResponse CDR = null;
+                            try
+                            {
+                                CDR = JsonConvert.DeserializeObject<FFConfigDescriptorResponse>(cr.action);
+                            }
+                            catch (Exception e)
+                            {
+                                OnException(e);
+                                return;
+                            }
+                            if (CDR != null)
+                                rawResponses.Add(CDR);
                         }
                     }
                 }
