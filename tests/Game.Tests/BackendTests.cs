@@ -79,6 +79,7 @@ namespace Game.Tests
             Start();
             LogInFromTheProfileMenu("ann+1@example.com", "p&ss word", "Ann");
             Until(() => MenuManager.Instance.LoginStatus);
+            Assert.False(PlayerPrefs.HasKey("ValtelorLoginPassword"));
             JObject account = Server("accounts").Single();
             Assert.Equal("Ann", (string)account["name"]);
             Assert.Equal("ann+1@example.com", (string)account["email"]);

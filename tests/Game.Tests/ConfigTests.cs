@@ -161,6 +161,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GlobalConfigsThatAreNotNumbersLeaveTheBufferDefaults()
+        {
+            ServerConfig("{}");
+            store.Put("globalConfigs", JObject.Parse("{globalConfigId:47, setting:'big', active:true}"));
+            store.Put("globalConfigs", JObject.Parse("{globalConfigId:48, setting:'', active:true}"));
+            store.Put("globalConfigs", JObject.Parse("{globalConfigId:49, setting:'soon', active:true}"));
+            Start();
+            var loader = UnityEngine.Object.FindObjectOfType<BGLoadGlobalConfigs>();
+            Until(loader.GlobalConfigFetchComplete);
+            Assert.Equal(200, PFTNet.TcpProtocol.maxBufferSize);
+            Assert.Equal(200, PFTNet.TcpProtocol.sendBufferCount);
+            Assert.Equal(200f, PFTNet.TcpProtocol.sendBufferDelay);
+        }
+
+        [Fact]
+        public void AServerConfigThatIsNotJsonIsReportedAndTheLoadFinishes()
+        {
+            store.Put("appConfigs", JObject.Parse("{configVersion:'1.0', configJson:'{keys:{league_name:['}"));
+            var cm = Start();
+            Assert.IsAssignableFrom<Newtonsoft.Json.JsonException>(lastException);
+            Assert.Equal("Classic League", cm["league_name"].ToString());
+        }
+
+        [Fact]
         public void ProcessorsReportAnInvalidServerAnswerAndAnUnreadableDiscCopy()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(DiscFile));
