@@ -469,6 +469,16 @@ namespace Game.Tests
             Assert.EndsWith("AIGameController", Peer.Shown());
         }
 
+        // With no relay to reach, the bench's route stays off: its row offers to switch it on again.
+        [Fact]
+        public void TheTestBenchRouteStaysOffWhileTheRelayIsUnreachable()
+        {
+            Resources.Load<ApplicationSettings>("Settings/ApplicationSettings").RelayPort = FreePort();
+            Peer.Load("FullTest");
+            Peer.TapRow("[Start Network]");
+            Assert.Contains("[Enable Internet Route]", Peer.Rows());
+        }
+
         // The P2P test bench (the Player's "FullTest" scene), tapped on both peers: start the network, switch the
         // messenger and the route off and on, become available, connect to the other peer (its row in the available
         // list), pick it in the connected list and tap it again to send it "Hello,World!".
