@@ -20,7 +20,7 @@ public static class NetObjects
         MultiplayerDialogActions alerts = go.AddComponent<MultiplayerDialogActions>();
         alerts.waitAlert = Alert(go, "WaitAlert", FFMessageHandler.WAIT_FOR_OTHER_PLAYERS);
         alerts.lostConnAlert = Alert(go, "LostConnectionAlert", FFMessageHandler.LOST_CONNECTION_WITH_PLAYER);
-        alerts.retryConnAlert = (GameObject)Object.Instantiate(MenusScene.BasicDialog("RetryConnectionAlert", true));
+        alerts.retryConnAlert = Object.Instantiate(MenusScene.BasicDialog("RetryConnectionAlert", true));
         alerts.retryConnAlert.name = "RetryConnectionAlert";
         alerts.retryConnAlert.transform.parent = go.transform;
         alerts.retryConnAlert.SetActive(false);

@@ -142,7 +142,7 @@ public static class TNManager
         if (!rccs.TryGetValue(rccId, out m))
         {
             Debug.LogWarning("TNManager: no RCC " + rccId + " registered; instantiating the prefab as is");
-            return prefab != null ? (GameObject)UnityEngine.Object.Instantiate(prefab) : null;
+            return prefab != null ? UnityEngine.Object.Instantiate(prefab) : null;
         }
         object[] all = new object[(args == null ? 0 : args.Length) + 1];
         all[0] = prefab;
