@@ -681,7 +681,7 @@ namespace StandIn.Server
             return List(list.Select(t => {
                 var o = MissionOut(t, me, false);
                 o.Remove("games");
-                return (JToken)o;
+                return o;
             }));
         }
 
