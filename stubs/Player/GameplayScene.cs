@@ -259,7 +259,7 @@ public static class GameplayScene
             UnitTypesEnum type = (UnitTypesEnum)Enum.Parse(typeof(UnitTypesEnum), names[i]);
             GameObject go = EngineHost.MakeAsset(new GameObject(names[i]));
             go.tag = type == UnitTypesEnum.Tank ? "Armor" : type == UnitTypesEnum.Heli ? "Aerial" : "Player";
-            UnitInfo info = Unit(go, type);
+            Unit(go, type);
             UnitAgentScript agent = go.GetComponent<UnitAgentScript>();
             agent.rallypointDetection = go.AddComponent<RallyPointPerceptron>();
             agent.disperseDetection = go.AddComponent<DispersePerceptron>();
