@@ -69,11 +69,11 @@ public class TournamentLobbyActions : MonoBehaviour, FFQuickPlayClientDelegator,
 		
 		AttachSubstituteEvents();
 				
-		homeLabel.text = PlayerPrefs.GetString("name") as string;
-		homeLeague = PlayerPrefs.GetString("leagueIndex") as string;
+		homeLabel.text = PlayerPrefs.GetString("name");
+		homeLeague = PlayerPrefs.GetString("leagueIndex");
 		
 		homeLogo.atlas = SingletonScript<MascotAtlasHelper>.Instance.GetMascotUIAtlasForLeague(homeLeague);
-		homeLogo.spriteName = PlayerPrefs.GetString("teamLogo") as string;
+		homeLogo.spriteName = PlayerPrefs.GetString("teamLogo");
 		
 		matched = false;
 		playerIsAI = false;
