@@ -42,8 +42,8 @@ public class LoadingActions : MonoBehaviour, IMenuVisibilty {
 			PlayerPrefs.SetInt("REPLAY_REQUEST", 0);
 			if (replay >= 1) {
 				string msg = "You Won!!!";
-				int h1 = FFUtility.GetGamePlayVar(1.ToString() + LoadingActions._USER_UNITS, 0);
-				int h2 = FFUtility.GetGamePlayVar(2.ToString() + LoadingActions._USER_UNITS, 0);
+				int h1 = FFUtility.GetGamePlayVar(((int)Sides.PLAYER_1).ToString() + LoadingActions._USER_UNITS, 0);
+				int h2 = FFUtility.GetGamePlayVar(((int)Sides.PLAYER_2).ToString() + LoadingActions._USER_UNITS, 0);
 				if (h1 > h2) {
 					msg = "You Won!!!";
 				} else {
