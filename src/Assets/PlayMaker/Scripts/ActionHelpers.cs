@@ -21,7 +21,6 @@ public class ARM
     /// <param name="alignment">Alignment.</param>
     public static Rect GetRectAR(ARAlignment alignment, PreserveAR preservation, Rect rect, Vector2 screenPosition)
     {
-        float rectAspectRatio = rect.width / rect.height;
         Rect scaledRect = new Rect();
 
         float width = Screen.width;
@@ -121,7 +120,6 @@ public class ARM
 
     public static Rect GetRectAR(ARRect rect)
     {
-        float rectAspectRatio = rect.rect.width / rect.rect.height;
         Rect scaledRect = new Rect();
         Rect parentRect = new Rect(0, 0, Screen.width, Screen.height);
         if (rect.parent != null)
