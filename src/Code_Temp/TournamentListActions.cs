@@ -400,15 +400,15 @@ public class TournamentListActions : MonoBehaviour, IMenuVisibilty
             {
                 foreach (UserPermissionsResponse upr in items)
                 {
-                    long rabbitId = 0;
-                    long.TryParse(upr.connection.connectionAccountId, out rabbitId);
-                    if (rabbitId <= 0)
+                    long connectionAccountId = 0;
+                    long.TryParse(upr.connection.connectionAccountId, out connectionAccountId);
+                    if (connectionAccountId <= 0)
                     {
                         // we are at the count, so we had no opponents
                         break;
                     }
 
-                    if (rabbitId != accountId)
+                    if (connectionAccountId != accountId)
                     {
                         opponent = upr;
                         break;
