@@ -69,11 +69,11 @@ namespace Valtelor {
 				GUILayout.Space(spacing);
 				GUILayout.BeginVertical(GUILayout.ExpandWidth(false));
 			
-				string instance = mission.owner.getDisplay();
+				string missionOwnerName = mission.owner.getDisplay();
 
 				GUILayout.FlexibleSpace();
 				
-				GUILayout.Label(instance, missionOwnerNameStyle, GUILayout.MaxWidth(maxWidth));
+				GUILayout.Label(missionOwnerName, missionOwnerNameStyle, GUILayout.MaxWidth(maxWidth));
 				GUILayout.Label(LocalizationManager.Instance["BeenChallenged"], missionChallengeStyle, GUILayout.MaxWidth(maxWidth));
 
 				GUILayout.FlexibleSpace();
