@@ -156,13 +156,13 @@ namespace Synerex
                     return;
                 }
 
-                byte sessionIDLength = (byte)PortableDataReader.readByte(data, ref position);
+                byte sessionIDLength = PortableDataReader.readByte(data, ref position);
                 byte[] sessionIDData = new byte[sessionIDLength];
                 Array.Copy(data, position, sessionIDData, 0, sessionIDLength);
                 this.SessionID = Encoding.UTF8.GetString(sessionIDData);
                 position += sessionIDLength;
 
-                byte senderIdLength = (byte)PortableDataReader.readByte(data, ref position);
+                byte senderIdLength = PortableDataReader.readByte(data, ref position);
                 byte[] senderIdData = new byte[senderIdLength];
                 Array.Copy(data, position, senderIdData, 0, senderIdLength);
                 this.SenderID = Encoding.UTF8.GetString(senderIdData);

@@ -284,7 +284,7 @@ namespace Synerex
             foreach(KeyValuePair<string, PFPeer> kv in peers)
             {
                 PFPeer p = kv.Value;
-                if((int)p.AvailableRoutes != 0)
+                if(p.AvailableRoutes != 0)
                     res.Add( kv.Key );
             }
             
