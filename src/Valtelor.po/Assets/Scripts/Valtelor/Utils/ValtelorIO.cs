@@ -205,7 +205,7 @@ public static class ValtelorIO
 			#endregion
 			
 			#region Delegates
-			request.OnRequestError += (System.Action<APIRequest>) 
+			request.OnRequestError +=
 				(obj => 
 				 {
 						obj.GetInternalData<ValtelorAsset>().assetStatus = AssetStatus.ERROR;
@@ -214,7 +214,7 @@ public static class ValtelorIO
 			);
 			
 			
-			request.OnRequestFailed += (System.Action<APIRequest>) 
+			request.OnRequestFailed +=
 				(obj => 
 				 {
 						obj.GetInternalData<ValtelorAsset>().assetStatus = AssetStatus.FAILED;
@@ -224,7 +224,7 @@ public static class ValtelorIO
 			
 			
 			
-			request.OnRequestCompletion += (System.Action<APIRequest>) 
+			request.OnRequestCompletion +=
 				(obj => 
 				 {
 						// Just inform the asset that it has been downloaded
@@ -250,7 +250,7 @@ public static class ValtelorIO
 			);
 			
 			
-			request.OnRequestInvalid += (System.Action<APIRequest>) 
+			request.OnRequestInvalid +=
 				(obj => 
 				 {
 						DialogManager.Instance.ShowAlert("Invalid request");
