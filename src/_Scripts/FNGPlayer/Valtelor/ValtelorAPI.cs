@@ -151,7 +151,7 @@ namespace Valtelor
                     Debug.LogError(e.InnerException);
                 }
 
-                CustomeAnalyticRequest ana = (CustomeAnalyticRequest)obj;
+                CustomeAnalyticRequest ana = obj;
                 
 				var sas = new StringAsset(ana.ClientTime.ToString() + "_" + ana.Tag);
                 sas.fileExtension = "xml";
