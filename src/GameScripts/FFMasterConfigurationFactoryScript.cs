@@ -66,9 +66,8 @@ public class FFMasterConfigurationFactoryScript : MonoBehaviour, IFactoryScript
         {
             var index = manager.GetSelectedIndexForKey(key);
             var options = manager.GetSelectedConfigOptionForKey(key);
-            var options2 = options.ToString();
 
-            Debug.Log("Key: " + key + " Index: " + index + " Content: " + options2,this);
+            Debug.Log("Key: " + key + " Index: " + index + " Content: " + options.ToString(),this);
         }
     }
 
