@@ -276,7 +276,7 @@ public class RuleController : MonoBehaviour {
 
     private void SendSetUnitsReachedBase(Sides attacker, Sides defender)
     {
-        if (BGUtilities.GetNetImpl() == 0)
+        if (BGUtilities.GetNetImpl() == BGUtilities.TNET_IMPLEMENTATION)
         {
             tno.Send("SetUnitsReachedBase", TNet.Target.AllSaved, new object[] { trigTeam.teamSide, callerTeam.teamSide });
         }
@@ -381,7 +381,7 @@ public class RuleController : MonoBehaviour {
 
     public void WriteStat(string stat, int value)
     {
-        if (BGUtilities.GetNetImpl() == 0)
+        if (BGUtilities.GetNetImpl() == BGUtilities.TNET_IMPLEMENTATION)
         {
             tno.Send((byte)100, TNet.Target.All, stat, value);
         }

@@ -180,7 +180,7 @@ public class BaseUnitSpawner : UnitSpawner {
 	public void SpawnHelicopter(Vector3 position)
 	{
         // Hard-coded RCC for Photon
-        if (BGUtilities.GetNetImpl() == 0)
+        if (BGUtilities.GetNetImpl() == BGUtilities.TNET_IMPLEMENTATION)
         {
             TNManager.CreateEx(20, true, heliPrefab, position, MyTeam.teamSide);
         }
@@ -204,7 +204,7 @@ public class BaseUnitSpawner : UnitSpawner {
 	public void SpawnTank(Vector3 position)
 	{
         // Hard-coded RCC for Photon
-        if (BGUtilities.GetNetImpl() == 0)
+        if (BGUtilities.GetNetImpl() == BGUtilities.TNET_IMPLEMENTATION)
         {
             TNManager.CreateEx(21, true, tankPrefab, position, MyTeam.teamSide);
         }
@@ -237,7 +237,7 @@ public class BaseUnitSpawner : UnitSpawner {
         }
 
         // Hard-coded RCC for Photon
-        if (BGUtilities.GetNetImpl() == 0)
+        if (BGUtilities.GetNetImpl() == BGUtilities.TNET_IMPLEMENTATION)
         {
             TNManager.CreateEx(22, true, selectGenderPrefab, position, MyTeam.teamSide, spawnMale);
         }
@@ -281,7 +281,7 @@ public class BaseUnitSpawner : UnitSpawner {
         }
 
         // Hard-coded RCC for Photon
-        if (BGUtilities.GetNetImpl() == 0)
+        if (BGUtilities.GetNetImpl() == BGUtilities.TNET_IMPLEMENTATION)
         {
             TNManager.CreateEx(23, true, selectGenderPrefab, position, MyTeam.teamSide, spawnMale);
         }
@@ -323,7 +323,7 @@ public class BaseUnitSpawner : UnitSpawner {
         }
 
         // Hard-coded RCC for Photon
-        if (BGUtilities.GetNetImpl() == 0)
+        if (BGUtilities.GetNetImpl() == BGUtilities.TNET_IMPLEMENTATION)
         {
             TNManager.CreateEx(24, true, selectGenderPrefab, position, MyTeam.teamSide, spawnMale);
         }
@@ -364,7 +364,7 @@ public class BaseUnitSpawner : UnitSpawner {
         }
 
         // Hard-coded RCC for Photon
-        if (BGUtilities.GetNetImpl() == 0)
+        if (BGUtilities.GetNetImpl() == BGUtilities.TNET_IMPLEMENTATION)
         {
             TNManager.CreateEx(25, true, selectGenderPrefab, position, MyTeam.teamSide, spawnMale);
         }
