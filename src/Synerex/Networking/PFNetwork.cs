@@ -234,7 +234,7 @@ namespace Synerex
                     {
                         NetworkRoute selectedRoute = null;
         
-                        if(p.CheckAvailableRoute(4))
+                        if(p.CheckAvailableRoute((int)PFNetworkRoute.kPFNetworkRouteInternet))
                             selectedRoute = InternetRoute.SharedRoute();
             
                         if(selectedRoute != null)
@@ -366,7 +366,7 @@ namespace Synerex
             }
             
             NetworkRoute selectedRoute = null;
-            if(p.CheckAvailableRoute(4))
+            if(p.CheckAvailableRoute((int)PFNetworkRoute.kPFNetworkRouteInternet))
                 selectedRoute = InternetRoute.SharedRoute();
             
             if(selectedRoute != null)
