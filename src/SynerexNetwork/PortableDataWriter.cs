@@ -52,58 +52,58 @@ public class PortableDataWriter{
     
     
     public static void WriteUint8(byte value, List<byte> data) {
-        writeByte(0, data);
+        writeByte((byte)PFDataType.kDataTypeUint8, data);
         writeByte(value, data);
     } 
 
     public static void WriteInt8(sbyte value, List<byte> data) {
-        writeByte(1, data);
+        writeByte((byte)PFDataType.kDataTypeInt8, data);
         writeByte((byte)value, data);
     } 
 
     public static void WriteUint16(UInt16 value, List<byte> data) {
-        writeByte(2, data);
+        writeByte((byte)PFDataType.kDataTypeUint16, data);
         writeShort((short)value, data);
     } 
 
     public static void WriteInt16(Int16 value, List<byte> data) {
-        writeByte(3, data);
+        writeByte((byte)PFDataType.kDataTypeInt16, data);
         writeShort(value, data);
     } 
 
     public static void WriteUint32(UInt32 value, List<byte> data) {
-        writeByte(4, data);
+        writeByte((byte)PFDataType.kDataTypeUint32, data);
         writeInt((int)value, data);
     } 
 
     public static void WriteInt32(Int32 value, List<byte> data) {
-        writeByte(5, data);
+        writeByte((byte)PFDataType.kDataTypeInt32, data);
         writeInt(value, data);
     } 
 
     public static void WriteFloat32(float value, List<byte> data) {
-        writeByte(6, data);
+        writeByte((byte)PFDataType.kDataTypeFloat32, data);
         writeFloat(value, data);
     } 
 
     public static void WriteFloat64(double value, List<byte> data) {
-        writeByte(7, data);
+        writeByte((byte)PFDataType.kDataTypeFloat64, data);
         writeDouble(value, data);
     } 
 
     public static void WriteUtf8String(string value, List<byte> data) {
-        writeByte(8, data);
+        writeByte((byte)PFDataType.kDataTypeUtf8String, data);
         writeString(value, data);
     } 
 
     public static void WriteBytes(byte[] value, List<byte> data) {
-        writeByte(9, data);
+        writeByte((byte)PFDataType.kDataTypeBytes, data);
         writeShort((short)value.Length, data);
 		write(value, data);
     } 
 
     public static void WriteCollection(object[] value, List<byte> data) {
-        writeByte(10, data);
+        writeByte((byte)PFDataType.kDataTypeCollection, data);
         UInt32 count = (UInt32)value.Length;
         WriteObject(count, data);  //  [type][value]
         foreach(object obj in value) {
@@ -112,7 +112,7 @@ public class PortableDataWriter{
     } 
 
     public static void WriteMap(Dictionary<string, object> value, List<byte> data) {
-        writeByte(11, data);
+        writeByte((byte)PFDataType.kDataTypeMap, data);
         UInt32 count = (UInt32)value.Count;
         WriteObject(count, data);
         foreach(KeyValuePair<string, object> entry in value) {
