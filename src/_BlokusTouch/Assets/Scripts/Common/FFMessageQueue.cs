@@ -446,7 +446,7 @@ public class FFMessageQueue : IDisposable
 	PFPortableData createLostMessageRequestForPeer(string peerId)
 	{
 		var messageData = PFPortableData.PortableData();
-		messageData.AddInt(1);
+		messageData.AddInt((int)FFMessageType.LOSTMESSAGE_REQUEST);
 		messageData.AddItem(getSendReceiveCountForPeer(peerId));
 		return messageData;
 	}
