@@ -40,8 +40,7 @@ public class MainMenuActions : MonoBehaviour, IMenuVisibilty
 		if(adCycler !=null){
 			adCycler.enable();
 		}
-		FFPFController disableResult = SingletonScript<FFPFController>.Instance;
-		disableResult.DisableSynerex ();
+		SingletonScript<FFPFController>.Instance.DisableSynerex ();
 
 		//Make sure everything is in sync and live.
 		UpdaterService.Instance.StartSync (true);
