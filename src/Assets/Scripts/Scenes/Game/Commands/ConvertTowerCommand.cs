@@ -13,8 +13,7 @@ namespace SvS
 
         public override void Execute()
         {
-            var whatever = GetReceiverComponent<ChangeTower>();            
-            whatever.ChangeTowerTo(toType);
+            GetReceiverComponent<ChangeTower>().ChangeTowerTo(toType);
         }
     }
 }
