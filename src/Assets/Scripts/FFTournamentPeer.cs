@@ -192,8 +192,7 @@ public sealed class FFTournamentPeer : FFClientPeer
 						Synerex.Log.t(TAG, "No delegator set");
 					}
 
-					FFReConnectionMgr rcMgr = FFReConnectionMgr.Instance;
-					rcMgr.startReconnectionMgrWithPeer(peerId);
+					FFReConnectionMgr.Instance.startReconnectionMgrWithPeer(peerId);
 					FFReConnectionMgr.Instance.StartCoroutine(peerStartedGame(peerId));
 				}
 				else
