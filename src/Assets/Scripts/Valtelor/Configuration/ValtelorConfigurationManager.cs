@@ -1123,9 +1123,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 
 	private IEnumerator FetchImageFromDiscOrWeb(string location, string identifer, Action<TextureFetchResponse> callback)
 	{
-		string temp = location;
-
-		ImageAsset asset = MenuManager.Instance.caches.GetAsset(CONFIG_IMAGE_LOCATION, temp, true);		
+		ImageAsset asset = MenuManager.Instance.caches.GetAsset(CONFIG_IMAGE_LOCATION, location, true);		
 		
 		while(asset.assetStatus == AssetStatus.IN_PROGRESS) 
 		{
@@ -1252,9 +1250,7 @@ public class ValtelorConfigurationManager : SingletonScript<ValtelorConfiguratio
 	
 	private IEnumerator FetchAudioFromDiscOrWeb(string location, string identifer, Action<AudioFetchResponse> callback)
 	{
-		string temp = location;
-
-		SoundAsset asset = new SoundAsset(temp);
+		SoundAsset asset = new SoundAsset(location);
 		ValtelorIO.FetchAsset(asset, true, CONFIG_AUDIO_LOCATION, asset.fileExtension);
 
 		while(asset.assetStatus == AssetStatus.IN_PROGRESS) 
