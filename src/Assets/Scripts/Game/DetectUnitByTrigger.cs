@@ -35,8 +35,7 @@ public class DetectUnitByTrigger : DetectUnitPerceptron, IConvertOwnership {
 
 	public void SetLayersToPerceive(){
 		
-		Sides temp_teamSide = myUnitInfo.unitOwner.owner.teamSide;
-		switch (temp_teamSide){
+		switch (myUnitInfo.unitOwner.owner.teamSide){
 			case Sides.PLAYER_1:
 				unitLayersToPerceive = P1unitLayersToPerceive;
 				break;
