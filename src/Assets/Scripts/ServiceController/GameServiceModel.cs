@@ -53,7 +53,7 @@ public sealed class DefaultGameLevel : IDeletable, IGameLevel {
             }
         }
         if(level.userPermissionsList != null) {
-            visibility = (string)level.userPermissionsList.getVisibility();
+            visibility = level.userPermissionsList.getVisibility();
             this.publicPermissions = (PermissionsData)level.userPermissionsList.publicPermissions;
             foreach(UserPermissionsResponse type in level.userPermissionsList.userPermissions) {
                 UserPermissionsData userPermissions = (UserPermissionsData)type;
