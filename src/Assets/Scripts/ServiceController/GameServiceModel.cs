@@ -494,8 +494,7 @@ public sealed class DefaultGameLevel : IDeletable, IGameLevel {
     }
 
     public static explicit operator DefaultGameLevel(GameLevelResponse level) {
-        DefaultGameLevel tmp = new DefaultGameLevel(level);
-        return tmp;
+        return new DefaultGameLevel(level);
     }
 
     public static explicit operator GameLevelResponse(DefaultGameLevel level) {
@@ -647,8 +646,7 @@ public class DefaultGameLevelObject : IDeletable, IGameLevelObject {
     public List<TicketData> tickets = new List<TicketData>();
 
     public static explicit operator DefaultGameLevelObject(GameObjectResponse levelObject) {
-        DefaultGameLevelObject tmp = new DefaultGameLevelObject(levelObject);
-        return tmp;
+        return new DefaultGameLevelObject(levelObject);
     }
 
     public static explicit operator GameObjectResponse(DefaultGameLevelObject levelObject) {
