@@ -35,7 +35,7 @@ public class UserData
 	{
 		profiles = FFUtility.LoadProfilesFromStorage();
 		
-		for (int i = profiles.Count; i < 4; i++) 
+		for (int i = profiles.Count; i < FFConstants.MAX_PROFILES; i++) 
 		{
 			UserProfileData profile = new UserProfileData();
 			
@@ -115,7 +115,7 @@ public class UserData
 			return false;
 		}
 		
-		if (profileIndex >= 4 || profileIndex < 0)
+		if (profileIndex >= FFConstants.MAX_PROFILES || profileIndex < 0)
 		{
 			Debug.LogError("The parameter 'profileIndex' passed to UserProfileData::removeProfileAtIndex was out of range with the value: "+profileIndex);
 			return false;
@@ -136,7 +136,7 @@ public class UserData
 				innerCount = count; // prevents the error "Warning !!! body of a loop is empty"
 				++count;
 			}
-			while (setActiveProfile(innerCount) == false && count < 4);
+			while (setActiveProfile(innerCount) == false && count < FFConstants.MAX_PROFILES);
 		}
 		return true;
 	}
