@@ -154,8 +154,8 @@ public class UnitInfo : PerceptronScript, IConvertOwnership
 		}
 	}
 	
-	[PFTNet.RFC(100)]
-	[TNet.RFC(100)]
+	[PFTNet.RFC(Synerex.PFConstants.Net.DAMAGE_UNIT)]
+	[TNet.RFC(Synerex.PFConstants.Net.DAMAGE_UNIT)]
 	public void TakeDamage(Sides team, int damage)
 	{
 		TakeDamage (Team.GetTeam (team), damage);
