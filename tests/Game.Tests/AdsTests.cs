@@ -76,6 +76,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAdPlanWhoseFirstConfigRequestErrsStillStartsTheListedService()
+        {
+            Plan("ADMOB,VALTELOR");
+            backend.Stop();   // the server is down for the first request, the AdMob keywords
+            var output = new StringWriter(); TextWriter old = Console.Out; Console.SetOut(output);
+            try
+            {
+                StartScene();
+                Until(() => output.ToString().Contains("ended with an ERROR."));
+            }
+            finally { Console.SetOut(old); }
+            backend.Start();
+            Until(() => AdMobService.Instance.isEnabled);
+            Assert.Equal(new[] { AdServices.ADMOB, AdServices.VALTELOR }, ValtelorAdManager.Instance.CurrentAdServices(AdLayoutType.click_banner));
+        }
+
+        [Fact]
         public void AnAdMobBannerWithNoFillIsRequestedOnceATurnAndTheSlotTriesAgain()
         {
             Plan("ADMOB");

@@ -480,17 +480,27 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 	{
 		GlobalConfigRequest request = new GlobalConfigRequest();
 		request.GlobalConfigId = AdMobDefaultKeywordsGlobalConfigId;
+		Action checkServerSettings = () => {
+			CheckServerSetting(AdServices.ADMOB, AdLayoutType.click_banner, false);
+			CheckServerSetting(AdServices.ADMOB, AdLayoutType.click_full, false);
+			CheckServerSetting(AdServices.CHARTBOOST, AdLayoutType.click_full, false);
+			CheckServerSetting(AdServices.CHARTBOOST, AdLayoutType.click_video, false);
+			CheckServerSetting(AdServices.INMOBI, AdLayoutType.click_full, true);
+		};
 		request.OnRequestBegin += (obj) =>{
 			Debug.Log(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, for AdMob Default Keywords.", request.GlobalConfigId));
 		};
 		request.OnRequestError += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, ended with an ERROR.", request.GlobalConfigId));
+			checkServerSettings();
 		};
 		request.OnRequestFailed += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, FAILED.", request.GlobalConfigId));
+			checkServerSettings();
 		};
 		request.OnRequestInvalid += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, is INVALID.", request.GlobalConfigId));
+			checkServerSettings();
 		};
 		request.ExternalData = new APILoadingData(false,false,false,string.Empty);
 		request.OnRequestCompletion += (obj) => {
@@ -502,11 +512,7 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 				AdMobService.Instance.defaultKeywords = list.ToList();	
 			}
 			
-			CheckServerSetting(AdServices.ADMOB, AdLayoutType.click_banner, false);
-			CheckServerSetting(AdServices.ADMOB, AdLayoutType.click_full, false);
-			CheckServerSetting(AdServices.CHARTBOOST, AdLayoutType.click_full, false);
-			CheckServerSetting(AdServices.CHARTBOOST, AdLayoutType.click_video, false);
-			CheckServerSetting(AdServices.INMOBI, AdLayoutType.click_full, true);
+			checkServerSettings();
 		};
 		
 		ValtelorAPI.GlobalConfigRequest(request);
@@ -544,17 +550,30 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 			break;
 		}
 		
+		Action checkLayoutSettings = () => {
+			if(finalCheck)
+			{
+				CheckServerSetting(AdLayoutType.click_banner, false);
+				CheckServerSetting(AdLayoutType.click_full, false);
+				CheckServerSetting(AdLayoutType.click_leaderboard, false);
+				CheckServerSetting(AdLayoutType.click_skyscraper, false);
+				CheckServerSetting(AdLayoutType.click_video, true);
+			}
+		};
 		request.OnRequestBegin += (obj) =>{
 			Debug.Log(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, service of {2}.", request.GlobalConfigId, type.ToString(), service.ToString()));
 		};
 		request.OnRequestError += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, service of {2}, ended with an ERROR.", request.GlobalConfigId, type.ToString(), service.ToString()));
+			checkLayoutSettings();
 		};
 		request.OnRequestFailed += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, service of {2}, FAILED.", request.GlobalConfigId, type.ToString(), service.ToString()));
+			checkLayoutSettings();
 		};
 		request.OnRequestInvalid += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, service of {2}, is INVALID.", request.GlobalConfigId, type.ToString(), service.ToString()));
+			checkLayoutSettings();
 		};
 		request.ExternalData = new APILoadingData(false,false,false,string.Empty);
 		request.OnRequestCompletion += (obj) => {
@@ -580,14 +599,7 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 					break;
 				}
 			}
-			if(finalCheck)
-			{
-				CheckServerSetting(AdLayoutType.click_banner, false);
-				CheckServerSetting(AdLayoutType.click_full, false);
-				CheckServerSetting(AdLayoutType.click_leaderboard, false);
-				CheckServerSetting(AdLayoutType.click_skyscraper, false);
-				CheckServerSetting(AdLayoutType.click_video, true);
-			}
+			checkLayoutSettings();
 		};
 		ValtelorAPI.GlobalConfigRequest(request);
 	}
@@ -623,12 +635,24 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 		};
 		request.OnRequestError += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, ended with an ERROR.", request.GlobalConfigId, type.ToString()));
+			if(finalCheck)
+			{
+				StartServices();
+			}
 		};
 		request.OnRequestFailed += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, FAILED.", request.GlobalConfigId, type.ToString()));
+			if(finalCheck)
+			{
+				StartServices();
+			}
 		};
 		request.OnRequestInvalid += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, is INVALID.", request.GlobalConfigId, type.ToString()));
+			if(finalCheck)
+			{
+				StartServices();
+			}
 		};
 		request.ExternalData = new APILoadingData(false,false,false,string.Empty);
 		request.OnRequestCompletion += (obj) => {
