@@ -497,14 +497,14 @@ public class DialogManager : MonoBehaviour
 
 	public void ShowDialog<DialogType>(int depth) where DialogType : IDialogRenderer
 	{
-		IDialogRenderer dialog = GetDialog<DialogType>();
+		IDialogRenderer dialog = GetDialog(typeof(DialogType).Name);
 		dialog.setActive (true);
 		dialog.setDepth (depth);
 	}
 	
 	public void HideDialog<DialogType>() where DialogType : IDialogRenderer
 	{
-		IDialogRenderer dialog = GetDialog<DialogType>();
+		IDialogRenderer dialog = GetDialog(typeof(DialogType).Name);
 		dialog.setActive (false);
 	}
 
