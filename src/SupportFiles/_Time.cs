@@ -7,9 +7,9 @@ namespace Synerex {
 		    
 		}
 		
-		public static float currentTimeMillis() {
+		public static long currentTimeMillis() {
 			var jan1_1970 = new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
-			return (float)(DateTime.UtcNow - jan1_1970).TotalMilliseconds;
+			return (long)(DateTime.UtcNow - jan1_1970).TotalMilliseconds;
 		}
 		
 		public static long currentTimeSeconds() {
