@@ -44,6 +44,12 @@ namespace Synerex {
                     socket = CreateSocket();
                     if (socket != null) {
                         ConnectSocket(socket);
+                        if (!socketIsConnected) {
+                            Log.w("(WiFiRoute) Unable to connect socket, disabling route.");
+                            socket.Close();
+                            socket = null;
+                            return;
+                        }
                     } else {
                         Log.w("(WiFiRoute) Unable to create socket, disabling route.");
                         return;
