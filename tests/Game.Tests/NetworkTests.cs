@@ -293,7 +293,8 @@ namespace Game.Tests
             {
                 Peer.MenusQuickPlay("Ann");
                 b.Run("MenusQuickPlay", "Bob");
-                Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"), "both go on to the AI");
+                // frames paced nearer real time, so a relay round trip fits in one of the lobbies' one-second connect retries
+                Until(() => { Thread.Sleep(20); return Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"); }, "both go on to the AI");
             }
             finally { Console.SetOut(console); }
             Assert.True(SceneLoader.IsGamePlaySinglePlayer());
