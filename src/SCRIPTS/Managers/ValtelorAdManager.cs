@@ -630,29 +630,26 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 			break;
 		}
 		
+		Action startServices = () => {
+			if(finalCheck)
+			{
+				StartServices();
+			}
+		};
 		request.OnRequestBegin += (obj) =>{
 			Debug.Log(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}.", request.GlobalConfigId, type.ToString()));
 		};
 		request.OnRequestError += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, ended with an ERROR.", request.GlobalConfigId, type.ToString()));
-			if(finalCheck)
-			{
-				StartServices();
-			}
+			startServices();
 		};
 		request.OnRequestFailed += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, FAILED.", request.GlobalConfigId, type.ToString()));
-			if(finalCheck)
-			{
-				StartServices();
-			}
+			startServices();
 		};
 		request.OnRequestInvalid += (obj)=>{
 			Debug.LogError(string.Format("ValtelorAdManager: syncing global configuration, id of {0}, type of {1}, is INVALID.", request.GlobalConfigId, type.ToString()));
-			if(finalCheck)
-			{
-				StartServices();
-			}
+			startServices();
 		};
 		request.ExternalData = new APILoadingData(false,false,false,string.Empty);
 		request.OnRequestCompletion += (obj) => {
@@ -683,10 +680,7 @@ public AdServices PreviousAdServiceForType(AdLayoutType adType){
 					break;
 				}
 			}
-			if(finalCheck)
-			{
-				StartServices();
-			}
+			startServices();
 		};
 		ValtelorAPI.GlobalConfigRequest(request);
 	}
