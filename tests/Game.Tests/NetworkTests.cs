@@ -219,6 +219,15 @@ namespace Game.Tests
             Thread.Sleep(1);
         }
 
+        // Ann chooses quick play, then the other player half a second later: lobbies started in the same frame retry in
+        // the same frames, where each refuses the other's connect while its own to it is pending, again each second.
+        void QuickPlay(World b, string name)
+        {
+            Peer.MenusQuickPlay("Ann");
+            for (int i = 0; i < 10; i++) { Peer.Frame(); Thread.Sleep(1); }
+            b.Run("MenusQuickPlay", name);
+        }
+
         // The game messages the other peer heard, gathered until there are n.
         string HeardBy(World b, int n)
         {
@@ -233,8 +242,7 @@ namespace Game.Tests
         World Match(bool game = false)
         {
             World b = Other();
-            Peer.MenusQuickPlay("Ann");
-            b.Run("MenusQuickPlay", "Zoë");   // a name beyond ASCII (PortableDataWriter sends its UTF-8 byte count)
+            QuickPlay(b, "Zoë");   // a name beyond ASCII (PortableDataWriter sends its UTF-8 byte count)
             Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu")
                 && PFTNManager.playerID != 0 && !((string)b.Run("State")).EndsWith("pftn0"), "both lobbies start the match, linked");
             if (!game) return b;
@@ -291,10 +299,8 @@ namespace Game.Tests
             Console.SetOut(log);
             try
             {
-                Peer.MenusQuickPlay("Ann");
-                b.Run("MenusQuickPlay", "Bob");
-                // frames paced nearer real time, so a relay round trip fits in one of the lobbies' one-second connect retries
-                Until(() => { Thread.Sleep(20); return Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"); }, "both go on to the AI");
+                QuickPlay(b, "Bob");
+                Until(() => Peer.Shown().Contains("LoadingMenu") && ((string)b.Run("Shown")).Contains("LoadingMenu"), "both go on to the AI");
             }
             finally { Console.SetOut(console); }
             Assert.True(SceneLoader.IsGamePlaySinglePlayer());
